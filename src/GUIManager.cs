@@ -1,0 +1,16 @@
+/*
+ * Registers this object as the single GUIManager.Instnace, kept across scene loads; any later copy
+ * destroys its own GameObject.
+ */
+using Facebook.Unity;
+using UnityEngine;
+using ixmeren.ui.MazeMilitia;
+
+public class GUIManager : MonoBehaviour
+{
+    public static GUIManager Instnace;
+    void Awake()
+    {
+        Utility.InitializeSingleton(ref Instnace, this, true);
+    }
+}

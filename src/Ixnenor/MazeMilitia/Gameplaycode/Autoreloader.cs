@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace Ixnenor.MazeMilitia.Gameplaycode
+{
+    public class Autoreloader : MonoBehaviour
+    {
+        public BasicLauncherWeapon gun;
+        
+        private void ReloadGun()
+        {
+            gun.Reload();
+        }
+
+        private void OnEnable()
+        {
+        }
+
+        private void OnDisable()
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class UIAtlasLoaderLoopExtended : UIAtlasLoaderLoop
+{
+	public UIAtlasLoaderLoop UiAtlasLoaderLoop;
+
+	public override void LoadAtlas ()
+	{
+		//	If the atlas loader exists and it has an atlas assigned, don't bother loading the atlas
+		//	instead use this instruction
+		if(UiAtlasLoaderLoop != null && UiAtlasLoaderLoop.gameObject.activeInHierarchy && UiAtlasLoaderLoop.atlases.Count > 0)
+		{
+			atlases = UiAtlasLoaderLoop.atlases;
+			AssignImages();
+		}
+		else
+		{
+			base.LoadAtlas ();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace com.clans.UI
+{
+    public class HeaderPanel : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+namespace com.clans.UI
+{
+    public class MyClanPanel : MonoBehaviour
+    {
+        [Header("My Clan Panels")]
+        public MyClanMemberPanel myClanMemberPanel;
+    }
+}
