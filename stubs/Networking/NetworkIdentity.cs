@@ -1,0 +1,45 @@
+// Stand-in for UNet's NetworkIdentity (UnityEngine.Networking): the netId and the server/client/local-player state of a spawned object.
+namespace UnityEngine.Networking
+{
+    public sealed class NetworkIdentity : MonoBehaviour
+    {
+        public bool serverOnly;
+        public bool localPlayerAuthority;
+
+        internal NetworkInstanceId m_NetId;
+        internal bool m_IsServer, m_IsClient, m_IsLocalPlayer, m_HasAuthority, m_IsSceneObject;
+        internal short m_PlayerControllerId = -1;
+        internal NetworkConnection m_ConnectionToClient, m_ConnectionToServer;
+        internal NetworkBehaviour[] m_Behaviours = new NetworkBehaviour[0];
+
+        public NetworkInstanceId netId { get { return m_NetId; } }
+        public bool isServer { get { return m_IsServer && NetworkServer.active; } }
+        public bool isClient { get { return m_IsClient; } }
+        public bool isLocalPlayer { get { return m_IsLocalPlayer; } }
+        public bool hasAuthority { get { return m_HasAuthority; } }
+        public short playerControllerId { get { return m_PlayerControllerId; } }
+        public NetworkConnection connectionToClient { get { return m_ConnectionToClient; } }
+        public NetworkConnection connectionToServer { get { return m_ConnectionToServer; } }
+
+        internal void Reset()
+        {
+            m_NetId = NetworkInstanceId.Zero;
+            m_IsServer = m_IsClient = m_IsLocalPlayer = m_HasAuthority = false;
+            m_ConnectionToClient = m_ConnectionToServer = null;
+            m_PlayerControllerId = -1;
+        }
+
+        private void OnDestroy()
+        {
+            NetworkIdentity registered;
+            if (!m_NetId.IsEmpty() && NetworkServer.objects.TryGetValue(m_NetId, out registered) && ReferenceEquals(registered, this))
+            {
+                NetworkServer.objects.Remove(m_NetId);
+                foreach (NetworkBehaviour behaviour in m_Behaviours)
+                {
+                    behaviour.OnNetworkDestroy();
+                }
+            }
+        }
+    }
+}

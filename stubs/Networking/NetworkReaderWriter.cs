@@ -1,0 +1,188 @@
+// Stand-in for UNet's NetworkWriter and NetworkReader (UnityEngine.Networking): little-endian binary, 7-bit packed uints, objects by netId.
+using System;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine.Networking
+{
+    public class NetworkWriter
+    {
+        private readonly MemoryStream m_Stream;
+        private readonly BinaryWriter m_Writer;
+
+        public NetworkWriter()
+        {
+            m_Stream = new MemoryStream();
+            m_Writer = new BinaryWriter(m_Stream, Encoding.UTF8);
+        }
+
+        public int Position { get { return (int)m_Stream.Position; } }
+
+        public byte[] ToArray() { m_Writer.Flush(); return m_Stream.ToArray(); }
+
+        public void SeekZero() { m_Stream.Position = 0; }
+
+        public void StartMessage(short msgType)
+        {
+            SeekZero();
+            Write((short)0);
+            Write(msgType);
+        }
+
+        // Writes the payload size (everything after the 4-byte header) into the first two bytes.
+        public void FinishMessage()
+        {
+            m_Writer.Flush();
+            long end = m_Stream.Position;
+            m_Stream.Position = 0;
+            m_Writer.Write((ushort)(end - 4));
+            m_Writer.Flush();
+            m_Stream.Position = end;
+        }
+
+        public void WritePackedUInt32(uint value)
+        {
+            while (value >= 0x80)
+            {
+                m_Writer.Write((byte)(value | 0x80));
+                value >>= 7;
+            }
+            m_Writer.Write((byte)value);
+        }
+
+        public void WritePackedUInt64(ulong value)
+        {
+            while (value >= 0x80)
+            {
+                m_Writer.Write((byte)(value | 0x80));
+                value >>= 7;
+            }
+            m_Writer.Write((byte)value);
+        }
+
+        public void Write(byte value) { m_Writer.Write(value); }
+        public void Write(sbyte value) { m_Writer.Write(value); }
+        public void Write(char value) { m_Writer.Write((ushort)value); }
+        public void Write(bool value) { m_Writer.Write(value); }
+        public void Write(short value) { m_Writer.Write(value); }
+        public void Write(ushort value) { m_Writer.Write(value); }
+        public void Write(int value) { m_Writer.Write(value); }
+        public void Write(uint value) { m_Writer.Write(value); }
+        public void Write(long value) { m_Writer.Write(value); }
+        public void Write(ulong value) { m_Writer.Write(value); }
+        public void Write(float value) { m_Writer.Write(value); }
+        public void Write(double value) { m_Writer.Write(value); }
+        public void Write(string value) { m_Writer.Write(value != null); if (value != null) m_Writer.Write(value); }
+        public void Write(Vector2 value) { Write(value.x); Write(value.y); }
+        public void Write(Vector3 value) { Write(value.x); Write(value.y); Write(value.z); }
+        public void Write(Vector4 value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
+        public void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
+        public void Write(Color value) { Write(value.r); Write(value.g); Write(value.b); Write(value.a); }
+        public void Write(NetworkInstanceId value) { WritePackedUInt32(value.Value); }
+        public void Write(NetworkIdentity value) { Write(value == null ? NetworkInstanceId.Zero : value.netId); }
+        public void Write(GameObject value) { Write(value == null ? null : value.GetComponent<NetworkIdentity>()); }
+        public void Write(Transform value) { Write(value == null ? null : value.gameObject); }
+
+        public void Write(byte[] buffer, int count) { m_Writer.Write(buffer, 0, count); }
+
+        public void WriteBytesAndSize(byte[] buffer, int count)
+        {
+            if (buffer == null || count == 0)
+            {
+                WritePackedUInt32(0);
+                return;
+            }
+            WritePackedUInt32((uint)count);
+            m_Writer.Write(buffer, 0, count);
+        }
+
+        public void WriteBytesFull(byte[] buffer) { WriteBytesAndSize(buffer, buffer == null ? 0 : buffer.Length); }
+    }
+
+    public class NetworkReader
+    {
+        private readonly MemoryStream m_Stream;
+        private readonly BinaryReader m_Reader;
+
+        public NetworkReader(byte[] buffer)
+        {
+            m_Stream = new MemoryStream(buffer ?? new byte[0], false);
+            m_Reader = new BinaryReader(m_Stream, Encoding.UTF8);
+        }
+
+        public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
+
+        public int Position { get { return (int)m_Stream.Position; } }
+
+        public int Length { get { return (int)m_Stream.Length; } }
+
+        public void SeekZero() { m_Stream.Position = 0; }
+
+        public uint ReadPackedUInt32()
+        {
+            return (uint)ReadPackedUInt64();
+        }
+
+        public ulong ReadPackedUInt64()
+        {
+            ulong value = 0;
+            for (int shift = 0; ; shift += 7)
+            {
+                byte b = m_Reader.ReadByte();
+                value |= (ulong)(b & 0x7F) << shift;
+                if ((b & 0x80) == 0) return value;
+            }
+        }
+
+        public byte ReadByte() { return m_Reader.ReadByte(); }
+        public sbyte ReadSByte() { return m_Reader.ReadSByte(); }
+        public char ReadChar() { return (char)m_Reader.ReadUInt16(); }
+        public bool ReadBoolean() { return m_Reader.ReadBoolean(); }
+        public short ReadInt16() { return m_Reader.ReadInt16(); }
+        public ushort ReadUInt16() { return m_Reader.ReadUInt16(); }
+        public int ReadInt32() { return m_Reader.ReadInt32(); }
+        public uint ReadUInt32() { return m_Reader.ReadUInt32(); }
+        public long ReadInt64() { return m_Reader.ReadInt64(); }
+        public ulong ReadUInt64() { return m_Reader.ReadUInt64(); }
+        public float ReadSingle() { return m_Reader.ReadSingle(); }
+        public double ReadDouble() { return m_Reader.ReadDouble(); }
+        public string ReadString() { return m_Reader.ReadBoolean() ? m_Reader.ReadString() : null; }
+        public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
+        public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
+        public Vector4 ReadVector4() { return new Vector4(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
+        public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
+        public Color ReadColor() { return new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
+        public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
+
+        public NetworkIdentity ReadNetworkIdentity()
+        {
+            NetworkIdentity identity;
+            return NetworkServer.objects.TryGetValue(ReadNetworkId(), out identity) && identity != null ? identity : null;
+        }
+
+        public GameObject ReadGameObject()
+        {
+            NetworkIdentity identity = ReadNetworkIdentity();
+            return identity == null ? null : identity.gameObject;
+        }
+
+        public Transform ReadTransform()
+        {
+            GameObject go = ReadGameObject();
+            return go == null ? null : go.transform;
+        }
+
+        public byte[] ReadBytes(int count)
+        {
+            byte[] bytes = m_Reader.ReadBytes(count);
+            if (bytes.Length != count) throw new EndOfStreamException("ReadBytes out of range");
+            return bytes;
+        }
+
+        public byte[] ReadBytesAndSize()
+        {
+            uint count = ReadPackedUInt32();
+            return count == 0 ? new byte[0] : ReadBytes((int)count);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for Photon PUN 1.x: ExitGames.Client.Photon.Hashtable (a dictionary whose indexer answers null for a missing key)
+using System.Collections.Generic;
+
+namespace ExitGames.Client.Photon
+{
+    public class Hashtable : Dictionary<object, object>
+    {
+        public Hashtable()
+        {
+        }
+
+        public Hashtable(int capacity) : base(capacity)
+        {
+        }
+
+        public new object this[object key]
+        {
+            get
+            {
+                object value;
+                return TryGetValue(key, out value) ? value : null;
+            }
+            set
+            {
+                base[key] = value;
+            }
+        }
+    }
+}
