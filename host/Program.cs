@@ -1,7 +1,167 @@
+// The start: a console host that plays the Unity player's part. It sets the data folder, starts the
+// game server stand-in, builds the scenes the game loads (engine scenes are built in code), runs the
+// frame loop and reads typed commands on standard input in place of a player's touches.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
 public static class Program
 {
     public static int Main(string[] args)
     {
+        string dataPath = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "gamedata");
+        Directory.CreateDirectory(dataPath);
+        Application.persistentDataPath = dataPath;
+        Scenes.Register();
+        Scenes.Boot();
+        EngineLoop.RunSeconds(1f);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            if (words[0] == "quit")
+            {
+                break;
+            }
+            try
+            {
+                Run(words[0], words.Length > 1 ? words[1] : "");
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+            }
+        }
+        Scenes.Stop();
         return 0;
+    }
+
+    public static void Run(string command, string argument)
+    {
+        switch (command)
+        {
+            case "wait":
+                EngineLoop.RunSeconds(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "press":
+                Press(argument);
+                EngineLoop.Step();
+                break;
+            case "show":
+                Console.WriteLine(argument + " = " + Format(Show(argument)));
+                break;
+            default:
+                Console.WriteLine("commands: wait SECONDS | press TYPE.METHOD [ARG] | show TYPE.MEMBER[.MEMBER...] | quit");
+                break;
+        }
+    }
+
+    static void Press(string argument)
+    {
+        string[] parts = argument.Split(' ', 2);
+        int dot = parts[0].LastIndexOf('.');
+        string methodName = parts[0].Substring(dot + 1);
+        foreach (Type type in TypesNamed(parts[0].Substring(0, dot)))
+        {
+            UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
+            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+            if (target == null || method == null)
+            {
+                continue;
+            }
+            object[] values = parts.Length > 1 ? new[] { Convert(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+            method.Invoke(target, values);
+            return;
+        }
+        throw new ArgumentException("no live handler " + parts[0]);
+    }
+
+    static object Convert(string text, Type type)
+    {
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, text);
+        }
+        return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    public static object Show(string path)
+    {
+        string[] names = path.Split('.');
+        for (int split = names.Length - 1; split > 0; split--)
+        {
+            foreach (Type type in TypesNamed(string.Join(".", names.Take(split))))
+            {
+                object value;
+                if (TryMember(type, null, names[split], out value))
+                {
+                    return Walk(value, names.Skip(split + 1));
+                }
+                UnityEngine.Object live = UnityEngine.Object.FindObjectOfType(type);
+                if (live != null && TryMember(type, live, names[split], out value))
+                {
+                    return Walk(value, names.Skip(split + 1));
+                }
+            }
+        }
+        throw new ArgumentException("nothing shows " + path);
+    }
+
+    static object Walk(object value, System.Collections.Generic.IEnumerable<string> names)
+    {
+        foreach (string name in names)
+        {
+            if (value == null || !TryMember(value.GetType(), value, name, out value))
+            {
+                throw new ArgumentException("no member " + name);
+            }
+        }
+        return value;
+    }
+
+    static bool TryMember(Type type, object target, string name, out object value)
+    {
+        BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy
+            | (target == null ? BindingFlags.Static : BindingFlags.Instance);
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(name, flags);
+            if (field != null)
+            {
+                value = field.GetValue(target);
+                return true;
+            }
+            PropertyInfo property = t.GetProperty(name, flags);
+            if (property != null && property.GetIndexParameters().Length == 0)
+            {
+                value = property.GetValue(target);
+                return true;
+            }
+        }
+        value = null;
+        return false;
+    }
+
+    static string Format(object value)
+    {
+        if (value is string || !(value is IEnumerable))
+        {
+            return value == null ? "null" : value.ToString();
+        }
+        return "[" + string.Join(", ", ((IEnumerable)value).Cast<object>().Select(Format)) + "]";
+    }
+
+    public static System.Collections.Generic.IEnumerable<Type> TypesNamed(string name)
+    {
+        return new[] { typeof(EngineLoop).Assembly, Assembly.Load("Game") }.SelectMany(a => a.GetTypes())
+            .Where(t => t.FullName == name || t.Name == name);
     }
 }

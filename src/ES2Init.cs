@@ -1,4 +1,5 @@
 using UnityEngine;
+using torrelio.ui.mazemilitia;
 
 [ExecuteInEditMode]
 public class ES2Init : MonoBehaviour {

@@ -4,7 +4,7 @@
  */
 using Facebook.Unity;
 using UnityEngine;
-using ixmeren.ui.MazeMilitia;
+using Ixnenor.MazeMilitia.Gameplaycode;
 
 public class GUIManager : MonoBehaviour
 {

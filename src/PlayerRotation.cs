@@ -31,7 +31,7 @@ public class PlayerRotation : MonobehaviorBase
     {
         if(playerManager.IsLocalPlayer () &&playerManager.IsAlive ()){
             _deltaTime = Time.deltaTime;
-            _yRot = CnInputManager.GetAxis("CnHorizontal1") * DataManager.Instance.Gamedata.gameSettings.mouseSensitivity * Constants.InputScaleFactor * _deltaTime* rotationMultiplier;
+            _yRot = CnInputManager.GetAxis("CnHorizontal1") * torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.gameSettings.mouseSensitivity * Constants.InputScaleFactor * _deltaTime* rotationMultiplier;
             _targetLocalRotation *= Quaternion.Euler (0, _yRot, 0);
 
             if(_targetPlayer!=null){

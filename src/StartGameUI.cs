@@ -166,6 +166,6 @@ public class StartGameUI : MonoBehaviour
     }
 
     public void OnExitButtonClicked() {
-        Application.Quit();
+        UnityEngine.Application.Quit();
     }
 }

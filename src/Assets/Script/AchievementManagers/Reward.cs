@@ -14,6 +14,7 @@ namespace Assets.Script.AchievementManagers
 			Gold = 0,
 			Life = 1,
 			Cash = 2,
+			CLANGUN = 3,
 		}
 	}
 }

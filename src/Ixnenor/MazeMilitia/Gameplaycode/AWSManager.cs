@@ -510,10 +510,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             if (ES2.Exists("lastSyncTime"))
             {
-                string storedSyncTime = DataManager.Instance.LoadData<string>("lastSyncTime");
+                string storedSyncTime = torrelio.ui.mazemilitia.DataManager.Instance.LoadData<string>("lastSyncTime");
                 if (string.IsNullOrEmpty(storedSyncTime))
                 {
-                    DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(), "lastSyncTime");
+                    torrelio.ui.mazemilitia.DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(), "lastSyncTime");
                     return !NetworkServer.active && !NetworkClient.active;
                 }
                 else
@@ -524,14 +524,14 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     int minutesConvertedToDay = timeComparison.Hours * 60 + timeComparison.Days * 24 * 60 + timeComparison.Minutes;
                     if (minutesConvertedToDay > UpdateChecker.Instance.CognitoSyncTime || isCompulsary)
                     {
-                        DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(), "lastSyncTime");
+                        torrelio.ui.mazemilitia.DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(), "lastSyncTime");
                         return !NetworkServer.active && !NetworkClient.active;
                     }
                 }
 
             } else
             {
-                DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(), "lastSyncTime");
+                torrelio.ui.mazemilitia.DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(), "lastSyncTime");
                 return !NetworkServer.active && !NetworkClient.active;
 
             }
@@ -565,7 +565,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                             DebugHelper.Log("calling Synchronization and assigning callback");
                             _synchronizationStarted = true;
                             _syncCallback = callback;
-                            DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(),"lastSyncTime");
+                            torrelio.ui.mazemilitia.DataManager.Instance.SaveData<string>(DateTime.Now.ToBinary().ToString(),"lastSyncTime");
                             playerData.SynchronizeOnConnectivity();
                         }
                     }
@@ -665,7 +665,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			dataset.Resolve(resolved);
 			Dispatcher.Invoke(() =>
 			{
-				DataManager.Instance.RefreshUserDatabase(dataset);
+				torrelio.ui.mazemilitia.DataManager.Instance.RefreshUserDatabase(dataset);
 			});
 
 			return true;

@@ -1,9 +1,6 @@
 using UnityEngine;
-using GooglePlayGames.BasicApi.SavedGame;
 using MovementEffects;
-using FluffyUnderware.Curvy.Examples;
 using com.ixnenor.mazemilitia;
-using GooglePlayGames.BasicApi.Multiplayer;
 using torrelio.ui.mazemilitia;
 
 namespace Ixnenor.MazeMilitia.Gameplaycode

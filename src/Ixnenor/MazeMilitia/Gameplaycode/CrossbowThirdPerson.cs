@@ -75,7 +75,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// </summary>
         public float thirdPersonAnimationSpeedCompensator = 0.1f;
         public float damage;
-        public AimHelper aimHelper;
+        public RPGHelper aimHelper;
 
         private WeaponCommonProperties weaponProperties;
 

@@ -1,7 +1,6 @@
 using Assets.Script.Extensions;
 using torrelio.ui.mazemilitia;
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 
 	namespace Ixnenor.MazeMilitia.Gameplaycode
 	{

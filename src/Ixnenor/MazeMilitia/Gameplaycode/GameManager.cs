@@ -553,8 +553,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 }
                 if (valueToReturn)
                 {
-                    DataManager.Instance.Gamedata.Victories++;
-                    DataManager.Instance.sassonVictory++;
+                    torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Victories++;
+                    torrelio.ui.mazemilitia.DataManager.Instance.sassonVictory++;
                 }
             }
             return valueToReturn;
@@ -728,8 +728,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 }
                 if (PhotonNetwork.connected && PhotonNetwork.inRoom && NetworkManager.Instance.IsQuickJoin)
                 {
-                    DebugHelper.Log("No of Rounds in room Properties :" + PhotonPropertiesHelper.GetNoOfRoundsPlayedProperty() + " : " + DataManager.Instance.continousRoundsInQuickPlay);
-                    if (PhotonPropertiesHelper.GetNoOfRoundsPlayedProperty() >= DataManager.Instance.continousRoundsInQuickPlay)
+                    DebugHelper.Log("No of Rounds in room Properties :" + PhotonPropertiesHelper.GetNoOfRoundsPlayedProperty() + " : " + torrelio.ui.mazemilitia.DataManager.Instance.continousRoundsInQuickPlay);
+                    if (PhotonPropertiesHelper.GetNoOfRoundsPlayedProperty() >= torrelio.ui.mazemilitia.DataManager.Instance.continousRoundsInQuickPlay)
                     {
                         NetworkManager.Instance.JoinAnotherRoom();
                     }
@@ -750,7 +750,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 PlayerPrefs.SetInt("Feedback", value + 1);
             }
-            MyFB.Instance.SaveMyScoreToFbLeaderboard(DataManager.Instance.Gamedata.Kills);
+            MyFB.Instance.SaveMyScoreToFbLeaderboard(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Kills);
             AudioManager.Instance.PlaySFX("Round Complete");
             if (LocalPlayer != null)
             {
@@ -774,7 +774,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 PhotonPropertiesHelper.SetGameStartProperty(false);
             }
             LogRoundLimitReachedEvent();
-            DataManager.Instance.Gamedata.GamesPlayed++;
+            torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.GamesPlayed++;
             Resources.UnloadUnusedAssets();
         }
 

@@ -202,8 +202,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				if (MainMenuManager.Instance != null)
 		        {
 					serverText.gameObject.SetActive(true);
-					MainMenuManager.Instance.CheckRegionCodeInUI(DataManager.Instance.Gamedata.gameSettings.regionCode,serverText);
-					serverText.text ="SERVER : "+ MainMenuManager.Instance.mainMenuHeading.settingsPanel.GetRegionName(DataManager.Instance.Gamedata.gameSettings.regionCode);
+					MainMenuManager.Instance.CheckRegionCodeInUI(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.gameSettings.regionCode,serverText);
+					serverText.text ="SERVER : "+ MainMenuManager.Instance.mainMenuHeading.settingsPanel.GetRegionName(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.gameSettings.regionCode);
 
 				}
 		        else

@@ -16,7 +16,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
 		public void OnStart()
 		{
-			timeToFadeIn = DataManager.Instance.playerHighlightTime;
+			timeToFadeIn = torrelio.ui.mazemilitia.DataManager.Instance.playerHighlightTime;
 			_mainMaterial = myRenderer.material;
 			if (!_mainMaterial.HasProperty("_Color"))
 			{

@@ -17,7 +17,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void OnCameraModeChanged()
         {
-            SetOutlineWidth(CameraManager.Instance.cameraMode == GameCamera.CameraMode.OrthographicTopDown ? DataManager.Instance.remoterOutlineOrhoSize : DataManager.Instance.remoterOutlinePerspecSize);
+            SetOutlineWidth(CameraManager.Instance.cameraMode == CameraMode.TopView ? torrelio.ui.mazemilitia.DataManager.Instance.remoterOutlineOrhoSize : torrelio.ui.mazemilitia.DataManager.Instance.remoterOutlinePerspecSize);
 
         }
 

@@ -56,7 +56,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             if (IsLocalPlayer())
             {
-                _currentPlayerOutfit = PlayerUpgradeDataHolder.Instance.GetPlayerUpgradeDataOf(DataManager.Instance.Gamedata.equipedPlayerName).playerId;
+                _currentPlayerOutfit = PlayerUpgradeDataHolder.Instance.GetPlayerUpgradeDataOf(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.equipedPlayerName).playerId;
 
                 ChangeAccordingToPlayerSelection(_currentPlayerOutfit);
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using GooglePlayGames.BasicApi;
 using MovementEffects;
 using torrelio.ui.mazemilitia;
 using Facebook.Unity;
@@ -350,7 +349,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         private void LateUpdate()
         {
-            _health += Time.deltaTime * DataManager.Instance.healthIncreaseFactor;
+            _health += Time.deltaTime * torrelio.ui.mazemilitia.DataManager.Instance.healthIncreaseFactor;
 
             if (_health > 100)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using GooglePlayGames.BasicApi;
 using MovementEffects;
 using UnityEngine;
 using com.ixnenor.mazemilitia;

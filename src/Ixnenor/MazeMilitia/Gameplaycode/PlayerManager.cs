@@ -711,7 +711,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                         InGameEvents.Instance.FirstBloodEventCall();
                     }
                     InGameEvents.Instance.EventKill++;
-                    if (playerHealth.Health <= DataManager.Instance.survivorHelathValue)
+                    if (playerHealth.Health <= torrelio.ui.mazemilitia.DataManager.Instance.survivorHelathValue)
                     {
                         InGameEvents.Instance.SurvivorEventCall();
                     }
@@ -739,7 +739,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                         }
                     }
                     //Long Shot
-                    if (FastImplementations.Distance(victim.position, myTransform.position) >= DataManager.Instance.longShotDistance)
+                    if (FastImplementations.Distance(victim.position, myTransform.position) >= torrelio.ui.mazemilitia.DataManager.Instance.longShotDistance)
                     {
                         InGameEvents.Instance.LongShotEventCall();
                     }
@@ -907,7 +907,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     setDeadEffectCameraCommand.Execute();
                     if (this._currentCamera != null)
                     {
-                        this._currentCamera.StartDeadEffect(this.myTransform);
+                        this._currentCamera.StartDeadEffect(this.myTransform, 2f);
                     }
                     weaponManager.laserBeam.OnPlayerDied();
                     SendDeathCountMethod();

@@ -62,7 +62,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// <param name="action">Action to be invoked when transition effect is completed</param>
         private void EnableInUI(System.Action action = null)
         {
-            Ixnenor.MazeMilitia.Utility.EnablePanelInUiByScale(gameObject, action:action,delay: 0.5f,animationType: LeanTweenType.easeOutBack);
+            Utility.EnablePanelInUiByScale(gameObject, onCompleteAction:action,time: 0.5f,easeType: LeanTweenType.easeOutBack);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// <param name="action">Action to be invoked when transition effect is completed</param>
         private void DisableFromUI(System.Action action = null)
         {
-            Ixnenor.MazeMilitia.Utility.DisablePanelFromUIByScale(gameObject,action :action,delay: 0.1f,animationType: LeanTweenType.easeOutBack);
+            Utility.DisablePanelFromUIByScale(gameObject,onCompleteAction :action,time: 0.1f,easeType: LeanTweenType.easeOutBack);
         }
 
 

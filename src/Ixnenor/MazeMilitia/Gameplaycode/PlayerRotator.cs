@@ -29,7 +29,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode{
 		public void LateUpdate(){
 			if(_allowUpdateFromLateUpdate && _playerManager.IsLocalPlayer () && _playerManager.IsAlive ()){
 				_deltaTime = Time.deltaTime;
-				yRot = CnInputManager.GetAxis("CnHorizontal1") * DataManager.Instance.Gamedata.gameSettings.mouseSensitivity * Constants.InputScaleFactor * _deltaTime* rotationMultiplier;
+				yRot = CnInputManager.GetAxis("CnHorizontal1") * torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.gameSettings.mouseSensitivity * Constants.InputScaleFactor * _deltaTime* rotationMultiplier;
 				_targetLocalRotation *=  Quaternion.Euler (0, yRot, 0);
 
 				RotatePlayer(_targetLocalRotation,rotationReversed?speed/rotationSpeedDecrementfactor:speed);

@@ -52,7 +52,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void OnPropackTimerStop()
         {
-            if (!DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased)
+            if (!torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased)
             {
                 PropackStatusChanged(false);
             }
@@ -67,7 +67,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void SendPropackStatusAgain()
         {
-            SendPropackStatus(DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased || DataManager.Instance.Gamedata.playerProfile.hasProPackActivated);
+            SendPropackStatus(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased || torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasProPackActivated);
         }
 
 
@@ -172,8 +172,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             if (IsLocalPlayer())
             {
-                _isPropackPurchased = DataManager.Instance.Gamedata.playerProfile.hasProPackActivated
-                    || DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased;
+                _isPropackPurchased = torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasProPackActivated
+                    || torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased;
                 if (_isPropackPurchased)
                 {
                     SendPropackStatus(_isPropackPurchased);

@@ -31,7 +31,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// </summary>
         public void OnYesButtonClicked()
         {
-            Application.Quit();
+            UnityEngine.Application.Quit();
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using MovementEffects;
 using PathologicalGames;
 using System;
@@ -65,7 +64,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		public Transform leftHandRocket;
 
 		private WeaponCommonProperties weaponProperties;
-		public AimHelper               aimHelper;
+		public RPGHelper               aimHelper;
 		public RPGHelper               rpgHelper;
 
 		private bool canaim = true;

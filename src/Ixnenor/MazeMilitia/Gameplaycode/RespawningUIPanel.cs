@@ -78,7 +78,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             _respawnButtonHandler=MovementEffects.Timing.RunCoroutine(RespawnButtonManager());
            
             respawningText.gameObject.SetActive(true);
-            respawnLtDescr = com.ixnenor.mazemilitia.UIManager.Instance.StartCountDown(DataManager.Instance.timeToWaitBeforeRespawning, SetRespawnInTimeText, () =>ScreenFader.Instance.FadeIn(0.2f,OnCountDownCompleted,()=>
+            respawnLtDescr = com.ixnenor.mazemilitia.UIManager.Instance.StartCountDown(torrelio.ui.mazemilitia.DataManager.Instance.timeToWaitBeforeRespawning, SetRespawnInTimeText, () =>ScreenFader.Instance.FadeIn(0.2f,OnCountDownCompleted,()=>
             {
                 CallRespawn();
                 this.InvokeAction(() =>ScreenFader.Instance.Fadeout(0.2f),0.6f);
@@ -86,7 +86,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         }
         private IEnumerator<float> RespawnButtonManager()
         {
-            yield return MovementEffects.Timing.WaitForSeconds(DataManager.Instance.timeToWaitBeforeRespawning - 3);
+            yield return MovementEffects.Timing.WaitForSeconds(torrelio.ui.mazemilitia.DataManager.Instance.timeToWaitBeforeRespawning - 3);
             respawnButton.interactable = false;
         }
         private void OnCountDownCompleted()

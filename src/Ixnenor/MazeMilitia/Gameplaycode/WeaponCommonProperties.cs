@@ -438,9 +438,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
             weaponId = wud.weaponId;
 
-            if (DataManager.Instance.Gamedata.upgradeLevel.Contains(weaponName))
+            if (torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.upgradeLevel.Contains(weaponName))
             {
-                LoadWeaponUpgradeParams(wud, DataManager.Instance.Gamedata.upgradeLevel[weaponName]);
+                LoadWeaponUpgradeParams(wud, torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.upgradeLevel[weaponName]);
             }
             else
             {
@@ -449,9 +449,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             
             bool isUpgradeDone = false;
 
-            if (useTotalAmmoFromPermanentStorage && DataManager.Instance.Gamedata.ammoCount.Contains(weaponName))
+            if (useTotalAmmoFromPermanentStorage && torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.ammoCount.Contains(weaponName))
             {
-                _totalAmmo = DataManager.Instance.Gamedata.ammoCount[weaponName];
+                _totalAmmo = torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.ammoCount[weaponName];
                 isUpgradeDone = true;
             }
 
@@ -472,7 +472,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void UpdateKillCounter()
         {
-            DataManager.Instance.Gamedata.AddKillCount(weaponName, 1);
+            torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.AddKillCount(weaponName, 1);
         }
 
         public void InitializeWeapon()

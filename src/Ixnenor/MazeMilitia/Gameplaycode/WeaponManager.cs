@@ -352,7 +352,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public int GetDeathImpactForceOf(byte weaponId)
         {
             int forceVal = 40;
-            torrelio.ui.mazemilitia.WeaponUpgradeData upgradeData = torrelio.ui.mazemilitia.WeaponUpgradeDataHolder.Instance.GetWeaponUpgradeDataOf((int)weaponId);
+            torrelio.ui.mazemilitia.WeaponUpgradeData upgradeData = torrelio.ui.mazemilitia.WeaponUpgradeDataHolder.Instance.GetWeaponUpgradeDataOf(weaponId);
             if (upgradeData != null)
             {
                 forceVal = upgradeData.deathImpactForce;

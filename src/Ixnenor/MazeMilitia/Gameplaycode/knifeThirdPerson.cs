@@ -72,7 +72,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private int trooperKnifeSwitchA = Animator.StringToHash("ChestLayer.KnifeSwitchA");
         private int trooperKnifeSwitchB = Animator.StringToHash("ChestLayer.KnifeSwitchB");
 
-        public AimHelper aimHelper;
+        public RPGHelper aimHelper;
 
         private Vector3 startingLocalRotation;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MovementEffects;
 using PathologicalGames;
 using Photon;
-using SmartCoreSDK.Log;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -103,7 +102,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public float damage;
 
-        public AimHelper aimHelper;
+        public RPGHelper aimHelper;
 
         public int ammo = 200;
 

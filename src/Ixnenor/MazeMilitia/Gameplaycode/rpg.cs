@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using MovementEffects;
 using PathologicalGames;
 using System;
@@ -62,7 +61,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		private Camera           _currentMainCamera;
 
 		private WeaponCommonProperties weaponProperties;
-		public AimHelper               aimHelper;
+		public RPGHelper               aimHelper;
 		public RPGHelper               rpgHelper;
 
 		private bool canaim = true;

@@ -4,7 +4,6 @@ using com.clans.server;
 using UnityEngine.SceneManagement;
 using com.clans.managers;
 using ixnenor.mazemilitia.entity;
-using SmartLocalization;
 using com.ixnenor.mazemilitia;
 
 namespace com.clans.UI

@@ -326,7 +326,7 @@ namespace com.clans.UI
             {
                 if (PhotonNetwork.connected && PhotonNetwork.insideLobby)
                 {
-                    NetworkManager.Instance.CreateClanRoom(roomname);
+                    com.clans.photon.NetworkManager.Instance.CreateClanRoom(roomname);
                     yield break;
                 }
             }
@@ -335,7 +335,7 @@ namespace com.clans.UI
                 yield return null;
                 if (PhotonNetwork.connected && PhotonNetwork.insideLobby)
                 {
-                    NetworkManager.Instance.CreateClanRoom(roomname);
+                    com.clans.photon.NetworkManager.Instance.CreateClanRoom(roomname);
                     yield break;
                 }
             }

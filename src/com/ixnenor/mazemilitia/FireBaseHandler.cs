@@ -135,10 +135,10 @@ namespace com.ixnenor.mazemilitia
 
                         ClanManager.Instance.StopQuickJoin(UserProfileInfo.UID);
 
-                        UIManager.Instance.clanPanel.headerButtonPanel.CheckForClanJoin();
-                        UIManager.Instance.clanPanel.ChangeClanPanels(false, true, false, false);
+                        com.clans.UI.UIManager.Instance.clanPanel.headerButtonPanel.CheckForClanJoin();
+                        com.clans.UI.UIManager.Instance.clanPanel.ChangeClanPanels(false, true, false, false);
 
-                        UIManager.Instance.clanPanel.joinClanPanel.SetQuickJoinButtonText("Quick Join");
+                        com.clans.UI.UIManager.Instance.clanPanel.joinClanPanel.SetQuickJoinButtonText("Quick Join");
 
                         _clanId = null;
                         _requestType = null;
@@ -150,7 +150,7 @@ namespace com.ixnenor.mazemilitia
                     }
                     if (!string.IsNullOrEmpty(_requestType) && !string.IsNullOrEmpty(_uId) && ClanManager.Instance != null)
                     {
-                        UIManager.Instance.clanPanel.myClanWarPanel.CheckForMemberWhenQuickFetchingPlayer(_uId);
+                        com.clans.UI.UIManager.Instance.clanPanel.myClanWarPanel.CheckForMemberWhenQuickFetchingPlayer(_uId);
                         _uId = null;
                         uid = null;
                         _requestType = null;
@@ -162,7 +162,7 @@ namespace com.ixnenor.mazemilitia
                     }
                     if (!string.IsNullOrEmpty(_requestType) && !string.IsNullOrEmpty(_roomName) && ClanManager.Instance != null)
                     {
-                        UIManager.Instance.clanPanel.myClanWarPanel.StartWarRoom(_roomName);
+                        com.clans.UI.UIManager.Instance.clanPanel.myClanWarPanel.StartWarRoom(_roomName);
 
                         PlayerPrefs.SetString("ClanRoomname", _roomName);
                         _roomName = null;
@@ -189,8 +189,8 @@ namespace com.ixnenor.mazemilitia
                     {
                         ClanManager.Instance.MyClanId = null;
 
-                        UIManager.Instance.clanPanel.headerButtonPanel.CheckForClanJoin();
-                        UIManager.Instance.clanPanel.ChangeClanPanels(true, false, false, false);
+                        com.clans.UI.UIManager.Instance.clanPanel.headerButtonPanel.CheckForClanJoin();
+                        com.clans.UI.UIManager.Instance.clanPanel.ChangeClanPanels(true, false, false, false);
 
                         _requestType = null;
                         _kickme = null;

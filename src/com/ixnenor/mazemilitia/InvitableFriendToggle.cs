@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.facebook.unity.sample;
 
 namespace com.ixnenor.mazemilitia{
 	public class InvitableFriendToggle : MonoBehaviour {

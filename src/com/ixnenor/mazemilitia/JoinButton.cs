@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using torrelio.ui.mazemilitia;
-using NativePluginLayer;
 using Ixnenor.MazeMilitia.Gameplaycode;
 
 namespace com.ixnenor.mazemilitia{

@@ -138,6 +138,7 @@ namespace com.ixnenor.mazemilitia
                 Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.broadcastData.JoinedPlayerCount = 1;
                 Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.broadcastData.maxPlayers = Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.gameStartData.NoOfPlayers;
 
+                Prototype.NetworkLobby.LobbyManager.s_Singleton.gamePlayerPrefab = PrefabManager.Instance.GetLanPlayerPrefab().gameObject;
                 Prototype.NetworkLobby.LobbyManager.s_Singleton.StartHostRequested();
                 MainMenuManager.Instance.SetBackButtonPressEvent(() =>
                 {

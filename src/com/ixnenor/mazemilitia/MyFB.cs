@@ -11,6 +11,7 @@ using com.ixnenor.mazemilitia;
 using torrelio.ui.mazemilitia;
 using Newtonsoft.Json;
 using Dispatcher = UnityToolbag.Dispatcher;
+using DataManager = torrelio.ui.mazemilitia.DataManager;
 
 namespace com.ixnenor.mazemilitia
 {

@@ -219,7 +219,7 @@ namespace com.ixnenor.mazemilitia
             if (!isExitedFromOnline)
             {
                 MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Server disconnected. It requires high speed internet connection.", null, true, false, false, false, "OK");
-                MainMenuManager.Instance.popupPanel1.OpenPopup(applyBgColor: false);
+                MainMenuManager.Instance.popupPanel1.OpenPopup(applyAnimation: false);
             }
             isExitedFromOnline = false;
             if (MainMenuManager.Instance)

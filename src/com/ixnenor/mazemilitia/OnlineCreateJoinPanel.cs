@@ -1,7 +1,6 @@
 using com.ixnenor.mazemilitia.Manager;
 using com.ixnenor.mazemilitia.Networking;
 using Facebook.Unity;
-using Facebook.Unity.Mobile.Android;
 using torrelio.ui.mazemilitia;
 using System;
 using UnityEngine;

@@ -39,7 +39,7 @@ namespace com.ixnenor.mazemilitia{
 		public LANTeamSelectionPanel lan_TeamSelectionPanel;
 
 		[Space]
-		public UIBackgroundCameraController uiBackGroundCameraControllerScript;
+		public torrelio.ui.mazemilitia.UIBackgroundCameraController uiBackGroundCameraControllerScript;
 		#endregion
 
 		#region Variables

@@ -218,7 +218,7 @@ namespace torrelio.ui.mazemilitia
 		{
 			if (ES2.initialised)
 			{
-				if (GameManager.Instance == null || compulsary)
+				if (Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance == null || compulsary)
 					ES2.Save(Gamedata, gameDataString, es2Settings);
 			}
 		}

@@ -10,6 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Ixnenor.MazeMilitia.Gameplaycode;
 using Object = System.Object;
+using GameManager = Ixnenor.MazeMilitia.Gameplaycode.GameManager;
 
 
 namespace torrelio.ui.mazemilitia

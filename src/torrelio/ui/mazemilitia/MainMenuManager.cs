@@ -9,6 +9,7 @@ using MovementEffects;
 using System;
 using System.Collections.Generic;
 using com.clans.UI;
+using UIManager = com.ixnenor.mazemilitia.UIManager;
 
 namespace torrelio.ui.mazemilitia
 {
@@ -363,7 +364,7 @@ namespace torrelio.ui.mazemilitia
 
 		public void OnFeedbackButtonClicked()
 		{
-			Application.OpenURL ("https://forms.example/feedback");
+			UnityEngine.Application.OpenURL ("https://forms.example/feedback");
 		}
 
 		public void CongnitoResetGunSelectNEquipmentPanels()
@@ -636,7 +637,7 @@ namespace torrelio.ui.mazemilitia
 			SpriteManager.Instance.UnloadImageSprite (temp);
 		}
 
-		public void UnloadResourceImages(Image[] temp)
+		public void UnloadResourceImages(params Image[] temp)
 		{
 			for (int i = 0; i < temp.Length; i++) {
 				if (temp [i] != null) {

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using Facebook.Unity;
-using Ixnenor.MazeMilitia;
+using Gameplaycode = Ixnenor.MazeMilitia.Gameplaycode;
 
 namespace torrelio.ui.mazemilitia
 {

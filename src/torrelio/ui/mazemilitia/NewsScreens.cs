@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Ixnenor.MazeMilitia;
+using Gameplaycode = Ixnenor.MazeMilitia.Gameplaycode;
 
 namespace torrelio.ui.mazemilitia
 {

@@ -184,7 +184,7 @@ namespace torrelio.ui.mazemilitia
         {
             if (InternetConnectionChecker.IsDeviceConnectedToNetwork())
             {
-                StartScreenUIManager.Instance.EnableLoadingScreen(true, null, status: () =>
+                StartScreenUIManager.Instance.EnableLoadingScreen(true, null, endAction: () =>
                 {
                     MainMenuManager.Instance.DisableInUi();
                     MainMenuManager.Instance.mainMenuHeading.gameObject.SetActive(false);

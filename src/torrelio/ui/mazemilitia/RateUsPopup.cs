@@ -47,7 +47,7 @@ namespace torrelio.ui.mazemilitia
             string email = "support@game-support.example";
             string subject = MyEscapeURL("Maze Militia Rate Report");
             string body = MyEscapeURL("Please, Let us know how can we improve this game.");
-            Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
+            UnityEngine.Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
         }
         string MyEscapeURL(string url)
         {
@@ -62,7 +62,7 @@ namespace torrelio.ui.mazemilitia
             }
             else// High Ratting
             {
-                Application.OpenURL("https://play.google.com/store/apps/details?id=com.ixnenor.maze.militia");
+                UnityEngine.Application.OpenURL("https://play.google.com/store/apps/details?id=com.ixnenor.maze.militia");
             }
             PlayerPrefs.SetInt("RateKariDidhu", 10);
             OnNoButtonClicked();

@@ -140,7 +140,7 @@ namespace torrelio.ui.mazemilitia
 			CurrencyManager.Instance.WonRound();
 			BannerEvents.Instance.CheckPlayerBuyGun();
 			MainMenuManager.Instance.scoreboardPanel.CheckLevelUpgrader();
-			DataManager.Instance.SaveGameData(saveToCloud: true);
+			DataManager.Instance.SaveGameData(compulsary: true);
 		}
 
 		public void CheckAdAvailable()

@@ -66,9 +66,9 @@ namespace torrelio.ui.mazemilitia
 
 		private void OnScoreBoardCountDownCompleted()
 		{
-			if (GameManager.Instance != null)
+			if (Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance != null)
 			{
-				GameManager.Instance.RestartRoundAgain();
+				Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance.RestartRoundAgain();
 			}
 		}
 

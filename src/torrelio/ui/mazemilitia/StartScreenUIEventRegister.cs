@@ -25,7 +25,7 @@ namespace torrelio.ui.mazemilitia {
                 UpdateMissionCreditsText;
             CurrencyManager.Instance.missionCreditsUpdated += MainMenuManager.Instance.inGameRespawn.
                 UpdateMissionCreditsText;
-            DataManager.Instance.gameStartData.missionCreditChangedAction +=
+            Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.gameStartData.missionCreditChangedAction +=
                 CurrencyManager.Instance.OnMissionCreditValueChanged;
 
             GameModeManager.Instance.RegisterGameModeInitializationCallback(AssignMethodsForGameMode);
@@ -49,7 +49,7 @@ namespace torrelio.ui.mazemilitia {
                 UpdateMissionCreditsText;
             CurrencyManager.Instance.missionCreditsUpdated -= MainMenuManager.Instance.inGameRespawn.
                 UpdateMissionCreditsText;
-            DataManager.Instance.gameStartData.missionCreditChangedAction -=
+            Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.gameStartData.missionCreditChangedAction -=
                 CurrencyManager.Instance.OnMissionCreditValueChanged;
             
             GameModeManager.Instance.RegisterGameModeInitializationCallback(AssignMethodsForGameMode, false);

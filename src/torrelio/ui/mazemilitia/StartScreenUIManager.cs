@@ -1,4 +1,3 @@
-using Facebook.Unity.Example;
 using torrelio.ui.mazemilitia;
 using UnityEngine;
 using UnityEngine.SceneManagement;

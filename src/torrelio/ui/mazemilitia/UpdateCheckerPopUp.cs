@@ -11,12 +11,12 @@ namespace torrelio.ui.mazemilitia
 
         public void OnUpdateButtonClicked()
         {
-            Application.OpenURL(playStoreURL);
+            UnityEngine.Application.OpenURL(playStoreURL);
         }
 
         public void OnExitButtonClicked()
         {
-            Application.Quit();
+            UnityEngine.Application.Quit();
         }
     }
 }

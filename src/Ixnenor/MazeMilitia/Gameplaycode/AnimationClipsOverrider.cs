@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Ixnenor.MazeMilitia.Gameplaycode
+{
+    public class AnimationClipsOverrider : MonoBehaviour
+    {
+    }
+}

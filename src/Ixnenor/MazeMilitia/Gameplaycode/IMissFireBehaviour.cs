@@ -1,0 +1,9 @@
+namespace Ixnenor.MazeMilitia.Gameplaycode
+{
+    /// <summary>
+    /// What a launcher weapon does when it misfires.
+    /// </summary>
+    public interface IMissFireBehaviour
+    {
+    }
+}
