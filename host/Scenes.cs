@@ -8,6 +8,9 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Ixnenor.MazeMilitia.Gameplaycode;
+using torrelio.ui.mazemilitia;
+using com.ixnenor.mazemilitia;
+using Assets.Script.AchievementManagers;
 
 public static class Scenes
 {
@@ -15,12 +18,28 @@ public static class Scenes
     static readonly Dictionary<Type, Component> built = new Dictionary<Type, Component>();
     static readonly List<KeyValuePair<GameObject, bool>> roots = new List<KeyValuePair<GameObject, bool>>();
     static GameServerStandIn.GameServer server;
+    // Sprite atlases are art: blank ones stand at the paths the game loads.
+    static readonly string[] Atlases =
+    {
+        "GUI/MultiPlayer/CommonUI", "GUI/MultiPlayer/PlayerList", "GUI/GunWeapons", "GUI/GunSelectCommonUi", "GUI/ScoreBoard",
+        "GUI/NewsFeed", "GUI/LeaderBoard", "GUI/DailyBonusUi", "GUI/Medal/Medal1", "GUI/Medal/Medal2", "GUI/Medal/Medal3",
+        "GUI/Medal/Medal4", "GUI/Medal/Medal5", "GUI/Medal/Medal6", "GUI/Medal/Medal7"
+    };
 
     public static void Register()
     {
-        server = new GameServerStandIn.GameServer(CryptoKey, 0);
-        server.Start();
+        if (server == null)
+        {
+            server = new GameServerStandIn.GameServer(CryptoKey, 0);
+            server.Start();
+        }
         SceneManager.AddScene("Start", () => Build(Start));
+        SceneManager.AddScene("Mainmenu", () => Build(Mainmenu));
+        foreach (string atlas in Atlases)
+        {
+            Resources.AddPrefab(atlas, () => new GameObject(atlas).AddComponent<Atlas>().gameObject);
+        }
+        Gameplay.Register();
     }
 
     public static void Boot()
@@ -31,6 +50,7 @@ public static class Scenes
     public static void Stop()
     {
         server.Stop();
+        server = null;
     }
 
     // The first scene: the logo and loading screen, and the managers that live on from it.
@@ -49,9 +69,46 @@ public static class Scenes
         Add<LogoVideoPlayer>().internetTime = time.gameObject;
     }
 
+    // The main menu: its managers and panels, as the game's code reaches them.
+    static void Mainmenu()
+    {
+        Add<torrelio.ui.mazemilitia.DataManager>();
+        Add<Ixnenor.MazeMilitia.Gameplaycode.DataManager>();
+        Add<CurrencyManager>();
+        Add<GameModeManager>();
+        Add<UpdateChecker>();
+        Add<StartScreenUIManager>(true, typeof(StartScreenUIEventRegister));
+        Add<ScreenFader>();
+        Add<AtlasManager>();
+        Add<SpriteManager>();
+        Add<MyFB>();
+        Add<FireBaseHandler>();
+        Add<HeyzapAdManager>();
+        Add<NativeSettingApp>();
+        Add<com.ixnenor.mazemilitia.NetworkManager>();
+        Add<PhotonLauncher>();
+        Add<SendToDB>();
+        Add<FBAppRequestReader>();
+        Add<FBAppRequestDelete>();
+        Add<TakeTrial>();
+        Add<TimerConnection>(false);
+        Add<AchievementManager>(false, typeof(AchievementMediator));
+        Add<PrefabManager>();
+        Add<IAPurchaser>();
+        Add<com.ixnenor.mazemilitia.UIManager>();
+        Add<com.clans.UI.UIManager>();
+        MainMenuManager menu = Add<MainMenuManager>(false);
+        menu.mainmenuPanels = new[] { new GameObject("MultiplayerPanel"), new GameObject("MainPanel") };
+        foreach (GameObject panel in menu.mainmenuPanels)
+        {
+            panel.transform.SetParent(menu.transform, false);
+        }
+        Add<StartGameUI>();
+    }
+
     // Builds a scene: the objects that compose adds are made inactive, their references filled, then
     // each is activated in order (Awake runs then), as Unity loads a scene's serialized objects.
-    static void Build(Action compose)
+    public static void Build(Action compose)
     {
         built.Clear();
         roots.Clear();
@@ -69,15 +126,18 @@ public static class Scenes
         }
     }
 
-    // A scene object holding one component of type T; an inactive one stays so until the game opens it.
-    public static T Add<T>(bool active = true) where T : Component
+    // A scene object holding a component of type T (and any others given); an inactive one stays so
+    // until the game opens it.
+    public static T Add<T>(bool active = true, params Type[] others) where T : Component
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.SetActive(false);
         roots.Add(new KeyValuePair<GameObject, bool>(go, active));
-        T component = (T)go.AddComponent(typeof(T));
-        built[typeof(T)] = component;
-        return component;
+        foreach (Type type in new[] { typeof(T) }.Concat(others))
+        {
+            built[type] = go.AddComponent(type);
+        }
+        return (T)built[typeof(T)];
     }
 
     static void Fill(Component component, int depth)
@@ -135,6 +195,8 @@ public static class Scenes
                 Component component = go.AddComponent(type);
                 if (!type.Assembly.Equals(typeof(GameObject).Assembly))
                 {
+                    // a panel or helper of the game's own stays closed until the game opens it
+                    go.SetActive(false);
                     built[type] = component;
                     Fill(component, depth + 1);
                 }

@@ -201,7 +201,7 @@ namespace UnityEngine
 
         private static IEnumerable<Object> FindAll(Type type)
         {
-            foreach (GameObject go in EngineLoop.LiveGameObjects())
+            foreach (GameObject go in EngineLoop.LiveGameObjects().ToArray())
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;

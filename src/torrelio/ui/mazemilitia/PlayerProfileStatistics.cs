@@ -43,6 +43,7 @@ namespace torrelio.ui.mazemilitia
                 bestWeaponImage.gameObject.SetActive(true);
                 nobestWeaponText.gameObject.SetActive(false);
                 weaponAtlas.AssignSprite(bestWeaponImage, temp);
+                bestWeaponNameText.text = temp;
                 for (int i = 0; i < MainMenuManager.Instance.gunSelectPanel.gunsButtons.Length; i++)
                 {
                     if (MainMenuManager.Instance.gunSelectPanel.gunsButtons[i].name == temp)
@@ -50,7 +51,6 @@ namespace torrelio.ui.mazemilitia
                         bestWeaponNameText.text = MainMenuManager.Instance.gunSelectPanel.gunsButtons[i].transform.GetChild(1).GetComponent<Text>().text;
                     }
                 }
-                bestWeaponNameText.text = temp;
             }
             else
             {

@@ -168,7 +168,7 @@ namespace torrelio.ui.mazemilitia {
 
         public void OnRegionSelect()
         {
-            DataManager.Instance.SetCloudRegion(regionSelectDropdown.options[regionSelectDropdown.value].text);
+            DataManager.Instance.SetCloudRegion(regionSelectDropdown.options[regionSelectDropdown.value].text.Replace(" [Recommended]", string.Empty));
         }
 
         public void SelectRegionFromDataBase()
