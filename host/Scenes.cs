@@ -15,6 +15,7 @@ using Assets.Script.AchievementManagers;
 public static class Scenes
 {
     public const string CryptoKey = "host-crypto-key";
+    public const string SavePassword = "host-save-password";
     static readonly Dictionary<Type, Component> built = new Dictionary<Type, Component>();
     static readonly List<KeyValuePair<GameObject, bool>> roots = new List<KeyValuePair<GameObject, bool>>();
     static GameServerStandIn.GameServer server;
@@ -40,6 +41,8 @@ public static class Scenes
             Resources.AddPrefab(atlas, () => new GameObject(atlas).AddComponent<Atlas>().gameObject);
         }
         Gameplay.Register();
+        Lan.Register();
+        Online.Register();
     }
 
     public static void Boot()
@@ -60,7 +63,7 @@ public static class Scenes
         settings.serverURL = server.BaseUrl;
         settings.cryptoKey = CryptoKey;
         Add<AWSManager>();
-        Add<torrelio.ui.mazemilitia.DataManager>();
+        Add<torrelio.ui.mazemilitia.DataManager>().ePassword = SavePassword;
         Add<AudioManager>();
         Add<LoadingPanel>(false);
         torrelio.ui.mazemilitia.InternetTime time = Add<torrelio.ui.mazemilitia.InternetTime>(false);
@@ -72,7 +75,7 @@ public static class Scenes
     // The main menu: its managers and panels, as the game's code reaches them.
     static void Mainmenu()
     {
-        Add<torrelio.ui.mazemilitia.DataManager>();
+        Add<torrelio.ui.mazemilitia.DataManager>().ePassword = SavePassword;
         Add<Ixnenor.MazeMilitia.Gameplaycode.DataManager>();
         Add<CurrencyManager>();
         Add<GameModeManager>();
@@ -97,6 +100,9 @@ public static class Scenes
         Add<IAPurchaser>();
         Add<com.ixnenor.mazemilitia.UIManager>();
         Add<com.clans.UI.UIManager>();
+        SettingScript settings = Add<SettingScript>(false);
+        settings.regionSelectDropdown = Child<UnityEngine.UI.Dropdown>(settings, "Region");
+        settings.regionSelectDropdown.AddOptions(new List<string> { "ASIA", "EUROPE" });
         MainMenuManager menu = Add<MainMenuManager>(false);
         menu.mainmenuPanels = new[] { new GameObject("MultiplayerPanel"), new GameObject("MainPanel") };
         foreach (GameObject panel in menu.mainmenuPanels)
@@ -104,6 +110,8 @@ public static class Scenes
             panel.transform.SetParent(menu.transform, false);
         }
         Add<StartGameUI>();
+        Lan.MainmenuObjects();
+        Online.MainmenuObjects();
     }
 
     // Builds a scene: the objects that compose adds are made inactive, their references filled, then
@@ -138,6 +146,14 @@ public static class Scenes
             built[type] = go.AddComponent(type);
         }
         return (T)built[typeof(T)];
+    }
+
+    // A child object of a scene object, holding a component of type T.
+    public static T Child<T>(Component parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
     }
 
     static void Fill(Component component, int depth)
@@ -190,13 +206,18 @@ public static class Scenes
             }
             if (type.Assembly.Equals(typeof(GameObject).Assembly) || depth < 3)
             {
+                // a panel or helper of the game's own stands in a holder of its own at the scene's top
+                // and stays closed until the game opens it; a Unity component sits under its owner
                 GameObject go = new GameObject(name);
-                go.transform.SetParent(parent, false);
-                Component component = go.AddComponent(type);
-                if (!type.Assembly.Equals(typeof(GameObject).Assembly))
+                bool own = !type.Assembly.Equals(typeof(GameObject).Assembly);
+                if (own)
                 {
-                    // a panel or helper of the game's own stays closed until the game opens it
                     go.SetActive(false);
+                }
+                go.transform.SetParent(own ? new GameObject(name + " holder").transform : parent, false);
+                Component component = go.AddComponent(type);
+                if (own)
+                {
                     built[type] = component;
                     Fill(component, depth + 1);
                 }

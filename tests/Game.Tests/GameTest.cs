@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,13 +15,16 @@ public abstract class GameTest
         PhotonNetwork.ResetStandIn();
         Application.persistentDataPath = Directory.CreateTempSubdirectory("game-test").FullName;
         Scenes.Register();
+        // each test plays a fresh start of the game: the game's once-per-process flags start unset
+        typeof(com.ixnenor.mazemilitia.FireBaseHandler).GetField("_isStartedOnce", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(Ixnenor.MazeMilitia.Gameplaycode.AudioManager).GetField("_intializedOnce", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
     // Boots as the player does, up to the main menu.
     protected static void BootToMainMenu()
     {
         Scenes.Boot();
-        EngineLoop.RunSeconds(5f);
+        EngineLoop.RunSeconds(8f);
     }
 
     protected static T Live<T>() where T : UnityEngine.Object
