@@ -11,6 +11,8 @@ using Ixnenor.MazeMilitia.Gameplaycode;
 using torrelio.ui.mazemilitia;
 using com.ixnenor.mazemilitia;
 using Assets.Script.AchievementManagers;
+using com.clans.server;
+using com.clans.support;
 
 public static class Scenes
 {
@@ -19,6 +21,7 @@ public static class Scenes
     static readonly Dictionary<Type, Component> built = new Dictionary<Type, Component>();
     static readonly List<KeyValuePair<GameObject, bool>> roots = new List<KeyValuePair<GameObject, bool>>();
     static GameServerStandIn.GameServer server;
+    public static GameServerStandIn.GameServer Server => server;
     // Sprite atlases are art: blank ones stand at the paths the game loads.
     static readonly string[] Atlases =
     {
@@ -90,7 +93,11 @@ public static class Scenes
         Add<NativeSettingApp>();
         Add<com.ixnenor.mazemilitia.NetworkManager>();
         Add<PhotonLauncher>();
-        Add<SendToDB>();
+        SendToDB sendToDB = Add<SendToDB>();
+        Clans.Configure(Add<ClanManager>(), Add<UserManager>(), sendToDB);
+        Add<ClanTimer>();
+        Add<com.clans.facebook.FBClanRequestReader>();
+        Add<com.clans.photon.NetworkManager>();
         Add<FBAppRequestReader>();
         Add<FBAppRequestDelete>();
         Add<TakeTrial>();
@@ -99,7 +106,9 @@ public static class Scenes
         Add<PrefabManager>();
         Add<IAPurchaser>();
         Add<com.ixnenor.mazemilitia.UIManager>();
-        Add<com.clans.UI.UIManager>();
+        com.clans.UI.UIManager clanUi = Clans.BuildPanel();
+        built[typeof(com.clans.UI.UIManager)] = clanUi;
+        built[clanUi.clanPanel.GetType()] = clanUi.clanPanel;
         SettingScript settings = Add<SettingScript>(false);
         settings.regionSelectDropdown = Child<UnityEngine.UI.Dropdown>(settings, "Region");
         settings.regionSelectDropdown.AddOptions(new List<string> { "ASIA", "EUROPE" });

@@ -1,0 +1,136 @@
+// The clan part of the main menu as the scene holds it: the request paths of the server managers, and the
+// clan panel tree (com.clans.UI) with its references, button labels and the row prefabs its panels instantiate.
+using System;
+using System.Reflection;
+using com.clans.server;
+using com.clans.support;
+using com.clans.UI;
+using SendToDB = com.ixnenor.mazemilitia.SendToDB;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Clans
+{
+    // Clan logos a clan's icon id may pick (blank art).
+    public const int LogoCount = 8;
+
+    // The game's server routes each request by the name of the inspector field that holds its path:
+    // every inspector string field of these managers is set to its own name.
+    public static void Configure(ClanManager clans, UserManager users, SendToDB sendToDB)
+    {
+        foreach (MonoBehaviour manager in new MonoBehaviour[] { clans, users, sendToDB })
+        {
+            if (manager == null)
+            {
+                continue;
+            }
+            foreach (FieldInfo field in manager.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (field.FieldType == typeof(string) && field.GetCustomAttribute<HideInInspector>() == null)
+                {
+                    field.SetValue(manager, field.Name);
+                }
+            }
+        }
+    }
+
+    // The clan UI root (UIManager with the start, header and clan panels; the clan panel inactive until the
+    // menu opens it) and the clan logo catalogue, under parent.
+    public static UIManager BuildPanel(Transform parent = null)
+    {
+        GameObject root = new GameObject("ClanUI");
+        root.SetActive(false);
+        root.transform.SetParent(parent, false);
+        ClanSupport support = root.AddComponent<ClanSupport>();
+        for (int i = 0; i < LogoCount; i++)
+        {
+            support.ClanLogo.Add(Resources.Load<Sprite>("ClanLogo/" + i));
+        }
+        UIManager ui = root.AddComponent<UIManager>();
+        Fill(ui);
+        ClanPanel clan = ui.clanPanel;
+        clan.topClanPanel.topClanBasePanel.topClanRange = 10;
+        clan.topClanPanel.topClanBasePanel.topClanPrefab = Prefab<TopClanPrefab>();
+        clan.topClanPanel.topClanDetailPanel.topclanDetailMemberPrefab = Prefab<TopClanDetailMemberPrefab>();
+        clan.myClanPanel.myClanMemberPanel.myClanMemberPrefab = Prefab<MyClanMemberPrefab>();
+        clan.myClanWarPanel.myClanWarMemberPrefab = Prefab<ClanWarMemberPrefab>();
+        clan.myClanWarPanel.myClanWarMemberPrefab.GetComponent<ClanWarMemberPrefab>().OnlineStatusImage.gameObject.SetActive(false);
+        GameObject logos = new GameObject("LogoView");
+        logos.transform.SetParent(clan.createClanPanel.transform, false);
+        CreateClanLogoView logoView = logos.AddComponent<CreateClanLogoView>();
+        Fill(logoView);
+        logoView.CreatePanellogoPrefab = Prefab<CreateLogoPrefab>(typeof(Image));
+        clan.joinClanPanel.SetQuickJoinButtonText("Quick Join");
+        clan.myClanWarPanel.QuickFetchButton.transform.GetChild(0).GetComponent<Text>().text = "Fetch Players";
+        foreach (Component closed in new Component[] { clan, clan.joinClanPanel, clan.myClanPanel, clan.createClanPanel, clan.myClanWarPanel, clan.topClanPanel.topClanDetailPanel })
+        {
+            closed.gameObject.SetActive(false);
+        }
+        root.SetActive(true);
+        return ui;
+    }
+
+    // A row prefab: an asset holding T (and an extra component) and its filled fields.
+    static GameObject Prefab<T>(Type extra = null) where T : Component
+    {
+        string path = "Clans/" + typeof(T).Name;
+        Resources.AddPrefab(path, () =>
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            if (extra != null)
+            {
+                go.AddComponent(extra);
+            }
+            Fill(go.AddComponent<T>());
+            return go;
+        });
+        return Resources.Load<GameObject>(path);
+    }
+
+    // Each empty serialized reference gets a child object of its own: a panel is filled in turn, a button
+    // gets its label (the Text child the panels read), a prefab field is left to BuildPanel.
+    static void Fill(Component component)
+    {
+        for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
+                    || field.FieldType.IsAbstract || (UnityEngine.Object)field.GetValue(component) != null
+                    || (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Prefab", StringComparison.Ordinal)))
+                {
+                    continue;
+                }
+                GameObject go = new GameObject(field.Name);
+                go.transform.SetParent(component.transform, false);
+                if (field.FieldType == typeof(GameObject))
+                {
+                    field.SetValue(component, go);
+                }
+                else if (field.FieldType == typeof(Transform))
+                {
+                    field.SetValue(component, go.transform);
+                }
+                else if (typeof(Component).IsAssignableFrom(field.FieldType))
+                {
+                    Component child = go.AddComponent(field.FieldType);
+                    field.SetValue(component, child);
+                    if (child is Button || child is Dropdown)
+                    {
+                        GameObject label = new GameObject("Label");
+                        label.transform.SetParent(go.transform, false);
+                        Text text = label.AddComponent<Text>();
+                        if (child is Dropdown)
+                        {
+                            ((Dropdown)child).captionText = text;
+                        }
+                    }
+                    else if (child is MonoBehaviour && field.FieldType.Assembly == typeof(ClanPanel).Assembly)
+                    {
+                        Fill(child);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,236 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using com.clans.server;
+using com.clans.UI;
+using SendToDB = com.ixnenor.mazemilitia.SendToDB;
+using FireBaseHandler = com.ixnenor.mazemilitia.FireBaseHandler;
+using UserProfileInfo = com.ixnenor.mazemilitia.UserProfileInfo;
+using Ixnenor.MazeMilitia.Gameplaycode;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Clans through the game's ClanManager/UserManager and clan panels, against the game server stand-in.
+public class ClanTests : GameTest, IDisposable
+{
+    private readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
+    private UIManager ui;
+
+    private static GameServerStandIn.GameServer GameServer
+    {
+        get { return Scenes.Server; }
+    }
+
+    // The main menu's clan part on a scene of its own, the player logged in as uid.
+    private void Open(string uid)
+    {
+        UserProfileInfo.UID = uid;
+        SceneManager.AddScene("Clans", () => Scenes.Build(() =>
+        {
+            Server server = Scenes.Add<Server>();
+            server.serverURL = GameServer.BaseUrl;
+            server.cryptoKey = Scenes.CryptoKey;
+            Scenes.Add<AWSManager>();
+            Scenes.Add<torrelio.ui.mazemilitia.DataManager>();
+            Scenes.Add<FireBaseHandler>().enabled = false;
+            Clans.Configure(Scenes.Add<ClanManager>(), Scenes.Add<UserManager>(), Scenes.Add<SendToDB>());
+            ui = Clans.BuildPanel();
+        }));
+        SceneManager.LoadScene("Clans");
+        EngineLoop.RunFrames(2);
+    }
+
+    public void Dispose()
+    {
+        UserProfileInfo.ResetData();
+    }
+
+    // Another player on this device: the clan the game knew is forgotten.
+    private static void LogIn(string uid)
+    {
+        UserProfileInfo.UID = uid;
+        ClanManager.Instance.MyClanId = null;
+    }
+
+    private static JObject Clan(string id)
+    {
+        return (JObject)JObject.Parse(GameServer.StateJson())["clans"][id];
+    }
+
+    private static string[] Members(string id)
+    {
+        return Clan(id)["members"].Select(m => (string)m).ToArray();
+    }
+
+    private void CreateClan(string name, int logo)
+    {
+        ui.clanPanel.headerButtonPanel.OnCreateClanButtonClicked();
+        ui.clanPanel.createClanPanel.clanName.text = name;
+        ui.clanPanel.createClanPanel.GetComponentInChildren<CreateClanLogoView>().logoList[logo].GetComponent<CreateLogoPrefab>().OnLogoButtonClicked();
+        ui.clanPanel.createClanPanel.OnCreateButtonClicked();
+        EngineLoop.RunFrames(5);
+    }
+
+    [Fact]
+    public void CreatingAClanMakesThePlayerItsOwner()
+    {
+        string alice = "alice" + run;
+        Open(alice);
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.createClanPanel.createClanPrice = 50;
+        torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash = 500;
+
+        CreateClan("Wolves", 2);
+
+        Assert.Equal("Wolves", (string)Clan(alice)["displayName"]);
+        Assert.Equal(2, (int)Clan(alice)["iconId"]);
+        Assert.Equal(new[] { alice }, Members(alice));
+        Assert.Equal(alice, ClanManager.Instance.MyClanId);
+        Assert.Equal(450, torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash);
+        Assert.True(ui.clanPanel.myClanPanel.gameObject.activeInHierarchy);
+        Assert.Equal("Wolves", ui.clanPanel.myClanPanel.myClanMemberPanel.clanName);
+        Assert.Equal("Delete", ui.clanPanel.myClanPanel.myClanMemberPanel.leaveButton.transform.GetChild(0).GetComponent<Text>().text);
+        Assert.True(ui.clanPanel.headerButtonPanel.myClanButton.gameObject.activeSelf);
+        Assert.False(ui.clanPanel.headerButtonPanel.createClanButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void JoiningAClanAddsThePlayer()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        Open(alice);
+        ClanManager.Instance.CreateClan(alice, "Owls", 1);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(5);
+
+        Assert.Equal(new[] { alice, bob }, Members(alice));
+        Assert.Equal(alice, ClanManager.Instance.MyClanId);
+        Assert.True(ClanManager.Instance.isInClan());
+        Assert.Equal("Owls", ui.clanPanel.myClanPanel.myClanMemberPanel.clanName);
+        Assert.Equal("2", ui.clanPanel.myClanPanel.myClanMemberPanel.clanMemberCount);
+    }
+
+    [Fact]
+    public void TopClansAndAClansMembersAreListed()
+    {
+        string alice = "alice" + run, bob = "bob" + run, carol = "carol" + run;
+        Open(alice);
+        ClanManager.Instance.CreateClan(alice, "Foxes", 3);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(3);
+        LogIn(carol);
+        ClanManager.Instance.CreateClan(carol, "Bears", 4);
+        EngineLoop.RunFrames(3);
+        ui.clanPanel.topClanPanel.topClanBasePanel.topClanRange = 100;
+
+        ui.clanPanel.gameObject.SetActive(true);
+        EngineLoop.RunFrames(3);
+
+        TopClanPrefab[] rows = ui.clanPanel.topClanPanel.topClanBasePanel.content.GetComponentsInChildren<TopClanPrefab>();
+        Assert.Equal(((JObject)JObject.Parse(GameServer.StateJson())["clans"]).Count, rows.Length);
+        TopClanPrefab foxes = rows.Single(r => r.clanID == alice);
+        Assert.Equal("Foxes", foxes.clanName);
+        Assert.Equal("2/3", foxes.clanMembercountText.text);
+        Assert.Equal("Bears", rows.Single(r => r.clanID == carol).clanNameText.text);
+
+        foxes.OnTapToViewClicked();
+        EngineLoop.RunFrames(3);
+
+        TopClanDetailPanel detail = ui.clanPanel.topClanPanel.topClanDetailPanel;
+        Assert.True(detail.gameObject.activeInHierarchy);
+        Assert.Equal("Foxes", detail.clanNameText.text);
+        Assert.Equal(2, detail.content.GetComponentsInChildren<TopClanDetailMemberPrefab>().Length);
+    }
+
+    [Fact]
+    public void LeavingAndDeletingAClan()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        Open(alice);
+        ClanManager.Instance.CreateClan(alice, "Crows", 0);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(3);
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.headerButtonPanel.OnMyClanButtonClicked();
+        EngineLoop.RunFrames(3);
+        MyClanMemberPanel myClan = ui.clanPanel.myClanPanel.myClanMemberPanel;
+        Assert.Equal("Leave", myClan.leaveButton.transform.GetChild(0).GetComponent<Text>().text);
+
+        myClan.OnLeaveButtonClicked();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(new[] { alice }, Members(alice));
+        Assert.Null(ClanManager.Instance.MyClanId);
+        Assert.True(ui.clanPanel.joinClanPanel.gameObject.activeInHierarchy);
+
+        LogIn(alice);
+        ClanManager.Instance.GetUserClanID(alice);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(alice, myClan.clanID);
+        myClan.OnLeaveButtonClicked();
+        EngineLoop.RunFrames(3);
+
+        Assert.Null(Clan(alice));
+        Assert.False(ClanManager.Instance.isInClan());
+    }
+
+    [Fact]
+    public void ClanWarCallsChangeTheServersWarState()
+    {
+        string alice = "alice" + run, bob = "bob" + run, carol = "carol" + run;
+        Open(bob);
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.headerButtonPanel.OnJoinClanButtonClicked();
+        ui.clanPanel.joinClanPanel.OnQuickJoinButtonClicked();
+        EngineLoop.RunFrames(3);
+        Assert.True((bool)JObject.Parse(GameServer.StateJson())["users"][bob]["quickJoin"]);
+
+        LogIn(carol);
+        ClanManager.Instance.CreateClan(carol, "Hawks", 5);
+        EngineLoop.RunFrames(3);
+        LogIn(alice);
+        ClanManager.Instance.CreateClan(alice, "Lions", 6);
+        EngineLoop.RunFrames(3);
+        ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
+        MyClanWarPanel war = ui.clanPanel.myClanWarPanel;
+        EngineLoop.RunFrames(3);
+        Assert.NotEmpty(JObject.Parse(GameServer.StateJson())["users"][alice]["statusRequests"]);
+        war.OnQuickFetchButtonClicked();
+        EngineLoop.RunFrames(3);
+        Assert.Equal(new[] { alice, bob }, Members(alice));
+        war.OnQuickFetchButtonClicked();
+        EngineLoop.RunFrames(3);
+        Assert.False((bool)Clan(alice)["quickFetch"]);
+
+        ClanManager.Instance.StartWar(alice);
+        EngineLoop.RunFrames(3);
+        LogIn(carol);
+        ClanManager.Instance.StartWar(carol);
+        EngineLoop.RunFrames(3);
+        LogIn(alice);
+        ClanManager.Instance.GetUserClanID(alice);
+        EngineLoop.RunFrames(3);
+        Assert.Equal("waiting", (string)Clan(alice)["warState"]);
+        war.WarMatching();
+        EngineLoop.RunFrames(3);
+        Assert.Equal(carol, (string)Clan(alice)["warOpponent"]);
+        Assert.Equal(alice, (string)Clan(carol)["warOpponent"]);
+
+        ClanManager.Instance.UpdateClanScoreWin(alice);
+        ClanManager.Instance.UpdateClanScoreLose(carol);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(1, (int)Clan(alice)["warWin"]);
+        Assert.Equal(1, (int)Clan(carol)["warLoss"]);
+        Assert.Null((string)Clan(alice)["warState"]);
+    }
+}
