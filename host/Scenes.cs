@@ -119,6 +119,7 @@ public static class Scenes
             panel.transform.SetParent(menu.transform, false);
         }
         Add<StartGameUI>();
+        Shop.MainmenuObjects();
         Lan.MainmenuObjects();
         Online.MainmenuObjects();
     }

@@ -1,0 +1,7 @@
+// The shop and achievements of the main menu: the scene data they need, built in code.
+public static class Shop
+{
+    public static void MainmenuObjects()
+    {
+    }
+}
