@@ -47,6 +47,11 @@ public static class Online
         {
             Scenes.Add<com.ixnenor.mazemilitia.GameManager>();
         }
+        if (FBGraphUtility.instance == null)
+        {
+            // the friends list the invite panel shows is fetched after the player's own picture
+            Scenes.Add<FBGraphUtility>();
+        }
         Scenes.Add<PreOnlineStatusHandler>();
         OnlineModeSelectPanel modes = Scenes.Add<OnlineModeSelectPanel>(false);
         modes.ModeButtons = Modes.Select(mode =>

@@ -120,6 +120,9 @@ public static class Scenes
         }
         Add<StartGameUI>();
         Shop.MainmenuObjects();
+        Bonuses.MainmenuObjects();
+        Profile.MainmenuObjects();
+        Social.MainmenuObjects();
         Lan.MainmenuObjects();
         Online.MainmenuObjects();
     }

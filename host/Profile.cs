@@ -1,0 +1,7 @@
+// The main menu's Profile part: the scene data it needs, built in code.
+public static class Profile
+{
+    public static void MainmenuObjects()
+    {
+    }
+}
