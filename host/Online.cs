@@ -5,6 +5,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using com.ixnenor.mazemilitia;
+using Ixnenor.MazeMilitia.Gameplaycode;
+using PathologicalGames;
 
 public static class Online
 {
@@ -17,7 +19,7 @@ public static class Online
         foreach (MazeType maze in Enum.GetValues(typeof(MazeType)))
         {
             string name = char.ToUpper(maze.ToString()[0]) + maze.ToString().Substring(1) + "MazeOnline";
-            SceneManager.AddScene(name, () => Scenes.Build(Level));
+            SceneManager.AddScene(name, () => Level(name.Substring(0, name.Length - "Online".Length)));
         }
         Resources.AddPrefab("Online/JoinedPlayer", () =>
         {
@@ -52,6 +54,8 @@ public static class Online
             // the friends list the invite panel shows is fetched after the player's own picture
             Scenes.Add<FBGraphUtility>();
         }
+        // hands the room's game start data ("GSD") to the match data of a player who joins
+        Scenes.Add<NetworkManagerEventRegister>();
         Scenes.Add<PreOnlineStatusHandler>();
         OnlineModeSelectPanel modes = Scenes.Add<OnlineModeSelectPanel>(false);
         modes.ModeButtons = Modes.Select(mode =>
@@ -80,18 +84,57 @@ public static class Online
         panel.name = name;
         panel.InvitableFriendPrefab = Resources.Load<GameObject>("Online/InvitableFriend");
         panel.PlayWithFriend = panel.InvitableFriendPrefab;
+        panel.content = Child<RectTransform>(panel.transform, "Content");
         return panel;
     }
 
-    // A maze's online scene: the match manager and the spawner of the players, each with the scene's
-    // own PhotonView.
-    static void Level()
+    // A maze's online scene: the level's managers, its spawn points and floor, the pools, the match
+    // manager with its Photon relay, and the spawner of the players; each Photon object holds a scene
+    // PhotonView. Art is blank.
+    static void Level(string mazeName)
     {
-        Ixnenor.MazeMilitia.Gameplaycode.GameManager game = Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true,
-            typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerPhoton), typeof(PhotonView));
-        game.GetComponent<PhotonView>().viewID = 1;
-        PhotonPlayerInstantiation spawner = Scenes.Add<PhotonPlayerInstantiation>(true, typeof(PhotonView));
-        spawner.GetComponent<PhotonView>().viewID = 2;
+        GameObject floor = Object("Floor");
+        floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Maze maze = Object("Maze").AddComponent<Maze>();
+        maze.mazeName = mazeName;
+        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
+        maze.spawnPointsParent.SetParent(maze.transform, false);
+        for (int i = 1; i <= 8; i++)
+        {
+            Transform point = new GameObject(i.ToString()).transform;
+            point.SetParent(maze.spawnPointsParent, false);
+            point.localPosition = new Vector3(0f, 0f, 10f * i);
+        }
+        Object("MazeManager").AddComponent<MazeManager>();
+        Object("GameModeManager").AddComponent<GameModeManager>();
+        Object("CameraManager").AddComponent<CameraManager>();
+        Object("GunPrefabManager").AddComponent<GunPrefabManager>();
+        Object("AudioListenerInstance").AddComponent<AudioListenerInstance>();
+        foreach (string pool in new[] { "Bullet", "Enemy" })
+        {
+            Object(pool).AddComponent<SpawnPool>();
+        }
+        GameObject manager = Object("GameManager");
+        manager.AddComponent<PhotonView>().viewID = 1;
+        manager.AddComponent<GameManagerPhoton>().myTransform = manager.transform;
+        Ixnenor.MazeMilitia.Gameplaycode.GameManager game = manager.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.GameManager>();
+        game.maze = maze;
+        game.minimap = Object("MiniMap").AddComponent<bl_MiniMap>();
+        GameObject spawner = Object("PhotonPlayerInstantiation");
+        spawner.AddComponent<PhotonView>().viewID = 2;
+        spawner.AddComponent<PhotonPlayerInstantiation>();
+        foreach (GameObject go in SceneManager.GetActiveScene().GetRootGameObjects())
+        {
+            go.SetActive(true);
+        }
+    }
+
+    static GameObject Object(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
     }
 
     static bool Has<T>() where T : Component

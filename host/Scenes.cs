@@ -112,6 +112,10 @@ public static class Scenes
         SettingScript settings = Add<SettingScript>(false);
         settings.regionSelectDropdown = Child<UnityEngine.UI.Dropdown>(settings, "Region");
         settings.regionSelectDropdown.AddOptions(new List<string> { "ASIA", "EUROPE" });
+        Add<InGamePlayUi>(false, typeof(Canvas));
+        InviteButton invite = Add<InviteButton>(false);
+        invite.requestText = Child<UnityEngine.UI.Text>(invite, "RequestText");
+        invite.requestText.gameObject.AddComponent<ShakingAnimation>();
         MainMenuManager menu = Add<MainMenuManager>(false);
         menu.mainmenuPanels = new[] { new GameObject("MultiplayerPanel"), new GameObject("MainPanel") };
         foreach (GameObject panel in menu.mainmenuPanels)
@@ -229,6 +233,16 @@ public static class Scenes
                 }
                 go.transform.SetParent(own ? new GameObject(name + " holder").transform : parent, false);
                 Component component = go.AddComponent(type);
+                if (component is UnityEngine.UI.Selectable)
+                {
+                    // a button shows an image and, like a dropdown, a label in its first child
+                    go.AddComponent<UnityEngine.UI.Image>();
+                    UnityEngine.UI.Text label = Child<UnityEngine.UI.Text>(component, "Label");
+                    if (component is UnityEngine.UI.Dropdown)
+                    {
+                        ((UnityEngine.UI.Dropdown)component).captionText = label;
+                    }
+                }
                 if (own)
                 {
                     built[type] = component;
