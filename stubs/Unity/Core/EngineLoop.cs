@@ -80,9 +80,13 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in s_GameObjects.ToArray())
+            // a teardown callback may make new objects (OnDisable starting a tween): they go too
+            for (int pass = 0; pass < 3; pass++)
             {
-                if (go.m_Transform.m_Parent == null) Guard(() => Object.DestroyNow(go));
+                foreach (GameObject go in s_GameObjects.ToArray())
+                {
+                    if (go.m_Transform.m_Parent == null) Guard(() => Object.DestroyNow(go));
+                }
             }
             s_GameObjects.Clear();
             s_Behaviours.Clear();
