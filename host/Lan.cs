@@ -12,6 +12,8 @@ using com.ixnenor.mazemilitia;
 public static class Lan
 {
     public const string LobbyPlayerPath = "Lan/LobbyPlayer";
+    // The game modes the LAN mode panel offers, as its buttons are named.
+    static readonly string[] Modes = { "SurvivalMatch", "DeathMatch", "HardcoreMode" };
 
     public static void Register()
     {
@@ -20,7 +22,7 @@ public static class Lan
         foreach (MazeType maze in Enum.GetValues(typeof(MazeType)))
         {
             string name = char.ToUpper(maze.ToString()[0]) + maze.ToString().Substring(1) + "MazeLan";
-            SceneManager.AddScene(name, () => Scenes.Build(Level));
+            SceneManager.AddScene(name, () => Scenes.Build(() => Level(name.Substring(0, name.Length - 3))));
         }
         Resources.AddPrefab(LobbyPlayerPath, LobbyPlayer);
     }
@@ -32,6 +34,19 @@ public static class Lan
         {
             Scenes.Add<com.ixnenor.mazemilitia.GameManager>();
         }
+        Ixnenor.MazeMilitia.Gameplaycode.PrefabManager prefabs = SceneManager.GetActiveScene().GetRootGameObjects()
+            .Select(r => r.GetComponent<Ixnenor.MazeMilitia.Gameplaycode.PrefabManager>()).FirstOrDefault(p => p != null);
+        if (prefabs != null)
+        {
+            prefabs.lobbyPlayerInGame = Resources.Load<LobbyPlayerInGame>(LobbyPlayerPath);
+        }
+        LANModeSelectPanel modes = Scenes.Add<LANModeSelectPanel>(false);
+        modes.ModeButtons = Modes.Select(mode =>
+        {
+            Button button = Child<Button>(modes.transform, mode);
+            Child<Image>(button.transform, "Shield").gameObject.SetActive(false);
+            return button;
+        }).ToArray();
         LANGameDataSetPanel data = Scenes.Add<LANGameDataSetPanel>(false);
         data.AllText = new[] { Child<Text>(data.transform, "RoundTime"), Child<Text>(data.transform, "StartingMoney") };
         data.AllSlider = new[] { Child<Slider>(data.transform, "RoundTime"), Child<Slider>(data.transform, "StartingMoney") };
@@ -49,15 +64,36 @@ public static class Lan
         LobbyManager lobby = Scenes.Add<LobbyManager>(true, typeof(LANDiscovery), typeof(PlayerLobbyHook), typeof(LobbyPlayerList));
         lobby.lobbyScene = "LobbyScene";
         lobby.lobbyPlayerPrefab = Resources.Load<LANLobbyPlayer>(LobbyPlayerPath);
-        lobby.playerPrefab = lobby.lobbyPlayerPrefab.gameObject;
-        lobby.gamePlayerPrefab = Resources.Load<GameObject>("PlayerPrefab") ?? lobby.playerPrefab;
+        // the game player; hosting sets it again to the player prefab made ready for LAN
+        lobby.playerPrefab = lobby.gamePlayerPrefab = Resources.Load<GameObject>("PlayerPrefab");
         lobby.discovery = lobby.GetComponent<LANDiscovery>();
         lobby.lobbyPlayerList = lobby.GetComponent<LobbyPlayerList>();
     }
 
-    // A maze's LAN scene: the match manager with its network part, a scene object of the server.
-    static void Level()
+    // A maze's LAN scene: the match manager with its network part (a scene object of the server), the maze
+    // with its numbered spawn points and floor, the level's managers and the bullet pool.
+    static void Level(string mazeName)
     {
+        BoxCollider floor = Scenes.Add<BoxCollider>();
+        floor.name = "Floor";
+        floor.size = new Vector3(200f, 1f, 200f);
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Ixnenor.MazeMilitia.Gameplaycode.Maze maze = Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.Maze>();
+        maze.mazeName = mazeName;
+        maze.myTransform = maze.transform;
+        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
+        maze.spawnPointsParent.SetParent(maze.transform, false);
+        for (int i = 1; i <= 8; i++)
+        {
+            Transform point = new GameObject(i.ToString()).transform;
+            point.SetParent(maze.spawnPointsParent, false);
+            point.localPosition = new Vector3(i * 4f, 0f, 0f);
+        }
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.MazeManager>();
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.CameraManager>();
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
+        Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet));
     }
 
