@@ -70,7 +70,7 @@ public static class Program
         string methodName = parts[0].Substring(dot + 1);
         foreach (Type type in TypesNamed(parts[0].Substring(0, dot)))
         {
-            UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
+            UnityEngine.Object target = Live(type);
             MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
             if (target == null || method == null)
@@ -82,6 +82,12 @@ public static class Program
             return;
         }
         throw new ArgumentException("no live handler " + parts[0]);
+    }
+
+    // The live component of a type: an active one first, as a button wired in a scene reaches an inactive one too.
+    static UnityEngine.Object Live(Type type)
+    {
+        return UnityEngine.Object.FindObjectOfType(type) ?? Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
     }
 
     static object Convert(string text, Type type)
@@ -105,7 +111,7 @@ public static class Program
                 {
                     return Walk(value, names.Skip(split + 1));
                 }
-                UnityEngine.Object live = UnityEngine.Object.FindObjectOfType(type);
+                UnityEngine.Object live = Live(type);
                 if (live != null && TryMember(type, live, names[split], out value))
                 {
                     return Walk(value, names.Skip(split + 1));

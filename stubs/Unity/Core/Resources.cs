@@ -74,6 +74,13 @@ namespace UnityEngine
             s_Cache.Clear();
         }
 
+        // The live objects of a type, inactive ones too (the host's look at the scenes).
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            return EngineLoop.LiveGameObjects().ToArray().Where(go => !go.isAsset).SelectMany(go => go.components.Cast<Object>().Prepend(go))
+                .Where(o => type.IsInstanceOfType(o) && o).ToArray();
+        }
+
         public static Object Load(string path) => Load(path, typeof(Object));
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

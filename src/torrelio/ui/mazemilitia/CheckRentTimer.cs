@@ -22,7 +22,7 @@ namespace torrelio.ui.mazemilitia
         IEnumerator<float> TimeWatch(DateTime time)
         {
             yield return 0f;
-            LNBase.ScheduleWeaponRentNotification(new TimeSpan(time.Day, time.Hour, time.Minute, time.Second), gameObject.name);
+            LNBase.ScheduleWeaponRentNotification(time - InternetTime.CurrentUtcTime, gameObject.name);
             while (time > InternetTime.CurrentUtcTime)
             {
                 TimeSpan temp = time.ToLocalTime() - InternetTime.CurrentUtcTime.ToLocalTime();

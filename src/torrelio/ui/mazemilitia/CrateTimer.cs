@@ -43,7 +43,7 @@ namespace torrelio.ui.mazemilitia
             DataManager.Instance.Gamedata.playerProfile.haveFreeCrate = false;
             DataManager.Instance.SaveGameData(false);
             Timing.RunCoroutine(TimeWatch(InternetTime.CurrentUtcTime));
-            LNBase.ScheduleCrateUnlockNotification(new System.TimeSpan(TimeLeftToOpenCrate.Day,TimeLeftToOpenCrate.Hour, TimeLeftToOpenCrate.Minute, TimeLeftToOpenCrate.Second));
+            LNBase.ScheduleCrateUnlockNotification(TimeLeftToOpenCrate - time);
         }
 
         IEnumerator<float> TimeWatch(DateTime time)
