@@ -65,7 +65,7 @@ public static class Scenes
         Server settings = Add<Server>();
         settings.serverURL = server.BaseUrl;
         settings.cryptoKey = CryptoKey;
-        Add<AWSManager>();
+        Add<AWSManager>(true, typeof(AWSCognitoDatabaseManager));
         Add<torrelio.ui.mazemilitia.DataManager>().ePassword = SavePassword;
         Add<AudioManager>();
         Add<LoadingPanel>(false);

@@ -9,14 +9,21 @@ using Xunit;
 // Each test starts the engine stand-in afresh, on a data folder of its own, with the host's scenes.
 public abstract class GameTest
 {
-    // each run's data folders lie in one place, cleared when the next run starts
-    static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests");
+    // a run's data folders lie in one place; those of runs that have ended are removed
+    static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
     static GameTest()
     {
-        if (Directory.Exists(Root))
+        foreach (string old in Directory.GetDirectories(Path.GetTempPath(), "game-tests-*"))
         {
-            Directory.Delete(Root, true);
+            try
+            {
+                System.Diagnostics.Process.GetProcessById(int.Parse(old.Substring(old.LastIndexOf('-') + 1)));
+            }
+            catch (ArgumentException)
+            {
+                Directory.Delete(old, true);
+            }
         }
     }
 
@@ -26,9 +33,15 @@ public abstract class GameTest
         PhotonNetwork.ResetStandIn();
         Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName;
         Scenes.Register();
-        // each test plays a fresh start of the game: the game's once-per-process flags start unset
+        // each test plays a fresh start of the game: the game's and the services' once-per-process state
+        // starts unset
         typeof(com.ixnenor.mazemilitia.FireBaseHandler).GetField("_isStartedOnce", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         typeof(Ixnenor.MazeMilitia.Gameplaycode.AudioManager).GetField("_intializedOnce", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(Firebase.Messaging.FirebaseMessaging).GetField("_messageReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(Firebase.Messaging.FirebaseMessaging).GetField("_tokenReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(Firebase.Messaging.FirebaseMessaging).GetField("_tokenRaised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(Facebook.Unity.FB).GetField("_initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        com.ixnenor.mazemilitia.UserProfileInfo.ResetData();
     }
 
     // Boots as the player does, up to the main menu.

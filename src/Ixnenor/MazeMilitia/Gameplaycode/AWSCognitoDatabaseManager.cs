@@ -66,9 +66,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             AWSManager.Instance.playerData.Put("cash", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash.ToString());
             AWSManager.Instance.playerData.Put("gold", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Gold.ToString());
             AWSManager.Instance.playerData.Put("kill", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Kills.ToString());
-            AWSManager.Instance.playerData.Put("victory", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Victories.ToString());
-            AWSManager.Instance.playerData.Put("deaths", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Deaths.ToString());
-            AWSManager.Instance.playerData.Put("gameplay", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.GamesPlayed.ToString());
+            AWSManager.Instance.playerData.Put("win", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Victories.ToString());
+            AWSManager.Instance.playerData.Put("dth", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Deaths.ToString());
+            AWSManager.Instance.playerData.Put("gp", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.GamesPlayed.ToString());
             AWSManager.Instance.playerData.Put("days", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.DayCount.ToString());
             AWSManager.Instance.playerData.Put("med", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.MedKit.ToString());
             AWSManager.Instance.playerData.Put("mDay", torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.DbMaxDayCount.ToString());

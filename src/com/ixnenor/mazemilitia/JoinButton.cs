@@ -108,6 +108,7 @@ namespace com.ixnenor.mazemilitia{
 					if(FBAppRequestReader.Instance.roomnameList.Contains(roomname))
 					{
 						FBAppRequestReader.Instance.playmodeList.RemoveAt(FBAppRequestReader.Instance.roomnameList.IndexOf(roomname));
+						FBAppRequestReader.Instance.regionList.RemoveAt(FBAppRequestReader.Instance.roomnameList.IndexOf(roomname));
 						FBAppRequestReader.Instance.roomnameList.Remove(roomname);
 						
 						if(FBAppRequestReader.Instance.TotalRequestCounter > 0 && FBAppRequestReader.Instance.TotalFCMrequest > 0)
