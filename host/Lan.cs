@@ -12,6 +12,7 @@ using com.ixnenor.mazemilitia;
 public static class Lan
 {
     public const string LobbyPlayerPath = "Lan/LobbyPlayer";
+    public const string HostPath = "Lan/Host";
     // The game modes the LAN mode panel offers, as its buttons are named.
     static readonly string[] Modes = { "SurvivalMatch", "DeathMatch", "HardcoreMode" };
 
@@ -25,6 +26,7 @@ public static class Lan
             SceneManager.AddScene(name, () => Scenes.Build(() => Level(name.Substring(0, name.Length - 3))));
         }
         Resources.AddPrefab(LobbyPlayerPath, LobbyPlayer);
+        Resources.AddPrefab(HostPath, Host);
     }
 
     // The LAN panels of the main menu, with the lists the generic fill leaves empty.
@@ -50,6 +52,14 @@ public static class Lan
         LANGameDataSetPanel data = Scenes.Add<LANGameDataSetPanel>(false);
         data.AllText = new[] { Child<Text>(data.transform, "RoundTime"), Child<Text>(data.transform, "StartingMoney") };
         data.AllSlider = new[] { Child<Slider>(data.transform, "RoundTime"), Child<Slider>(data.transform, "StartingMoney") };
+        // the join panel shows each game heard on the network in a free slot of its searching area
+        LANJoinGamePanel join = Scenes.Add<LANJoinGamePanel>(false);
+        join.searchingArea = Child<RectTransform>(Child<RectTransform>(join.transform, "HostList").transform, "SearchingArea");
+        for (int i = 0; i < 4; i++)
+        {
+            Child<RectTransform>(join.searchingArea, "Slot" + i);
+        }
+        join.hostPrefab = Resources.Load<Ixnenor.MazeMilitia.Gameplaycode.HostData>(HostPath);
     }
 
     // The lobby: the lobby manager with the game's discovery and hook beside it (kept across scene loads),
@@ -111,6 +121,20 @@ public static class Lan
         row.readySprite = Resources.Load<Sprite>("GUI/Ready");
         row.notReadySprite = Resources.Load<Sprite>("GUI/NotReady");
         go.AddComponent<LANLobbyPlayer>();
+        return go;
+    }
+
+    // A game heard on the network: its name, mode, player counts and join button.
+    static GameObject Host()
+    {
+        GameObject go = new GameObject("Host");
+        go.AddComponent<RectTransform>();
+        Ixnenor.MazeMilitia.Gameplaycode.HostData host = go.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.HostData>();
+        host.hostName = Child<Text>(go.transform, "HostName");
+        host.joinedText = Child<Text>(go.transform, "Joined");
+        host.availableText = Child<Text>(go.transform, "Available");
+        host.moneyValue = Child<Text>(go.transform, "Money");
+        host.modeName = Child<Text>(go.transform, "Mode");
         return go;
     }
 

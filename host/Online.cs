@@ -28,6 +28,12 @@ public static class Online
             Label(row.transform, "Name");
             return row.AddComponent<JoinedPlayer>().gameObject;
         });
+        Resources.AddPrefab("Online/TeamPlayer", () =>
+        {
+            TeamplayerPrefab row = new GameObject("TeamPlayer").AddComponent<TeamplayerPrefab>();
+            row.playerNameText = Label(row.transform, "Name");
+            return row.gameObject;
+        });
         Resources.AddPrefab("Online/InvitableFriend", () =>
         {
             InvitableFriendToggle friend = new GameObject("InvitableFriend").AddComponent<InvitableFriendToggle>();
@@ -72,6 +78,11 @@ public static class Online
         OnlineTeamSelectionPanel teams = Scenes.Add<OnlineTeamSelectionPanel>(false);
         teams.onlineTeamPanels = new[] { Child<RectTransform>(teams.transform, "Panel").gameObject };
         Child<RectTransform>(teams.onlineTeamPanels[0].transform, "Content");
+        teams.teamPlayerPrefab = Resources.Load<GameObject>("Online/TeamPlayer");
+        // the chosen team of the local player, for the match
+        Scenes.Add<TeamManager>();
+        // the leave dialog, closed until the player opens it
+        Scenes.Add<DisconnectPanel>(false);
         // the join-a-friend panel and the invite panel are two objects of one type
         UIManager ui = Roots().Select(r => r.GetComponent<UIManager>()).First(u => u != null);
         ui.online_JoinGamePanel = InvitePanel("OnlineJoinGamePanel");

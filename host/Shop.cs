@@ -1,7 +1,8 @@
 // The shop and achievements of the main menu as the scene holds them, built in code from the game's data:
 // the gun select panel (a button per weapon of the weapon table, by category), the equipment panel (a button
-// per outfit), the profile with a row per achievement of the achievements list, the menu's shared popup, and
-// the main menu's profile and clan buttons. The previews the shop loads (guns, the outfit) are blank art.
+// per outfit), the in-app shop (a pack per in-app type), the profile with a row per achievement of the
+// achievements list, the menu's shared popup, and the main menu's profile, clan and in-app shop buttons.
+// The previews the shop loads (guns, the outfit) are blank art.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +33,11 @@ public static class Shop
         // the main menu's buttons that open a panel straight from the inspector
         MenuButton(menu, "ProfileButton", () => MainMenuManager.Instance.profilePanel.gameObject.SetActive(true));
         MenuButton(menu, "ClanButton", () => MainMenuManager.Instance.clanPanel.gameObject.SetActive(true));
+        menu.inAppPurchaseUiPanel = InAppShop();
+        MenuButton(menu, "InAppButton", () => MainMenuManager.Instance.inAppPurchaseUiPanel.EnableInUI());
+        // the gun trial's watcher lives on with the menu's root (StartScreenUIManager keeps itself across
+        // scenes): it hands the gun to the trial match's player and sees the menu come back
+        SceneObject<TakeTrial>().transform.SetParent(SceneObject<StartScreenUIManager>().transform, false);
         Art();
     }
 
@@ -114,7 +120,9 @@ public static class Shop
         return button;
     }
 
-    // The equipment panel: the medkit popup, counts (medkits, then each counted explosive), a button per outfit.
+    // The equipment panel: the medkit popup, counts (medkits, then each counted explosive), a button per outfit
+    // of the outfit data; the panel keeps a fifth button in a strip of its own (Equipments.OnDisable shows
+    // PlayerButtons[4]'s parent), so the buttons past the data's outfits stand there locked, with no outfit.
     static void Equipment(int explosives)
     {
         Equipments equipment = Scenes.Add<Equipments>(false);
@@ -124,15 +132,38 @@ public static class Shop
         equipment.equipmentTexts = Enumerable.Range(0, explosives + 1).Select(i => Scenes.Child<Text>(equipment, "Count" + i)).ToArray();
         equipment.playerNameNInformation = new[] { Scenes.Child<Text>(equipment, "PlayerName"), Scenes.Child<Text>(equipment, "PlayerInfo") };
         RectTransform outfits = Scenes.Child<RectTransform>(equipment, "Outfits");
-        equipment.PlayerButtons = PlayerUpgradeDataHolder.Instance.playerUpgradeDataList.Select(outfit =>
+        RectTransform more = Scenes.Child<RectTransform>(equipment, "MoreOutfits");
+        List<string> names = PlayerUpgradeDataHolder.Instance.playerUpgradeDataList.Select(outfit => outfit.name).ToList();
+        equipment.PlayerButtons = names.Concat(Enumerable.Range(names.Count, Math.Max(0, 5 - names.Count)).Select(i => "Locked" + i)).Select((name, i) =>
         {
-            Button button = Scenes.Child<Button>(outfits, outfit.name);
+            Button button = Scenes.Child<Button>(i < 4 ? outfits : more, name);
             button.image = button.gameObject.AddComponent<Image>();
             Scenes.Child<Image>(button, "Icon");
             Scenes.Child<RectTransform>(button, "Lock");
+            button.interactable = i < names.Count;
             return button;
         }).ToArray();
         Wire(equipment);
+    }
+
+    // The in-app shop: a pack per InAppType in its scroll list (the list's focus picks the pack the buy button
+    // buys), the buy and Facebook login buttons.
+    static InAppPurchaseUI InAppShop()
+    {
+        InAppPurchaseUI shop = Scenes.Add<InAppPurchaseUI>(false);
+        shop.buyButton = Labelled(shop, "Buy");
+        shop.loginFb = Labelled(shop, "LoginFacebook");
+        Magnification packs = Scenes.Child<Magnification>(shop, "Packs");
+        packs.InAppPurchseScript = shop;
+        packs.horizontalScrollSnap = packs.gameObject.AddComponent<HorizontalScrollSnap>();
+        packs.Buttons = Enum.GetValues(typeof(InAppType)).Cast<InAppType>().Select(type =>
+        {
+            InAppPurchaseItem pack = Scenes.Child<InAppPurchaseItem>(packs, type.ToString());
+            pack.InAppValue = type;
+            pack.gameObject.AddComponent<Image>();
+            return pack.gameObject;
+        }).ToArray();
+        return shop;
     }
 
     // The profile: statistics and achievements panels, their four tab buttons, the unlocked-gun strip (a child

@@ -41,4 +41,73 @@ public class LanTests : GameTest
         Assert.True(player.GetComponent<NetworkIdentity>().isLocalPlayer);
         Assert.Equal(name, player.playerId.PlayerName);
     }
+
+    // Another device hosts a game on the LAN: its server listens and its discovery broadcasts the game.
+    static NetworkDiscovery HostElsewhere(int joined, int available)
+    {
+        NetworkServer.Listen(LobbyManager.s_Singleton.networkPort);
+        UnityEngine.Networking.NetworkManager.networkSceneName = LobbyManager.s_Singleton.lobbyScene;
+        NetworkDiscovery broadcast = new GameObject("OtherDevice").AddComponent<NetworkDiscovery>();
+        broadcast.broadcastData = new Ixnenor.MazeMilitia.Gameplaycode.BroadcastData
+        {
+            gameName = "FRIEND's Host", maxPlayers = 4, gameMode = "DeathMatch", mazeName = "SnowMaze",
+            availablePlayerCount = available, joinedPlayerCount = joined
+        }.SerializeBroadcastData();
+        broadcast.Initialize();
+        broadcast.StartAsServer();
+        return broadcast;
+    }
+
+    // The client's path: LAN button, Join; a game heard on the network shows as a row, follows the
+    // host's counts, and Join connects to the host's address and opens the lobby's player list.
+    [Fact]
+    public void JoinPanelListsAHostHeardOnTheNetworkAndJoinsIt()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
+        EngineLoop.RunSeconds(3f);
+        UIManager.Instance.lan_CreateJoinPanel.OnJoinButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        NetworkDiscovery other = HostElsewhere(1, 3);
+        EngineLoop.RunSeconds(1f);
+
+        LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
+        Ixnenor.MazeMilitia.Gameplaycode.HostData row = join.searchingArea.GetComponentsInChildren<Ixnenor.MazeMilitia.Gameplaycode.HostData>().Single();
+        Assert.Equal("FRIEND's Host", row.hostName.text);
+        Assert.Equal("DeathMatch", row.modeName.text);
+        Assert.Equal("Joined : 1", row.joinedText.text);
+        other.broadcastData = other.broadcastData.Replace(",3,1", ",2,2");
+        EngineLoop.RunSeconds(1.5f);
+        Assert.Equal("Joined : 2", row.joinedText.text);
+        Assert.Equal("Available : 2", row.availableText.text);
+
+        row.OnJoinButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(NetworkDiscovery.localAddress, LobbyManager.s_Singleton.networkAddress);
+        Assert.True(LobbyManager.s_Singleton.IsClientConnected());
+        Assert.True(UIManager.Instance.lan_PlayerListPanel.gameObject.activeInHierarchy);
+        Assert.False(join.gameObject.activeSelf);
+    }
+
+    // A host that stops broadcasting leaves the list after the refresh time.
+    [Fact]
+    public void HostThatFallsSilentLeavesTheJoinList()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
+        EngineLoop.RunSeconds(3f);
+        UIManager.Instance.lan_CreateJoinPanel.OnJoinButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        NetworkDiscovery other = HostElsewhere(1, 3);
+        EngineLoop.RunSeconds(1f);
+        LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
+        Assert.Single(join.hosts);
+
+        other.StopBroadcast();
+        EngineLoop.RunSeconds(3 * UIManager.Instance.lan_PlayerListPanel.hostListRefreshRate + 0.5f);
+        Assert.Empty(join.hosts);
+        Assert.Empty(join.searchingArea.GetComponentsInChildren<Ixnenor.MazeMilitia.Gameplaycode.HostData>());
+    }
 }

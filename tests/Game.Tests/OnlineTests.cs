@@ -91,4 +91,148 @@ public class OnlineTests : GameTest
         Assert.False(PhotonNetwork.inRoom);
         Assert.Equal("Room Full...", MainMenuManager.Instance.popupPanel1.textMessage.text);
     }
+
+    // The host of a private room, alone in it, as Create on the game data panel leaves it.
+    static void CreatePrivateRoom()
+    {
+        GoOnline();
+        UIManager.Instance.online_CreateJoinPanel.OnPrivateButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.online_ModeSelectPanel.OnClickNextButton();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.online_GameDataSetPanel.OnCreateButtonClicked();
+        EngineLoop.RunSeconds(2f);
+    }
+
+    // Accepting a friend's invitation: the friend's private room (the friend is its master) is joined.
+    static Room JoinFriendRoom()
+    {
+        GoOnline();
+        Room friendRoom = PhotonNetwork.AddRemoteRoom("FriendRoomPr_1DeathMatch", new RoomOptions
+        {
+            MaxPlayers = 5,
+            IsVisible = false,
+            CustomRoomProperties = new ExitGames.Client.Photon.Hashtable
+            {
+                { "gm", "DeathMatch" }, { "MPR", false }, { "maze", "SnowMaze" },
+                { "GSD", new GameStartData { MazeName = "SnowMaze" }.SerializeGameStartData() }
+            }
+        }, "Friend Two");
+        NetworkManager.Instance.JoinInvitedRoom("FriendRoomPr_1DeathMatch");
+        EngineLoop.RunSeconds(3f);
+        return friendRoom;
+    }
+
+    // The friend who made the room leaves: the invited player becomes master and gets Play once another joins.
+    [Fact]
+    public void WhenTheMasterLeavesTheInvitedPlayerTakesOverTheWaitingRoom()
+    {
+        JoinFriendRoom();
+        OnlinePlayerListPanel waiting = UIManager.Instance.online_playerListPanel;
+        PhotonNetwork.RemoveRemotePlayer(PhotonNetwork.playerList.Single(p => !p.IsLocal));
+        EngineLoop.RunSeconds(1f);
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.Single(waiting.content.GetComponentsInChildren<JoinedPlayer>());
+        Assert.False(waiting.playButton.gameObject.activeSelf);
+
+        PhotonNetwork.AddRemotePlayer("Third", "100003");
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal(2, waiting.content.GetComponentsInChildren<JoinedPlayer>().Length);
+        Assert.True(waiting.playButton.gameObject.activeSelf);
+    }
+
+    // In a quick-play match the master hides the room from random joins near the round's end.
+    [Fact]
+    public void QuickPlayRoomHidesFromRandomJoinNearTheEndOfTheRound()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        MainMenuManager.Instance.OnQuickPlayButtonClicked();
+        EngineLoop.RunSeconds(3f);
+        int hideBefore = UpdateChecker.Instance.HideRoomBeforeSeconds;
+
+        NetworkManager.Instance.UpdateRoundTime(System.TimeSpan.FromSeconds(hideBefore - 1));
+        Assert.False(PhotonNetwork.room.IsVisible);
+        Assert.Equal(hideBefore - 1, PhotonNetwork.room.CustomProperties["RT"]);
+        NetworkManager.Instance.UpdateRoundTime(System.TimeSpan.FromSeconds(hideBefore + 60));
+        Assert.True(PhotonNetwork.room.IsVisible);
+    }
+
+    // The team panel (opened by its menu button; no script opens it): Red lists the player under Red,
+    // and after the countdown the team manager holds the team with its players.
+    [Fact]
+    public void PickingATeamListsThePlayerThenHandsTheTeamToTheMatch()
+    {
+        CreatePrivateRoom();
+        OnlineTeamSelectionPanel teams = UIManager.Instance.online_TeamSelectionPanel;
+        teams.gameObject.SetActive(true);
+        EngineLoop.RunSeconds(1f);
+
+        teams.OnSelectButtonClicked("TeamRed");
+        EngineLoop.RunFrames(2);
+        Assert.Equal("TeamRed", PhotonNetwork.player.CustomProperties["team"]);
+        Assert.Equal(PhotonNetwork.playerName, teams.contentRed.GetComponentInChildren<TeamplayerPrefab>().playerNameText.text);
+        Assert.Null(teams.contentBlue.GetComponentInChildren<TeamplayerPrefab>());
+
+        EngineLoop.RunSeconds(7f);
+        Assert.False(teams.gameObject.activeSelf);
+        TeamRed red = Assert.IsType<TeamRed>(TeamManager.Instance.Team);
+        Assert.Equal(new[] { PhotonNetwork.player }, red.TeamPlayer);
+    }
+
+    [Fact]
+    public void WaitingRoomFollowsAFriendJoiningAndLeavingThenTheDisconnectDialogLeavesTheRoom()
+    {
+        CreatePrivateRoom();
+        OnlinePlayerListPanel waiting = UIManager.Instance.online_playerListPanel;
+        waiting.OnEnableInUI();
+        PhotonPlayer friend = PhotonNetwork.AddRemotePlayer("Friend Two", "100002");
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal(new[] { "Friend Two", PhotonNetwork.playerName }.OrderBy(n => n),
+            waiting.content.GetComponentsInChildren<JoinedPlayer>().Select(p => p.name).OrderBy(n => n));
+        Assert.True(waiting.playButton.gameObject.activeSelf);
+
+        PhotonNetwork.RemoveRemotePlayer(friend);
+        EngineLoop.RunSeconds(1f);
+        Assert.Single(waiting.content.GetComponentsInChildren<JoinedPlayer>());
+        Assert.False(waiting.playButton.gameObject.activeSelf);
+        Assert.Equal(false, PhotonNetwork.room.CustomProperties["MPR"]);
+
+        // the disconnect dialog: Continue stays, Disconnect goes back as the back button does
+        DisconnectPanel dialog = Resources.FindObjectsOfTypeAll(typeof(DisconnectPanel)).Cast<DisconnectPanel>().Single();
+        dialog.EnableUI();
+        dialog.OnContinueButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        Assert.True(PhotonNetwork.inRoom && !dialog.gameObject.activeSelf);
+        dialog.EnableUI();
+        dialog.OnDisconnectButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        Assert.False(PhotonNetwork.inRoom || dialog.gameObject.activeSelf);
+        Assert.True(PhotonNetwork.insideLobby);
+        Assert.False(waiting.gameObject.activeSelf);
+        Assert.True(UIManager.Instance.online_CreateJoinPanel.gameObject.activeSelf);
+    }
+
+    // An invited player joins a friend's private room, presses Play and waits; the friend (the master)
+    // starts, and the maze of the room loads.
+    [Fact]
+    public void InvitedPlayerStartsWhenTheMasterIsReady()
+    {
+        Room friendRoom = JoinFriendRoom();
+        OnlinePlayerListPanel waiting = UIManager.Instance.online_playerListPanel;
+        Assert.True(PhotonNetwork.inRoom && !PhotonNetwork.isMasterClient);
+        Assert.True(waiting.gameObject.activeInHierarchy);
+        Assert.Equal(2, waiting.content.GetComponentsInChildren<JoinedPlayer>().Length);
+
+        waiting.OnPlayButtonClicked();
+        EngineLoop.RunSeconds(5f);
+        Assert.Equal("Mainmenu", SceneManager.GetActiveScene().name);
+
+        friendRoom.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "MPR", true } });
+        EngineLoop.RunSeconds(10f);
+        Assert.Equal("SnowMazeOnline", SceneManager.GetActiveScene().name);
+        Assert.True(Object.FindObjectsOfType<PlayerManagerPhoton>().Single().photonView.isMine);
+        // the maze's minimap is the one of the room's maze
+        Assert.Equal("SnowMaze", Object.FindObjectOfType<bl_MiniMap>().MapTexture.name);
+    }
 }

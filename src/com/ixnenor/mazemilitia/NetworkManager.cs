@@ -747,7 +747,8 @@ namespace com.ixnenor.mazemilitia
         {
             ExitGames.Client.Photon.Hashtable currentPlayerProperty = new ExitGames.Client.Photon.Hashtable()
             {
-                { "uid", UserProfileInfo.UID }
+                { "uid", UserProfileInfo.UID },
+                { "team", "" }
             };
             player.SetCustomProperties(currentPlayerProperty);
         }
