@@ -110,6 +110,7 @@ namespace torrelio.ui.mazemilitia
                 () =>
                 {
                     MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Video inventory not available, Please try later.", null, true, false, false, false, "OK");
+                    MainMenuManager.Instance.popupPanel1.OpenPopup();
                 });
         }
     }

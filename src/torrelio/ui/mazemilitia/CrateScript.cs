@@ -166,7 +166,7 @@ namespace torrelio.ui.mazemilitia
                 case 7:
                     cratePopUp.PopupButtonsManager(false, true);
                     string gunName = DataManager.Instance.specialGunName[UnityEngine.Random.Range(0, (DataManager.Instance.specialGunName.Count))];
-                        if (!DataManager.Instance.Gamedata.RentgunsList.Contains(gunName))
+                        if (DataManager.Instance.Gamedata.RentgunsList.Contains(gunName))
                         {
                         FreeCrateGift(UnityEngine.Random.Range(1, 7));
                         }

@@ -95,6 +95,7 @@ namespace torrelio.ui.mazemilitia
                 Analytics.LogEvent("Dbonus_LU");
             }, () => {
                 MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Video inventory not available, Please try later.", null, true, false, false, false, "OK");
+                MainMenuManager.Instance.popupPanel1.OpenPopup();
             });
         }
 

@@ -155,7 +155,7 @@ namespace torrelio.ui.mazemilitia
                     else
                     {
                         MainMenuManager.Instance.popupPanel1.SetPopupForPayBuyEquipButton("Video inventory not available, Please try later or buy.",
-                       "Popup/Propack");
+                       "Popup/Propack", buy: true);
                         MainMenuManager.Instance.popupPanel1.OpenPopup();
                         MainMenuManager.Instance.popupPanel1.RegisterBuyButton(() =>
                         {

@@ -63,6 +63,7 @@ namespace torrelio.ui.mazemilitia {
             {
                 MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Video inventory not available, Please try later.", null,
                  true, false, false);
+                MainMenuManager.Instance.popupPanel1.OpenPopup();
             });
         }
         public void GetBonusTimeAdd()
