@@ -180,6 +180,6 @@ public static class Bonuses
 
     static T Root<T>() where T : Component
     {
-        return SceneManager.GetActiveScene().GetRootGameObjects().Select(r => r.GetComponent<T>()).FirstOrDefault(c => c != null);
+        return Scenes.Built<T>();
     }
 }

@@ -1,7 +1,349 @@
-// The prefabs and play scenes that the game loads by name, built in code.
+// The prefabs and play scenes that the game loads by name, built in code: the player prefab
+// (Resources "PlayerPrefab"), the gun models its weapons load ("<gun>Prefab", "<gun>PrefabFPS") and
+// the offline play scenes "corridors" and "TutorialScene". Art is blank: cameras, animators and
+// colliders with no meshes.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using PathologicalGames;
+using CnControls;
+using Ixnenor.MazeMilitia.Gameplaycode;
+
 public static class Gameplay
 {
+    // The guns a weapon set can hold (primary and secondary), as the weapon data lists them.
+    static readonly List<string> Guns = new List<string>();
+    // Inspector references left empty on the prefab: the game checks them for null or sets them.
+    static readonly Type[] Unset = { typeof(PlayerUiManager), typeof(GunData) };
+    static readonly string[] UnsetFields = { "_myLastKiller", "scope", "temp" };
+
     public static void Register()
     {
+        Resources.AddPrefab("PlayerPrefab", Player);
+        Guns.Clear();
+        foreach (torrelio.ui.mazemilitia.WeaponUpgradeData data in torrelio.ui.mazemilitia.WeaponUpgradeDataHolder.Instance.weaponUpgradeDataList)
+        {
+            if (data.weaponCategory == torrelio.ui.mazemilitia.WeaponCategory.Primary || data.weaponCategory == torrelio.ui.mazemilitia.WeaponCategory.Secondary)
+            {
+                Guns.Add(data.name);
+            }
+        }
+        foreach (string gun in Guns)
+        {
+            Resources.AddPrefab(gun + "Prefab", () => GunModel(gun, false));
+            Resources.AddPrefab(gun + "PrefabFPS", () => GunModel(gun, true));
+        }
+        SceneManager.AddScene("corridors", Corridors);
+        SceneManager.AddScene("TutorialScene", Tutorial);
+    }
+
+    // The offline match: the level's managers, its spawn points and floor, the pools, and the
+    // offline player spawner.
+    static void Corridors()
+    {
+        Level("corridors", false);
+    }
+
+    // The first match of a new player: the level with four AI targets ahead, the tutorial's steps
+    // (blank panels) and its cinematic camera, which hands the tutorial on.
+    static void Tutorial()
+    {
+        OfflinePlayerSetup setup = Level("TutorialScene", true);
+        GameObject go = new GameObject("Tutorial");
+        go.SetActive(false);
+        torrelio.ui.mazemilitia.TutorialGamePlay tutorial = go.AddComponent<torrelio.ui.mazemilitia.TutorialGamePlay>();
+        tutorial.playerOflinePlayerSetup = setup;
+        tutorial.enemySpawnPoint = new Transform[4];
+        for (int i = 0; i < tutorial.enemySpawnPoint.Length; i++)
+        {
+            tutorial.enemySpawnPoint[i] = Child(go.transform, "EnemySpawnPoint" + i).transform;
+            tutorial.enemySpawnPoint[i].position = setup.spawnPoint.position + new Vector3(4f * i - 6f, 0f, 15f);
+        }
+        tutorial.tutorialSteps = new CanvasGroup[12];
+        for (int i = 0; i < tutorial.tutorialSteps.Length; i++)
+        {
+            tutorial.tutorialSteps[i] = Child(go.transform, "Step" + i).AddComponent<CanvasGroup>();
+        }
+        go.AddComponent<torrelio.ui.mazemilitia.TutorialManager>().tutorialGamePlay = tutorial;
+        Fill(go.transform, go, 0);
+        go.SetActive(true);
+    }
+
+    static OfflinePlayerSetup Level(string name, bool tutorial)
+    {
+        List<GameObject> objects = new List<GameObject>();
+        GameObject floor = Object("Floor", objects);
+        floor.AddComponent<BoxCollider>().size = new Vector3(200f, 10f, 200f);
+        floor.transform.position = new Vector3(0f, -5f, 0f);
+        Maze maze = Object("Maze", objects).AddComponent<Maze>();
+        maze.mazeName = name;
+        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
+        maze.spawnPointsParent.SetParent(maze.transform, false);
+        for (int i = 1; i <= 4; i++)
+        {
+            Transform point = new GameObject(i.ToString()).transform;
+            point.SetParent(maze.spawnPointsParent, false);
+            point.localPosition = new Vector3(0f, 2f, 10f * i);
+        }
+        Object("MazeManager", objects).AddComponent<MazeManager>();
+        Object("GameModeManager", objects).AddComponent<GameModeManager>();
+        Object("CameraManager", objects).AddComponent<CameraManager>();
+        Object("GunPrefabManager", objects).AddComponent<GunPrefabManager>();
+        Object("AudioListenerInstance", objects).AddComponent<AudioListenerInstance>();
+        foreach (string pool in new[] { "Bullet", "Enemy" })
+        {
+            Object(pool, objects).AddComponent<SpawnPool>();
+        }
+        GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
+        game.maze = maze;
+        game.minimap = Object("MiniMap", objects).AddComponent<bl_MiniMap>();
+        Object("TouchControls", objects).AddComponent<TouchControls>();
+        // each scene has its screen fader (it is not kept across scenes)
+        torrelio.ui.mazemilitia.ScreenFader fader = Object("ScreenFader", objects).AddComponent<torrelio.ui.mazemilitia.ScreenFader>();
+        fader.fadeInOutImage = Child(fader.transform, "FadeImage").AddComponent<UnityEngine.UI.Image>();
+        OfflinePlayerSetup setup = Object("OfflinePlayerSetup", objects).AddComponent<OfflinePlayerSetup>();
+        setup.spawnPoint = maze.spawnPointsParent.GetChild(0);
+        setup.isTutorial = tutorial;
+        foreach (GameObject go in objects)
+        {
+            go.SetActive(true);
+        }
+        return setup;
+    }
+
+    static GameObject Object(string name, List<GameObject> objects)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        objects.Add(go);
+        return go;
+    }
+
+    // The player: the root scripts, a first-person character (camera and guns) and a third-person
+    // one (animator, camera and guns), a body collider, then every other reference filled.
+    static GameObject Player()
+    {
+        GameObject root = new GameObject("PlayerPrefab");
+        root.tag = "Player";
+        root.AddComponent<CharacterController>();
+        root.AddComponent<PlayerManager>();
+        foreach (Type type in new[] { typeof(PlayerId), typeof(PlayerHealth), typeof(PlayerAnimationController), typeof(PropackEffector),
+            typeof(PlayerConfig), typeof(PlayerBoneColliderManager), typeof(EventRegister), typeof(TransformSync), typeof(WeaponsInputTrigger),
+            typeof(playercontroller), typeof(WeaponManager), typeof(weaponselector), typeof(PlayerViewManager), typeof(Shooter),
+            typeof(BasicLauncherShooter), typeof(PlayerRotation), typeof(PlayerInjector), typeof(PlayerHighlighter), typeof(PlayerDetector), typeof(LaserBeam) })
+        {
+            root.AddComponent(type);
+        }
+        PlayerManager player = root.GetComponent<PlayerManager>();
+
+        GameObject fps = Child(root.transform, "FPSCharacter");
+        Camera fpsCamera = Child(fps.transform, "FPSCamera").AddComponent<Camera>();
+        fpsCamera.gameObject.AddComponent<CameraController>().playerCamera = fpsCamera;
+        CharacterReferences fpsReferences = fps.AddComponent<CharacterReferences>();
+        fpsReferences.cameraTransform = fpsCamera.transform;
+
+        GameObject third = Child(root.transform, "ThirdPersonCharacter");
+        third.SetActive(false);
+        Animator animator = third.AddComponent<Animator>();
+        animator.Play("ChestLayer.trooperAim", 1);
+        third.AddComponent<ThirdPersonAnimationController>().animator = animator;
+        Camera thirdCamera = Child(third.transform, "ThirdPersonCamera").AddComponent<Camera>();
+        thirdCamera.gameObject.AddComponent<CameraController>().playerCamera = thirdCamera;
+
+        player.fpsCamera = fpsCamera.GetComponent<CameraController>();
+        player.thirdPersonCamera = thirdCamera.GetComponent<CameraController>();
+        PlayerViewManager view = root.GetComponent<PlayerViewManager>();
+        view.fpsCharacter = fps;
+        view.thirdPersonCharacter = third;
+        view._thirdPersonAnimationController = third.GetComponent<ThirdPersonAnimationController>();
+        view.capsuleCollider = root.AddComponent<CapsuleCollider>();
+
+        GameObject body = Child(root.transform, "Body");
+        body.AddComponent<CapsuleCollider>();
+        root.GetComponent<PlayerBoneColliderManager>().boneColliders.Add(body.GetComponent<Collider>());
+        player.aimTarget = Child(root.transform, "AimTarget").transform;
+        player.aimTarget.gameObject.AddComponent<BoxCollider>();
+
+        weaponselector selector = root.GetComponent<weaponselector>();
+        List<Transform> fpsGuns = new List<Transform>();
+        List<Transform> thirdGuns = new List<Transform>();
+        List<raycastfire> firers = new List<raycastfire>();
+        Transform grenade = Grenade();
+        foreach (string gun in Guns)
+        {
+            fpsGuns.Add(Gun(gun, CharacterType.FPS, fpsCamera.transform, root.transform, grenade, firers));
+            thirdGuns.Add(Gun(gun, CharacterType.ThirdPerson, thirdCamera.transform, root.transform, grenade, firers));
+            thirdGuns[thirdGuns.Count - 1].SetParent(third.transform, false);
+        }
+        selector.Weapons = fpsGuns.ToArray();
+        selector.thirdPersonWeapons = thirdGuns.ToArray();
+        root.GetComponent<PlayerInjector>().raycastfirer = firers.ToArray();
+
+        Fill(root.transform, root, 0);
+        return root;
+    }
+
+    // A gun held in one view: its shared properties, input hook-up, shooter script, gun model,
+    // the ray it fires along and the grenade thrower it holds out.
+    static Transform Gun(string name, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
+    {
+        GameObject gun = Child(camera, name);
+        gun.SetActive(false);
+        gun.AddComponent<WeaponCommonProperties>().weaponName = name;
+        genericShooter shooter = gun.AddComponent<genericShooter>();
+        gun.AddComponent<WeaponEventsRegister>();
+        gun.AddComponent<GunPrefabInstantiator>().characterType = view;
+        shooter.characterType = view;
+        shooter.player = root;
+        shooter.recoilCamera = camera;
+        shooter.weaponcamera = camera.GetComponent<Camera>();
+        shooter.fireAnim = Clip("fire", 0.1f);
+        shooter.reloadAnim = Clip("reload", 1f);
+        shooter.readyAnim = Clip("ready", 0.1f);
+        shooter.hideAnim = Clip("hide", 0.1f);
+        raycastfire firer = Child(gun.transform, "rayfirer").AddComponent<raycastfire>();
+        firer.mask = ~0;
+        firer.showDamage = true;
+        firers.Add(firer);
+        shooter.rayfirer = firer.transform;
+        throwgrenade thrower = Child(gun.transform, "grenadethrower").AddComponent<throwgrenade>();
+        thrower.gameObject.SetActive(false);
+        thrower.grenadePrefab = grenade;
+        shooter.grenadethrower = thrower.transform;
+        return gun.transform;
+    }
+
+    // The thrown grenade (a pooled body) and the explosion it spawns.
+    static Transform Grenade()
+    {
+        GameObject grenade = new GameObject("Grenade");
+        grenade.AddComponent<SphereCollider>();
+        grenade.AddComponent<Rigidbody>();
+        GameObject explosion = new GameObject("Explosion");
+        explosion.AddComponent<ParticleSystem>();
+        explosion.AddComponent<explosionForce>().mask = ~0;
+        grenade.AddComponent<grenade>().explosion = explosion.transform;
+        return grenade.transform;
+    }
+
+    // A gun model as GunPrefabInstantiator hands it to the shooter: an Animation with the shooter's
+    // clips, then (first person) shell position and muzzle, or (third person) the clip and its copy.
+    static GameObject GunModel(string name, bool fps)
+    {
+        GameObject model = new GameObject(name + "Model");
+        Animation animation = model.AddComponent<Animation>();
+        foreach (AnimationClip clip in new[] { Clip("fire", 0.1f), Clip("reload", 1f), Clip("ready", 0.1f), Clip("hide", 0.1f) })
+        {
+            animation.AddClip(clip, clip.name);
+        }
+        GunData data = model.AddComponent<GunData>();
+        data.gunReferences.Add(animation);
+        foreach (string part in fps ? new[] { "shellPos", "muzzle" } : new[] { "clip", "looseClip" })
+        {
+            data.gunReferences.Add(Child(model.transform, part).transform);
+        }
+        return model;
+    }
+
+    static AnimationClip Clip(string name, float length)
+    {
+        return new AnimationClip { name = name, length = length };
+    }
+
+    static GameObject Child(Transform parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // The rest of the inspector references: a null serialized field of a component gets a component
+    // of its type from the same object or elsewhere in the prefab, else a new child object holding one (a plain
+    // object, a placeholder for art).
+    static void Fill(Transform node, GameObject root, int depth)
+    {
+        if (depth > 7)
+        {
+            return;
+        }
+        foreach (Component component in node.GetComponents<Component>())
+        {
+            for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type type = field.FieldType;
+                    if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsNotSerialized
+                        || !typeof(UnityEngine.Object).IsAssignableFrom(type) || type.IsAbstract || Array.IndexOf(Unset, type) >= 0
+                        || Array.IndexOf(UnsetFields, field.Name) >= 0
+                        || (UnityEngine.Object)field.GetValue(component) != null)
+                    {
+                        continue;
+                    }
+                    field.SetValue(component, Fresh(type, field.Name, node, root));
+                }
+            }
+        }
+        for (int i = 0; i < node.childCount; i++)
+        {
+            Fill(node.GetChild(i), root, depth + 1);
+        }
+    }
+
+    static UnityEngine.Object Fresh(Type type, string name, Transform node, GameObject root)
+    {
+        if (type == typeof(Transform) && name == "myTransform")
+        {
+            return node;
+        }
+        if (type == typeof(GameObject) || type == typeof(Transform))
+        {
+            GameObject go = Child(node, name);
+            return type == typeof(GameObject) ? (UnityEngine.Object)go : go.transform;
+        }
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            return node.GetComponent(type) ?? root.GetComponentInChildren(type, true) ?? Child(node, name).AddComponent(type);
+        }
+        if (typeof(ScriptableObject).IsAssignableFrom(type))
+        {
+            return ScriptableObject.CreateInstance(type);
+        }
+        UnityEngine.Object placeholder = (UnityEngine.Object)Activator.CreateInstance(type, true);
+        placeholder.name = name;
+        return placeholder;
+    }
+}
+
+// The play scene's on-screen controls (the CN joystick and buttons), for the host's "press" command:
+// e.g. "press TouchControls.Tap CnFire", "press TouchControls.Walk 1".
+public class TouchControls : MonoBehaviour
+{
+    public void Tap(string button)
+    {
+        CnInputManager.SetButton(button, true);
+        CnInputManager.SetButton(button, false);
+    }
+
+    public void Hold(string button)
+    {
+        CnInputManager.SetButton(button, true);
+    }
+
+    public void Release(string button)
+    {
+        CnInputManager.SetButton(button, false);
+    }
+
+    public void Walk(float forward)
+    {
+        CnInputManager.SetAxis("CnVertical", forward);
+    }
+
+    public void Strafe(float right)
+    {
+        CnInputManager.SetAxis("CnHorizontal", right);
     }
 }

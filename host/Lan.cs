@@ -36,8 +36,7 @@ public static class Lan
         {
             Scenes.Add<com.ixnenor.mazemilitia.GameManager>();
         }
-        Ixnenor.MazeMilitia.Gameplaycode.PrefabManager prefabs = SceneManager.GetActiveScene().GetRootGameObjects()
-            .Select(r => r.GetComponent<Ixnenor.MazeMilitia.Gameplaycode.PrefabManager>()).FirstOrDefault(p => p != null);
+        Ixnenor.MazeMilitia.Gameplaycode.PrefabManager prefabs = Scenes.Built<Ixnenor.MazeMilitia.Gameplaycode.PrefabManager>();
         if (prefabs != null)
         {
             prefabs.lobbyPlayerInGame = Resources.Load<LobbyPlayerInGame>(LobbyPlayerPath);
@@ -62,15 +61,9 @@ public static class Lan
         join.hostPrefab = Resources.Load<Ixnenor.MazeMilitia.Gameplaycode.HostData>(HostPath);
     }
 
-    // The lobby: the lobby manager with the game's discovery and hook beside it (kept across scene loads),
-    // and the menu whose LAN panels run the lobby.
+    // The lobby: the lobby manager with the game's discovery and hook beside it (kept across scene loads).
     static void Lobby()
     {
-        if (UIManager.Instance == null)
-        {
-            // the main menu's objects went with the scene that held them
-            typeof(Scenes).GetMethod("Mainmenu", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
-        }
         LobbyManager lobby = Scenes.Add<LobbyManager>(true, typeof(LANDiscovery), typeof(PlayerLobbyHook), typeof(LobbyPlayerList));
         lobby.lobbyScene = "LobbyScene";
         lobby.lobbyPlayerPrefab = Resources.Load<LANLobbyPlayer>(LobbyPlayerPath);
@@ -140,7 +133,7 @@ public static class Lan
 
     static bool Has<T>() where T : Component
     {
-        return SceneManager.GetActiveScene().GetRootGameObjects().Any(r => r.GetComponent<T>() != null);
+        return Scenes.Built<T>() != null;
     }
 
     static T Child<T>(Transform parent, string name) where T : Component

@@ -84,7 +84,7 @@ public static class Online
         // the leave dialog, closed until the player opens it
         Scenes.Add<DisconnectPanel>(false);
         // the join-a-friend panel and the invite panel are two objects of one type
-        UIManager ui = Roots().Select(r => r.GetComponent<UIManager>()).First(u => u != null);
+        UIManager ui = Scenes.Built<UIManager>();
         ui.online_JoinGamePanel = InvitePanel("OnlineJoinGamePanel");
         ui.online_InviteFriendListPanel = InvitePanel("OnlineInviteFriendPanel");
     }
@@ -150,12 +150,7 @@ public static class Online
 
     static bool Has<T>() where T : Component
     {
-        return Roots().Any(r => r.GetComponent<T>() != null);
-    }
-
-    static GameObject[] Roots()
-    {
-        return SceneManager.GetActiveScene().GetRootGameObjects();
+        return Scenes.Built<T>() != null;
     }
 
     static Text Label(Transform parent, string name)

@@ -77,7 +77,7 @@ public static class Profile
     // A component of the scene being built (added by another part), found among its top objects; null if none.
     static T Root<T>() where T : Component
     {
-        return SceneManager.GetActiveScene().GetRootGameObjects().Select(r => r.GetComponent<T>()).FirstOrDefault(c => c != null);
+        return Scenes.Built<T>();
     }
 
     static T[] Many<T>(Component parent, string name, int count) where T : Component

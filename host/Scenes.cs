@@ -21,6 +21,7 @@ public static class Scenes
     static readonly Dictionary<Type, Component> built = new Dictionary<Type, Component>();
     static readonly List<KeyValuePair<GameObject, bool>> roots = new List<KeyValuePair<GameObject, bool>>();
     static GameServerStandIn.GameServer server;
+    static Transform under;
     public static GameServerStandIn.GameServer Server => server;
     // Sprite atlases are art: blank ones stand at the paths the game loads.
     static readonly string[] Atlases =
@@ -76,21 +77,21 @@ public static class Scenes
     }
 
     // The main menu: its managers and panels, as the game's code reaches them.
+    // The menu's UI and managers sit under the StartScreenUIManager, which lives on across scene loads and
+    // destroys the copy that a reloaded main menu brings.
     static void Mainmenu()
     {
+        under = Add<StartScreenUIManager>(true, typeof(StartScreenUIEventRegister)).transform;
         Add<torrelio.ui.mazemilitia.DataManager>().ePassword = SavePassword;
         Add<Ixnenor.MazeMilitia.Gameplaycode.DataManager>();
         Add<CurrencyManager>();
         Add<GameModeManager>();
         Add<UpdateChecker>();
-        Add<StartScreenUIManager>(true, typeof(StartScreenUIEventRegister));
         Add<ScreenFader>();
         Add<AtlasManager>();
         Add<SpriteManager>();
         Add<MyFB>();
         Add<FireBaseHandler>();
-        Add<HeyzapAdManager>();
-        Add<NativeSettingApp>();
         Add<com.ixnenor.mazemilitia.NetworkManager>();
         Add<PhotonLauncher>();
         SendToDB sendToDB = Add<SendToDB>();
@@ -106,7 +107,7 @@ public static class Scenes
         Add<PrefabManager>();
         Add<IAPurchaser>();
         Add<com.ixnenor.mazemilitia.UIManager>();
-        com.clans.UI.UIManager clanUi = Clans.BuildPanel();
+        com.clans.UI.UIManager clanUi = Clans.BuildPanel(under);
         built[typeof(com.clans.UI.UIManager)] = clanUi;
         built[clanUi.clanPanel.GetType()] = clanUi.clanPanel;
         SettingScript settings = Add<SettingScript>(false);
@@ -129,6 +130,12 @@ public static class Scenes
         Social.MainmenuObjects();
         Lan.MainmenuObjects();
         Online.MainmenuObjects();
+        // these two keep themselves across scene loads
+        Transform ui = under;
+        under = null;
+        Add<HeyzapAdManager>();
+        Add<NativeSettingApp>();
+        under = ui;
     }
 
     // Builds a scene: the objects that compose adds are made inactive, their references filled, then
@@ -137,6 +144,7 @@ public static class Scenes
     {
         built.Clear();
         roots.Clear();
+        under = null;
         compose();
         foreach (KeyValuePair<GameObject, bool> root in roots.ToList())
         {
@@ -145,7 +153,7 @@ public static class Scenes
                 Fill(component, 0);
             }
         }
-        foreach (KeyValuePair<GameObject, bool> root in roots)
+        foreach (KeyValuePair<GameObject, bool> root in roots.OrderBy(r => r.Key.transform.parent == null))
         {
             root.Key.SetActive(root.Value);
         }
@@ -157,12 +165,27 @@ public static class Scenes
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.SetActive(false);
+        go.transform.SetParent(under, false);
         roots.Add(new KeyValuePair<GameObject, bool>(go, active));
         foreach (Type type in new[] { typeof(T) }.Concat(others))
         {
             built[type] = go.AddComponent(type);
         }
         return (T)built[typeof(T)];
+    }
+
+    // The scene object of type T that the scene being built holds, or null.
+    public static T Built<T>() where T : Component
+    {
+        Component component;
+        return built.TryGetValue(typeof(T), out component) ? (T)component : null;
+    }
+
+    static Transform Holder(string name)
+    {
+        Transform holder = new GameObject(name + " holder").transform;
+        holder.SetParent(under, false);
+        return holder;
     }
 
     // A child object of a scene object, holding a component of type T.
@@ -231,7 +254,7 @@ public static class Scenes
                 {
                     go.SetActive(false);
                 }
-                go.transform.SetParent(own ? new GameObject(name + " holder").transform : parent, false);
+                go.transform.SetParent(own ? Holder(name) : parent, false);
                 Component component = go.AddComponent(type);
                 if (component is UnityEngine.UI.Selectable)
                 {

@@ -225,7 +225,7 @@ public static class Shop
 
     static T SceneObject<T>() where T : Component
     {
-        return SceneManager.GetActiveScene().GetRootGameObjects().Select(go => go.GetComponent<T>()).First(c => c != null);
+        return Scenes.Built<T>();
     }
 
     static Button Labelled(Component parent, string name)

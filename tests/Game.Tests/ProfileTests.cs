@@ -45,7 +45,7 @@ public class ProfileTests : GameTest, IDisposable
 
     static T Closed<T>() where T : Component
     {
-        return SceneManager.GetActiveScene().GetRootGameObjects().Select(r => r.GetComponent<T>()).First(c => c != null);
+        return Resources.FindObjectsOfTypeAll(typeof(T)).Cast<T>().First();
     }
 
     [Fact]

@@ -74,6 +74,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				GameManager.Instance.roundLimitReached += playerManager.OnRoundLimitReached;
 				GameManager.Instance.roundLimitReached += playerManager.weaponManager.OnRoundLimitReached;
 				GameManager.Instance.freezeTimeStart += GetComponent<PlayerHighlighter>().AddHighlighterToPlayer;
+				if (playerManager.IsAI) {
+					GameManager.Instance.freezeTimePassed += playerManager.OnFreezeTimePassed;
+				}
 			}
 		}
 
@@ -104,6 +107,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				GameManager.Instance.roundLimitReached -= playerManager.OnRoundLimitReached;
 				GameManager.Instance.roundLimitReached -= playerManager.weaponManager.OnRoundLimitReached;
 				GameManager.Instance.freezeTimeStart -= GetComponent<PlayerHighlighter>().AddHighlighterToPlayer;
+				GameManager.Instance.freezeTimePassed -= playerManager.OnFreezeTimePassed;
 			}
 		}
 

@@ -4,8 +4,9 @@
  * the player starts this component does what the echo would: it names the player ("Bot" for AI
  * players, else the profile name) and hands the name to PlayerId, which registers the player with
  * GameManager and, for the local player, initialises it and its weapons. isTutorial marks the
- * player as the tutorial's, where WeaponManager gives no weapon at start; initWeaponEarly then
- * hands the primary gun out at once instead of waiting for the tutorial to do it.
+ * player as the tutorial's, which the tutorial names (and so initialises) after its opening, and
+ * where WeaponManager gives no weapon at start; initWeaponEarly then hands the primary gun out at
+ * once instead of waiting for the tutorial to do it.
  */
 using System.Collections;
 using UnityEngine;
@@ -47,7 +48,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             // Lets every Start of the player run first, and the spawner set the player's id.
             yield return null;
 
-            player.playerId.SetReceivedPlayerName(GetPlayerName());
+            // The tutorial names its player itself when it hands the player over.
+            if (!_isTutorial)
+            {
+                player.playerId.SetReceivedPlayerName(GetPlayerName());
+            }
 
             if (initWeaponEarly && _isTutorial && player.IsLocalPlayer())
             {

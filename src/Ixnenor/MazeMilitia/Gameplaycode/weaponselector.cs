@@ -128,6 +128,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 _weaponManager.SendWeaponChangedEvent(weapon.weaponId, (byte)weapon.UpgradeLevel);
             }
+            else if (_playerManager != null && _playerManager.IsAI)
+            {
+                // an AI copy armed here shows itself, as a remote copy does on its owner's change
+                _playerManager.ShowPlayer();
+            }
         }
 
         /// <summary>

@@ -1,0 +1,124 @@
+using CnControls;
+using Ixnenor.MazeMilitia.Gameplaycode;
+using torrelio.ui.mazemilitia;
+using UnityEngine;
+using Xunit;
+
+// Offline play: the local player made from the player prefab, in the "corridors" match.
+public class GameplayTests : GameTest
+{
+    // the touch controls start released (their state is static)
+    public GameplayTests()
+    {
+        CnInputManager.Clear();
+    }
+
+    // From the main menu into the offline match, as the take-trial button does, until the local
+    // player is set up and the round's freeze time has passed.
+    static PlayerManager StartMatch(System.Action atLoad = null)
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        MainMenuManager.Instance.LoadSceneForGamePlay("corridors");
+        EngineLoop.RunSeconds(1f);
+        atLoad?.Invoke();
+        EngineLoop.RunSeconds(12f);
+        Assert.Equal("corridors", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.NotNull(GameManager.Instance.LocalPlayer);
+        return GameManager.Instance.LocalPlayer;
+    }
+
+    // Presses a CN button for one frame, then lets the game run.
+    static void Press(string button, float seconds)
+    {
+        CnInputManager.SetButton(button, true);
+        EngineLoop.Step();
+        CnInputManager.SetButton(button, false);
+        EngineLoop.RunSeconds(seconds);
+    }
+
+    static WeaponCommonProperties Gun(PlayerManager player)
+    {
+        return player.weaponManager.weapons[player.weaponManager.currentWeaponName];
+    }
+
+    [Fact]
+    public void LocalPlayerMoves()
+    {
+        PlayerManager player = StartMatch();
+        Vector3 start = player.transform.position;
+        CnInputManager.SetAxis("CnVertical", 1f);
+        EngineLoop.RunSeconds(1f);
+        CnInputManager.SetAxis("CnVertical", 0f);
+        Assert.True(player.transform.position.z - start.z > 1f);
+        Assert.True(Mathf.Abs(player.transform.position.y - start.y) < 0.5f);
+    }
+
+    [Fact]
+    public void FiringAGunDamagesAnotherPlayer()
+    {
+        PlayerManager enemy = null;
+        PlayerManager player = StartMatch(() =>
+        {
+            // an AI player, made as the tutorial makes its targets
+            enemy = Object.Instantiate(PrefabManager.Instance.GetAIPlayerPrefab());
+            enemy.playerId.Mediator.Id = 1;
+        });
+        enemy.transform.position = player.transform.position + player.transform.forward * 5f;
+        enemy.weaponManager.OnWeaponRequested("P26");
+        float health = enemy.playerHealth.Health;
+        CnInputManager.SetButton("CnFire", true);
+        EngineLoop.RunSeconds(1f);
+        CnInputManager.SetButton("CnFire", false);
+        Assert.True(enemy.playerHealth.Health < health);
+    }
+
+    [Fact]
+    public void ReloadRefillsTheClip()
+    {
+        PlayerManager player = StartMatch();
+        Press("CnFire", 0.5f);
+        int loaded = Gun(player).CurrentAmmo, reserve = Gun(player).TotalAmmo;
+        Assert.True(loaded < Gun(player).ClipSize);
+        Press("CnReload", 2f);
+        Assert.Equal(Gun(player).ClipSize, Gun(player).CurrentAmmo);
+        Assert.Equal(reserve - (Gun(player).ClipSize - loaded), Gun(player).TotalAmmo);
+    }
+
+    [Fact]
+    public void CycleSwitchesToTheSecondaryGun()
+    {
+        PlayerManager player = StartMatch();
+        Assert.Equal("P26", player.weaponManager.currentWeaponName);
+        Press("CnCycleWeapons", 1f);
+        Assert.Equal("Glock19", player.weaponManager.currentWeaponName);
+    }
+
+    [Fact]
+    public void ThrowingAGrenadeSpendsOne()
+    {
+        PlayerManager player = StartMatch();
+        int grenades = player.weaponManager.weaponselector.grenade;
+        Press("CnThrowGrenade", 0.5f);
+        Assert.Equal(grenades - 1, player.weaponManager.weaponselector.grenade);
+        Assert.NotNull(Live<grenade>());
+        EngineLoop.RunSeconds(2f);
+        Assert.Null(Live<grenade>());
+        Assert.NotNull(Live<explosionForce>());
+    }
+
+    // A fresh player boots into the tutorial: four AI targets, and after the opening the player
+    // is handed over with the tutorial's gun.
+    [Fact]
+    public void NewPlayerStartsTheTutorial()
+    {
+        BootToMainMenu();
+        EngineLoop.RunSeconds(15f);
+        Assert.Equal("TutorialScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        TutorialGamePlay tutorial = Live<TutorialGamePlay>();
+        Assert.Equal(4, tutorial.targetPlayer.Count);
+        PlayerManager player = tutorial.playerOflinePlayerSetup.player;
+        Assert.True(player.gameObject.activeSelf);
+        Assert.Equal("HK45", player.weaponManager.currentWeaponName);
+    }
+}
