@@ -71,13 +71,16 @@ public static class Program
         foreach (Type type in TypesNamed(parts[0].Substring(0, dot)))
         {
             UnityEngine.Object target = Live(type);
+            // a handler takes the one argument typed, if any; its other parameters are optional
+            int given = parts.Length > 1 ? 1 : 0;
             MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(p => p.IsOptional));
             if (target == null || method == null)
             {
                 continue;
             }
-            object[] values = parts.Length > 1 ? new[] { Convert(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+            object[] values = method.GetParameters()
+                .Select((p, i) => i < given ? Convert(parts[1], p.ParameterType) : Type.Missing).ToArray();
             method.Invoke(target, values);
             return;
         }
@@ -167,7 +170,7 @@ public static class Program
 
     public static System.Collections.Generic.IEnumerable<Type> TypesNamed(string name)
     {
-        return new[] { typeof(EngineLoop).Assembly, Assembly.Load("Game") }.SelectMany(a => a.GetTypes())
+        return new[] { typeof(EngineLoop).Assembly, Assembly.Load("Game"), typeof(Program).Assembly }.SelectMany(a => a.GetTypes())
             .Where(t => t.FullName == name || t.Name == name);
     }
 }

@@ -42,6 +42,7 @@ public abstract class GameTest
         typeof(Firebase.Messaging.FirebaseMessaging).GetField("_tokenRaised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         typeof(Facebook.Unity.FB).GetField("_initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         com.ixnenor.mazemilitia.UserProfileInfo.ResetData();
+        CnControls.CnInputManager.Clear();
     }
 
     // Boots as the player does, up to the main menu.

@@ -7,12 +7,6 @@ using Xunit;
 // Offline play: the local player made from the player prefab, in the "corridors" match.
 public class GameplayTests : GameTest
 {
-    // the touch controls start released (their state is static)
-    public GameplayTests()
-    {
-        CnInputManager.Clear();
-    }
-
     // From the main menu into the offline match, as the take-trial button does, until the local
     // player is set up and the round's freeze time has passed.
     static PlayerManager StartMatch(System.Action atLoad = null)

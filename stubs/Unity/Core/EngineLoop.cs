@@ -118,7 +118,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in s_Behaviours.ToArray())
             {
-                if (b.m_Destroyed || !b.m_LiveEnabled || b.m_Started) continue;
+                if (ReferenceEquals(b, null) || b.m_Destroyed || !b.m_LiveEnabled || b.m_Started) continue;
                 b.m_Started = true;
                 var m = Lifecycle.FindMethod(b.GetType(), "Start", 0);
                 if (m == null) continue;
@@ -133,7 +133,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in s_Behaviours.ToArray())
             {
-                if (b.m_Destroyed || !b.m_LiveEnabled || !b.m_Started) continue;
+                if (ReferenceEquals(b, null) || b.m_Destroyed || !b.m_LiveEnabled || !b.m_Started) continue;
                 var m = Lifecycle.FindMethod(b.GetType(), method, 0);
                 if (m != null) Lifecycle.Invoke(b, m, Array.Empty<object>());
             }
