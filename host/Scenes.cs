@@ -45,6 +45,9 @@ public static class Scenes
             Resources.AddPrefab(atlas, () => new GameObject(atlas).AddComponent<Atlas>().gameObject);
         }
         Gameplay.Register();
+        Weapons.Register();
+        Hud.Register();
+        Sync.Register();
         Lan.Register();
         Online.Register();
     }
