@@ -4,6 +4,7 @@
 // colliders with no meshes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -39,8 +40,8 @@ public static class Gameplay
         SceneManager.AddScene("TutorialScene", Tutorial);
     }
 
-    // The offline match: the level's managers, its spawn points and floor, the pools, and the
-    // offline player spawner.
+    // The offline match: the level's managers (the game mode's rules among them), its spawn points,
+    // floor and exit gate, the pools, the kill banners, and the offline player spawner.
     static void Corridors()
     {
         Level("corridors", false);
@@ -87,8 +88,25 @@ public static class Gameplay
             point.SetParent(maze.spawnPointsParent, false);
             point.localPosition = new Vector3(0f, 2f, 10f * i);
         }
+        // the exit gate: a trigger the player crosses to win the round, with a swinging door behind it
+        GameObject gate = Object("Gate", objects);
+        gate.tag = "Gate";
+        gate.transform.position = new Vector3(30f, 1f, 20f);
+        BoxCollider entry = gate.AddComponent<BoxCollider>();
+        entry.isTrigger = true;
+        entry.size = new Vector3(6f, 4f, 2f);
+        GateController gateController = gate.AddComponent<GateController>();
+        gateController.timeToOpen = 1f;
+        gateController.gateDoors = Child(gate.transform, "Doors").transform;
+        gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
+        gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+        // the mission-credit prices of the guns on the respawn screen (none listed: every gun is free)
+        Object("InGameMissionWeaponDataHolder", objects).AddComponent<torrelio.ui.mazemilitia.InGameMissionWeaponDataHolder>();
         Object("MazeManager", objects).AddComponent<MazeManager>();
-        Object("GameModeManager", objects).AddComponent<GameModeManager>();
+        // the mode's rules for this match, and the match's events wired to the kept main menu UI
+        GameObject modes = Object("GameModeManager", objects);
+        modes.AddComponent<GameModeManager>();
+        modes.AddComponent<GameModeInjector>();
         Object("CameraManager", objects).AddComponent<CameraManager>();
         Object("GunPrefabManager", objects).AddComponent<GunPrefabManager>();
         Object("AudioListenerInstance", objects).AddComponent<AudioListenerInstance>();
@@ -98,8 +116,15 @@ public static class Gameplay
         }
         GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
         game.maze = maze;
+        game.gameObject.AddComponent<GameManagerEventRegister>();
         game.minimap = Object("MiniMap", objects).AddComponent<bl_MiniMap>();
         Object("TouchControls", objects).AddComponent<TouchControls>();
+        // the kill banners shown over the match ("First Blood", "Double Kill" ...)
+        torrelio.ui.mazemilitia.InGameEvents events = Object("InGameEvents", objects).AddComponent<torrelio.ui.mazemilitia.InGameEvents>();
+        events.inGamePlayEvents = Child(events.transform, "Banner");
+        events.inGamePlayEvents.SetActive(false);
+        events.inGamePlayEventImage = Child(events.inGamePlayEvents.transform, "Image").AddComponent<UnityEngine.UI.Image>();
+        Child(events.inGamePlayEventImage.transform, "Text").AddComponent<UnityEngine.UI.Text>();
         // each scene has its screen fader (it is not kept across scenes)
         torrelio.ui.mazemilitia.ScreenFader fader = Object("ScreenFader", objects).AddComponent<torrelio.ui.mazemilitia.ScreenFader>();
         fader.fadeInOutImage = Child(fader.transform, "FadeImage").AddComponent<UnityEngine.UI.Image>();
@@ -110,7 +135,45 @@ public static class Gameplay
         {
             go.SetActive(true);
         }
+        MatchUi();
         return setup;
+    }
+
+    // The in-match HUD and scoreboard are the main menu's, kept across scenes: the parts of them the
+    // match uses, completed once (the lead may move this into the main menu's builder).
+    static void MatchUi()
+    {
+        torrelio.ui.mazemilitia.MainMenuManager menu = torrelio.ui.mazemilitia.MainMenuManager.Instance;
+        if (menu == null)
+        {
+            return;
+        }
+        // the gun status is a button; the end-of-round scoreboard fades between its score and reward pages
+        Ensure<UnityEngine.UI.Button>(menu.inGamePlayui.gunStatus.gameObject);
+        Ensure<CanvasGroup>(menu.scoreboardPanel.scoreboardPanel);
+        Ensure<CanvasGroup>(menu.scoreboardPanel.rewardPanel.gameObject);
+        // the reward page flashes in its XP, gold and cash
+        torrelio.ui.mazemilitia.RewardPanel rewards = menu.scoreboardPanel.rewardPanel;
+        if (rewards.animations != null && rewards.animations.Length > 0)
+        {
+            return;
+        }
+        rewards.animations = new[] { rewards.xpText, rewards.goldText, rewards.cashText }.Select(text =>
+        {
+            torrelio.ui.mazemilitia.FlashAnimation flash = Child(text.transform, "Flash").AddComponent<torrelio.ui.mazemilitia.FlashAnimation>();
+            flash.callOnEnable = false;
+            flash.obj = text.rectTransform;
+            flash.flashImage = flash.gameObject.AddComponent<UnityEngine.UI.Image>();
+            return flash;
+        }).ToArray();
+    }
+
+    static void Ensure<T>(GameObject go) where T : Component
+    {
+        if (go.GetComponent<T>() == null)
+        {
+            go.AddComponent<T>();
+        }
     }
 
     static GameObject Object(string name, List<GameObject> objects)
@@ -123,7 +186,7 @@ public static class Gameplay
 
     // The player: the root scripts, a first-person character (camera and guns) and a third-person
     // one (animator, camera and guns), a body collider, then every other reference filled.
-    static GameObject Player()
+    internal static GameObject Player()
     {
         GameObject root = new GameObject("PlayerPrefab");
         root.tag = "Player";
@@ -163,6 +226,14 @@ public static class Gameplay
         GameObject body = Child(root.transform, "Body");
         body.AddComponent<CapsuleCollider>();
         root.GetComponent<PlayerBoneColliderManager>().boneColliders.Add(body.GetComponent<Collider>());
+        // the ragdoll the body falls as when the player dies: one bone of the third-person model
+        RagdollController ragdoll = third.AddComponent<RagdollController>();
+        ragdoll.myAnimator = animator;
+        ragdoll.disableOnAwake = true;
+        GameObject hips = Child(third.transform, "Hips");
+        ragdoll.ragdollColliders.Add(hips.AddComponent<SphereCollider>());
+        ragdoll.bodies.Add(hips.AddComponent<Rigidbody>());
+        player.ragdollController = ragdoll;
         player.aimTarget = Child(root.transform, "AimTarget").transform;
         player.aimTarget.gameObject.AddComponent<BoxCollider>();
 
@@ -262,7 +333,7 @@ public static class Gameplay
     // The rest of the inspector references: a null serialized field of a component gets a component
     // of its type from the same object or elsewhere in the prefab, else a new child object holding one (a plain
     // object, a placeholder for art).
-    static void Fill(Transform node, GameObject root, int depth)
+    internal static void Fill(Transform node, GameObject root, int depth)
     {
         if (depth > 7)
         {

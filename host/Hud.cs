@@ -1,7 +1,158 @@
-// The match's Hud part: the prefabs and scene data it needs, built in code.
+// The match's Hud part: the scene data the in-match HUD and the aim detection need, built in code.
+// The HUD (InGamePlayUi) is part of the main menu's UI; its gun status panel is a button (the player
+// taps it to switch guns). The player prefab's guns are ranged weapons with a laser sight (a blank
+// LineRenderer); its aim detector looks for the players' aim targets, its laser for their bodies.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using torrelio.ui.mazemilitia;
+using Ixnenor.MazeMilitia.Gameplaycode;
+
 public static class Hud
 {
     public static void Register()
     {
+        SceneManager.sceneLoaded -= Loaded;
+        SceneManager.sceneLoaded += Loaded;
+        Resources.AddPrefab("TutorialTwoXScreen", TwoXScreen);
+    }
+
+    static void Loaded(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name == "Mainmenu")
+        {
+            MainmenuObjects();
+        }
+        else if (scene.name == "TutorialScene")
+        {
+            TutorialObjects(UnityEngine.Object.FindObjectOfType<TutorialGamePlay>());
+        }
+    }
+
+    // The tutorial's way ahead of the player: the trigger of each walking step (the step's number;
+    // 7, 9, 11 and 12 at the circles the steps point to), the camera button that ends the camera
+    // step, and the 2x claim screen that closes the tutorial.
+    static void TutorialObjects(TutorialGamePlay tutorial)
+    {
+        Vector3 start = tutorial.playerOflinePlayerSetup.spawnPoint.position;
+        SpriteRenderer[] circles = { null, tutorial.circle1, tutorial.circle2, tutorial.circle3, tutorial.circle4 };
+        int[] steps = { 6, 7, 9, 11, 12 };
+        for (int i = 0; i < steps.Length; i++)
+        {
+            GameObject trigger = new GameObject("TutorialCollider" + steps[i]);
+            trigger.transform.position = start + new Vector3(0f, 0f, 2f * (i + 1));
+            BoxCollider box = trigger.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6f, 6f, 0.5f);
+            trigger.AddComponent<TutorialColliders>().numbers = steps[i];
+            if (circles[i] != null)
+            {
+                circles[i].transform.position = trigger.transform.position;
+                circles[i].gameObject.SetActive(false);
+            }
+        }
+        tutorial.tutorial2xButtonScreen = Resources.Load<GameObject>("TutorialTwoXScreen");
+        tutorial.cameraSwitchBtn.onClick.AddListener(tutorial.OnClickCameraChangeButton);
+        tutorial.cameraSwitchBtn.onClick.AddListener(() => tutorial.TutorialSwitchCash(10));
+    }
+
+    // The main menu's HUD: the gun status panel's button, and the respawn screen's kill feed of its own
+    // (the HUD's and the respawn screen's feeds are two panels).
+    public static void MainmenuObjects()
+    {
+        InGamePlayUi hud = Scenes.Built<InGamePlayUi>();
+        if (hud != null && hud.gunStatus != null && hud.gunStatus.GetComponent<Button>() == null)
+        {
+            hud.gunStatus.gameObject.AddComponent<Button>().onClick.AddListener(hud.gunStatus.GunStatusClicked);
+        }
+        InGameRespawn respawn = Scenes.Built<InGameRespawn>();
+        if (hud != null && respawn != null && respawn.deadInformationPanelRespawn == hud.deadInformationPanel)
+        {
+            DeadInformationPanel feed = Scenes.Child<DeadInformationPanel>(respawn, "deadInformationPanelRespawn");
+            feed.deadInformationPrefab = hud.deadInformationPanel.deadInformationPrefab;
+            feed.containerTransform = new GameObject("containerTransform").transform;
+            feed.containerTransform.SetParent(feed.transform, false);
+            respawn.deadInformationPanelRespawn = feed;
+        }
+    }
+
+    // The local player's own HUD: target indicator, damage arrows, kill reward, crosshair (four arms),
+    // damage arrows (a pooled arrow image), reload indicator and clip indicator (two rotating halves), the rest filled as the prefab's references.
+    static PlayerUiManager PlayerUi(GameObject root)
+    {
+        GameObject ui = new GameObject("PlayerUi");
+        ui.transform.SetParent(root.transform, false);
+        PlayerUiManager manager = ui.AddComponent<PlayerUiManager>();
+        manager.crosshairController = Piece<CrosshairController>(ui, "Crosshair");
+        manager.crosshairController.crossHairTransforms = new RectTransform[4];
+        for (int i = 0; i < 4; i++)
+        {
+            manager.crosshairController.crossHairTransforms[i] = Piece<RectTransform>(manager.crosshairController.gameObject, "Arm" + i);
+        }
+        manager.gunClipIndicator = Piece<GunClipIndicator>(ui, "GunClipIndicator");
+        manager.gunClipIndicator.transformsToRotate = new Transform[]
+        {
+            Piece<Transform>(manager.gunClipIndicator.gameObject, "Half0"), Piece<Transform>(manager.gunClipIndicator.gameObject, "Half1")
+        };
+        manager.playerIndicator = Piece<PlayerIndicatorCanvas>(ui, "PlayerIndicator");
+        manager.playerIndicator.gameObject.SetActive(false);
+        manager.damageHud = Piece<DamageHUD>(ui, "DamageHud");
+        manager.damageHud.referenceImage = Piece<RectTransform>(manager.damageHud.gameObject, "DamageArrow").gameObject;
+        manager.damageHud.referenceImage.SetActive(false);
+        Piece<Image>(manager.damageHud.referenceImage, "Arrow");
+        Gameplay.Fill(ui.transform, root, 0);
+        return manager;
+    }
+
+    static T Piece<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    // The tutorial's closing screen over the scoreboard: a panel with its 2x claim button.
+    static GameObject TwoXScreen()
+    {
+        GameObject screen = new GameObject("TutorialTwoXScreen", typeof(RectTransform));
+        GameObject panel = new GameObject("Panel", typeof(RectTransform));
+        panel.transform.SetParent(screen.transform, false);
+        GameObject button = new GameObject("TwoXClaimButton", typeof(RectTransform), typeof(Image), typeof(Button));
+        button.transform.SetParent(panel.transform, false);
+        return screen;
+    }
+
+    // The guns of both views are ranged, each with its laser sight; the detector's ray looks for aim
+    // targets and the laser for bodies; the body is kinematic, so a hit on a player's part names the player.
+    internal static GameObject Aiming(GameObject root)
+    {
+        weaponselector selector = root.GetComponent<weaponselector>();
+        List<Transform> guns = new List<Transform>(selector.Weapons);
+        guns.AddRange(selector.thirdPersonWeapons);
+        foreach (Transform gun in guns)
+        {
+            WeaponCommonProperties properties = gun.GetComponent<WeaponCommonProperties>();
+            if (properties.weaponType == WeaponType.MELEE && gun.GetComponent<genericShooter>() != null)
+            {
+                properties.weaponType = WeaponType.Range;
+                GameObject laser = new GameObject("Laser");
+                laser.transform.SetParent(gun, false);
+                laser.AddComponent<LineRenderer>();
+            }
+        }
+        root.GetComponent<PlayerDetector>().mask = LayerMask.GetMask("PlayerDetector");
+        root.GetComponent<LaserBeam>().maskForOpponentDetectingRaycast = LayerMask.GetMask("Body");
+        PlayerManager player = root.GetComponent<PlayerManager>();
+        if (player.playerUiManager == null)
+        {
+            player.playerUiManager = PlayerUi(root);
+        }
+        if (root.GetComponent<Rigidbody>() == null)
+        {
+            root.AddComponent<Rigidbody>().isKinematic = true;
+        }
+        return root;
     }
 }

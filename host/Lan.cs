@@ -90,7 +90,7 @@ public static class Lan
         {
             Transform point = new GameObject(i.ToString()).transform;
             point.SetParent(maze.spawnPointsParent, false);
-            point.localPosition = new Vector3(i * 4f, 0f, 0f);
+            point.localPosition = new Vector3(i * 4f, 2f, 0f);
         }
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.MazeManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.CameraManager>();

@@ -115,7 +115,7 @@ public static class Online
         {
             Transform point = new GameObject(i.ToString()).transform;
             point.SetParent(maze.spawnPointsParent, false);
-            point.localPosition = new Vector3(0f, 0f, 10f * i);
+            point.localPosition = new Vector3(0f, 2f, 10f * i);
         }
         Object("MazeManager").AddComponent<MazeManager>();
         Object("GameModeManager").AddComponent<GameModeManager>();

@@ -72,7 +72,7 @@ public static class Scenes
         Add<AWSManager>(true, typeof(AWSCognitoDatabaseManager));
         Add<torrelio.ui.mazemilitia.DataManager>().ePassword = SavePassword;
         Add<AudioManager>();
-        Add<LoadingPanel>(false);
+        Loading();
         torrelio.ui.mazemilitia.InternetTime time = Add<torrelio.ui.mazemilitia.InternetTime>(false);
         time.useInternetTime = true;
         time.timeURL = server.TimeUrl;
@@ -90,6 +90,7 @@ public static class Scenes
         Add<CurrencyManager>();
         Add<GameModeManager>();
         Add<UpdateChecker>();
+        Loading();
         Add<ScreenFader>();
         Add<AtlasManager>();
         Add<SpriteManager>();
@@ -139,6 +140,16 @@ public static class Scenes
         Add<HeyzapAdManager>();
         Add<NativeSettingApp>();
         under = ui;
+    }
+
+    // The loading screen, with the logos it shows for the loading sets past the sixth.
+    static void Loading()
+    {
+        LoadingPanel loading = Add<LoadingPanel>(false);
+        for (int i = 0; i < 6; i++)
+        {
+            loading.loadingScreenLogo.Add(Child<UnityEngine.UI.Image>(loading, "Logo" + i));
+        }
     }
 
     // Builds a scene: the objects that compose adds are made inactive, their references filled, then

@@ -49,6 +49,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 					_player.MotaSutaliyaThiVagyu();
 	            }
 	        }
+			_player.playerHealth.SetDamageParams (damageParameters);
 			if (takeDamage) {
 				if (_player.IsLocalPlayer () || _player.IsAI) {
 	                if (!_player.gameethaydamagenailevanu)
@@ -64,7 +65,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 					
 				}
 			}
-			_player.playerHealth.SetDamageParams (damageParameters);
 		}
 
 	    public void GasDamage(DamageParameters damageParameters)

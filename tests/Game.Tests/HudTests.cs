@@ -1,0 +1,208 @@
+using CnControls;
+using Ixnenor.MazeMilitia.Gameplaycode;
+using torrelio.ui.mazemilitia;
+using UnityEngine;
+using Xunit;
+
+// The in-match HUD and cameras of the offline match ("corridors") and the tutorial.
+public class HudTests : GameTest
+{
+    static PlayerManager StartMatch(bool proPack = false, System.Action atLoad = null)
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased = proPack;
+        MainMenuManager.Instance.LoadSceneForGamePlay("corridors");
+        EngineLoop.RunSeconds(1f);
+        atLoad?.Invoke();
+        EngineLoop.RunSeconds(12f);
+        Assert.NotNull(GameManager.Instance.LocalPlayer);
+        return GameManager.Instance.LocalPlayer;
+    }
+
+    static void Press(string button, float seconds)
+    {
+        CnInputManager.SetButton(button, true);
+        EngineLoop.Step();
+        CnInputManager.SetButton(button, false);
+        EngineLoop.RunSeconds(seconds);
+    }
+
+    // The HUD's camera button cycles first person → third person → top view → first person.
+    [Fact]
+    public void CameraButtonCyclesTheViews()
+    {
+        PlayerManager player = StartMatch();
+        PlayerViewManager view = player.GetComponent<PlayerViewManager>();
+        InGamePlayUi hud = MainMenuManager.Instance.inGamePlayui;
+        Assert.Equal(CameraMode.FPS, CameraManager.Instance.cameraMode);
+        hud.OnChangeCameraViewButtonClicked();
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Equal(CameraMode.ThirdPerson, CameraManager.Instance.cameraMode);
+        Assert.True(view.thirdPersonCharacter.activeSelf);
+        Assert.False(view.fpsCharacter.activeSelf);
+        hud.OnChangeCameraViewButtonClicked();
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Equal(CameraMode.TopView, CameraManager.Instance.cameraMode);
+        hud.OnChangeCameraViewButtonClicked();
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Equal(CameraMode.FPS, CameraManager.Instance.cameraMode);
+        Assert.True(view.fpsCharacter.activeSelf);
+    }
+
+    // The HUD shows the gun's clip and reserve as the player fires, and the health and a damage arrow
+    // after a hit.
+    [Fact]
+    public void HudShowsAmmoAndHealth()
+    {
+        PlayerManager player = StartMatch();
+        GunStatusShower gunStatus = MainMenuManager.Instance.inGamePlayui.gunStatus;
+        Press("CnFire", 0.5f);
+        WeaponCommonProperties gun = player.weaponManager.currentWeapon;
+        Assert.True(gun.CurrentAmmo < gun.ClipSize);
+        Assert.Equal(gun.CurrentAmmo + "/" + gun.TotalAmmo, gunStatus.currentGunAmmoText.text);
+        player.Damage(new DamageParameters { damage = 300f, originalSource = new GameObject("Attacker").transform, damageType = DamageParameters.DamageType.bullet });
+        EngineLoop.Step();
+        Assert.Single(player.playerUiManager.damageHud.attackers);
+        Assert.True(player.playerHealth.Health < 100f);
+        Assert.Equal(Utility.RoundToNearestInt(player.playerHealth.Health).ToString(), MainMenuManager.Instance.inGamePlayui.healthValues.text);
+    }
+
+    // Tapping the HUD's gun status switches to the other gun of the weapon set, and shows its ammo.
+    [Fact]
+    public void GunStatusButtonSwitchesTheGun()
+    {
+        PlayerManager player = StartMatch();
+        GunStatusShower gunStatus = MainMenuManager.Instance.inGamePlayui.gunStatus;
+        gunStatus.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal("Glock19", player.weaponManager.currentWeaponName);
+        WeaponCommonProperties gun = player.weaponManager.currentWeapon;
+        Assert.Equal(gun.CurrentAmmo + "/" + gun.TotalAmmo, gunStatus.currentGunAmmoText.text);
+    }
+
+    // A dead player's respawn panel steps the spectator camera through the living players, and back.
+    [Fact]
+    public void DeadPlayerSpectatesTheOthers()
+    {
+        PlayerManager player = StartMatch();
+        PlayerManager bot = null;
+        for (int i = 1; i <= 2; i++)
+        {
+            bot = Object.Instantiate(PrefabManager.Instance.GetAIPlayerPrefab());
+            bot.playerId.Mediator.Id = i;
+        }
+        EngineLoop.RunSeconds(1f);
+        Kill(player, bot);
+        Assert.False(player.IsAlive());
+        RespawningUIPanel panel = MainMenuManager.Instance.inGamePlayui.respawningUiPanel;
+        panel.OnNextPlayerForSpectatorCameraButtonClicked();
+        PlayerManager first = CameraManager.Instance.GetSpectatorTarget();
+        panel.OnNextPlayerForSpectatorCameraButtonClicked();
+        PlayerManager second = CameraManager.Instance.GetSpectatorTarget();
+        System.Console.WriteLine("XX " + first.name + " " + second.name);
+        Assert.NotEqual(player, first);
+        Assert.NotEqual(first, second);
+        panel.OnPrevPlayerForSpectatorCameraButtonClicked();
+        Assert.Equal(first, CameraManager.Instance.GetSpectatorTarget());
+    }
+
+    // A player with the Pro-Pack starts the match with full kevlar, shown on the HUD, and sees landmines.
+    [Fact]
+    public void ProPackGivesKevlarInTheMatch()
+    {
+        PlayerManager player = StartMatch(true);
+        Assert.True(player.propackEffector.IsProPackAvailable());
+        Assert.Equal(100f, player.playerHealth.KevlarHealth);
+        Assert.Equal("100", MainMenuManager.Instance.inGamePlayui.kevlarHealthValue.text);
+        Assert.NotEqual(0, player.fpsCamera.playerCamera.cullingMask & LayerMask.GetMask("Landmine"));
+    }
+
+    // A kill shows in the HUD's kill feed: the shooter, the victim and the gun.
+    [Fact]
+    public void KillShowsInTheKillFeed()
+    {
+        PlayerManager bot = null;
+        PlayerManager player = StartMatch(false, () =>
+        {
+            bot = Object.Instantiate(PrefabManager.Instance.GetAIPlayerPrefab());
+            bot.playerId.Mediator.Id = 1;
+        });
+        DeadInformationPanel feed = MainMenuManager.Instance.inGamePlayui.deadInformationPanel;
+        feed.gameObject.SetActive(true);
+        Kill(bot, player);
+        Assert.Equal(1, feed.containerTransform.childCount);
+        DeadInformation entry = feed.containerTransform.GetChild(0).GetComponent<DeadInformation>();
+        Assert.Equal(player.playerId.PlayerName.Split(null)[0], entry.shooterPlayerNameText.text);
+        Assert.Equal("Bot", entry.victimPlayerNameText.text);
+    }
+
+    static void Kill(PlayerManager target, PlayerManager by)
+    {
+        target.Damage(new DamageParameters { damage = 100000f, originalSource = by.transform, damageType = DamageParameters.DamageType.bullet });
+        EngineLoop.RunSeconds(1f);
+    }
+
+    // Walks the player ahead until the tutorial shows what the next step needs.
+    static void WalkUntil(System.Func<bool> reached)
+    {
+        CnInputManager.SetAxis("CnVertical", 1f);
+        for (int i = 0; i < 500 && !reached(); i++)
+        {
+            EngineLoop.Step();
+        }
+        CnInputManager.SetAxis("CnVertical", 0f);
+        Assert.True(reached());
+    }
+
+    // The tutorial after the hand-over: aiming at a bot (the aim detector) and killing it move the
+    // steps on (the indicator over the aimed bot shows its name), then walking to the circles,
+    // picking up the AKM, the camera step, the last kill,
+    // the scoreboard's 2x claim and the name popup, back to the main menu with the tutorial done.
+    [Fact]
+    public void TutorialStepsRunToTheMainMenu()
+    {
+        BootToMainMenu();
+        EngineLoop.RunSeconds(15f);
+        TutorialGamePlay tutorial = Live<TutorialGamePlay>();
+        PlayerManager player = tutorial.playerOflinePlayerSetup.player;
+        Transform laser = player.weaponManager.laserBeam.Line;
+        Assert.Equal(1, TutorialManager.Instance.tutorialStepNumber);
+        tutorial.targetPlayer[0].transform.position = laser.position + laser.forward * 30f;
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(2, TutorialManager.Instance.tutorialStepNumber);
+        Assert.True(GameManager.Instance.AutoFireOn);
+        PlayerIndicatorCanvas indicator = player.playerUiManager.playerIndicator;
+        Assert.True(indicator.gameObject.activeSelf);
+        Assert.Equal(tutorial.targetPlayer[0].playerId.PlayerName, indicator.playerName.text);
+        Kill(tutorial.targetPlayer[0], player);
+        Assert.Equal(3, TutorialManager.Instance.tutorialStepNumber);
+        tutorial.targetPlayer[1].transform.position = laser.position + laser.forward * 26f;
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(4, TutorialManager.Instance.tutorialStepNumber);
+        Kill(tutorial.targetPlayer[1], player);
+        Assert.True(tutorial.circle1.gameObject.activeSelf);
+
+        WalkUntil(() => tutorial.gunPickupMenu.activeSelf);
+        tutorial.PickupGun();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal("AKM", player.weaponManager.currentWeaponName);
+        WalkUntil(() => tutorial.cameraSwitchBtn.gameObject.activeSelf);
+        tutorial.cameraSwitchBtn.onClick.Invoke();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(CameraMode.ThirdPerson, CameraManager.Instance.cameraMode);
+        WalkUntil(() => tutorial.circle4.gameObject.activeSelf);
+        WalkUntil(() => !tutorial.circle4.gameObject.activeSelf);
+        Kill(tutorial.targetPlayer[3], player);
+        EngineLoop.RunSeconds(10f);
+        Assert.True(MainMenuManager.Instance.scoreboardPanel.gameObject.activeSelf);
+
+        GameObject.Find("TutorialTwoXScreen(Clone)").GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineLoop.RunSeconds(1f);
+        Assert.True(MainMenuManager.Instance.enternamePopup.gameObject.activeSelf);
+        MainMenuManager.Instance.enternamePopup.okBtn.onClick.Invoke();
+        EngineLoop.RunSeconds(6f);
+        Assert.Equal(1, PlayerPrefs.GetInt("Tutorial"));
+        Assert.Equal("Mainmenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+}

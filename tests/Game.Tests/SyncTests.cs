@@ -1,0 +1,317 @@
+using System.IO;
+using System.Linq;
+using com.ixnenor.mazemilitia;
+using Ixnenor.MazeMilitia.Gameplaycode;
+using torrelio.ui.mazemilitia;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Application = UnityEngine.Application;
+using GameManager = Ixnenor.MazeMilitia.Gameplaycode.GameManager;
+using UIManager = com.ixnenor.mazemilitia.UIManager;
+
+// A match between players: the remote player is a second copy of the player prefab, driven by the RPCs
+// and serialized streams its owner's client sends.
+public class SyncTests : GameTest
+{
+    static void GoOnline()
+    {
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "facebook.json"),
+            "{\"user\":{\"id\":\"100001\",\"name\":\"Host Player\",\"token\":\"EAA1\"},\"loggedIn\":true," +
+            "\"permissions\":[\"public_profile\",\"user_friends\",\"email\"],\"friends\":[{\"id\":\"100002\",\"name\":\"Friend Two\"}]}");
+        PlayerPrefs.SetInt("Tutorial", 1);
+        PlayerPrefs.SetString("isFBLogin", "success");
+        BootToMainMenu();
+        MainMenuManager.Instance.OnMultiplayerButtonPressed();
+        EngineLoop.RunSeconds(3f);
+    }
+
+    // The host of a private room: a friend joins, Play; the online maze is loaded and the host's player spawned.
+    static PhotonPlayer HostMatch()
+    {
+        GoOnline();
+        UIManager.Instance.online_CreateJoinPanel.OnPrivateButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.online_ModeSelectPanel.OnClickNextButton();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.online_GameDataSetPanel.OnCreateButtonClicked();
+        EngineLoop.RunSeconds(2f);
+        PhotonPlayer friend = PhotonNetwork.AddRemotePlayer("Friend Two", "100002");
+        EngineLoop.RunSeconds(3f);
+        UIManager.Instance.online_playerListPanel.OnPlayButtonClicked();
+        EngineLoop.RunSeconds(10f);
+        return friend;
+    }
+
+    // The friend's client spawns its avatar everywhere, as its PhotonPlayerInstantiation sends it.
+    static PlayerManager SpawnRemote(PhotonPlayer friend)
+    {
+        int viewId = friend.ID * 1000 + 1;
+        PhotonPlayerInstantiation.Instance.photonView.ReceiveRPC(friend, "SpawnOnNetwork", Vector3.zero, Quaternion.identity, viewId, friend.NickName, friend);
+        EngineLoop.RunSeconds(1f);
+        return PhotonView.Find(viewId).GetComponent<PlayerManager>();
+    }
+
+    static PlayerManager Local()
+    {
+        return Object.FindObjectsOfType<PlayerManager>().Single(p => p.GetComponent<PhotonView>().isMine);
+    }
+
+    // One serialized update of a copy's observed components, as its owner writes it.
+    static void Stream(PlayerManager copy, PhotonPlayer sender, params object[] data)
+    {
+        PhotonView view = copy.GetComponent<PhotonView>();
+        foreach (IPunObservable observed in view.ObservedComponents.OfType<IPunObservable>())
+        {
+            observed.OnPhotonSerializeView(new PhotonStream(false, data), new PhotonMessageInfo(sender, 0d, view));
+        }
+    }
+
+    [Fact]
+    public void RemotePlayersCopyFollowsItsMovesAndWeaponEvents()
+    {
+        PhotonPlayer friend = HostMatch();
+        PlayerManager remote = SpawnRemote(friend);
+        EngineLoop.RunSeconds(6f);
+        Assert.False(remote.GetComponent<PhotonView>().isMine);
+        Assert.Equal("Friend Two", remote.playerId.PlayerName);
+        Assert.Same(remote, GameManager.Instance.GetPlayerOfId(remote.playerId.Id));
+        // the master has marked the room's game as started
+        Assert.True(PhotonPropertiesHelper.GetGameStartProperty());
+
+        // the owner streams its position and yaw; the copy eases there
+        Stream(remote, friend, new Vector3(5f, 0f, 5f), 90f);
+        EngineLoop.RunSeconds(2f);
+        Assert.True(Vector3.Distance(new Vector3(5f, 0f, 5f), remote.transform.position) < 0.01f);
+        Assert.Equal(90f, remote.transform.eulerAngles.y, 1);
+
+        // its walk blend reaches the copy's animator
+        PhotonView view = remote.GetComponent<PhotonView>();
+        view.ReceiveRPC(friend, "SetReceivedAnimationParameterValues", 0.25f, 1f);
+        Assert.Equal(1f, remote.animationController.CurrentAnimator.GetFloat("ver"));
+        Assert.Equal(0.25f, remote.animationController.CurrentAnimator.GetFloat("hor"));
+
+        // the owner switches to the AKM, fires once and reloads: the copy's gun follows, the local one stays
+        string localWeapon = Local().weaponManager.currentWeapon.weaponName;
+        view.ReceiveRPC(friend, "OnWeaponChangedListener", (byte)7, (byte)0);
+        EngineLoop.RunSeconds(1f);
+        WeaponCommonProperties akm = remote.weaponManager.currentWeapon;
+        Assert.Equal("AKM", akm.weaponName);
+        Assert.True(akm.gameObject.activeInHierarchy);
+        Assert.Equal(localWeapon, Local().weaponManager.currentWeapon.weaponName);
+        int clip = akm.CurrentAmmo;
+        view.ReceiveRPC(friend, "OnWeaponFire");
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(clip - 1, akm.CurrentAmmo);
+        view.ReceiveRPC(friend, "OnWeaponReload");
+        EngineLoop.RunSeconds(5f);
+        Assert.Equal(clip, akm.CurrentAmmo);
+    }
+
+    // The local player streams its own position and yaw to the others.
+    [Fact]
+    public void LocalPlayerWritesItsPositionAndYaw()
+    {
+        HostMatch();
+        PlayerManager local = Local();
+        PhotonStream stream = new PhotonStream(true, null);
+        foreach (IPunObservable observed in local.GetComponent<PhotonView>().ObservedComponents.OfType<IPunObservable>())
+        {
+            observed.OnPhotonSerializeView(stream, new PhotonMessageInfo(PhotonNetwork.player, 0d, local.GetComponent<PhotonView>()));
+        }
+        Assert.Equal(new object[] { local.transform.position, local.transform.eulerAngles.y }, stream.ToArray());
+    }
+
+    // After the freeze time, the remote player's hits on the local player take its health; its fire
+    // info (a shot at the local player) plays the shot on the copy and hurts too.
+    [Fact]
+    public void RemoteHitsDamageTheLocalPlayer()
+    {
+        PhotonPlayer friend = HostMatch();
+        PlayerManager remote = SpawnRemote(friend);
+        PhotonView view = remote.GetComponent<PhotonView>();
+        view.ReceiveRPC(friend, "OnWeaponChangedListener", (byte)7, (byte)0);
+        EngineLoop.RunSeconds(15f);
+        PlayerManager local = Local();
+        float health = local.playerHealth.Health;
+
+        view.ReceiveRPC(friend, "OnReceiveBulletHit", local.playerId.Id, (byte)2);
+        EngineLoop.RunFrames(2);
+        float afterHits = local.playerHealth.Health;
+        Assert.True(afterHits < health);
+        Assert.Equal(100f, remote.playerHealth.Health);
+
+        int clip = remote.weaponManager.currentWeapon.CurrentAmmo;
+        view.ReceiveRPC(friend, "OnSendFireInfoListener", local.playerId.Id, (byte)0);
+        EngineLoop.RunFrames(2);
+        Assert.True(local.playerHealth.Health < afterHits);
+        Assert.Equal(clip - 1, remote.weaponManager.currentWeapon.CurrentAmmo);
+    }
+
+    // An invited player in the friend's room: the friend (the master) starts, the room's maze loads and
+    // the local player spawns itself.
+    static PhotonPlayer JoinMatch()
+    {
+        GoOnline();
+        Room room = PhotonNetwork.AddRemoteRoom("FriendRoomPr_1DeathMatch", new RoomOptions
+        {
+            MaxPlayers = 5,
+            IsVisible = false,
+            CustomRoomProperties = new ExitGames.Client.Photon.Hashtable
+            {
+                { "gm", "DeathMatch" }, { "MPR", false }, { "maze", "SnowMaze" },
+                { "GSD", new GameStartData { MazeName = "SnowMaze" }.SerializeGameStartData() }
+            }
+        }, "Friend Two");
+        NetworkManager.Instance.JoinInvitedRoom("FriendRoomPr_1DeathMatch");
+        EngineLoop.RunSeconds(3f);
+        UIManager.Instance.online_playerListPanel.OnPlayButtonClicked();
+        EngineLoop.RunSeconds(2f);
+        room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "MPR", true } });
+        EngineLoop.RunSeconds(10f);
+        return PhotonNetwork.playerList.Single(p => !p.IsLocal);
+    }
+
+    // The master's match messages reach the invited player's game: spawn of the master's avatar, start
+    // positions, game start and the round's remaining time.
+    [Fact]
+    public void MastersMatchMessagesPlaceAndStartTheInvitedPlayer()
+    {
+        PhotonPlayer master = JoinMatch();
+        Assert.Equal("SnowMazeOnline", SceneManager.GetActiveScene().name);
+        PlayerManager remote = SpawnRemote(master);
+        PlayerManager local = Local();
+        PhotonView relay = GameManager.Instance.GetComponent<PhotonView>();
+        Vector3 point = GameManager.Instance.maze.spawnPointsParent.GetChild(3).position;
+
+        // the master names each player (which registers it in the match), then places and starts them
+        local.GetComponent<PhotonView>().ReceiveRPC(master, "SetReceivedPlayerName", "Host Player");
+        remote.GetComponent<PhotonView>().ReceiveRPC(master, "SetReceivedPlayerName", "Friend Two");
+        EngineLoop.RunFrames(2);
+        Assert.Same(local, GameManager.Instance.GetPlayerOfId(local.playerId.Id));
+        relay.ReceiveRPC(master, "RpcSetPlayersPositionMethod", local.playerId.Id, 3);
+        relay.ReceiveRPC(master, "RpcStartGameMethod");
+        relay.ReceiveRPC(master, "SendRemainingTimeMethod", 120);
+        EngineLoop.RunFrames(2);
+        Assert.True(Vector3.Distance(new Vector3(point.x, local.transform.position.y, point.z), local.transform.position) < 0.5f);
+        Assert.Same(local, GameManager.Instance.LocalPlayer);
+        Assert.Equal(120, GameManager.Instance.secondsRemainingInRound);
+    }
+
+    // The owner's health, pro-pack, kills and deaths reach its copy; the scoreboard order (kills, then
+    // fewer deaths) follows them.
+    [Fact]
+    public void CopyMirrorsItsOwnersHealthProPackAndScore()
+    {
+        PhotonPlayer friend = HostMatch();
+        PlayerManager remote = SpawnRemote(friend);
+        EngineLoop.RunSeconds(6f);
+        PlayerManager local = Local();
+        PhotonView view = remote.GetComponent<PhotonView>();
+
+        view.ReceiveRPC(friend, "SetHealth", 40f);
+        view.ReceiveRPC(friend, "ReceivePropackStatus", true);
+        Assert.Equal(40f, remote.playerHealth.Health);
+        Assert.True(remote.propackEffector.IsProPackAvailable());
+        Assert.False(local.propackEffector.IsProPackAvailable());
+
+        view.ReceiveRPC(friend, "ReceiveDeathCount", (short)2);
+        Assert.Equal(new[] { local, remote }, Scoreboard(local, remote));
+        Assert.True(GameManager.Instance.IsLocalPlayerWinner());
+        view.ReceiveRPC(friend, "ReceiveKillCount", (short)3);
+        Assert.Equal(3, remote.playerMissionProgress.NoOfKills);
+        Assert.Equal(new[] { remote, local }, Scoreboard(local, remote));
+        Assert.False(GameManager.Instance.IsLocalPlayerWinner());
+    }
+
+    static PlayerManager[] Scoreboard(params PlayerManager[] players)
+    {
+        System.Collections.Generic.List<PlayerManager> list = players.ToList();
+        list.Sort(new PlayerManagerOrderingClassOnKillCount());
+        return list.ToArray();
+    }
+
+    // The LAN host in its maze, after the lobby's Play.
+    static void HostLanMatch()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
+        EngineLoop.RunSeconds(3f);
+        UIManager.Instance.lan_CreateJoinPanel.OnCreateButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.lan_ModeSelectPanel.OnGamemodeShieldImage("DeathMatch");
+        UIManager.Instance.lan_ModeSelectPanel.OnClickNextButton();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.lan_GameDataSetPanel.OnCreateButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
+        EngineLoop.RunSeconds(9f);
+    }
+
+    // A command of a client's player reaching the host's server, as UNet hands it to the generated invoker.
+    static void Command(UnityEngine.Networking.NetworkBehaviour target, string command, System.Action<UnityEngine.Networking.NetworkWriter> write)
+    {
+        UnityEngine.Networking.NetworkWriter writer = new UnityEngine.Networking.NetworkWriter();
+        write(writer);
+        target.GetType().GetMethod("InvokeCmd" + command, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(null, new object[] { target, new UnityEngine.Networking.NetworkReader(writer.ToArray()) });
+    }
+
+    // A LAN client joins the host's match: its player is added for its connection; its moves, weapon
+    // switch, fire and pro-pack reach the host's copy, and its hits damage the host's player.
+    [Fact]
+    public void LanClientsCommandsDriveItsCopyOnTheHost()
+    {
+        HostLanMatch();
+        PlayerManager local = Object.FindObjectsOfType<PlayerManager>().Single();
+        UnityEngine.Networking.NetworkConnection client = new UnityEngine.Networking.NetworkConnection(1, "192.168.0.12") { isConnected = true, isReady = true };
+        UnityEngine.Networking.NetworkServer.connections.Add(client);
+        GameObject player = Object.Instantiate(PrefabManager.Instance.GetLanPlayerPrefab().gameObject);
+        UnityEngine.Networking.NetworkServer.AddPlayerForConnection(client, player, 0);
+        EngineLoop.RunSeconds(15f);
+        PlayerManager remote = player.GetComponent<PlayerManager>();
+        Assert.False(remote.IsLocalPlayer());
+
+        Command(remote.GetComponent<TransformSyncUnet>(), "CmdSyncTransformPositionRotationCompressed", w => { w.Write(new Vector3(6f, 0f, 6f)); w.Write(90f); });
+        EngineLoop.RunSeconds(2f);
+        Assert.True(Vector3.Distance(new Vector3(6f, 0f, 6f), remote.transform.position) < 0.01f);
+
+        Command(remote.GetComponent<WeaponManagerUnet>(), "CmdSendWeaponChanged", w => { w.WritePackedUInt32(7); w.WritePackedUInt32(0); });
+        EngineLoop.RunSeconds(1f);
+        WeaponCommonProperties akm = remote.weaponManager.currentWeapon;
+        Assert.Equal("AKM", akm.weaponName);
+        int clip = akm.CurrentAmmo;
+        Command(remote.GetComponent<WeaponManagerUnet>(), "CmdSendWeaponFire", w => { });
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(clip - 1, akm.CurrentAmmo);
+
+        // its pro-pack, a SyncVar the server sets, shows on the copy
+        Command(remote.GetComponent<PropackEffectorUnet>(), "CmdSendpropackStatus", w => w.Write(true));
+        EngineLoop.RunFrames(2);
+        Assert.True(remote.propackEffector.IsProPackAvailable());
+
+        float health = local.playerHealth.Health;
+        remote.GetComponent<BasicLauncherShooterUnet>().CmdSendBulletHit(local.playerId.Id, 2);
+        EngineLoop.RunFrames(2);
+        Assert.True(local.playerHealth.Health < health);
+    }
+
+    // The master leaves before it has started the match: the invited player, now master, names the
+    // players and starts the match itself.
+    [Fact]
+    public void InvitedPlayerStartsTheMatchWhenTheMasterLeaves()
+    {
+        PhotonPlayer master = JoinMatch();
+        SpawnRemote(master);
+        PlayerManager local = Local();
+        Assert.Null(GameManager.Instance.LocalPlayer);
+
+        PhotonNetwork.RemoveRemotePlayer(master);
+        EngineLoop.RunSeconds(8f);
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.Equal(PhotonNetwork.playerName, local.playerId.PlayerName);
+        Assert.Same(local, GameManager.Instance.LocalPlayer);
+        Assert.True(PhotonPropertiesHelper.GetGameStartProperty());
+    }
+}
