@@ -75,19 +75,9 @@ public static class Gameplay
     static OfflinePlayerSetup Level(string name, bool tutorial)
     {
         List<GameObject> objects = new List<GameObject>();
-        GameObject floor = Object("Floor", objects);
-        floor.AddComponent<BoxCollider>().size = new Vector3(200f, 10f, 200f);
-        floor.transform.position = new Vector3(0f, -5f, 0f);
-        Maze maze = Object("Maze", objects).AddComponent<Maze>();
-        maze.mazeName = name;
-        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
-        maze.spawnPointsParent.SetParent(maze.transform, false);
-        for (int i = 1; i <= 4; i++)
-        {
-            Transform point = new GameObject(i.ToString()).transform;
-            point.SetParent(maze.spawnPointsParent, false);
-            point.localPosition = new Vector3(0f, 2f, 10f * i);
-        }
+        Maze maze = Level(name, 4, new Vector3(0f, 0f, 10f), 10f, objects);
+        // the game mode's match events, wired to the kept main menu UI
+        objects.First(go => go.GetComponent<GameModeManager>() != null).AddComponent<GameModeInjector>();
         // the exit gate: a trigger the player crosses to win the round, with a swinging door behind it
         GameObject gate = Object("Gate", objects);
         gate.tag = "Gate";
@@ -102,18 +92,6 @@ public static class Gameplay
         gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
         // the mission-credit prices of the guns on the respawn screen (none listed: every gun is free)
         Object("InGameMissionWeaponDataHolder", objects).AddComponent<torrelio.ui.mazemilitia.InGameMissionWeaponDataHolder>();
-        Object("MazeManager", objects).AddComponent<MazeManager>();
-        // the mode's rules for this match, and the match's events wired to the kept main menu UI
-        GameObject modes = Object("GameModeManager", objects);
-        modes.AddComponent<GameModeManager>();
-        modes.AddComponent<GameModeInjector>();
-        Object("CameraManager", objects).AddComponent<CameraManager>();
-        Object("GunPrefabManager", objects).AddComponent<GunPrefabManager>();
-        Object("AudioListenerInstance", objects).AddComponent<AudioListenerInstance>();
-        foreach (string pool in new[] { "Bullet", "Enemy" })
-        {
-            Object(pool, objects).AddComponent<SpawnPool>();
-        }
         GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
         game.maze = maze;
         game.gameObject.AddComponent<GameManagerEventRegister>();
@@ -176,7 +154,43 @@ public static class Gameplay
         }
     }
 
-    static GameObject Object(string name, List<GameObject> objects)
+    // The objects every play scene of a maze holds, added to objects inactive: the floor (its top at
+    // height 0), the maze with its numbered spawn points (spacing apart), the level's managers (the game
+    // mode's rules among them) and the pools.
+    internal static Maze Level(string mazeName, int spawnPoints, Vector3 spacing, float floorDepth, List<GameObject> objects)
+    {
+        GameObject floor = Object("Floor", objects);
+        floor.AddComponent<BoxCollider>().size = new Vector3(200f, floorDepth, 200f);
+        floor.transform.position = new Vector3(0f, -floorDepth / 2f, 0f);
+        Maze maze = Object("Maze", objects).AddComponent<Maze>();
+        maze.mazeName = mazeName;
+        SpawnPoints(maze, spawnPoints, spacing);
+        Object("MazeManager", objects).AddComponent<MazeManager>();
+        Object("GameModeManager", objects).AddComponent<GameModeManager>();
+        Object("CameraManager", objects).AddComponent<CameraManager>();
+        Object("GunPrefabManager", objects).AddComponent<GunPrefabManager>();
+        Object("AudioListenerInstance", objects).AddComponent<AudioListenerInstance>();
+        foreach (string pool in new[] { "Bullet", "Enemy" })
+        {
+            Object(pool, objects).AddComponent<SpawnPool>();
+        }
+        return maze;
+    }
+
+    // The maze's spawn points "1".."count", 2 above the ground, each spacing further from the maze.
+    internal static void SpawnPoints(Maze maze, int count, Vector3 spacing)
+    {
+        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
+        maze.spawnPointsParent.SetParent(maze.transform, false);
+        for (int i = 1; i <= count; i++)
+        {
+            Transform point = new GameObject(i.ToString()).transform;
+            point.SetParent(maze.spawnPointsParent, false);
+            point.localPosition = new Vector3(0f, 2f, 0f) + spacing * i;
+        }
+    }
+
+    internal static GameObject Object(string name, List<GameObject> objects)
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);

@@ -44,19 +44,19 @@ public static class Lan
         LANModeSelectPanel modes = Scenes.Add<LANModeSelectPanel>(false);
         modes.ModeButtons = Modes.Select(mode =>
         {
-            Button button = Child<Button>(modes.transform, mode);
-            Child<Image>(button.transform, "Shield").gameObject.SetActive(false);
+            Button button = Scenes.Child<Button>(modes.transform, mode);
+            Scenes.Child<Image>(button.transform, "Shield").gameObject.SetActive(false);
             return button;
         }).ToArray();
         LANGameDataSetPanel data = Scenes.Add<LANGameDataSetPanel>(false);
-        data.AllText = new[] { Child<Text>(data.transform, "RoundTime"), Child<Text>(data.transform, "StartingMoney") };
-        data.AllSlider = new[] { Child<Slider>(data.transform, "RoundTime"), Child<Slider>(data.transform, "StartingMoney") };
+        data.AllText = new[] { Scenes.Child<Text>(data.transform, "RoundTime"), Scenes.Child<Text>(data.transform, "StartingMoney") };
+        data.AllSlider = new[] { Scenes.Child<Slider>(data.transform, "RoundTime"), Scenes.Child<Slider>(data.transform, "StartingMoney") };
         // the join panel shows each game heard on the network in a free slot of its searching area
         LANJoinGamePanel join = Scenes.Add<LANJoinGamePanel>(false);
-        join.searchingArea = Child<RectTransform>(Child<RectTransform>(join.transform, "HostList").transform, "SearchingArea");
+        join.searchingArea = Scenes.Child<RectTransform>(Scenes.Child<RectTransform>(join.transform, "HostList").transform, "SearchingArea");
         for (int i = 0; i < 4; i++)
         {
-            Child<RectTransform>(join.searchingArea, "Slot" + i);
+            Scenes.Child<RectTransform>(join.searchingArea, "Slot" + i);
         }
         join.hostPrefab = Resources.Load<Ixnenor.MazeMilitia.Gameplaycode.HostData>(HostPath);
     }
@@ -84,14 +84,7 @@ public static class Lan
         Ixnenor.MazeMilitia.Gameplaycode.Maze maze = Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.Maze>();
         maze.mazeName = mazeName;
         maze.myTransform = maze.transform;
-        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
-        maze.spawnPointsParent.SetParent(maze.transform, false);
-        for (int i = 1; i <= 8; i++)
-        {
-            Transform point = new GameObject(i.ToString()).transform;
-            point.SetParent(maze.spawnPointsParent, false);
-            point.localPosition = new Vector3(i * 4f, 2f, 0f);
-        }
+        Gameplay.SpawnPoints(maze, 8, new Vector3(4f, 0f, 0f));
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.MazeManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.CameraManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
@@ -106,11 +99,11 @@ public static class Lan
         GameObject go = new GameObject("LobbyPlayer");
         go.AddComponent<NetworkIdentity>();
         LobbyPlayerInGame row = go.AddComponent<LobbyPlayerInGame>();
-        row.playerNameText = Child<Text>(go.transform, "Name");
-        row.playerNo = Child<Text>(go.transform, "Number");
-        row.readyButton = Child<Button>(go.transform, "Ready");
+        row.playerNameText = Scenes.Child<Text>(go.transform, "Name");
+        row.playerNo = Scenes.Child<Text>(go.transform, "Number");
+        row.readyButton = Scenes.Child<Button>(go.transform, "Ready");
         row.readyButton.image = row.readyButton.gameObject.AddComponent<Image>();
-        Child<Text>(row.readyButton.transform, "Text");
+        Scenes.Child<Text>(row.readyButton.transform, "Text");
         row.readySprite = Resources.Load<Sprite>("GUI/Ready");
         row.notReadySprite = Resources.Load<Sprite>("GUI/NotReady");
         go.AddComponent<LANLobbyPlayer>();
@@ -123,23 +116,16 @@ public static class Lan
         GameObject go = new GameObject("Host");
         go.AddComponent<RectTransform>();
         Ixnenor.MazeMilitia.Gameplaycode.HostData host = go.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.HostData>();
-        host.hostName = Child<Text>(go.transform, "HostName");
-        host.joinedText = Child<Text>(go.transform, "Joined");
-        host.availableText = Child<Text>(go.transform, "Available");
-        host.moneyValue = Child<Text>(go.transform, "Money");
-        host.modeName = Child<Text>(go.transform, "Mode");
+        host.hostName = Scenes.Child<Text>(go.transform, "HostName");
+        host.joinedText = Scenes.Child<Text>(go.transform, "Joined");
+        host.availableText = Scenes.Child<Text>(go.transform, "Available");
+        host.moneyValue = Scenes.Child<Text>(go.transform, "Money");
+        host.modeName = Scenes.Child<Text>(go.transform, "Mode");
         return go;
     }
 
     static bool Has<T>() where T : Component
     {
         return Scenes.Built<T>() != null;
-    }
-
-    static T Child<T>(Transform parent, string name) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
     }
 }

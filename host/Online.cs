@@ -1,5 +1,6 @@
 // The Online match: the objects it adds to the main menu, and the scenes it loads, built in code.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,13 +38,13 @@ public static class Online
         Resources.AddPrefab("Online/InvitableFriend", () =>
         {
             InvitableFriendToggle friend = new GameObject("InvitableFriend").AddComponent<InvitableFriendToggle>();
-            friend.toggle = Child<Toggle>(friend.transform, "Toggle");
+            friend.toggle = Scenes.Child<Toggle>(friend.transform, "Toggle");
             friend.statusText = Label(friend.transform, "Status");
             friend.playerNameText = Label(friend.transform, "Name");
             friend.gameModeText = Label(friend.transform, "Mode");
-            friend.onlineImage = Child<Image>(friend.transform, "Online");
-            friend.offlineImage = Child<Image>(friend.transform, "Offline");
-            friend.profilePic = Child<RawImage>(friend.transform, "Picture");
+            friend.onlineImage = Scenes.Child<Image>(friend.transform, "Online");
+            friend.offlineImage = Scenes.Child<Image>(friend.transform, "Offline");
+            friend.profilePic = Scenes.Child<RawImage>(friend.transform, "Picture");
             return friend.gameObject;
         });
     }
@@ -66,18 +67,18 @@ public static class Online
         OnlineModeSelectPanel modes = Scenes.Add<OnlineModeSelectPanel>(false);
         modes.ModeButtons = Modes.Select(mode =>
         {
-            Button button = Child<Button>(modes.transform, mode);
-            Child<Image>(button.transform, "Shield").gameObject.SetActive(false);
+            Button button = Scenes.Child<Button>(modes.transform, mode);
+            Scenes.Child<Image>(button.transform, "Shield").gameObject.SetActive(false);
             return button;
         }).ToArray();
         OnlineGameDataSetPanel data = Scenes.Add<OnlineGameDataSetPanel>(false);
         data.AllText = new[] { Label(data.transform, "RoundTime"), Label(data.transform, "StartingMoney") };
-        data.AllSlider = new[] { Child<Slider>(data.transform, "RoundTime"), Child<Slider>(data.transform, "StartingMoney") };
+        data.AllSlider = new[] { Scenes.Child<Slider>(data.transform, "RoundTime"), Scenes.Child<Slider>(data.transform, "StartingMoney") };
         OnlinePlayerListPanel players = Scenes.Add<OnlinePlayerListPanel>(false);
         players.JoinedPlayerPrefab = Resources.Load<GameObject>("Online/JoinedPlayer");
         OnlineTeamSelectionPanel teams = Scenes.Add<OnlineTeamSelectionPanel>(false);
-        teams.onlineTeamPanels = new[] { Child<RectTransform>(teams.transform, "Panel").gameObject };
-        Child<RectTransform>(teams.onlineTeamPanels[0].transform, "Content");
+        teams.onlineTeamPanels = new[] { Scenes.Child<RectTransform>(teams.transform, "Panel").gameObject };
+        Scenes.Child<RectTransform>(teams.onlineTeamPanels[0].transform, "Content");
         teams.teamPlayerPrefab = Resources.Load<GameObject>("Online/TeamPlayer");
         // the chosen team of the local player, for the match
         Scenes.Add<TeamManager>();
@@ -95,7 +96,7 @@ public static class Online
         panel.name = name;
         panel.InvitableFriendPrefab = Resources.Load<GameObject>("Online/InvitableFriend");
         panel.PlayWithFriend = panel.InvitableFriendPrefab;
-        panel.content = Child<RectTransform>(panel.transform, "Content");
+        panel.content = Scenes.Child<RectTransform>(panel.transform, "Content");
         return panel;
     }
 
@@ -104,48 +105,21 @@ public static class Online
     // PhotonView. Art is blank.
     static void Level(string mazeName)
     {
-        GameObject floor = Object("Floor");
-        floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-        floor.transform.position = new Vector3(0f, -0.5f, 0f);
-        Maze maze = Object("Maze").AddComponent<Maze>();
-        maze.mazeName = mazeName;
-        maze.spawnPointsParent = new GameObject("SpawnPoints").transform;
-        maze.spawnPointsParent.SetParent(maze.transform, false);
-        for (int i = 1; i <= 8; i++)
-        {
-            Transform point = new GameObject(i.ToString()).transform;
-            point.SetParent(maze.spawnPointsParent, false);
-            point.localPosition = new Vector3(0f, 2f, 10f * i);
-        }
-        Object("MazeManager").AddComponent<MazeManager>();
-        Object("GameModeManager").AddComponent<GameModeManager>();
-        Object("CameraManager").AddComponent<CameraManager>();
-        Object("GunPrefabManager").AddComponent<GunPrefabManager>();
-        Object("AudioListenerInstance").AddComponent<AudioListenerInstance>();
-        foreach (string pool in new[] { "Bullet", "Enemy" })
-        {
-            Object(pool).AddComponent<SpawnPool>();
-        }
-        GameObject manager = Object("GameManager");
+        List<GameObject> objects = new List<GameObject>();
+        Maze maze = Gameplay.Level(mazeName, 8, new Vector3(0f, 0f, 10f), 1f, objects);
+        GameObject manager = Gameplay.Object("GameManager", objects);
         manager.AddComponent<PhotonView>().viewID = 1;
         manager.AddComponent<GameManagerPhoton>().myTransform = manager.transform;
         Ixnenor.MazeMilitia.Gameplaycode.GameManager game = manager.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.GameManager>();
         game.maze = maze;
-        game.minimap = Object("MiniMap").AddComponent<bl_MiniMap>();
-        GameObject spawner = Object("PhotonPlayerInstantiation");
+        game.minimap = Gameplay.Object("MiniMap", objects).AddComponent<bl_MiniMap>();
+        GameObject spawner = Gameplay.Object("PhotonPlayerInstantiation", objects);
         spawner.AddComponent<PhotonView>().viewID = 2;
         spawner.AddComponent<PhotonPlayerInstantiation>();
         foreach (GameObject go in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             go.SetActive(true);
         }
-    }
-
-    static GameObject Object(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go;
     }
 
     static bool Has<T>() where T : Component
@@ -155,13 +129,6 @@ public static class Online
 
     static Text Label(Transform parent, string name)
     {
-        return Child<Text>(parent, name);
-    }
-
-    static T Child<T>(Transform parent, string name) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
+        return Scenes.Child<Text>(parent, name);
     }
 }
