@@ -13,7 +13,7 @@ public class OnlineTests : GameTest
 {
     // A returning player logged in to Facebook with the read permissions the online button asks for,
     // with one friend who plays the game; the main menu's online button is pressed.
-    static void GoOnline()
+    internal static void GoOnline()
     {
         File.WriteAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "facebook.json"),
             "{\"user\":{\"id\":\"100001\",\"name\":\"Host Player\",\"token\":\"EAA1\"},\"loggedIn\":true," +
@@ -105,7 +105,7 @@ public class OnlineTests : GameTest
     }
 
     // Accepting a friend's invitation: the friend's private room (the friend is its master) is joined.
-    static Room JoinFriendRoom()
+    internal static Room JoinFriendRoom()
     {
         GoOnline();
         Room friendRoom = PhotonNetwork.AddRemoteRoom("FriendRoomPr_1DeathMatch", new RoomOptions

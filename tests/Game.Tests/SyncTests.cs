@@ -14,22 +14,10 @@ using UIManager = com.ixnenor.mazemilitia.UIManager;
 // and serialized streams its owner's client sends.
 public class SyncTests : GameTest
 {
-    static void GoOnline()
-    {
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "facebook.json"),
-            "{\"user\":{\"id\":\"100001\",\"name\":\"Host Player\",\"token\":\"EAA1\"},\"loggedIn\":true," +
-            "\"permissions\":[\"public_profile\",\"user_friends\",\"email\"],\"friends\":[{\"id\":\"100002\",\"name\":\"Friend Two\"}]}");
-        PlayerPrefs.SetInt("Tutorial", 1);
-        PlayerPrefs.SetString("isFBLogin", "success");
-        BootToMainMenu();
-        MainMenuManager.Instance.OnMultiplayerButtonPressed();
-        EngineLoop.RunSeconds(3f);
-    }
-
     // The host of a private room: a friend joins, Play; the online maze is loaded and the host's player spawned.
     static PhotonPlayer HostMatch()
     {
-        GoOnline();
+        OnlineTests.GoOnline();
         UIManager.Instance.online_CreateJoinPanel.OnPrivateButtonClicked();
         EngineLoop.RunSeconds(1f);
         UIManager.Instance.online_ModeSelectPanel.OnClickNextButton();
@@ -152,19 +140,7 @@ public class SyncTests : GameTest
     // the local player spawns itself.
     static PhotonPlayer JoinMatch()
     {
-        GoOnline();
-        Room room = PhotonNetwork.AddRemoteRoom("FriendRoomPr_1DeathMatch", new RoomOptions
-        {
-            MaxPlayers = 5,
-            IsVisible = false,
-            CustomRoomProperties = new ExitGames.Client.Photon.Hashtable
-            {
-                { "gm", "DeathMatch" }, { "MPR", false }, { "maze", "SnowMaze" },
-                { "GSD", new GameStartData { MazeName = "SnowMaze" }.SerializeGameStartData() }
-            }
-        }, "Friend Two");
-        NetworkManager.Instance.JoinInvitedRoom("FriendRoomPr_1DeathMatch");
-        EngineLoop.RunSeconds(3f);
+        Room room = OnlineTests.JoinFriendRoom();
         UIManager.Instance.online_playerListPanel.OnPlayButtonClicked();
         EngineLoop.RunSeconds(2f);
         room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "MPR", true } });
