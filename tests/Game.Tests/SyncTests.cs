@@ -136,6 +136,40 @@ public class SyncTests : GameTest
         Assert.Equal(clip - 1, remote.weaponManager.currentWeapon.CurrentAmmo);
     }
 
+    // The local player's bullet on the remote player's copy goes out as the bullet-hit RPC with the
+    // copy's id (the owner's client takes the damage); the copy only notes its shooter.
+    [Fact]
+    public void LocalBulletOnRemoteCopyGoesOutAsBulletHit()
+    {
+        PhotonPlayer friend = HostMatch();
+        PlayerManager remote = SpawnRemote(friend);
+        remote.GetComponent<PhotonView>().ReceiveRPC(friend, "OnWeaponChangedListener", (byte)7, (byte)0);
+        EngineLoop.RunSeconds(15f);
+        PlayerManager local = Local();
+        HitRecorder sent = local.gameObject.AddComponent<HitRecorder>();
+        raycastfire firer = local.GetComponentsInChildren<raycastfire>(true).First();
+        firer.inaccuracy = 0f;
+        firer.projectilecount = 1;
+        Stream(remote, friend, local.transform.position + local.transform.forward * 5f, 0f);
+        EngineLoop.RunSeconds(2f);
+
+        firer.fire();
+        Assert.Equal(new[] { (remote.playerId.Id, (byte)1) }, sent.hits);
+        Assert.Equal(100f, remote.playerHealth.Health);
+        Assert.Same(local.gameObject, remote.playerHealth.GetLastAmmoShooter());
+    }
+
+    class HitRecorder : MonoBehaviour
+    {
+        public System.Collections.Generic.List<(int, byte)> hits = new System.Collections.Generic.List<(int, byte)>();
+
+        [PunRPC]
+        public void OnReceiveBulletHit(int tId, byte hitCount)
+        {
+            hits.Add((tId, hitCount));
+        }
+    }
+
     // An invited player in the friend's room: the friend (the master) starts, the room's maze loads and
     // the local player spawns itself.
     static PhotonPlayer JoinMatch()

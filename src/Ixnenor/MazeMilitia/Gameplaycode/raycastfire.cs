@@ -4,8 +4,10 @@
  * projectilecount rays along the camera's forward axis, each turned by a random spread, and
  * fireMelee() casts one short thick ray; a hit body is pushed by force, and its root gets the
  * "Damage" message with DamageParameters (damage, accessory hit, current weapon id, shooter) unless
- * the hit collider is an accessory that takes no damage. With showDamage off (crossbow, whose
- * arrows deal the damage) the rays only aim. SetMask leaves out the shooter's own layer: "Player"
+ * the hit collider is an accessory that takes no damage. A local player's bullet on another
+ * player's copy goes instead through the shooter's BasicLauncherShooter.SendBulletHit, so that the
+ * player's owner takes it (melee hits come through the replayed swing). With showDamage off
+ * (crossbow, whose arrows deal the damage) the rays only aim. SetMask leaves out the shooter's own layer: "Player"
  * for the local player, "Body" for other players' copies. fireEvent is raised on every shot.
  */
 using PathologicalGames;
@@ -102,6 +104,16 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             SpawnEffect(isCharacter && AccessoryInformation.IsDamageApplicable(accessoryNo) ? bloodEffect : impactEffect, hit);
             if (isCharacter && !AccessoryInformation.IsDamageApplicable(accessoryNo))
             {
+                return;
+            }
+
+            // A local player's bullet on another player's copy goes to that player's owner as a bullet hit.
+            PlayerManager target = root.GetComponent<PlayerManager>();
+            BasicLauncherShooter shooter = myTransform.root.GetComponent<BasicLauncherShooter>();
+            if (damageType == DamageParameters.DamageType.bullet && target != null && !target.IsLocalPlayer() && !target.IsAI
+                && shooter != null && shooter.IsLocalPlayer())
+            {
+                shooter.SendBulletHit(target.playerId.Id, 1);
                 return;
             }
 
