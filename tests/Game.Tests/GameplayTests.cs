@@ -9,10 +9,11 @@ public class GameplayTests : GameTest
 {
     // From the main menu into the offline match, as the take-trial button does, until the local
     // player is set up and the round's freeze time has passed.
-    static PlayerManager StartMatch(System.Action atLoad = null)
+    internal static PlayerManager StartMatch(System.Action atLoad = null, System.Action atMenu = null)
     {
         PlayerPrefs.SetInt("Tutorial", 1);
         BootToMainMenu();
+        atMenu?.Invoke();
         MainMenuManager.Instance.LoadSceneForGamePlay("corridors");
         EngineLoop.RunSeconds(1f);
         atLoad?.Invoke();
@@ -23,7 +24,7 @@ public class GameplayTests : GameTest
     }
 
     // Presses a CN button for one frame, then lets the game run.
-    static void Press(string button, float seconds)
+    internal static void Press(string button, float seconds)
     {
         CnInputManager.SetButton(button, true);
         EngineLoop.Step();

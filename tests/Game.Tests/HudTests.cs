@@ -9,23 +9,13 @@ public class HudTests : GameTest
 {
     static PlayerManager StartMatch(bool proPack = false, System.Action atLoad = null)
     {
-        PlayerPrefs.SetInt("Tutorial", 1);
-        BootToMainMenu();
-        torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased = proPack;
-        MainMenuManager.Instance.LoadSceneForGamePlay("corridors");
-        EngineLoop.RunSeconds(1f);
-        atLoad?.Invoke();
-        EngineLoop.RunSeconds(12f);
-        Assert.NotNull(GameManager.Instance.LocalPlayer);
-        return GameManager.Instance.LocalPlayer;
+        return GameplayTests.StartMatch(atLoad,
+            () => torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasPropackPurchased = proPack);
     }
 
     static void Press(string button, float seconds)
     {
-        CnInputManager.SetButton(button, true);
-        EngineLoop.Step();
-        CnInputManager.SetButton(button, false);
-        EngineLoop.RunSeconds(seconds);
+        GameplayTests.Press(button, seconds);
     }
 
     // The HUD's camera button cycles first person → third person → top view → first person.

@@ -10,16 +10,18 @@ using PlayerManager = Ixnenor.MazeMilitia.Gameplaycode.PlayerManager;
 
 public class LanTests : GameTest
 {
-    // The host's path: LAN button, Create, mode, the game data panel's Create, then Play in the lobby.
-    [Fact]
-    public void HostingFromTheGameDataPanelReachesTheMazeWithTheLocalPlayer()
+    // A returning player presses the main menu's LAN button: the lobby scene opens.
+    internal static void OpenLan()
     {
         PlayerPrefs.SetInt("Tutorial", 1);
         BootToMainMenu();
         MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
         EngineLoop.RunSeconds(3f);
-        Assert.Equal("LobbyScene", SceneManager.GetActiveScene().name);
+    }
 
+    // The host's path in the lobby: Create, mode, the game data panel's Create.
+    internal static void HostLan()
+    {
         UIManager.Instance.lan_CreateJoinPanel.OnCreateButtonClicked();
         EngineLoop.RunSeconds(1f);
         UIManager.Instance.lan_ModeSelectPanel.OnGamemodeShieldImage("DeathMatch");
@@ -27,6 +29,27 @@ public class LanTests : GameTest
         EngineLoop.RunSeconds(1f);
         UIManager.Instance.lan_GameDataSetPanel.OnCreateButtonClicked();
         EngineLoop.RunSeconds(1f);
+    }
+
+    // The client's path in the lobby: Join; another device hosts a game with the given counts.
+    static NetworkDiscovery ListenForGames()
+    {
+        OpenLan();
+        UIManager.Instance.lan_CreateJoinPanel.OnJoinButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        NetworkDiscovery other = HostElsewhere(1, 3);
+        EngineLoop.RunSeconds(1f);
+        return other;
+    }
+
+    // The host's path: LAN button, Create, mode, the game data panel's Create, then Play in the lobby.
+    [Fact]
+    public void HostingFromTheGameDataPanelReachesTheMazeWithTheLocalPlayer()
+    {
+        OpenLan();
+        Assert.Equal("LobbyScene", SceneManager.GetActiveScene().name);
+
+        HostLan();
         Assert.True(NetworkServer.active && NetworkServer.localClientActive);
         Assert.True(UIManager.Instance.lan_PlayerListPanel.gameObject.activeInHierarchy);
         string name = torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.playerName;
@@ -63,14 +86,7 @@ public class LanTests : GameTest
     [Fact]
     public void JoinPanelListsAHostHeardOnTheNetworkAndJoinsIt()
     {
-        PlayerPrefs.SetInt("Tutorial", 1);
-        BootToMainMenu();
-        MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
-        EngineLoop.RunSeconds(3f);
-        UIManager.Instance.lan_CreateJoinPanel.OnJoinButtonClicked();
-        EngineLoop.RunSeconds(1f);
-        NetworkDiscovery other = HostElsewhere(1, 3);
-        EngineLoop.RunSeconds(1f);
+        NetworkDiscovery other = ListenForGames();
 
         LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
         Ixnenor.MazeMilitia.Gameplaycode.HostData row = join.searchingArea.GetComponentsInChildren<Ixnenor.MazeMilitia.Gameplaycode.HostData>().Single();
@@ -94,14 +110,7 @@ public class LanTests : GameTest
     [Fact]
     public void HostThatFallsSilentLeavesTheJoinList()
     {
-        PlayerPrefs.SetInt("Tutorial", 1);
-        BootToMainMenu();
-        MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
-        EngineLoop.RunSeconds(3f);
-        UIManager.Instance.lan_CreateJoinPanel.OnJoinButtonClicked();
-        EngineLoop.RunSeconds(1f);
-        NetworkDiscovery other = HostElsewhere(1, 3);
-        EngineLoop.RunSeconds(1f);
+        NetworkDiscovery other = ListenForGames();
         LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
         Assert.Single(join.hosts);
 

@@ -244,17 +244,8 @@ public class SyncTests : GameTest
     // The LAN host in its maze, after the lobby's Play.
     static void HostLanMatch()
     {
-        PlayerPrefs.SetInt("Tutorial", 1);
-        BootToMainMenu();
-        MainMenuManager.Instance.OnLANMultiplayerButtonPressed();
-        EngineLoop.RunSeconds(3f);
-        UIManager.Instance.lan_CreateJoinPanel.OnCreateButtonClicked();
-        EngineLoop.RunSeconds(1f);
-        UIManager.Instance.lan_ModeSelectPanel.OnGamemodeShieldImage("DeathMatch");
-        UIManager.Instance.lan_ModeSelectPanel.OnClickNextButton();
-        EngineLoop.RunSeconds(1f);
-        UIManager.Instance.lan_GameDataSetPanel.OnCreateButtonClicked();
-        EngineLoop.RunSeconds(1f);
+        LanTests.OpenLan();
+        LanTests.HostLan();
         UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
         EngineLoop.RunSeconds(9f);
     }
