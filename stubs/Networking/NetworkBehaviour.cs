@@ -52,12 +52,10 @@ namespace UnityEngine.Networking
         public virtual void OnStartClient() { }
         public virtual void OnStartLocalPlayer() { }
         public virtual void OnStartAuthority() { }
-        public virtual void OnStopAuthority() { }
         public virtual void OnNetworkDestroy() { }
         public virtual bool OnSerialize(NetworkWriter writer, bool initialState) { return false; }
         public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
         public virtual int GetNetworkChannel() { return 0; }
-        public virtual float GetNetworkSendInterval() { return 0.1f; }
 
         public void SetDirtyBit(uint dirtyBit) { m_SyncVarDirtyBits |= dirtyBit; }
         public void ClearAllDirtyBits() { m_SyncVarDirtyBits = 0; }

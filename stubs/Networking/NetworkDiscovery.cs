@@ -25,9 +25,6 @@ namespace UnityEngine.Networking
         public int broadcastInterval = 1000;
         public bool useNetworkManager = false;
         public string broadcastData = "HELLO";
-        public bool showGUI = true;
-        public int offsetX;
-        public int offsetY;
 
         private int m_HostId = -1;
         private bool m_Running, m_IsServer, m_IsClient;

@@ -118,11 +118,6 @@ namespace Prototype.NetworkLobby
             SendReadyToBeginMessage();
         }
 
-        public void OnNotReadyClicked()
-        {
-            SendNotReadyToBeginMessage();
-        }
-
         public void OnMyName(string newName)
         {
             playerName = newName;

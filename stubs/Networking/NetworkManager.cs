@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
         public GameObject playerPrefab;
         public string onlineScene = "";
         public string offlineScene = "";
-        public int maxConnections = 4;
         public NetworkClient client;
         public bool isNetworkActive;
 
@@ -226,7 +225,6 @@ namespace UnityEngine.Networking
         public int maxPlayers = 4;
         public int maxPlayersPerConnection = 1;
         public int minPlayers;
-        public bool showLobbyGUI = true;
         public NetworkLobbyPlayer lobbyPlayerPrefab;
         public GameObject gamePlayerPrefab;
         public string lobbyScene = "";
@@ -383,7 +381,6 @@ namespace UnityEngine.Networking
 
     public class NetworkLobbyPlayer : NetworkBehaviour
     {
-        public bool ShowLobbyGUI = true;
         public byte slot;
         public bool readyToBegin;
 

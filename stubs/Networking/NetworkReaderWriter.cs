@@ -22,13 +22,6 @@ namespace UnityEngine.Networking
 
         public void SeekZero() { m_Stream.Position = 0; }
 
-        public void StartMessage(short msgType)
-        {
-            SeekZero();
-            Write((short)0);
-            Write(msgType);
-        }
-
         // Writes the payload size (everything after the 4-byte header) into the first two bytes.
         public void FinishMessage()
         {
@@ -41,16 +34,6 @@ namespace UnityEngine.Networking
         }
 
         public void WritePackedUInt32(uint value)
-        {
-            while (value >= 0x80)
-            {
-                m_Writer.Write((byte)(value | 0x80));
-                value >>= 7;
-            }
-            m_Writer.Write((byte)value);
-        }
-
-        public void WritePackedUInt64(ulong value)
         {
             while (value >= 0x80)
             {
@@ -95,8 +78,6 @@ namespace UnityEngine.Networking
             WritePackedUInt32((uint)count);
             m_Writer.Write(buffer, 0, count);
         }
-
-        public void WriteBytesFull(byte[] buffer) { WriteBytesAndSize(buffer, buffer == null ? 0 : buffer.Length); }
     }
 
     public class NetworkReader
@@ -135,23 +116,12 @@ namespace UnityEngine.Networking
         }
 
         public byte ReadByte() { return m_Reader.ReadByte(); }
-        public sbyte ReadSByte() { return m_Reader.ReadSByte(); }
-        public char ReadChar() { return (char)m_Reader.ReadUInt16(); }
         public bool ReadBoolean() { return m_Reader.ReadBoolean(); }
         public short ReadInt16() { return m_Reader.ReadInt16(); }
         public ushort ReadUInt16() { return m_Reader.ReadUInt16(); }
-        public int ReadInt32() { return m_Reader.ReadInt32(); }
-        public uint ReadUInt32() { return m_Reader.ReadUInt32(); }
-        public long ReadInt64() { return m_Reader.ReadInt64(); }
-        public ulong ReadUInt64() { return m_Reader.ReadUInt64(); }
         public float ReadSingle() { return m_Reader.ReadSingle(); }
-        public double ReadDouble() { return m_Reader.ReadDouble(); }
-        public string ReadString() { return m_Reader.ReadBoolean() ? m_Reader.ReadString() : null; }
-        public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
         public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
-        public Vector4 ReadVector4() { return new Vector4(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
         public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-        public Color ReadColor() { return new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
         public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
 
         public NetworkIdentity ReadNetworkIdentity()
@@ -166,23 +136,11 @@ namespace UnityEngine.Networking
             return identity == null ? null : identity.gameObject;
         }
 
-        public Transform ReadTransform()
-        {
-            GameObject go = ReadGameObject();
-            return go == null ? null : go.transform;
-        }
-
         public byte[] ReadBytes(int count)
         {
             byte[] bytes = m_Reader.ReadBytes(count);
             if (bytes.Length != count) throw new EndOfStreamException("ReadBytes out of range");
             return bytes;
-        }
-
-        public byte[] ReadBytesAndSize()
-        {
-            uint count = ReadPackedUInt32();
-            return count == 0 ? new byte[0] : ReadBytes((int)count);
         }
     }
 }

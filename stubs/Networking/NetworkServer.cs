@@ -58,12 +58,6 @@ namespace UnityEngine.Networking
             localClientActive = false;
         }
 
-        public static GameObject FindLocalObject(NetworkInstanceId netId)
-        {
-            NetworkIdentity identity;
-            return objects.TryGetValue(netId, out identity) && identity != null ? identity.gameObject : null;
-        }
-
         public static void Spawn(GameObject obj)
         {
             if (!active)

@@ -69,7 +69,6 @@ namespace UnityEngine.Networking
 
     public class NetworkCRC
     {
-        public static bool scriptCRCCheck = true;
         private static readonly Dictionary<string, int> s_Scripts = new Dictionary<string, int>();
 
         public static Dictionary<string, int> scripts { get { return s_Scripts; } }

@@ -64,17 +64,6 @@ namespace CnControls
             return button.DownFrame == Time.frameCount;
         }
 
-        public static bool GetButtonUp(string buttonName)
-        {
-            Button button = ButtonOf(buttonName);
-            if (button.PendingUp)
-            {
-                button.PendingUp = false;
-                button.UpFrame = Time.frameCount;
-            }
-            return button.UpFrame == Time.frameCount;
-        }
-
         // The fire buttons: true while the button is held (callers pair it with Input.GetKey).
         public static bool GetButtonClick(string buttonName)
         {

@@ -21,10 +21,6 @@ public class bl_MiniMap : MonoBehaviour
     }
 
     // Stand-in only: the map-size toggle a tap on the map makes; raises minimapSwitched with the given value.
-    public void SwitchMode(bool value)
-    {
-        if (minimapSwitched != null) minimapSwitched(value);
-    }
 
     private void LateUpdate()
     {

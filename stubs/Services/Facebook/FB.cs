@@ -201,24 +201,3 @@ namespace Facebook.Unity
         }
     }
 }
-
-namespace Facebook.Unity.Example
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace Facebook.Unity.Mobile.Android
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace com.facebook.unity.sample
-{
-    internal static class NamespaceMarker
-    {
-    }
-}

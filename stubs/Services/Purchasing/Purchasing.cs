@@ -120,7 +120,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
         public string receipt { get; private set; }
         public string transactionID { get; private set; }
 

@@ -27,19 +27,11 @@ namespace UnityEngine
 
         public static string version => "1.0";
 
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-
         public static bool isEditor => false;
 
         public static bool isPlaying => true;
 
-        public static bool isMobilePlatform => true;
-
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
 
         public static void Quit()
         {
@@ -69,7 +61,6 @@ namespace UnityEngine
                 return s_Id;
             }
         }
-
     }
 
     public static class SleepTimeout
@@ -85,6 +76,5 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
     }
 }

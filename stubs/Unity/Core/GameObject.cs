@@ -284,11 +284,6 @@ namespace UnityEngine
             return EngineLoop.LiveGameObjects().FirstOrDefault(g => g.m_Name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();

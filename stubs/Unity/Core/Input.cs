@@ -20,12 +20,6 @@ namespace UnityEngine
             s_Axes[axisName] = value;
         }
 
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (down) s_Keys.Add(key);
-            else s_Keys.Remove(key);
-        }
-
         internal static void NextFrame()
         {
             s_LastFrameKeys.Clear();

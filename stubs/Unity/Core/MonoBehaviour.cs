@@ -12,11 +12,6 @@ namespace UnityEngine
     {
         internal bool m_Awoken, m_Started, m_LiveEnabled;
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return StartRoutine(routine, null);
@@ -73,11 +68,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             CoroutineRunner.Stop(c => c.owner == this && c.methodName == methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            CoroutineRunner.Stop(c => c.owner == this);
         }
 
         public void Invoke(string methodName, float time)

@@ -98,16 +98,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                s_Store = new Store();
-                s_LoadedFrom = FilePath;
-                Save();
-            }
-        }
-
         public static void Save()
         {
             lock (s_Lock)

@@ -104,8 +104,6 @@ namespace UnityEngine.SceneManagement
 
         private static int SceneCount => s_Scenes.Count(p => p.Key != DontDestroyScene && p.Value.loaded);
 
-        public static int sceneCountInBuildSettings => s_Registered.Count;
-
         public static Scene GetActiveScene() => new Scene(ActiveHandle);
 
         private static Scene GetSceneByName(string name)

@@ -11,10 +11,6 @@ namespace UnityEngine
 
         public static float deltaTime => EngineLoop.s_InFixed ? fixedDeltaTime : s_DeltaTime;
 
-        public static float unscaledTime => (float)s_Unscaled;
-
-        public static float unscaledDeltaTime => EngineLoop.FrameTime;
-
         public static float realtimeSinceStartup => (float)s_Unscaled;
 
         public static float fixedDeltaTime { get; set; } = EngineLoop.FrameTime;

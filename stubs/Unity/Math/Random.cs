@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         private static System.Random generator = new System.Random();
 
-        public static void InitState(int seed) { generator = new System.Random(seed); }
-
         // [min, max] for floats, [min, max) for ints, as Unity
         public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return min < max ? generator.Next(min, max) : min; }
@@ -23,7 +21,6 @@ namespace UnityEngine
                 return new Vector3(r * (float)Math.Cos(t), r * (float)Math.Sin(t), z);
             }
         }
-
 
         public static Vector2 insideUnitCircle
         {

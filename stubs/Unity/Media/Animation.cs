@@ -45,8 +45,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         private List<Keyframe> m_Keys = new List<Keyframe>();
-        public WrapMode preWrapMode;
-        public WrapMode postWrapMode;
 
         public AnimationCurve(params Keyframe[] keys)
         {
@@ -74,8 +72,6 @@ namespace UnityEngine
             return i;
         }
 
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
         public float Evaluate(float time)
         {
             if (m_Keys.Count == 0) return 0f;
@@ -92,25 +88,17 @@ namespace UnityEngine
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => Linear(timeStart, valueStart, timeEnd, valueEnd);
     }
 
     // length is settable here so that a host can give a clip built in code its duration (in Unity it comes from the curves).
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; }
         public WrapMode wrapMode { get; set; }
 
         public AnimationClip()
         {
-        }
-
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-        {
-            if (curve != null && curve.length > 0) length = Mathf.Max(length, curve[curve.length - 1].time);
         }
     }
 
@@ -194,10 +182,8 @@ namespace UnityEngine
     {
         private List<AnimationState> m_States = new List<AnimationState>();
         public AnimationClip clip;
-        public bool playAutomatically = true;
         public WrapMode wrapMode;
         public bool animatePhysics;
-        public AnimationCullingType cullingType;
 
         public AnimationState this[string name] => State(name, true);
 
@@ -230,10 +216,6 @@ namespace UnityEngine
         public void RemoveClip(string clipName) => m_States.RemoveAll(s => s.name == clipName);
 
         public void RemoveClip(AnimationClip clip) => m_States.RemoveAll(s => s.clip == clip);
-
-        public AnimationClip GetClip(string name) => State(name, false)?.clip;
-
-        public int GetClipCount() => m_States.Count;
 
         public bool IsPlaying(string name)
         {
@@ -281,11 +263,6 @@ namespace UnityEngine
             if (s == null) return;
             s.enabled = false;
             s.time = 0f;
-        }
-
-        public void Rewind()
-        {
-            foreach (AnimationState s in m_States) s.time = 0f;
         }
 
         public void Sample()
@@ -386,17 +363,6 @@ namespace UnityEngine
 
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
-    public class AnimatorControllerParameter
-    {
-        public string name;
-        public AnimatorControllerParameterType type;
-        public float defaultFloat;
-        public int defaultInt;
-        public bool defaultBool;
-
-        public int nameHash => Animator.StringToHash(name);
-    }
-
     public struct AnimatorStateInfo
     {
         internal int m_FullPath;
@@ -407,17 +373,9 @@ namespace UnityEngine
 
         public int fullPathHash => m_FullPath;
         public int nameHash => m_FullPath;
-        public int shortNameHash => m_ShortName;
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => 1f;
-
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == m_FullPath || h == m_ShortName;
-        }
     }
 
     public struct AnimatorTransitionInfo
@@ -461,12 +419,8 @@ namespace UnityEngine
         private List<LayerState> m_Layers = new List<LayerState>();
         private RuntimeAnimatorController m_Controller;
         public float speed = 1f;
-        public bool applyRootMotion;
         public Avatar avatar;
         public AnimatorCullingMode cullingMode;
-        public AnimatorUpdateMode updateMode;
-        public bool logWarnings = true;
-        public bool fireEvents = true;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -478,8 +432,6 @@ namespace UnityEngine
         }
 
         public bool isHuman => avatar != null && avatar.isHuman;
-
-        public bool isInitialized => m_Controller != null;
 
         public int layerCount => Math.Max(1, m_Layers.Count);
 
@@ -538,11 +490,8 @@ namespace UnityEngine
         public void ResetTrigger(int id) => m_Triggers.Remove(id);
 
         // Stand-in view of a trigger that no state machine has consumed yet.
-        public bool IsTriggerSet(string name) => m_Triggers.Contains(StringToHash(name));
 
         public void SetLayerWeight(int layerIndex, float weight) => Layer(layerIndex).weight = weight;
-
-        public float GetLayerWeight(int layerIndex) => Layer(layerIndex).weight;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
@@ -560,8 +509,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateName, layer, normalizedTime);
 
         public void CrossFade(int stateHashName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTime);
-
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1) => Play(stateName, layer);
 
         private void Enter(LayerState s, int full, int shortName, string clipName, float normalizedTime)
         {
@@ -588,11 +535,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default(AnimatorStateInfo);
 
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default(AnimatorTransitionInfo);
-
         public bool IsInTransition(int layerIndex) => false;
-
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
 
         // No graph to return to: the layers keep the states that Play gave them; pending triggers are dropped.
         public void Rebind() => m_Triggers.Clear();

@@ -38,13 +38,9 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public bool mute;
-        public bool playOnAwake = true;
         public float spatialBlend;
         public int priority = 128;
-        public float minDistance = 1f;
         public float maxDistance = 500f;
-        public AudioRolloffMode rolloffMode;
-        public bool ignoreListenerPause;
 
         public bool isPlaying
         {
@@ -72,12 +68,6 @@ namespace UnityEngine
 
         public void Play(ulong delay) => Play();
 
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            m_StartTime += delay;
-        }
-
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
             if (clip == null) return;
@@ -100,22 +90,10 @@ namespace UnityEngine
         {
             if (isPlaying) m_PausedAt = Time.time;
         }
-
-        public void UnPause()
-        {
-            if (m_PausedAt < 0f) return;
-            m_StartTime += Time.time - m_PausedAt;
-            m_PausedAt = -1f;
-        }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
-        {
-        }
     }
 
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -39,12 +39,6 @@ namespace UnityEngine
 
         public T GetStatic<T>(string fieldName) => None<T>();
 
-        public void SetStatic<T>(string fieldName, T val)
-        {
-        }
-
-        public IntPtr GetRawObject() => IntPtr.Zero;
-
         public override string ToString() => m_ClassName;
 
         public void Dispose()

@@ -15,10 +15,6 @@ namespace UnityEngine
         public int cullingMask = -1;
         public float depth;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public RenderTexture targetTexture;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
@@ -60,8 +56,6 @@ namespace UnityEngine
             return new Vector3((position.x - rect.x * Screen.width) / pixelWidth, (position.y - rect.y * Screen.height) / pixelHeight, position.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         public Ray ViewportPointToRay(Vector3 position)
         {
             if (orthographic)
@@ -90,7 +84,6 @@ namespace UnityEngine
 
         public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
 
-        public bool receiveShadows = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
 
@@ -159,7 +152,6 @@ namespace UnityEngine
     {
         public bool updateWhenOffscreen;
         public Mesh sharedMesh;
-        public Transform rootBone;
         public Transform[] bones = new Transform[0];
     }
 
@@ -167,8 +159,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
 
     public class LineRenderer : Renderer
@@ -176,9 +166,6 @@ namespace UnityEngine
         private Vector3[] m_Positions = new Vector3[2];
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public bool useWorldSpace = true;
 
         public int positionCount
         {
@@ -186,11 +173,7 @@ namespace UnityEngine
             set { Array.Resize(ref m_Positions, value); }
         }
 
-        public void SetVertexCount(int count) => positionCount = count;
-
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-
-        public Vector3 GetPosition(int index) => m_Positions[index];
 
         public void SetWidth(float start, float end)
         {
@@ -204,7 +187,6 @@ namespace UnityEngine
         public float time = 5f;
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public bool emitting = true;
 
         public void Clear()
         {
@@ -224,18 +206,11 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0];
-        public int[] triangles = new int[0];
-        public Vector3[] normals = new Vector3[0];
-        public Vector2[] uv = new Vector2[0];
-        public BoneWeight[] boneWeights = new BoneWeight[0];
         public Bounds bounds;
     }
 
     public struct BoneWeight
     {
-        public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-        public float weight0, weight1, weight2, weight3;
     }
 
     public class Shader : Object
@@ -287,8 +262,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public string[] shaderKeywords => m_Keywords.ToArray();
-
         private T Get<T>(string name, T fallback) => m_Properties.TryGetValue(name, out object v) && v is T t ? t : fallback;
 
         public bool HasProperty(string name) => m_Properties.ContainsKey(name);
@@ -309,15 +282,9 @@ namespace UnityEngine
 
         public Texture GetTexture(string name) => Get<Texture>(name, null);
 
-        public void SetVector(string name, Vector4 value) => m_Properties[name] = value;
-
-        public Vector4 GetVector(string name) => Get(name, Vector4.zero);
-
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
 
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
     }
 
     public enum FilterMode { Point, Bilinear, Trilinear }
@@ -330,7 +297,6 @@ namespace UnityEngine
     {
         protected int m_Width;
         protected int m_Height;
-        public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode;
 
         public virtual int width
@@ -371,16 +337,10 @@ namespace UnityEngine
 
         private Color[] Pixels => m_Pixels ?? (m_Pixels = Enumerable.Repeat(Color.white, Math.Max(0, m_Width * m_Height)).ToArray());
 
-        public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color;
         }
-
-        public Color[] GetPixels() => (Color[])Pixels.Clone();
-
-        public void SetPixels(Color[] colors) => m_Pixels = (Color[])colors.Clone();
 
         public void Apply()
         {
@@ -415,8 +375,6 @@ namespace UnityEngine
         }
 
         public byte[] EncodeToPNG() => m_Encoded != null ? (byte[])m_Encoded.Clone() : new byte[0];
-
-        public byte[] EncodeToJPG() => EncodeToPNG();
     }
 
     public class RenderTexture : Texture
@@ -450,8 +408,6 @@ namespace UnityEngine
 
         public Rect rect => m_Rect;
 
-        public Rect textureRect => m_Rect;
-
         public Vector2 pivot => m_Pivot;
 
         public float pixelsPerUnit => m_PixelsPerUnit;
@@ -477,12 +433,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys = new GradientColorKey[0];
         public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
         public GradientMode mode;
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
     }
 
     public enum GradientMode { Blend, Fixed }
@@ -517,9 +467,7 @@ namespace UnityEngine
     {
         public LightType type = LightType.Point;
         public Color color = Color.white;
-        public float intensity = 1f;
         public float range = 10f;
-        public float spotAngle = 30f;
     }
 
     public class ReflectionProbe : Behaviour
@@ -530,8 +478,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
     }
 
     // Particles are not simulated: the system is playing from Play until its duration has passed (or Stop), looping ones until Stop.
@@ -569,10 +515,6 @@ namespace UnityEngine
         {
         }
 
-        public void Emit(int count)
-        {
-        }
-
         private void ForChildren(Action<ParticleSystem> action)
         {
             foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>())
@@ -586,10 +528,6 @@ namespace UnityEngine
         {
             public float duration = 5f;
             public bool loop = true;
-            public MinMaxCurve startLifetime = 5f;
-            public MinMaxCurve startSpeed = 5f;
-            public MinMaxCurve startSize = 1f;
-            public float simulationSpeed = 1f;
         }
 
         [Serializable]
@@ -635,8 +573,6 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum RenderQueue { Background = 1000, Geometry = 2000, AlphaTest = 2450, GeometryLast = 2500, Transparent = 3000, Overlay = 4000 }
-
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 
     public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
 }

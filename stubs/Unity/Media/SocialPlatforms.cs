@@ -1,10 +1,7 @@
-// Stand-in for Unity's UnityEngine.SocialPlatforms.Impl: src imports the namespace only; one plain profile type keeps it present.
+// Stand-in for Unity's UnityEngine.SocialPlatforms.Impl: src imports the namespace only; a marker type keeps it present.
 namespace UnityEngine.SocialPlatforms.Impl
 {
-    public class UserProfile
+    internal static class NamespaceMarker
     {
-        public string userName { get; set; } = "";
-        public string id { get; set; } = "";
-        public bool isFriend { get; set; }
     }
 }

@@ -29,8 +29,6 @@ namespace UnityEngine
         }
 
         public int fontSize { get; set; } = 14;
-
-        public bool dynamic => true;
     }
 
     [Serializable]
@@ -57,17 +55,11 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode;
         public int sortingOrder;
         public string sortingLayerName = "Default";
         public bool overrideSorting;
-        public bool pixelPerfect;
-        public Camera worldCamera;
-        public float planeDistance = 100f;
         public float scaleFactor = 1f;
         public float referencePixelsPerUnit = 100f;
-
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 
         public Canvas rootCanvas
         {
@@ -82,17 +74,12 @@ namespace UnityEngine
                 return root;
             }
         }
-
-        public static void ForceUpdateCanvases()
-        {
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
     }
 
@@ -106,33 +93,14 @@ namespace UnityEngine
         public Color GetColor() => m_Color;
 
         public void SetAlpha(float alpha) => m_Color.a = alpha;
-
-        public float GetAlpha() => m_Color.a;
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-
-        public ScaleMode uiScaleMode;
-        public ScreenMatchMode screenMatchMode;
-        public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public float matchWidthOrHeight;
-        public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
-    }
-
     public class GraphicRaycaster : BaseRaycaster
     {
         public enum BlockingObjects { None, TwoD, ThreeD, All }
-
-        public bool ignoreReversedGraphics = true;
-        public BlockingObjects blockingObjects;
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
@@ -143,7 +111,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        public bool raycastTarget = true;
 
         public virtual Color color
         {
@@ -156,8 +123,6 @@ namespace UnityEngine.UI
             get { return m_Material ?? defaultMaterial; }
             set { m_Material = value; }
         }
-
-        public virtual Material materialForRendering => material;
 
         public static Material defaultGraphicMaterial { get; } = new Material(Shader.Find("UI/Default"));
 
@@ -174,25 +139,6 @@ namespace UnityEngine.UI
         public int depth => transform.GetSiblingIndex();
 
         // Cross-fades finish at once: no frames are drawn in between.
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
-
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            Color c = canvasRenderer.GetColor();
-            canvasRenderer.SetColor(new Color(targetColor.r, targetColor.g, targetColor.b, useAlpha ? targetColor.a : c.a));
-        }
-
-        public virtual void SetAllDirty()
-        {
-        }
-
-        public virtual void SetVerticesDirty()
-        {
-        }
-
-        public virtual void SetMaterialDirty()
-        {
-        }
 
         public virtual void SetNativeSize()
         {
@@ -201,7 +147,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Text : MaskableGraphic
@@ -209,16 +154,7 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = "";
         public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
-        public bool supportRichText = true;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
-        public int resizeTextMaxSize = 40;
         public float lineSpacing = 1f;
-        public bool alignByGeometry;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
 
         public virtual string text
         {
@@ -240,26 +176,10 @@ namespace UnityEngine.UI
 
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
-        public enum OriginHorizontal { Left, Right }
-
-        public enum OriginVertical { Bottom, Top }
-
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-
-        public enum Origin180 { Bottom, Left, Top, Right }
-
-        public enum Origin360 { Bottom, Right, Top, Left }
-
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
         private Sprite m_OverrideSprite;
         public Type type;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public int fillOrigin;
-        public bool fillClockwise = true;
-        public bool fillCenter = true;
-        public bool preserveAspect;
-        public float alphaHitTestMinimumThreshold;
 
         public Sprite sprite
         {
@@ -278,8 +198,6 @@ namespace UnityEngine.UI
             get { return m_FillAmount; }
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
-
-        public bool hasBorder => false;
 
         public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
@@ -421,7 +339,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleGroup m_Group;
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -500,17 +417,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
-
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
-
-        public void SetAllTogglesOff()
-        {
-            bool keep = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray()) t.isOn = false;
-            allowSwitchOff = keep;
-        }
     }
 
     public class Slider : Selectable
@@ -527,8 +434,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         public Direction direction;
-        public RectTransform fillRect;
-        public RectTransform handleRect;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float minValue
@@ -592,7 +497,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_Value;
         public float size = 0.2f;
-        public int numberOfSteps;
         public ScrollEvent onValueChanged = new ScrollEvent();
 
         public float value
@@ -629,9 +533,6 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
-        public ContentType contentType;
-        public LineType lineType;
-        public bool readOnly;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
@@ -649,16 +550,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool isFocused => m_Focused;
-
         public void ActivateInputField() => m_Focused = true;
-
-        public void DeactivateInputField()
-        {
-            if (!m_Focused) return;
-            m_Focused = false;
-            onEndEdit.Invoke(m_Text);
-        }
 
         public override void Select()
         {
@@ -706,8 +598,6 @@ namespace UnityEngine.UI
         public RectTransform template;
         public Text captionText;
         public Image captionImage;
-        public Text itemText;
-        public Image itemImage;
         public DropdownEvent onValueChanged = new DropdownEvent();
 
         public List<OptionData> options
@@ -754,13 +644,6 @@ namespace UnityEngine.UI
 
         public void AddOptions(List<Sprite> options) => AddOptions(options.Select(s => new OptionData(s)).ToList());
 
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
-        }
-
         public void Show()
         {
         }
@@ -774,8 +657,6 @@ namespace UnityEngine.UI
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
@@ -783,14 +664,9 @@ namespace UnityEngine.UI
 
         [SerializeField] private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
-        public MovementType movementType = MovementType.Elastic;
-        public float elasticity = 0.1f;
         public bool inertia = true;
-        public float decelerationRate = 0.135f;
-        public float scrollSensitivity = 1f;
         public Scrollbar horizontalScrollbar;
         public Scrollbar verticalScrollbar;
         public Vector2 velocity;
@@ -820,19 +696,11 @@ namespace UnityEngine.UI
             get { return m_NormalizedPosition.y; }
             set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
         }
-
-        public void StopMovement() => velocity = Vector2.zero;
     }
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic = true;
-
         public Graphic graphic => GetComponent<Graphic>();
-    }
-
-    public class RectMask2D : UIBehaviour
-    {
     }
 
     public abstract class BaseMeshEffect : UIBehaviour
@@ -842,36 +710,15 @@ namespace UnityEngine.UI
 
     public class Shadow : BaseMeshEffect
     {
-        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance = new Vector2(1f, -1f);
-        public bool useGraphicAlpha = true;
-    }
-
-    public class Outline : Shadow
-    {
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing;
-        public bool childForceExpandWidth = true;
-        public bool childForceExpandHeight = true;
-        public bool childControlWidth = true;
-        public bool childControlHeight = true;
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
     }
 
     public class GridLayoutGroup : LayoutGroup
@@ -882,41 +729,6 @@ namespace UnityEngine.UI
 
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 
-        public Vector2 cellSize = new Vector2(100f, 100f);
         public Vector2 spacing;
-        public Corner startCorner;
-        public Axis startAxis;
-        public Constraint constraint;
-        public int constraintCount = 2;
-    }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-        public FitMode horizontalFit;
-        public FitMode verticalFit;
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public bool ignoreLayout;
-        public float minWidth = -1f;
-        public float minHeight = -1f;
-        public float preferredWidth = -1f;
-        public float preferredHeight = -1f;
-        public float flexibleWidth = -1f;
-        public float flexibleHeight = -1f;
-    }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-        }
-
-        public static void MarkLayoutForRebuild(RectTransform rect)
-        {
-        }
     }
 }

@@ -133,8 +133,6 @@ namespace UnityEngine
 
         public float progress => isDone ? 1f : 0f;
 
-        public float uploadProgress => isDone ? 1f : 0f;
-
         public string error
         {
             get
@@ -179,8 +177,6 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s ?? "");
-
-        public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s ?? "");
 
         public void Dispose()
         {
