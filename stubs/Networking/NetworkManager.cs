@@ -391,8 +391,6 @@ namespace UnityEngine.Networking
 
         public void SendReadyToBeginMessage() { SetReady(true); }
 
-        public void SendNotReadyToBeginMessage() { SetReady(false); }
-
         private void SetReady(bool ready)
         {
             if (!isLocalPlayer) return;

@@ -67,17 +67,6 @@ namespace UnityEngine.Networking
         public void Write(Transform value) { Write(value == null ? null : value.gameObject); }
 
         public void Write(byte[] buffer, int count) { m_Writer.Write(buffer, 0, count); }
-
-        public void WriteBytesAndSize(byte[] buffer, int count)
-        {
-            if (buffer == null || count == 0)
-            {
-                WritePackedUInt32(0);
-                return;
-            }
-            WritePackedUInt32((uint)count);
-            m_Writer.Write(buffer, 0, count);
-        }
     }
 
     public class NetworkReader
@@ -128,12 +117,6 @@ namespace UnityEngine.Networking
         {
             NetworkIdentity identity;
             return NetworkServer.objects.TryGetValue(ReadNetworkId(), out identity) && identity != null ? identity : null;
-        }
-
-        public GameObject ReadGameObject()
-        {
-            NetworkIdentity identity = ReadNetworkIdentity();
-            return identity == null ? null : identity.gameObject;
         }
 
         public byte[] ReadBytes(int count)

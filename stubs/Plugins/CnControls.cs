@@ -13,7 +13,6 @@ namespace CnControls
             public bool PendingDown;
             public bool PendingUp;
             public int DownFrame = -1;
-            public int UpFrame = -1;
         }
 
         private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();

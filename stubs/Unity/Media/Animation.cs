@@ -11,8 +11,6 @@ namespace UnityEngine
 
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
     [Serializable]
@@ -272,8 +270,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => m_States.ToList().GetEnumerator();
     }
 
-    public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
-
     public class RuntimeAnimatorController : Object
     {
         [SerializeField] private AnimationClip[] m_AnimationClips = new AnimationClip[0];
@@ -361,8 +357,6 @@ namespace UnityEngine
         }
     }
 
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
     public struct AnimatorStateInfo
     {
         internal int m_FullPath;
@@ -372,23 +366,9 @@ namespace UnityEngine
         internal float m_Speed;
 
         public int fullPathHash => m_FullPath;
-        public int nameHash => m_FullPath;
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        public int fullPathHash => 0;
-        public float normalizedTime => 0f;
-    }
-
-    public enum HumanBodyBones
-    {
-        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
-        LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
-        LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
     }
 
     public class Avatar : Object

@@ -1,8 +1,6 @@
 // Stand-in for Unity's audio (UnityEngine): sources, listener and clips hold state; no sound is played.
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-
     public class AudioClip : Object
     {
         private float m_Length;

@@ -7,16 +7,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-    public enum HorizontalWrapMode { Wrap, Overflow }
-
-    public enum VerticalWrapMode { Truncate, Overflow }
-
     public class Font : Object
     {
         public Font()
@@ -58,8 +48,6 @@ namespace UnityEngine
         public int sortingOrder;
         public string sortingLayerName = "Default";
         public bool overrideSorting;
-        public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
 
         public Canvas rootCanvas
         {
@@ -100,8 +88,6 @@ namespace UnityEngine.UI
 {
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
         }
@@ -165,16 +151,11 @@ namespace UnityEngine.UI
         public override Texture mainTexture => null;
 
         // Rough metrics, as no font is rasterised: half the font size per character, one font size per line.
-        public float preferredWidth => (m_Text ?? "").Split('\n').Max(l => l.Length) * fontSize * 0.5f;
-
-        public float preferredHeight => (m_Text ?? "").Split('\n').Length * fontSize * lineSpacing;
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
@@ -255,7 +236,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
         public Transition transition = Transition.ColorTint;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
 
         public bool interactable
         {
@@ -330,8 +310,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
-
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
         {
@@ -516,8 +494,6 @@ namespace UnityEngine.UI
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-
         [Serializable]
         public class SubmitEvent : UnityEvent<string>
         {
@@ -533,7 +509,6 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public string text
@@ -655,8 +630,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
@@ -708,27 +681,12 @@ namespace UnityEngine.UI
         protected Graphic graphic => GetComponent<Graphic>();
     }
 
-    public class Shadow : BaseMeshEffect
-    {
-    }
-
     public abstract class LayoutGroup : UIBehaviour
     {
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-    }
-
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-
-        public enum Axis { Horizontal, Vertical }
-
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-
         public Vector2 spacing;
     }
 }
