@@ -113,12 +113,6 @@ namespace UnityEngine.Networking
         public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
         public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
 
-        public NetworkIdentity ReadNetworkIdentity()
-        {
-            NetworkIdentity identity;
-            return NetworkServer.objects.TryGetValue(ReadNetworkId(), out identity) && identity != null ? identity : null;
-        }
-
         public byte[] ReadBytes(int count)
         {
             byte[] bytes = m_Reader.ReadBytes(count);

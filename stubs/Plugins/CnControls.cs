@@ -11,7 +11,6 @@ namespace CnControls
         {
             public bool Pressed;
             public bool PendingDown;
-            public bool PendingUp;
             public int DownFrame = -1;
         }
 
@@ -30,7 +29,6 @@ namespace CnControls
             if (button.Pressed == pressed) return;
             button.Pressed = pressed;
             if (pressed) button.PendingDown = true;
-            else button.PendingUp = true;
         }
 
         // Stand-in only: releases every control.
@@ -51,7 +49,7 @@ namespace CnControls
             return ButtonOf(buttonName).Pressed;
         }
 
-        // A press or release counts during the first frame in which it is read.
+        // A press counts during the first frame in which it is read.
         public static bool GetButtonDown(string buttonName)
         {
             Button button = ButtonOf(buttonName);

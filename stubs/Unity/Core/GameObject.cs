@@ -284,11 +284,6 @@ namespace UnityEngine
             return EngineLoop.LiveGameObjects().FirstOrDefault(g => g.m_Name == name && g.activeInHierarchy);
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineLoop.LiveGameObjects().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
-        }
-
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());

@@ -140,7 +140,6 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = "";
         public Font font;
         public int fontSize = 14;
-        public float lineSpacing = 1f;
 
         public virtual string text
         {
@@ -206,27 +205,6 @@ namespace UnityEngine.UI
         {
             if (m_Texture != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(m_Texture.width * uvRect.width, m_Texture.height * uvRect.height);
         }
-    }
-
-    [Serializable]
-    public struct ColorBlock
-    {
-        public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = Color.white,
-            highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-            pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f),
-            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f,
-        };
     }
 
     public class Selectable : UIBehaviour
@@ -495,17 +473,11 @@ namespace UnityEngine.UI
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
         [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        [Serializable]
         public class OnChangeEvent : UnityEvent<string>
         {
         }
 
         [SerializeField] private string m_Text = "";
-        private bool m_Focused;
         public Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
@@ -525,7 +497,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() => m_Focused = true;
+        public void ActivateInputField()
+        {
+        }
 
         public override void Select()
         {
@@ -674,11 +648,6 @@ namespace UnityEngine.UI
     public class Mask : UIBehaviour
     {
         public Graphic graphic => GetComponent<Graphic>();
-    }
-
-    public abstract class BaseMeshEffect : UIBehaviour
-    {
-        protected Graphic graphic => GetComponent<Graphic>();
     }
 
     public abstract class LayoutGroup : UIBehaviour
