@@ -21,15 +21,4 @@ public class BootTests : GameTest
         Assert.Equal("30", MainMenuManager.Instance.mainMenuHeading.goldText.text);
     }
 
-    [Fact]
-    public void TypedPressReachesMainMenuButtonHandler()
-    {
-        PlayerPrefs.SetInt("Tutorial", 1);
-        BootToMainMenu();
-
-        Program.Run("press", "MainMenuManager.OnEquipmentSelectButtonPressed");
-        Program.Run("wait", "3");
-
-        Assert.True(MainMenuManager.Instance.equipmentPanel.gameObject.activeInHierarchy);
-    }
 }

@@ -90,7 +90,6 @@ public class HudTests : GameTest
         PlayerManager first = CameraManager.Instance.GetSpectatorTarget();
         panel.OnNextPlayerForSpectatorCameraButtonClicked();
         PlayerManager second = CameraManager.Instance.GetSpectatorTarget();
-        System.Console.WriteLine("XX " + first.name + " " + second.name);
         Assert.NotEqual(player, first);
         Assert.NotEqual(first, second);
         panel.OnPrevPlayerForSpectatorCameraButtonClicked();

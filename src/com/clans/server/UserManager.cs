@@ -236,7 +236,7 @@ namespace com.clans.server
             if(!string.IsNullOrEmpty(www.error))
             {
             }
-            else if(!string.IsNullOrEmpty(www.text) && www.text == "success")
+            else if(string.IsNullOrEmpty(www.text) && www.text == "success")
             {
             }
         }
