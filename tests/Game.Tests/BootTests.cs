@@ -20,5 +20,4 @@ public class BootTests : GameTest
         Assert.Equal("250", MainMenuManager.Instance.mainMenuHeading.cashText.text);
         Assert.Equal("30", MainMenuManager.Instance.mainMenuHeading.goldText.text);
     }
-
 }
