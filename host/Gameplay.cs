@@ -118,7 +118,7 @@ public static class Gameplay
     }
 
     // The in-match HUD and scoreboard are the main menu's, kept across scenes: the parts of them the
-    // match uses, completed once (the lead may move this into the main menu's builder).
+    // match uses, completed once, when the first match is built.
     static void MatchUi()
     {
         torrelio.ui.mazemilitia.MainMenuManager menu = torrelio.ui.mazemilitia.MainMenuManager.Instance;

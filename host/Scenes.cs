@@ -47,7 +47,6 @@ public static class Scenes
         Gameplay.Register();
         Weapons.Register();
         Hud.Register();
-        Sync.Register();
         Lan.Register();
         Online.Register();
     }
