@@ -54,11 +54,19 @@ public static class Program
                 Press(argument);
                 EngineLoop.Step();
                 break;
+            case "tap":
+                Tap(argument);
+                EngineLoop.Step();
+                break;
+            case "type":
+                TypeInto(argument);
+                EngineLoop.Step();
+                break;
             case "show":
                 Console.WriteLine(argument + " = " + Format(Show(argument)));
                 break;
             default:
-                Console.WriteLine("commands: wait SECONDS | press TYPE.METHOD [ARG] | show TYPE.MEMBER[.MEMBER...] | quit");
+                Console.WriteLine("commands: wait SECONDS | press TYPE.METHOD [ARG] | tap NAME [OPTION] | type NAME TEXT | show TYPE.MEMBER[.MEMBER...] | quit");
                 break;
         }
     }
@@ -85,6 +93,36 @@ public static class Program
             return;
         }
         throw new ArgumentException("no live handler " + parts[0]);
+    }
+
+    // A finger on a button runs its onClick as the scene wires it; on a dropdown it picks the option whose text begins so.
+    static void Tap(string argument)
+    {
+        string[] parts = argument.Split(' ', 2);
+        UnityEngine.UI.Selectable control = Named<UnityEngine.UI.Selectable>(parts[0]);
+        if (control is UnityEngine.UI.Dropdown dropdown)
+        {
+            dropdown.value = dropdown.options.FindIndex(o => o.text.StartsWith(parts[1], StringComparison.Ordinal));
+            return;
+        }
+        ((UnityEngine.UI.Button)control).onClick.Invoke();
+    }
+
+    // Typing into an input field: it takes the focus and the text, and the edit ends.
+    static void TypeInto(string argument)
+    {
+        string[] parts = argument.Split(' ', 2);
+        UnityEngine.UI.InputField field = Named<UnityEngine.UI.InputField>(parts[0]);
+        field.ActivateInputField();
+        field.text = parts.Length > 1 ? parts[1] : "";
+        field.DeactivateInputField();
+    }
+
+    // A control by its object's name: an active one first.
+    static T Named<T>(string name) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().Concat(Resources.FindObjectsOfTypeAll(typeof(T)).Cast<T>()).FirstOrDefault(c => c.name == name)
+            ?? throw new ArgumentException("no " + typeof(T).Name + " " + name);
     }
 
     // The live component of a type: an active one first, as a button wired in a scene reaches an inactive one too.
@@ -128,6 +166,12 @@ public static class Program
     {
         foreach (string name in names)
         {
+            // a dictionary's entry by its key
+            if (value is IDictionary dictionary && dictionary.Contains(name))
+            {
+                value = dictionary[name];
+                continue;
+            }
             if (value == null || !TryMember(value.GetType(), value, name, out value))
             {
                 throw new ArgumentException("no member " + name);
