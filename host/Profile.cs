@@ -58,7 +58,7 @@ public static class Profile
         // the profile panel and the generic popup (PopupPanel1) are built with the shop (host/Shop.cs);
         // the start's popup asks for an update or for the internet
         Scenes.Add<NoInternetPopup>(false, typeof(UpdateCheckerPopUp)).GetComponent<UpdateCheckerPopUp>().playStoreURL =
-            "https://play.google.com/store/apps/details?id=com.ixnenor.maze.militia";
+            "https://store.example/app";
     }
 
     // A row of the news feed: heading, description, the Go button (caption, watch icon) and the picture.
