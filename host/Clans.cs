@@ -1,6 +1,7 @@
 // The clan part of the main menu as the scene holds it: the request paths of the server managers, and the
 // clan panel tree (com.clans.UI) with its references, button labels and the row prefabs its panels instantiate.
 using System;
+using System.Linq;
 using System.Reflection;
 using com.clans.server;
 using com.clans.support;
@@ -61,6 +62,9 @@ public static class Clans
         Fill(logoView);
         logoView.CreatePanellogoPrefab = Prefab<CreateLogoPrefab>(typeof(Image));
         clan.joinClanPanel.SetQuickJoinButtonText("Quick Join");
+        // the war timer's hour and minute choices
+        clan.myClanWarPanel.hourDropdown.AddOptions(Enumerable.Range(0, 24).Select(hour => hour.ToString("00")).ToList());
+        clan.myClanWarPanel.minuteDropdown.AddOptions(Enumerable.Range(0, 60).Select(minute => minute.ToString("00")).ToList());
         clan.myClanWarPanel.QuickFetchButton.transform.GetChild(0).GetComponent<Text>().text = "Fetch Players";
         foreach (Component closed in new Component[] { clan, clan.joinClanPanel, clan.myClanPanel, clan.createClanPanel, clan.myClanWarPanel, clan.topClanPanel.topClanDetailPanel })
         {

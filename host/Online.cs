@@ -77,6 +77,8 @@ public static class Online
         OnlinePlayerListPanel players = Scenes.Add<OnlinePlayerListPanel>(false);
         players.JoinedPlayerPrefab = Resources.Load<GameObject>("Online/JoinedPlayer");
         OnlineTeamSelectionPanel teams = Scenes.Add<OnlineTeamSelectionPanel>(false);
+        // the waiting room's team button opens the team panel
+        Scenes.Child<Button>(players, "TeamButton").onClick.AddListener(() => teams.gameObject.SetActive(true));
         teams.onlineTeamPanels = new[] { Scenes.Child<RectTransform>(teams.transform, "Panel").gameObject };
         Scenes.Child<RectTransform>(teams.onlineTeamPanels[0].transform, "Content");
         teams.teamPlayerPrefab = Resources.Load<GameObject>("Online/TeamPlayer");

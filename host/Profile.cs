@@ -35,6 +35,8 @@ public static class Profile
         {
             image.gameObject.SetActive(false);
         }
+        // the profile panel's share button opens the card
+        Scenes.Child<Button>(Root<ProfileScript>(), "ShareButton").onClick.AddListener(() => card.gameObject.SetActive(true));
 
         // the recommended gun on the main panel
         MainMenuRecommendItem recommended = Scenes.Add<MainMenuRecommendItem>();

@@ -117,6 +117,7 @@ public static class Scenes
         SettingScript settings = Add<SettingScript>(false);
         settings.regionSelectDropdown = Child<UnityEngine.UI.Dropdown>(settings, "Region");
         settings.regionSelectDropdown.AddOptions(new List<string> { "ASIA", "EUROPE" });
+        settings.regionSelectDropdown.onValueChanged.AddListener(region => settings.OnRegionSelect());
         Add<InGamePlayUi>(false, typeof(Canvas));
         InviteButton invite = Add<InviteButton>(false);
         invite.requestText = Child<UnityEngine.UI.Text>(invite, "RequestText");

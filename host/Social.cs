@@ -28,6 +28,10 @@ public static class Social
         leaderboard.topFourPrefab = Resources.Load<GameObject>(LeaderboardRowPath).GetComponent<FBLeaderboardPlayer>();
         leaderboard.commonPrefab = leaderboard.topFourPrefab;
         leaderboard.yourRank = LeaderboardRow(Scenes.Child<RectTransform>(leaderboard, "YourRank").gameObject);
+        // the top bar's leaderboard button opens it
+        MainmenuHeading heading = Scenes.Add<MainmenuHeading>(false);
+        heading.leaderboardButton = Scenes.Child<Button>(heading, "LeaderboardButton");
+        heading.leaderboardButton.onClick.AddListener(() => leaderboard.gameObject.SetActive(true));
 
         // invite friends for free cash or gold (opened from the gun select panel): a row per invitable friend
         Resources.AddPrefab(InviteRowPath, InviteRow);

@@ -233,4 +233,30 @@ public class ClanTests : GameTest, IDisposable
         Assert.Equal(1, (int)Clan(carol)["warLoss"]);
         Assert.Null((string)Clan(alice)["warState"]);
     }
+
+    // The leader names a clan, then sets the war's start on the war panel's hour and minute choices: the server holds it.
+    [Fact]
+    public void LeaderSetsTheClanWarTimer()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        string alice = "alice" + run;
+        UserProfileInfo.UID = alice;
+        Program.Run("tap", "ClanButton");
+        Program.Run("press", "HeaderButtonPanel.OnCreateClanButtonClicked");
+        Program.Run("type", "clanName Lions");
+        Program.Run("press", "CreateClanPanel.OnCreateButtonClicked");
+        EngineLoop.RunFrames(3);
+        Program.Run("press", "HeaderButtonPanel.OnClanWarInviteButtonClicked");
+        EngineLoop.RunFrames(3);
+
+        Program.Run("tap", "hourDropdown 21");
+        Program.Run("tap", "minuteDropdown 30");
+        Program.Run("press", "MyClanWarPanel.OnSetTimerButtonClicked");
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal("Lions", (string)Clan(alice)["displayName"]);
+        DateTime start = Clan(alice)["warTimer"].ToObject<DateTime>().ToLocalTime();
+        Assert.Equal(new[] { 21, 30 }, new[] { start.Hour, start.Minute });
+    }
 }

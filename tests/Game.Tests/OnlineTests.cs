@@ -158,14 +158,14 @@ public class OnlineTests : GameTest
         Assert.True(PhotonNetwork.room.IsVisible);
     }
 
-    // The team panel (opened by its menu button; no script opens it): Red lists the player under Red,
+    // The team panel (opened by the waiting room's button; no script opens it): Red lists the player under Red,
     // and after the countdown the team manager holds the team with its players.
     [Fact]
     public void PickingATeamListsThePlayerThenHandsTheTeamToTheMatch()
     {
         CreatePrivateRoom();
         OnlineTeamSelectionPanel teams = UIManager.Instance.online_TeamSelectionPanel;
-        teams.gameObject.SetActive(true);
+        Program.Run("tap", "TeamButton");
         EngineLoop.RunSeconds(1f);
 
         teams.OnSelectButtonClicked("TeamRed");

@@ -91,15 +91,15 @@ public class ProfileTests : GameTest, IDisposable
         Program.Run("press", "SettingScript.SoundOnOffPressed");
         Program.Run("press", "SettingScript.SoundSlider -3");
         Program.Run("press", "SettingScript.AutoFirePressed");
-        settings.regionSelectDropdown.value = settings.regionSelectDropdown.options.FindIndex(o => o.text.StartsWith("EUROPE"));
+        Program.Run("tap", "Region ASIA");
         Program.Run("press", "SettingScript.SaveButtonPressed");
 
         Assert.False(settings.gameObject.activeSelf);
         Assert.Equal(" 5/10", settings.sliderValueText[1].text);
         Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
         Assert.Equal(0.5f, AudioController.GetCategoryVolume("Music"));
-        Assert.Equal(CloudRegionCode.eu, DataManager.Instance.Gamedata.gameSettings.regionCode);
         GameData saved = Saved();
+        Assert.Equal(CloudRegionCode.asia, saved.gameSettings.regionCode);
         Assert.False(saved.gameSettings.sfxOn);
         Assert.False(saved.gameSettings.autoFire);
         Assert.Equal(5f, saved.gameSettings.musicVolume);
@@ -127,7 +127,7 @@ public class ProfileTests : GameTest, IDisposable
         });
         BootToMainMenu();
         ProfileScript profile = MainMenuManager.Instance.profilePanel;
-        profile.gameObject.SetActive(true);
+        Program.Run("tap", "ProfileButton");
         EngineLoop.RunSeconds(1f);
 
         PlayerProfileStatistics statistics = profile.ProfilePanel[0].GetComponent<PlayerProfileStatistics>();
@@ -140,7 +140,7 @@ public class ProfileTests : GameTest, IDisposable
         Assert.Null(profile.UnlockGunSlider.content.Find("AKM"));
 
         Program.Run("press", "ProfileScript.OnEditButtonClicked");
-        profile.editBox.text = "Viper Two";
+        Program.Run("type", "editBox Viper Two");
         Program.Run("press", "ProfileScript.OnUpdateUserDisaplyName");
 
         Assert.Equal("Viper", profile.PlayerName.text);
@@ -182,7 +182,8 @@ public class ProfileTests : GameTest, IDisposable
         {
             BootToMainMenu();
             ScreenShot card = Closed<ScreenShot>();
-            card.gameObject.SetActive(true);
+            Program.Run("tap", "ProfileButton");
+            Program.Run("tap", "ShareButton");
 
             Assert.Equal("ID : 3d4e5f", card.playerIDText.text);
             Assert.Equal("Hawk", card.playerNameText.text);

@@ -125,7 +125,7 @@ public class SocialTests : GameTest
         LogInWithFacebook();
 
         FBLeaderboard board = MainMenuManager.Instance.mainMenuHeading.fbLeaderboard;
-        board.gameObject.SetActive(true);
+        Program.Run("tap", "LeaderboardButton");
         EngineLoop.RunSeconds(1f);
 
         FBLeaderboardPlayer[] rows = board.topFourContent.GetComponentsInChildren<FBLeaderboardPlayer>();
