@@ -108,14 +108,11 @@ public static class Program
         ((UnityEngine.UI.Button)control).onClick.Invoke();
     }
 
-    // Typing into an input field: it takes the focus and the text, and the edit ends.
+    // Typing into an input field: its text changes as the keyboard sets it.
     static void TypeInto(string argument)
     {
         string[] parts = argument.Split(' ', 2);
-        UnityEngine.UI.InputField field = Named<UnityEngine.UI.InputField>(parts[0]);
-        field.ActivateInputField();
-        field.text = parts.Length > 1 ? parts[1] : "";
-        field.DeactivateInputField();
+        Named<UnityEngine.UI.InputField>(parts[0]).text = parts.Length > 1 ? parts[1] : "";
     }
 
     // A control by its object's name: an active one first.
