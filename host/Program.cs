@@ -57,6 +57,9 @@ public static class Program
             case "show":
                 Console.WriteLine(argument + " = " + Format(Show(argument)));
                 break;
+            case "device":
+                Devices.Run(argument);
+                break;
             default:
                 Console.WriteLine("commands: wait SECONDS | press TYPE.METHOD [ARG] | show TYPE.MEMBER[.MEMBER...] | quit");
                 break;

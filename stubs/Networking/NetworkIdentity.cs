@@ -1,4 +1,6 @@
 // Stand-in for UNet's NetworkIdentity (UnityEngine.Networking): the netId and the server/client/local-player state of a spawned object.
+using System.Linq;
+
 namespace UnityEngine.Networking
 {
     public sealed class NetworkIdentity : MonoBehaviour
@@ -20,6 +22,24 @@ namespace UnityEngine.Networking
         public short playerControllerId { get { return m_PlayerControllerId; } }
         public NetworkConnection connectionToClient { get { return m_ConnectionToClient; } }
         public NetworkConnection connectionToServer { get { return m_ConnectionToServer; } }
+
+        // Stand-in only: a command of this object's owner on another device reaching the server: the server runs
+        // the behaviour's [Command] method of that name with the values sent.
+        public void ReceiveCommand(string cmdName, params object[] values)
+        {
+            foreach (NetworkBehaviour behaviour in GetComponents<NetworkBehaviour>())
+            {
+                for (System.Type t = behaviour.GetType(); t != typeof(NetworkBehaviour); t = t.BaseType)
+                {
+                    System.Reflection.MethodInfo command = t.GetMethod(cmdName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                    if (command == null || !command.IsDefined(typeof(CommandAttribute), true)) continue;
+                    System.Reflection.ParameterInfo[] ps = command.GetParameters();
+                    command.Invoke(behaviour, values.Select((v, i) => v is System.IConvertible ? System.Convert.ChangeType(v, ps[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : v).ToArray());
+                    return;
+                }
+            }
+            Debug.LogError("Found no behaviour for incoming command " + cmdName + " on " + name);
+        }
 
         internal void Reset()
         {

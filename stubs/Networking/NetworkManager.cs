@@ -153,6 +153,8 @@ namespace UnityEngine.Networking
             if (!m_ServerSceneLoading || scene.name != networkSceneName) return;
             m_ServerSceneLoading = false;
             NetworkServer.SpawnObjects();
+            // the other devices' clients load the scene too and report ready
+            foreach (NetworkConnection conn in NetworkServer.connections.Where(c => c != NetworkServer.localConnection)) conn.isReady = true;
             OnServerSceneChanged(networkSceneName);
             if (IsClientConnected()) OnClientSceneChanged(client.connection);
         }
@@ -168,6 +170,23 @@ namespace UnityEngine.Networking
         protected void AddPlayer(NetworkConnection conn, short playerControllerId)
         {
             OnServerAddPlayer(conn, playerControllerId);
+        }
+
+        // Stand-in only: another device's client connects to this server, reports ready and asks for its player,
+        // as its messages would; null when the server turns it away.
+        public NetworkConnection AcceptRemoteClient(string address)
+        {
+            NetworkConnection conn = new NetworkConnection(NetworkServer.connections.Select(c => c.connectionId).DefaultIfEmpty(0).Max() + 1, address) { isConnected = true };
+            NetworkServer.connections.Add(conn);
+            OnServerConnect(conn);
+            if (!conn.isConnected)
+            {
+                NetworkServer.connections.Remove(conn);
+                return null;
+            }
+            ClientReady(conn);
+            AddPlayer(conn, 0);
+            return conn;
         }
 
         public virtual void OnServerConnect(NetworkConnection conn) { }
@@ -283,6 +302,16 @@ namespace UnityEngine.Networking
             lobbySlots[slot] = lobbyPlayer;
             DontDestroyOnLoad(obj);
             NetworkServer.AddPlayerForConnection(conn, obj, playerControllerId);
+        }
+
+        // Stand-in only: another device's lobby player reports ready (its ready-to-begin message reaching the server).
+        public void ReceiveReadyToBegin(NetworkConnection conn, bool ready)
+        {
+            NetworkLobbyPlayer lobbyPlayer = lobbySlots.FirstOrDefault(p => p != null && p.connectionToClient == conn);
+            if (lobbyPlayer == null) return;
+            lobbyPlayer.readyToBegin = ready;
+            lobbyPlayer.OnClientReady(ready);
+            if (ready) CheckReadyToBegin();
         }
 
         public void CheckReadyToBegin()

@@ -19,6 +19,11 @@ public static class PhotonNetwork
     public static bool automaticallySyncScene;
     public static HashSet<GameObject> SendMonoMessageTargets;
 
+    // Stand-in only: what this client sent the others, for the host's show: its latest RPCs ("viewID Method(args)")
+    // and each of its views' latest serialized stream.
+    public static readonly List<string> sentRpcs = new List<string>();
+    public static readonly Dictionary<int, string> sentStreams = new Dictionary<int, string>();
+
     // Stand-in only: false makes connecting fail and drops a live connection on the next frame.
     public static bool ServerReachable = true;
 
@@ -301,9 +306,17 @@ public static class PhotonNetwork
         Friends = null;
         AuthValues = null;
         SendMonoMessageTargets = null;
+        sentRpcs.Clear();
+        sentStreams.Clear();
         autoJoinLobby = true;
         automaticallySyncScene = false;
         ServerReachable = true;
+    }
+
+    internal static void LogSent(string rpc)
+    {
+        sentRpcs.Add(rpc);
+        if (sentRpcs.Count > 20) sentRpcs.RemoveAt(0);
     }
 
     internal static void Enqueue(Action action)

@@ -80,6 +80,11 @@ public class PhotonPlayer
         }
     }
 
+    public override string ToString()
+    {
+        return "#" + ID.ToString("00") + " '" + NickName + "'";
+    }
+
     public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
     {
         if (propertiesToSet == null || !RoomInfo.Matches(CustomProperties, expectedValues)) return;

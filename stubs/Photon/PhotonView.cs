@@ -139,6 +139,7 @@ public class PhotonView : MonoBehaviour
             return;
         }
         PhotonPlayer me = PhotonNetwork.player;
+        PhotonNetwork.LogSent(m_ViewId + " " + methodName + "(" + string.Join(", ", parameters ?? new object[0]) + ")");
         if (target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllBufferedViaServer)
         {
             PhotonNetwork.room.buffer.Add(new BufferedRpc { viewId = m_ViewId, methodName = methodName, parameters = parameters, sender = me });
@@ -167,12 +168,20 @@ public class PhotonView : MonoBehaviour
             return;
         }
         if (targetPlayer != null && targetPlayer.IsLocal) ExecuteRpc(methodName, parameters, PhotonNetwork.player);
+        else PhotonNetwork.LogSent(m_ViewId + " " + methodName + "(" + string.Join(", ", parameters ?? new object[0]) + ") to " + targetPlayer);
     }
 
     // Stand-in only: runs an RPC on this view as if it came from another client's player (for tests and the host).
     public void ReceiveRPC(PhotonPlayer sender, string methodName, params object[] parameters)
     {
         ExecuteRpc(methodName, parameters, sender);
+    }
+
+    // Stand-in only: one serialized update of this view's observed components, as its owner's client writes it.
+    public void ReceiveStream(PhotonPlayer sender, params object[] data)
+    {
+        var info = new PhotonMessageInfo(sender, PhotonNetwork.ServerTime, this);
+        foreach (IPunObservable o in Observed()) Call(o, new PhotonStream(false, data), info);
     }
 
     internal void ExecuteRpc(string methodName, object[] parameters, PhotonPlayer sender)
@@ -236,6 +245,7 @@ public class PhotonView : MonoBehaviour
         var writer = new PhotonStream(true, null);
         foreach (IPunObservable o in observed) Call(o, writer, info);
         if (writer.Count == 0) return;
+        PhotonNetwork.sentStreams[m_ViewId] = string.Join(", ", writer.ToArray());
         foreach (PhotonView copy in views.ToArray())
         {
             if (copy == this || copy == null || copy.m_ViewId != m_ViewId || copy.isMine) continue;

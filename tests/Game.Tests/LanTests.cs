@@ -37,7 +37,7 @@ public class LanTests : GameTest
         OpenLan();
         UIManager.Instance.lan_CreateJoinPanel.OnJoinButtonClicked();
         EngineLoop.RunSeconds(1f);
-        NetworkDiscovery other = HostElsewhere(1, 3);
+        NetworkDiscovery other = Devices.HostLan("FRIEND's", "DeathMatch", "SnowMaze", 1, 3);
         EngineLoop.RunSeconds(1f);
         return other;
     }
@@ -65,22 +65,6 @@ public class LanTests : GameTest
         Assert.Equal(name, player.playerId.PlayerName);
     }
 
-    // Another device hosts a game on the LAN: its server listens and its discovery broadcasts the game.
-    static NetworkDiscovery HostElsewhere(int joined, int available)
-    {
-        NetworkServer.Listen(LobbyManager.s_Singleton.networkPort);
-        UnityEngine.Networking.NetworkManager.networkSceneName = LobbyManager.s_Singleton.lobbyScene;
-        NetworkDiscovery broadcast = new GameObject("OtherDevice").AddComponent<NetworkDiscovery>();
-        broadcast.broadcastData = new Ixnenor.MazeMilitia.Gameplaycode.BroadcastData
-        {
-            gameName = "FRIEND's Host", maxPlayers = 4, gameMode = "DeathMatch", mazeName = "SnowMaze",
-            availablePlayerCount = available, joinedPlayerCount = joined
-        }.SerializeBroadcastData();
-        broadcast.Initialize();
-        broadcast.StartAsServer();
-        return broadcast;
-    }
-
     // The client's path: LAN button, Join; a game heard on the network shows as a row, follows the
     // host's counts, and Join connects to the host's address and opens the lobby's player list.
     [Fact]
@@ -90,7 +74,7 @@ public class LanTests : GameTest
 
         LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
         Ixnenor.MazeMilitia.Gameplaycode.HostData row = join.searchingArea.GetComponentsInChildren<Ixnenor.MazeMilitia.Gameplaycode.HostData>().Single();
-        Assert.Equal("FRIEND's Host", row.hostName.text);
+        Assert.Equal("FRIEND's", row.hostName.text);
         Assert.Equal("DeathMatch", row.modeName.text);
         Assert.Equal("Joined : 1", row.joinedText.text);
         other.broadcastData = other.broadcastData.Replace(",3,1", ",2,2");

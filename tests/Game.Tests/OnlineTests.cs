@@ -108,16 +108,7 @@ public class OnlineTests : GameTest
     internal static Room JoinFriendRoom()
     {
         GoOnline();
-        Room friendRoom = PhotonNetwork.AddRemoteRoom("FriendRoomPr_1DeathMatch", new RoomOptions
-        {
-            MaxPlayers = 5,
-            IsVisible = false,
-            CustomRoomProperties = new ExitGames.Client.Photon.Hashtable
-            {
-                { "gm", "DeathMatch" }, { "MPR", false }, { "maze", "SnowMaze" },
-                { "GSD", new GameStartData { MazeName = "SnowMaze" }.SerializeGameStartData() }
-            }
-        }, "Friend Two");
+        Room friendRoom = Devices.AddRoom("FriendRoomPr_1DeathMatch", "DeathMatch", "SnowMaze", false);
         NetworkManager.Instance.JoinInvitedRoom("FriendRoomPr_1DeathMatch");
         EngineLoop.RunSeconds(3f);
         return friendRoom;

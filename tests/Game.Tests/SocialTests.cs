@@ -159,8 +159,11 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void PushedInvitationsAreListedAndDeclined()
+    public void PushedInvitationsAreListedDeclinedAndJoined()
     {
+        // signed in to Facebook with the permissions going online asks for
+        Seed("facebook.json", "{" + FacebookUser + ",\"loggedIn\":true,\"permissions\":[\"public_profile\",\"user_friends\",\"email\"]}");
+        PlayerPrefs.SetString("isFBLogin", "success");
         BootToMainMenu();
 
         FirebaseMessaging.DeliverMessage(new Dictionary<string, string> { { "roomregion", "FriendRoomPr_1DeathMatch,eu" }, { "username", "Bob" } });
@@ -183,6 +186,12 @@ public class SocialTests : GameTest
         row = panel.content.GetComponentInChildren<JoinButton>();
         Assert.Equal("Cid", row.username);
         Assert.Equal("us", row.regionCode);
+
+        // its Yes joins the friend's room
+        Devices.AddRoom("CidRoomPr_2SurvivalMatch", "SurvivalMatch", "SnowMaze", false);
+        row.YesButtonClicked();
+        EngineLoop.RunSeconds(5f);
+        Assert.Equal("CidRoomPr_2SurvivalMatch", PhotonNetwork.room?.Name);
     }
 
     [Fact]

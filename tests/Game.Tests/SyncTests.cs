@@ -31,13 +31,12 @@ public class SyncTests : GameTest
         return friend;
     }
 
-    // The friend's client spawns its avatar everywhere, as its PhotonPlayerInstantiation sends it.
-    static PlayerManager SpawnRemote(PhotonPlayer friend)
+    // The other player's client spawns its avatar everywhere.
+    static PlayerManager Spawn()
     {
-        int viewId = friend.ID * 1000 + 1;
-        PhotonPlayerInstantiation.Instance.photonView.ReceiveRPC(friend, "SpawnOnNetwork", Vector3.zero, Quaternion.identity, viewId, friend.NickName, friend);
+        PlayerManager copy = Devices.Spawn();
         EngineLoop.RunSeconds(1f);
-        return PhotonView.Find(viewId).GetComponent<PlayerManager>();
+        return copy;
     }
 
     static PlayerManager Local()
@@ -45,21 +44,11 @@ public class SyncTests : GameTest
         return Object.FindObjectsOfType<PlayerManager>().Single(p => p.GetComponent<PhotonView>().isMine);
     }
 
-    // One serialized update of a copy's observed components, as its owner writes it.
-    static void Stream(PlayerManager copy, PhotonPlayer sender, params object[] data)
-    {
-        PhotonView view = copy.GetComponent<PhotonView>();
-        foreach (IPunObservable observed in view.ObservedComponents.OfType<IPunObservable>())
-        {
-            observed.OnPhotonSerializeView(new PhotonStream(false, data), new PhotonMessageInfo(sender, 0d, view));
-        }
-    }
-
     [Fact]
     public void RemotePlayersCopyFollowsItsMovesAndWeaponEvents()
     {
         PhotonPlayer friend = HostMatch();
-        PlayerManager remote = SpawnRemote(friend);
+        PlayerManager remote = Spawn();
         EngineLoop.RunSeconds(6f);
         Assert.False(remote.GetComponent<PhotonView>().isMine);
         Assert.Equal("Friend Two", remote.playerId.PlayerName);
@@ -68,7 +57,7 @@ public class SyncTests : GameTest
         Assert.True(PhotonPropertiesHelper.GetGameStartProperty());
 
         // the owner streams its position and yaw; the copy eases there
-        Stream(remote, friend, new Vector3(5f, 0f, 5f), 90f);
+        Devices.Pose(new Vector3(5f, 0f, 5f), 90f);
         EngineLoop.RunSeconds(2f);
         Assert.True(Vector3.Distance(new Vector3(5f, 0f, 5f), remote.transform.position) < 0.01f);
         Assert.Equal(90f, remote.transform.eulerAngles.y, 1);
@@ -116,7 +105,7 @@ public class SyncTests : GameTest
     public void RemoteHitsDamageTheLocalPlayer()
     {
         PhotonPlayer friend = HostMatch();
-        PlayerManager remote = SpawnRemote(friend);
+        PlayerManager remote = Spawn();
         PhotonView view = remote.GetComponent<PhotonView>();
         view.ReceiveRPC(friend, "OnWeaponChangedListener", (byte)7, (byte)0);
         EngineLoop.RunSeconds(15f);
@@ -142,32 +131,20 @@ public class SyncTests : GameTest
     public void LocalBulletOnRemoteCopyGoesOutAsBulletHit()
     {
         PhotonPlayer friend = HostMatch();
-        PlayerManager remote = SpawnRemote(friend);
+        PlayerManager remote = Spawn();
         remote.GetComponent<PhotonView>().ReceiveRPC(friend, "OnWeaponChangedListener", (byte)7, (byte)0);
         EngineLoop.RunSeconds(15f);
         PlayerManager local = Local();
-        HitRecorder sent = local.gameObject.AddComponent<HitRecorder>();
         raycastfire firer = local.GetComponentsInChildren<raycastfire>(true).First();
         firer.inaccuracy = 0f;
         firer.projectilecount = 1;
-        Stream(remote, friend, local.transform.position + local.transform.forward * 5f, 0f);
+        Devices.Pose(local.transform.position + local.transform.forward * 5f, 0f);
         EngineLoop.RunSeconds(2f);
 
         firer.fire();
-        Assert.Equal(new[] { (remote.playerId.Id, (byte)1) }, sent.hits);
+        Assert.Equal(local.GetComponent<PhotonView>().viewID + " OnReceiveBulletHit(" + remote.playerId.Id + ", 1)", PhotonNetwork.sentRpcs.Last());
         Assert.Equal(100f, remote.playerHealth.Health);
         Assert.Same(local.gameObject, remote.playerHealth.GetLastAmmoShooter());
-    }
-
-    class HitRecorder : MonoBehaviour
-    {
-        public System.Collections.Generic.List<(int, byte)> hits = new System.Collections.Generic.List<(int, byte)>();
-
-        [PunRPC]
-        public void OnReceiveBulletHit(int tId, byte hitCount)
-        {
-            hits.Add((tId, hitCount));
-        }
     }
 
     // An invited player in the friend's room: the friend (the master) starts, the room's maze loads and
@@ -189,7 +166,7 @@ public class SyncTests : GameTest
     {
         PhotonPlayer master = JoinMatch();
         Assert.Equal("SnowMazeOnline", SceneManager.GetActiveScene().name);
-        PlayerManager remote = SpawnRemote(master);
+        PlayerManager remote = Spawn();
         PlayerManager local = Local();
         PhotonView relay = GameManager.Instance.GetComponent<PhotonView>();
         Vector3 point = GameManager.Instance.maze.spawnPointsParent.GetChild(3).position;
@@ -214,7 +191,7 @@ public class SyncTests : GameTest
     public void CopyMirrorsItsOwnersHealthProPackAndScore()
     {
         PhotonPlayer friend = HostMatch();
-        PlayerManager remote = SpawnRemote(friend);
+        PlayerManager remote = Spawn();
         EngineLoop.RunSeconds(6f);
         PlayerManager local = Local();
         PhotonView view = remote.GetComponent<PhotonView>();
@@ -241,54 +218,40 @@ public class SyncTests : GameTest
         return list.ToArray();
     }
 
-    // The LAN host in its maze, after the lobby's Play.
-    static void HostLanMatch()
+    // A second device joins the LAN host's lobby and is ready; the host's Play starts the match with both
+    // players. The device's moves, weapon switch, fire and pro-pack reach its copy on the host, and its hits
+    // damage the host's player.
+    [Fact]
+    public void SecondLanDeviceJoinsTheMatchAndDrivesItsCopyOnTheHost()
     {
         LanTests.OpenLan();
         LanTests.HostLan();
+        Devices.JoinLan("Bob");
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(2, Prototype.NetworkLobby.LobbyManager.s_Singleton.lobbyPlayerList.players.Count);
         UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
-        EngineLoop.RunSeconds(9f);
-    }
-
-    // A command of a client's player reaching the host's server, as UNet hands it to the generated invoker.
-    static void Command(UnityEngine.Networking.NetworkBehaviour target, string command, System.Action<UnityEngine.Networking.NetworkWriter> write)
-    {
-        UnityEngine.Networking.NetworkWriter writer = new UnityEngine.Networking.NetworkWriter();
-        write(writer);
-        target.GetType().GetMethod("InvokeCmd" + command, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-            .Invoke(null, new object[] { target, new UnityEngine.Networking.NetworkReader(writer.ToArray()) });
-    }
-
-    // A LAN client joins the host's match: its player is added for its connection; its moves, weapon
-    // switch, fire and pro-pack reach the host's copy, and its hits damage the host's player.
-    [Fact]
-    public void LanClientsCommandsDriveItsCopyOnTheHost()
-    {
-        HostLanMatch();
-        PlayerManager local = Object.FindObjectsOfType<PlayerManager>().Single();
-        UnityEngine.Networking.NetworkConnection client = new UnityEngine.Networking.NetworkConnection(1, "192.168.0.12") { isConnected = true, isReady = true };
-        UnityEngine.Networking.NetworkServer.connections.Add(client);
-        GameObject player = Object.Instantiate(PrefabManager.Instance.GetLanPlayerPrefab().gameObject);
-        UnityEngine.Networking.NetworkServer.AddPlayerForConnection(client, player, 0);
-        EngineLoop.RunSeconds(15f);
-        PlayerManager remote = player.GetComponent<PlayerManager>();
+        EngineLoop.RunSeconds(24f);
+        PlayerManager local = GameManager.Instance.LocalPlayer;
+        PlayerManager remote = Devices.Copy;
         Assert.False(remote.IsLocalPlayer());
+        Assert.Equal("Bob", remote.playerId.PlayerName);
+        Assert.Same(remote, GameManager.Instance.GetPlayerOfId(remote.playerId.Id));
 
-        Command(remote.GetComponent<TransformSyncUnet>(), "CmdSyncTransformPositionRotationCompressed", w => { w.Write(new Vector3(6f, 0f, 6f)); w.Write(90f); });
+        Devices.Run("pose 6 0 6 90");
         EngineLoop.RunSeconds(2f);
         Assert.True(Vector3.Distance(new Vector3(6f, 0f, 6f), remote.transform.position) < 0.01f);
 
-        Command(remote.GetComponent<WeaponManagerUnet>(), "CmdSendWeaponChanged", w => { w.WritePackedUInt32(7); w.WritePackedUInt32(0); });
+        Devices.Run("weapon 7 0");
         EngineLoop.RunSeconds(1f);
         WeaponCommonProperties akm = remote.weaponManager.currentWeapon;
         Assert.Equal("AKM", akm.weaponName);
         int clip = akm.CurrentAmmo;
-        Command(remote.GetComponent<WeaponManagerUnet>(), "CmdSendWeaponFire", w => { });
+        Devices.Run("fire");
         EngineLoop.RunSeconds(1f);
         Assert.Equal(clip - 1, akm.CurrentAmmo);
 
         // its pro-pack, a SyncVar the server sets, shows on the copy
-        Command(remote.GetComponent<PropackEffectorUnet>(), "CmdSendpropackStatus", w => w.Write(true));
+        Devices.Run("propack true");
         EngineLoop.RunFrames(2);
         Assert.True(remote.propackEffector.IsProPackAvailable());
 
@@ -304,7 +267,7 @@ public class SyncTests : GameTest
     public void InvitedPlayerStartsTheMatchWhenTheMasterLeaves()
     {
         PhotonPlayer master = JoinMatch();
-        SpawnRemote(master);
+        Spawn();
         PlayerManager local = Local();
         Assert.Null(GameManager.Instance.LocalPlayer);
 

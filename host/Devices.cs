@@ -1,0 +1,178 @@
+// The other devices: another player's device for LAN and online play, and the sender of push messages. They
+// hold no game rules: each command sends what that device's client would send, through the stand-ins, and
+// the local game does the rest.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Firebase.Messaging;
+using Ixnenor.MazeMilitia.Gameplaycode;
+using Prototype.NetworkLobby;
+using UnityEngine;
+using UnityEngine.Networking;
+
+public static class Devices
+{
+    public const string Usage = "device lan-host NAME MODE MAZE JOINED AVAILABLE | device lan-join NAME | device join NAME [USERID]"
+        + " | device room NAME MODE MAZE [public] | device spawn | device pose X Y Z YAW | device weapon ID LEVEL | device fire"
+        + " | device health VALUE | device propack true|false | device outfit ID | device push KEY=VALUE...";
+
+    // the other player last joined: its Photon player, or its LAN connection to the local host
+    static PhotonPlayer other;
+    static NetworkConnection otherConnection;
+
+    public static void Run(string argument)
+    {
+        string[] w = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (w.Length == 0 ? "" : w[0])
+        {
+            case "lan-host":
+                HostLan(w[1], w[2], w[3], int.Parse(w[4]), int.Parse(w[5]));
+                break;
+            case "lan-join":
+                JoinLan(string.Join(" ", w.Skip(1)));
+                break;
+            case "join":
+                other = PhotonNetwork.AddRemotePlayer(w[1], w.Length > 2 ? w[2] : null);
+                break;
+            case "room":
+                AddRoom(w[1], w[2], w[3], w.Length > 4 && w[4] == "public");
+                break;
+            case "spawn":
+                Spawn();
+                break;
+            case "pose":
+                Pose(new Vector3(Number(w[1]), Number(w[2]), Number(w[3])), Number(w[4]));
+                break;
+            case "weapon":
+                Send("OnWeaponChangedListener", "CmdSendWeaponChanged", byte.Parse(w[1]), byte.Parse(w[2]));
+                break;
+            case "fire":
+                Send("OnWeaponFire", "CmdSendWeaponFire");
+                break;
+            case "health":
+                Send("SetHealth", "CmdSyncPlayerHealth", Number(w[1]));
+                break;
+            case "propack":
+                Send("ReceivePropackStatus", "CmdSendpropackStatus", bool.Parse(w[1]));
+                break;
+            case "outfit":
+                Send("ReceivePlayerAvatarId", "CmdSendPlayerAvatarId", byte.Parse(w[1]));
+                break;
+            case "push":
+                FirebaseMessaging.DeliverMessage(w.Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : ""));
+                break;
+            default:
+                Console.WriteLine("commands: " + Usage);
+                return;
+        }
+        EngineLoop.Step();
+    }
+
+    // Another device hosts a LAN game: its server listens on the lobby's port and its discovery broadcasts the
+    // game's data (from this machine's address, NetworkDiscovery.localAddress).
+    public static NetworkDiscovery HostLan(string name, string mode, string maze, int joined, int available)
+    {
+        NetworkServer.Listen(LobbyManager.s_Singleton.networkPort);
+        UnityEngine.Networking.NetworkManager.networkSceneName = LobbyManager.s_Singleton.lobbyScene;
+        NetworkDiscovery broadcast = new GameObject("OtherDevice").AddComponent<NetworkDiscovery>();
+        broadcast.broadcastData = new BroadcastData
+        {
+            gameName = name, maxPlayers = joined + available, gameMode = mode, mazeName = maze,
+            availablePlayerCount = available, joinedPlayerCount = joined
+        }.SerializeBroadcastData();
+        broadcast.Initialize();
+        broadcast.StartAsServer();
+        return broadcast;
+    }
+
+    // Another device joins the local LAN host: its client connects and gets its lobby player, names it and is ready.
+    public static NetworkConnection JoinLan(string name)
+    {
+        LobbyManager lobby = LobbyManager.s_Singleton;
+        otherConnection = lobby.AcceptRemoteClient(NetworkDiscovery.localAddress);
+        if (otherConnection == null)
+        {
+            throw new InvalidOperationException("the local LAN host turned the device away");
+        }
+        LobbyPlayer player = (LobbyPlayer)lobby.lobbySlots.First(p => p != null && p.connectionToClient == otherConnection);
+        player.CmdNameChanged(name);
+        lobby.ReceiveReadyToBegin(otherConnection, true);
+        return otherConnection;
+    }
+
+    // Another player's room, made as its game makes one: private (joined by invitation) or public (found by Join).
+    public static Room AddRoom(string name, string mode, string maze, bool visible)
+    {
+        return PhotonNetwork.AddRemoteRoom(name, new RoomOptions
+        {
+            MaxPlayers = com.ixnenor.mazemilitia.NetworkManager.Instance.MaxPlayersPerRoom,
+            IsVisible = visible,
+            CustomRoomPropertiesForLobby = new[] { "gm" },
+            CustomRoomProperties = new ExitGames.Client.Photon.Hashtable
+            {
+                { "gm", mode }, { "MPR", false }, { "maze", maze },
+                { "GSD", new GameStartData { MazeName = maze }.SerializeGameStartData() }
+            }
+        }, "Friend");
+    }
+
+    // The other player's client spawns its avatar everywhere (its PhotonPlayerInstantiation's RPC).
+    public static PlayerManager Spawn()
+    {
+        PhotonPlayer owner = Other();
+        int viewId = owner.ID * 1000 + 1;
+        PhotonPlayerInstantiation.Instance.photonView.ReceiveRPC(owner, "SpawnOnNetwork", Vector3.zero, Quaternion.identity, viewId, owner.NickName, owner);
+        return PhotonView.Find(viewId).GetComponent<PlayerManager>();
+    }
+
+    // The other player's client streams its position and yaw.
+    public static void Pose(Vector3 position, float yaw)
+    {
+        if (PhotonNetwork.inRoom)
+        {
+            Copy.GetComponent<PhotonView>().ReceiveStream(Other(), position, yaw);
+        }
+        else
+        {
+            Send(null, "CmdSyncTransformPositionRotationCompressed", position, yaw);
+        }
+    }
+
+    // An update of the other player's client: its RPC online, its command on the LAN host.
+    public static void Send(string rpc, string command, params object[] values)
+    {
+        if (PhotonNetwork.inRoom)
+        {
+            Copy.GetComponent<PhotonView>().ReceiveRPC(Other(), rpc, values);
+        }
+        else
+        {
+            Copy.GetComponent<NetworkIdentity>().ReceiveCommand(command, values);
+        }
+    }
+
+    // The other player's copy in the match (for show: Devices.Copy.MEMBER...).
+    public static PlayerManager Copy
+    {
+        get
+        {
+            PlayerManager copy = UnityEngine.Object.FindObjectsOfType<PlayerManager>().FirstOrDefault(p => PhotonNetwork.inRoom
+                ? p.GetComponent<PhotonView>().owner == Other()
+                : otherConnection != null && p.GetComponent<NetworkIdentity>().connectionToClient == otherConnection);
+            return copy ?? throw new InvalidOperationException("the other player has no copy in the match");
+        }
+    }
+
+    // The other player in the room: the last one joined, else the first other.
+    static PhotonPlayer Other()
+    {
+        PhotonPlayer[] others = PhotonNetwork.playerList.Where(p => !p.IsLocal).ToArray();
+        return others.Contains(other) ? other : others.FirstOrDefault() ?? throw new InvalidOperationException("no other player in the room");
+    }
+
+    static float Number(string text)
+    {
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+}
