@@ -90,6 +90,7 @@ namespace UnityEngine.Networking
                 Debug.LogWarning("ClientRpc call with no server active: " + rpcName);
                 return;
             }
+            NetworkServer.LogSent(netId, rpcName);
             if (NetworkServer.localClientActive) Deliver(Kind.Rpc, writer, rpcName);
         }
 
@@ -100,6 +101,7 @@ namespace UnityEngine.Networking
                 Debug.LogWarning("SendEvent no server?");
                 return;
             }
+            NetworkServer.LogSent(netId, eventName);
             if (NetworkServer.localClientActive) Deliver(Kind.Event, writer, eventName);
         }
 

@@ -17,6 +17,17 @@ namespace UnityEngine.Networking
 
         internal static NetworkConnection localConnection;
 
+        // Stand-in only: the Rpcs and SyncEvents sent to other devices' clients ("netId Name"), each once at
+        // its latest place, for the host's show.
+        public static readonly List<string> sentToClients = new List<string>();
+
+        internal static void LogSent(NetworkInstanceId netId, string name)
+        {
+            if (!connections.Any(c => c != localConnection && c.isConnected)) return;
+            sentToClients.Remove(netId + " " + name);
+            sentToClients.Add(netId + " " + name);
+        }
+
         public static bool Listen(int serverPort)
         {
             if (active) return true;
@@ -53,6 +64,7 @@ namespace UnityEngine.Networking
             }
             objects.Clear();
             connections.Clear();
+            sentToClients.Clear();
             localConnection = null;
             active = false;
             localClientActive = false;
