@@ -119,8 +119,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void OnInGameWeaponPurchased()
         {
-            if (IsLocalPlayer())
+            if (IsLocalPlayer() && !_isAlive)
             {
+                _deathTimePurchasedWeapon = null; // the bought gun's request comes next and waits for the respawn
             }
         }
 
@@ -132,6 +133,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 LoadWeaponData();
                 _isAlive = true;
                 OnWeaponRequested(WeaponSetManager.Instance.PrimaryGun);
+                GiveDeathTimePurchasedWeapon();
                 DebugHelper.Log("Enabling lase Beam Line for on Game Restart : " + name, GetType().Name);
             }
             if (currentWeapon != null)
@@ -378,6 +380,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             if (_isAlive)
             {
                 weaponselector.WeaponRequested(weaponIndexes.IndexOf(weaponsThirdPerson[weaponName].weaponId));
+            }
+            else if (_deathTimePurchasedWeapon == null)
+            {
+                _deathTimePurchasedWeapon = weaponName;
             }
         }
 
@@ -766,6 +772,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void GiveDeathTimePurchasedWeapon()
         {
+            if (!string.IsNullOrEmpty(_deathTimePurchasedWeapon))
+            {
+                OnWeaponRequested(_deathTimePurchasedWeapon);
+            }
+            _deathTimePurchasedWeapon = string.Empty;
         }
 
         void LoadWeaponData()

@@ -6,7 +6,8 @@
  * WeaponManager.ChangeWeapon; the local player also tells the others. The weapon scripts report
  * their shots, reloads, grenade throws, state triggers and ammo here; the local player's copy
  * forwards them to WeaponManager (network and HUD) and keeps the current weapon's ammo counts
- * and the ammo text up to date. CanSwitch is cleared by weapons while they reload and on death.
+ * and the ammo text up to date. CanSwitch is cleared by weapons while they reload; death ends a reload,
+ * so a dead player may buy a gun on the respawn screen and change the camera.
  */
 using System;
 using System.Collections.Generic;
@@ -392,7 +393,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             _isDead = true;
             ShowAim(false);
-            CanSwitch = false;
+            CanSwitch = true;
         }
 
         public void OnPlayerRespawn()
