@@ -41,7 +41,7 @@ public static class Gameplay
     }
 
     // The offline match: the level's managers (the game mode's rules among them), its spawn points,
-    // floor and exit gate, the pools, the kill banners, and the offline player spawner.
+    // floor and exit gate, the pools, and the offline player spawner.
     static void Corridors()
     {
         Level("corridors", false);
@@ -90,19 +90,11 @@ public static class Gameplay
         gateController.gateDoors = Child(gate.transform, "Doors").transform;
         gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
         gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
-        // the mission-credit prices of the guns on the respawn screen (none listed: every gun is free)
-        Object("InGameMissionWeaponDataHolder", objects).AddComponent<torrelio.ui.mazemilitia.InGameMissionWeaponDataHolder>();
         GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
         game.maze = maze;
         game.gameObject.AddComponent<GameManagerEventRegister>();
         game.minimap = Object("MiniMap", objects).AddComponent<bl_MiniMap>();
         Object("TouchControls", objects).AddComponent<TouchControls>();
-        // the kill banners shown over the match ("First Blood", "Double Kill" ...)
-        torrelio.ui.mazemilitia.InGameEvents events = Object("InGameEvents", objects).AddComponent<torrelio.ui.mazemilitia.InGameEvents>();
-        events.inGamePlayEvents = Child(events.transform, "Banner");
-        events.inGamePlayEvents.SetActive(false);
-        events.inGamePlayEventImage = Child(events.inGamePlayEvents.transform, "Image").AddComponent<UnityEngine.UI.Image>();
-        Child(events.inGamePlayEventImage.transform, "Text").AddComponent<UnityEngine.UI.Text>();
         // each scene has its screen fader (it is not kept across scenes)
         torrelio.ui.mazemilitia.ScreenFader fader = Object("ScreenFader", objects).AddComponent<torrelio.ui.mazemilitia.ScreenFader>();
         fader.fadeInOutImage = Child(fader.transform, "FadeImage").AddComponent<UnityEngine.UI.Image>();

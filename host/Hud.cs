@@ -4,6 +4,7 @@
 // LineRenderer); its aim detector looks for the players' aim targets, its laser for their bodies.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -29,6 +30,42 @@ public static class Hud
         {
             TutorialObjects(UnityEngine.Object.FindObjectOfType<TutorialGamePlay>());
         }
+        CameraManager cameras = UnityEngine.Object.FindObjectOfType<CameraManager>();
+        if (cameras != null)
+        {
+            LevelObjects(cameras);
+        }
+    }
+
+    // The mission-credit prices of the guns on the respawn screen, as each level's price table lists them.
+    static readonly (string, int)[] MissionPrices =
+    {
+        ("P26", 2500), ("IWIX95", 3500), ("FlamerThrower", 5000), ("KrissVector", 3000), ("Saiga", 4000), ("Remington", 4500),
+        ("M4Carbine", 5500), ("AKM", 6000), ("CQ16", 6500), ("SpecialTwinBarrel", 8000), ("SpecialTsKIBS00SVU", 9000),
+        ("Glock19", 500), ("HK45", 1000), ("Special357Magnum", 2000)
+    };
+
+    // What every level's scene holds for the HUD: the kill banners shown over the match ("First Blood",
+    // "Double Kill" ...), the top view camera (an orthographic camera high above, looking down; off until
+    // the top view) and the respawn screen's price table.
+    static void LevelObjects(CameraManager cameras)
+    {
+        InGameEvents events = new GameObject("InGameEvents").AddComponent<InGameEvents>();
+        events.inGamePlayEvents = Piece<RectTransform>(events.gameObject, "Banner").gameObject;
+        events.inGamePlayEvents.SetActive(false);
+        events.inGamePlayEventImage = Piece<Image>(events.inGamePlayEvents, "Image");
+        Piece<Text>(events.inGamePlayEventImage.gameObject, "Text");
+        GameObject top = new GameObject("TopViewCamera");
+        top.SetActive(false);
+        TopViewCameraFollow follow = top.AddComponent<TopViewCameraFollow>();
+        follow.camera2D = top.AddComponent<Camera>();
+        follow.camera2D.orthographic = true;
+        follow.audioListener = top.AddComponent<AudioListener>();
+        top.transform.position = new Vector3(0f, follow.topViewCameraHeight, 0f);
+        top.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+        cameras.playerCamera2D = follow;
+        new GameObject("InGameMissionWeaponDataHolder").AddComponent<InGameMissionWeaponDataHolder>().missionDataHolderList =
+            MissionPrices.Select(p => new MissionDataHolder { weaponName = p.Item1, missionUpgradeValue = p.Item2 }).ToList();
     }
 
     // The tutorial's way ahead of the player: the trigger of each walking step (the step's number;
@@ -58,8 +95,9 @@ public static class Hud
         tutorial.cameraSwitchBtn.onClick.AddListener(() => tutorial.TutorialSwitchCash(10));
     }
 
-    // The main menu's HUD: the gun status panel's button, and the respawn screen's kill feed of its own
-    // (the HUD's and the respawn screen's feeds are two panels).
+    // The main menu's HUD: the gun status panel's button, the kill feed (a part of the HUD, its row a
+    // prefab), and the respawn screen's kill feed of its own (the HUD's and the respawn screen's feeds are
+    // two panels).
     public static void MainmenuObjects()
     {
         InGamePlayUi hud = Scenes.Built<InGamePlayUi>();
@@ -70,12 +108,44 @@ public static class Hud
         InGameRespawn respawn = Scenes.Built<InGameRespawn>();
         if (hud != null && respawn != null && respawn.deadInformationPanelRespawn == hud.deadInformationPanel)
         {
+            hud.deadInformationPanel.transform.SetParent(hud.transform, false);
+            hud.deadInformationPanel.gameObject.SetActive(true);
+            hud.deadInformationPanel.deadInformationPrefab.gameObject.SetActive(true);
             DeadInformationPanel feed = Scenes.Child<DeadInformationPanel>(respawn, "deadInformationPanelRespawn");
             feed.deadInformationPrefab = hud.deadInformationPanel.deadInformationPrefab;
             feed.containerTransform = new GameObject("containerTransform").transform;
             feed.containerTransform.SetParent(feed.transform, false);
             respawn.deadInformationPanelRespawn = feed;
+            RespawnScreen(respawn, hud.respawningUiPanel);
         }
+    }
+
+    // The respawn screen lies on the respawning panel (shown while the player is dead) and opens from its
+    // button there: a button per primary and secondary gun (named after the gun; tapping it asks to buy it),
+    // the two category buttons (named as their lists), the counts of the medkits and the two explosives, and
+    // the buy popup with its equip and cancel buttons.
+    static void RespawnScreen(InGameRespawn respawn, RespawningUIPanel panel)
+    {
+        respawn.transform.SetParent(panel.transform, false);
+        Scenes.Child<Button>(panel, "InGameRespawnButton").onClick.AddListener(() => respawn.gameObject.SetActive(true));
+        foreach (var (list, category, button) in new[] { (respawn.primaryWeaponObject, WeaponCategory.Primary, respawn.primaryWeapons),
+            (respawn.secondaryWeaponObject, WeaponCategory.Secondary, respawn.secondaryWeapons) })
+        {
+            list.name = button.name = category + "Weapons";
+            button.onClick.AddListener(() => respawn.CategoryOpen(button));
+            list.content = Scenes.Child<RectTransform>(list, "Content");
+            foreach (WeaponUpgradeData weapon in WeaponUpgradeDataHolder.Instance.weaponUpgradeDataList.Where(w => w.weaponCategory == category))
+            {
+                Button gun = Scenes.Child<Button>(list.content, weapon.name);
+                gun.gameObject.AddComponent<Image>();
+                gun.onClick.AddListener(() => respawn.OnGunBuyClick(gun));
+            }
+        }
+        respawn.explosiveValuesText = new[] { "MedKit", "FragGrenade", "RemoteC4" }.Select(name => Scenes.Child<Text>(respawn, name)).ToArray();
+        respawn.minusAnimationText.gameObject.SetActive(false);
+        respawn.buyPopup.SetActive(false);
+        Scenes.Child<Button>(respawn.buyPopup.transform, "Equip").onClick.AddListener(respawn.OnEquipButtonClicked);
+        Scenes.Child<Button>(respawn.buyPopup.transform, "Cancel").onClick.AddListener(respawn.OnCancelButtonClicked);
     }
 
     // The local player's own HUD: target indicator, damage arrows, kill reward, crosshair (four arms),

@@ -74,7 +74,8 @@ public static class Lan
     }
 
     // A maze's LAN scene: the match manager with its network part (a scene object of the server), the maze
-    // with its numbered spawn points and floor, the level's managers and the bullet pool.
+    // with its numbered spawn points and floor, the level's managers (the game mode's rules among them) and
+    // the bullet pool.
     static void Level(string mazeName)
     {
         BoxCollider floor = Scenes.Add<BoxCollider>();
@@ -86,6 +87,7 @@ public static class Lan
         maze.myTransform = maze.transform;
         Gameplay.SpawnPoints(maze, 8, new Vector3(4f, 0f, 0f));
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.MazeManager>();
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.CameraManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
