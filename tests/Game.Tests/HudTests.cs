@@ -1,3 +1,4 @@
+using System.Linq;
 using CnControls;
 using Ixnenor.MazeMilitia.Gameplaycode;
 using torrelio.ui.mazemilitia;
@@ -18,26 +19,22 @@ public class HudTests : GameTest
         GameplayTests.Press(button, seconds);
     }
 
-    // The HUD's camera button cycles first person → third person → top view → first person.
+    // The HUD's camera button cycles first person → third person → top view → first person, with one
+    // camera on in each: the first-person one, the third-person one, the level's top view camera.
     [Fact]
     public void CameraButtonCyclesTheViews()
     {
         PlayerManager player = StartMatch();
-        PlayerViewManager view = player.GetComponent<PlayerViewManager>();
         InGamePlayUi hud = MainMenuManager.Instance.inGamePlayui;
+        Camera[] cameras = { player.fpsCamera.playerCamera, player.thirdPersonCamera.playerCamera, CameraManager.Instance.playerCamera2D.camera2D };
         Assert.Equal(CameraMode.FPS, CameraManager.Instance.cameraMode);
-        hud.OnChangeCameraViewButtonClicked();
-        EngineLoop.RunSeconds(0.5f);
-        Assert.Equal(CameraMode.ThirdPerson, CameraManager.Instance.cameraMode);
-        Assert.True(view.thirdPersonCharacter.activeSelf);
-        Assert.False(view.fpsCharacter.activeSelf);
-        hud.OnChangeCameraViewButtonClicked();
-        EngineLoop.RunSeconds(0.5f);
-        Assert.Equal(CameraMode.TopView, CameraManager.Instance.cameraMode);
-        hud.OnChangeCameraViewButtonClicked();
-        EngineLoop.RunSeconds(0.5f);
-        Assert.Equal(CameraMode.FPS, CameraManager.Instance.cameraMode);
-        Assert.True(view.fpsCharacter.activeSelf);
+        foreach (CameraMode mode in new[] { CameraMode.ThirdPerson, CameraMode.TopView, CameraMode.FPS })
+        {
+            hud.OnChangeCameraViewButtonClicked();
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(mode, CameraManager.Instance.cameraMode);
+            Assert.Equal(new[] { cameras[(int)mode] }, cameras.Where(c => c.enabled && c.gameObject.activeInHierarchy));
+        }
     }
 
     // The HUD shows the gun's clip and reserve as the player fires, and the health and a damage arrow
@@ -119,7 +116,6 @@ public class HudTests : GameTest
             bot.playerId.Mediator.Id = 1;
         });
         DeadInformationPanel feed = MainMenuManager.Instance.inGamePlayui.deadInformationPanel;
-        feed.gameObject.SetActive(true);
         Kill(bot, player);
         Assert.Equal(1, feed.containerTransform.childCount);
         DeadInformation entry = feed.containerTransform.GetChild(0).GetComponent<DeadInformation>();

@@ -119,4 +119,42 @@ public class LanTests : GameTest
         Assert.Empty(join.hosts);
         Assert.Empty(join.searchingArea.GetComponentsInChildren<Ixnenor.MazeMilitia.Gameplaycode.HostData>());
     }
+
+    // Dead in a LAN match, the player opens the respawn screen from the respawning panel: it shows the
+    // mission credits; guns tapped there are paid from them, one dearer than what is left is refused with
+    // the game's message, and the last gun bought (a secondary one) is in hand after respawn.
+    [Fact]
+    public void GunBoughtOnTheRespawnScreenIsInHandAfterRespawn()
+    {
+        OpenLan();
+        torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Unlockgun.Add("HK45", true);
+        HostLan();
+        UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
+        EngineLoop.RunSeconds(20f);
+        PlayerManager player = Object.FindObjectsOfType<PlayerManager>().Single();
+        player.MakePlayerDead();
+        EngineLoop.RunSeconds(3f);
+        InGameRespawn respawn = MainMenuManager.Instance.inGameRespawn;
+        Tap(MainMenuManager.Instance.inGamePlayui.respawningUiPanel, "InGameRespawnButton");
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("8000", respawn.missionCreditValueText.text);
+        foreach (string gun in new[] { "FlamerThrower", "HK45" })
+        {
+            Tap(respawn, gun);
+            Tap(respawn, "Equip");
+        }
+        Assert.Equal(8000 - 5000 - 1000, Ixnenor.MazeMilitia.Gameplaycode.CurrencyManager.Instance.MissionCredits);
+        Tap(respawn, "IWIX95");
+        Assert.False(respawn.buyPopup.activeSelf);
+        Assert.Equal("Sorry, You Don't Have Enough Mission Cash.", MainMenuManager.Instance.popupPanel1.textMessage.text);
+        EngineLoop.RunSeconds(15f);
+        Assert.True(player.IsAlive());
+        Assert.Equal("HK45", player.weaponManager.currentWeaponName);
+    }
+
+    static void Tap(Component root, string button)
+    {
+        root.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == button).onClick.Invoke();
+        EngineLoop.Step();
+    }
 }
