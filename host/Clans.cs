@@ -49,6 +49,7 @@ public static class Clans
         UIManager ui = root.AddComponent<UIManager>();
         Fill(ui);
         ClanPanel clan = ui.clanPanel;
+        clan.createClanPanel.createClanPrice = 500;
         clan.topClanPanel.topClanBasePanel.topClanRange = 10;
         clan.topClanPanel.topClanBasePanel.topClanPrefab = Prefab<TopClanPrefab>();
         clan.topClanPanel.topClanDetailPanel.topclanDetailMemberPrefab = Prefab<TopClanDetailMemberPrefab>();

@@ -483,7 +483,10 @@ namespace GameServerStandIn
                 { "gamestate", S(u.gamestate ?? "") },
                 { "uid", S(u.uid) },
                 { "gametitle", S(GameTitle) },
-                { "kills", N(u.kills) }
+                { "kills", N(u.kills) },
+                { "uname", S(u.name ?? "") },
+                { "death", N(u.deaths) },
+                { "roundwin", N(u.roundWins) }
             };
         }
 

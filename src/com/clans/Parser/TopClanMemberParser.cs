@@ -30,6 +30,9 @@ namespace com.clans.Parser
             public Uid uid { get; set; }
             public Gametitle gametitle { get; set; }
             public Kills kills { get; set; }
+            public Uid uname { get; set; }
+            public Kills death { get; set; }
+            public Kills roundwin { get; set; }
         }
     }
 }

@@ -47,6 +47,8 @@ namespace com.clans.UI
             {
                 if (!string.IsNullOrEmpty(memberid))
                 {
+                    ClanManager.Instance.KickorLeave(memberid, memberClanid);
+                    UIManager.Instance.clanPanel.myClanWarPanel.KickPlayer(memberid);
                 }
             }
         }

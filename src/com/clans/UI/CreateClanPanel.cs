@@ -17,6 +17,7 @@ namespace com.clans.UI
         {
             if(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash >= createClanPrice)
             {
+                OnCreateButtonClicked();
             }
             else
             {

@@ -142,6 +142,14 @@ namespace com.clans.UI
                     GameObject go = Instantiate(myClanMemberPrefab, content, false);
                     currentMemberList.Add(go);
                     MyClanMemberPrefab memberPrefab = go.GetComponent<MyClanMemberPrefab>();
+                    memberPrefab.memberClanID = clanID;
+                    memberPrefab.memberUID = result[i].uid.S;
+                    memberPrefab.memberName = result[i].uname.S;
+                    memberPrefab.memberRank = (i + 1).ToString();
+                    memberPrefab.memberKills = result[i].kills.N;
+                    memberPrefab.memberDeath = result[i].death.N;
+                    memberPrefab.memberRoundWin = result[i].roundwin.N;
+                    memberPrefab.SetMemberData();
                     go.name = result[i].uid.S;
                     memberDictionary.Add(result[i].uid.S, go);
                 }
@@ -243,10 +251,14 @@ namespace com.clans.UI
         {
             if (leaveButton.gameObject.transform.GetChild(0).GetComponent<Text>().text == "Delete")
             {
+                MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Do you really want to Delete your Clan ?", null, false, false, true);
             }
             else
             {
+                MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Do you really want to Leave the Clan ?", null, false, false, true);
             }
+            MainMenuManager.Instance.popupPanel1.OpenPopup();
+            MainMenuManager.Instance.popupPanel1.methodAfterYes = OnLeaveButtonClicked;
         }
         public void OnLeaveButtonClicked()
         {

@@ -151,6 +151,14 @@ namespace com.clans.UI
                     }
 
                     var memberPrefab = MClanWarMemberPrefab.GetComponent<ClanWarMemberPrefab>();
+                    memberPrefab.memberClanid = server.ClanManager.Instance.MyClanId;
+                    memberPrefab.memberid = users[i].uid.S;
+                    memberPrefab.memberName = users[i].uname.S;
+                    memberPrefab.memberRank = (i + 1).ToString();
+                    memberPrefab.memberKills = users[i].kills.N;
+                    memberPrefab.memberDeath = users[i].death.N;
+                    memberPrefab.memberRoundWon = users[i].roundwin.N;
+                    memberPrefab.SetUserData();
 
                     if (server.ClanManager.Instance.MyClanId == UserProfileInfo.UID)
                     {

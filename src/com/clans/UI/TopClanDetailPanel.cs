@@ -96,6 +96,14 @@ namespace com.clans.UI
                 GameObject go = Instantiate(topclanDetailMemberPrefab, content, false);
                 currentMemberList.Add(go);
                 TopClanDetailMemberPrefab detailMemberPrefab = go.GetComponent<TopClanDetailMemberPrefab>();
+                detailMemberPrefab.memberClanID = clanID;
+                detailMemberPrefab.memberUID = result[i].uid.S;
+                detailMemberPrefab.memberName = result[i].uname.S;
+                detailMemberPrefab.memberRank = (i + 1).ToString();
+                detailMemberPrefab.memberKills = result[i].kills.N;
+                detailMemberPrefab.memberDeath = result[i].death.N;
+                detailMemberPrefab.memberRoundWin = result[i].roundwin.N;
+                detailMemberPrefab.SetMemberData();
             }
         }
     }
