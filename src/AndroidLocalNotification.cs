@@ -53,6 +53,10 @@ public class AndroidLocalNotification
 
     public static void ScheduleClanTimerNotification(TimeSpan delay15Minutes, TimeSpan delay5Minutes)
     {
+        NotificationManager.SendWithAppIcon(9, delay15Minutes, "Clan War Starts In 15 Minutes!!!", "Get Ready For The War!!!",
+            Color.red, NotificationIcon.Clock, "sound");
+        NotificationManager.SendWithAppIcon(10, delay5Minutes, "Clan War Starts In 5 Minutes!!!", "Get Ready For The War!!!",
+            Color.red, NotificationIcon.Clock, "sound");
     }
 
     public static void CancelNotification(TypedNotification id)

@@ -217,7 +217,7 @@ namespace com.ixnenor.mazemilitia
                         handshakeValue = null;
                     }
 
-                    //just for information 
+                    //a member's status answer for the clan war panel; room, players and mapid just for information
                     if (pair.Key == "uid")
                     {
                         uid = pair.Value;
@@ -231,6 +231,13 @@ namespace com.ixnenor.mazemilitia
                     if (pair.Key == "isopen")
                     {
                         isopen = pair.Value;
+                    }
+                    if (!string.IsNullOrEmpty(uid) && !string.IsNullOrEmpty(handshakenumber) && !string.IsNullOrEmpty(isopen) && ClanManager.Instance != null)
+                    {
+                        com.clans.UI.UIManager.Instance.clanPanel.myClanWarPanel.SetMemberOnlineStatus(uid, handshakenumber, isopen);
+                        uid = null;
+                        handshakenumber = null;
+                        isopen = null;
                     }
                     if (pair.Key == "room")
                     {
