@@ -92,6 +92,8 @@ namespace com.ixnenor.mazemilitia
 
         public void StartReadingRequest()
         {
+            CancelInvoke("ReadRequest");
+            InvokeRepeating("ReadRequest", 0, 10);
         }
 
         void StartReadFcmRequest()

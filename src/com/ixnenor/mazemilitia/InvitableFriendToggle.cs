@@ -118,7 +118,7 @@ namespace com.ixnenor.mazemilitia{
 			tempList.Add(fid);
 			title = "Maze Militia Challenge";
 			message = "Challenge you to play with me!!!";
-			data = NetworkManager.Instance.Roomname;
+			data = NetworkManager.Instance.Roomname + "," + torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.gameSettings.regionCode.ToString();
 			
 			Facebook.Unity.FB.AppRequest(
 				message: message,

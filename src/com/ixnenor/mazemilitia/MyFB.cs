@@ -318,6 +318,12 @@ namespace com.ixnenor.mazemilitia
                 if (!string.IsNullOrEmpty(fbId))
                 {
                     SaveUserDisplayName(UserProfileInfo.UserName);
+                    com.clans.server.ClanManager.Instance.GetUserClanID(UserProfileInfo.UID);
+                    FBAppRequestReader.Instance.StartReadingRequest();
+                    if (!PlayerPrefs.HasKey("isSetUserData"))
+                    {
+                        com.clans.server.UserManager.Instance.SetUserData(UserProfileInfo.UID, UserProfileInfo.UserName);
+                    }
                 }
                 if (HavePermission("user_friends") && IsGetFriendsAllowed())
                 {
@@ -811,6 +817,8 @@ namespace com.ixnenor.mazemilitia
             PlayerPrefs.DeleteKey("lastSyncTime");
             PlayerPrefs.DeleteKey("fbFriendSyncTime");
             PlayerPrefs.DeleteKey("fbNameSet");
+            PlayerPrefs.DeleteKey("isSetUserData");
+            com.clans.server.ClanManager.Instance.MyClanId = null;
             UserProfileInfo.ResetData();
             DebugHelper.Log(PlayerPrefs.HasKey("isFBLogin"));
             AWSManager.Instance.PlayerLoggedOut();

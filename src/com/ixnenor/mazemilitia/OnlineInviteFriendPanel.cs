@@ -80,6 +80,7 @@ public class OnlineInviteFriendPanel : MonoBehaviour
             ClearSearch.gameObject.SetActive(false);
         }
         SetFriendList();
+        SendOnlineStatusRequest();
 
 
         if (UIManager.Instance.online_JoinGamePanel.gameObject.activeInHierarchy)

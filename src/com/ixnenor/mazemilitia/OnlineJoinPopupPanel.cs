@@ -99,8 +99,9 @@ public class OnlineJoinPopupPanel : MonoBehaviour
                 jb.username = root.apprequests.data[i].from.name;
                 string[] dats = root.apprequests.data[i].data.Split(',');
                 jb.roomname = dats[0];
-                jb.playmode = dats[1];
-                inviteBoard.transform.GetChild(1).GetComponent<Text>().text = dats[1];
+                jb.playmode = NetworkManager.Instance.GetGameModeFromRoomName(dats[0]);
+                jb.regionCode = dats[1];
+                inviteBoard.transform.GetChild(1).GetComponent<Text>().text = jb.playmode;
                 jb.id = root.apprequests.data[i].id;
                 jb.isFBRequest = true;
             }
