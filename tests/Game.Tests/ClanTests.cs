@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using com.clans.server;
@@ -7,6 +9,10 @@ using SendToDB = com.ixnenor.mazemilitia.SendToDB;
 using FireBaseHandler = com.ixnenor.mazemilitia.FireBaseHandler;
 using UserProfileInfo = com.ixnenor.mazemilitia.UserProfileInfo;
 using Ixnenor.MazeMilitia.Gameplaycode;
+using Assets.SimpleAndroidNotifications;
+using Firebase.Messaging;
+using MainMenuManager = torrelio.ui.mazemilitia.MainMenuManager;
+using MyFB = com.ixnenor.mazemilitia.MyFB;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -43,6 +49,31 @@ public class ClanTests : GameTest, IDisposable
         EngineLoop.RunFrames(2);
     }
 
+    // The Facebook user on this device.
+    private static void FacebookUser(string uid, string name, bool loggedIn)
+    {
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "facebook.json"), "{\"user\":{\"id\":\"" + uid + "\",\"name\":\"" + name +
+            "\",\"token\":\"T" + uid + "\"},\"loggedIn\":" + (loggedIn ? "true" : "false") + ",\"permissions\":[\"public_profile\",\"user_friends\",\"email\"]}");
+    }
+
+    // The main menu, booted as the player does, with uid logged in to Facebook under name.
+    private void BootAs(string uid, string name)
+    {
+        FacebookUser(uid, name, true);
+        PlayerPrefs.SetInt("Tutorial", 1);
+        PlayerPrefs.SetString("isFBLogin", "success");
+        BootToMainMenu();
+        ui = UIManager.Instance;
+    }
+
+    // The menu's yes/no popup is answered Yes.
+    private static void Yes()
+    {
+        EngineLoop.RunFrames(2);
+        MainMenuManager.Instance.popupPanel1.OnYesButtonClicked();
+        EngineLoop.RunFrames(3);
+    }
+
     public void Dispose()
     {
         UserProfileInfo.ResetData();
@@ -70,7 +101,7 @@ public class ClanTests : GameTest, IDisposable
         ui.clanPanel.headerButtonPanel.OnCreateClanButtonClicked();
         ui.clanPanel.createClanPanel.clanName.text = name;
         ui.clanPanel.createClanPanel.GetComponentInChildren<CreateClanLogoView>().logoList[logo].GetComponent<CreateLogoPrefab>().OnLogoButtonClicked();
-        ui.clanPanel.createClanPanel.OnCreateButtonClicked();
+        ui.clanPanel.createClanPanel.OnCreateClicked();
         EngineLoop.RunFrames(5);
     }
 
@@ -147,14 +178,14 @@ public class ClanTests : GameTest, IDisposable
         TopClanDetailPanel detail = ui.clanPanel.topClanPanel.topClanDetailPanel;
         Assert.True(detail.gameObject.activeInHierarchy);
         Assert.Equal("Foxes", detail.clanNameText.text);
-        Assert.Equal(2, detail.content.GetComponentsInChildren<TopClanDetailMemberPrefab>().Length);
+        Assert.Equal(new[] { "1 " + alice, "2 " + bob }, detail.content.GetComponentsInChildren<TopClanDetailMemberPrefab>().Select(r => r.memberRankText.text + " " + r.memberUID));
     }
 
     [Fact]
-    public void LeavingAndDeletingAClan()
+    public void LeavingAndDeletingAClanAfterThePopupsYes()
     {
         string alice = "alice" + run, bob = "bob" + run;
-        Open(alice);
+        BootAs(alice, "Alice");
         ClanManager.Instance.CreateClan(alice, "Crows", 0);
         EngineLoop.RunFrames(3);
         LogIn(bob);
@@ -166,8 +197,8 @@ public class ClanTests : GameTest, IDisposable
         MyClanMemberPanel myClan = ui.clanPanel.myClanPanel.myClanMemberPanel;
         Assert.Equal("Leave", myClan.leaveButton.transform.GetChild(0).GetComponent<Text>().text);
 
-        myClan.OnLeaveButtonClicked();
-        EngineLoop.RunFrames(3);
+        myClan.OnDeleteorLeaveClanRequest();
+        Yes();
 
         Assert.Equal(new[] { alice }, Members(alice));
         Assert.Null(ClanManager.Instance.MyClanId);
@@ -177,8 +208,10 @@ public class ClanTests : GameTest, IDisposable
         ClanManager.Instance.GetUserClanID(alice);
         EngineLoop.RunFrames(3);
         Assert.Equal(alice, myClan.clanID);
-        myClan.OnLeaveButtonClicked();
-        EngineLoop.RunFrames(3);
+        ui.clanPanel.headerButtonPanel.OnMyClanButtonClicked();
+        myClan.OnDeleteorLeaveClanRequest();
+        Assert.Equal("Do you really want to Delete your Clan ?", MainMenuManager.Instance.popupPanel1.textMessage.text);
+        Yes();
 
         Assert.Null(Clan(alice));
         Assert.False(ClanManager.Instance.isInClan());
@@ -232,5 +265,132 @@ public class ClanTests : GameTest, IDisposable
         Assert.Equal(1, (int)Clan(alice)["warWin"]);
         Assert.Equal(1, (int)Clan(carol)["warLoss"]);
         Assert.Null((string)Clan(alice)["warState"]);
+    }
+
+    [Fact]
+    public void CreatingAClanIsRefusedWithTooLittleCashOrNoName()
+    {
+        string alice = "alice" + run;
+        BootAs(alice, "Alice");
+        ui.clanPanel.gameObject.SetActive(true);
+        torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash = ui.clanPanel.createClanPanel.createClanPrice - 1;
+
+        CreateClan("Wolves", 2);
+        Assert.Equal("Sorry, You Don't Have Enough Cash.", MainMenuManager.Instance.popupPanel1.textMessage.text);
+        torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash += 1;
+        CreateClan("", 2);
+        Assert.Null(Clan(alice));
+
+        CreateClan("Wolves", 2);
+        Assert.Equal("Wolves", (string)Clan(alice)["displayName"]);
+        Assert.Equal(0, torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash);
+    }
+
+    [Fact]
+    public void MyClansMembersAreListedWithTheirStats()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        BootAs(alice, "Alice");
+        ClanManager.Instance.CreateClan(alice, "Owls", 1);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+        UserManager.Instance.SetUserData(bob, "Bob");
+        UserManager.Instance.UpdateUserKills(bob);
+        UserManager.Instance.UpdateUserDeath(bob);
+        UserManager.Instance.UpdateUserRoundWin(bob);
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(3);
+
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.headerButtonPanel.OnMyClanButtonClicked();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(new[] { "1 Alice 0 0 0", "2 Bob 1 1 1" }, ui.clanPanel.myClanPanel.myClanMemberPanel.content.GetComponentsInChildren<MyClanMemberPrefab>()
+            .Select(r => string.Join(" ", r.memberRankText.text, r.memberNameText.text, r.memberKillsText.text, r.memberDeathText.text, r.memberRoundWinText.text)));
+    }
+
+    [Fact]
+    public void KickingAMemberRemovesItFromTheClanAndTheWarList()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        Open(alice);
+        ClanManager.Instance.CreateClan(alice, "Owls", 1);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(3);
+        LogIn(alice);
+        ClanManager.Instance.GetUserClanID(alice);
+        EngineLoop.RunFrames(3);
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
+        EngineLoop.RunFrames(3);
+        MyClanWarPanel war = ui.clanPanel.myClanWarPanel;
+
+        war.content.GetComponentsInChildren<ClanWarMemberPrefab>().Single(r => r.memberid == bob).OnKickButtonClicked();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(new[] { alice }, Members(alice));
+        Assert.Equal(new[] { alice }, war.clanMemberIds);
+    }
+
+    [Fact]
+    public void TheClanIsKnownAfterARestartAndNotToTheNextUser()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        BootAs(alice, "Alice");
+        ClanManager.Instance.CreateClan(alice, "Owls", 1);
+        EngineLoop.RunFrames(3);
+
+        Restart();
+        BootToMainMenu();
+        Assert.Equal(alice, ClanManager.Instance.MyClanId);
+
+        MyFB.Instance.OnFBLogout();
+        EngineLoop.RunSeconds(3f);
+        Assert.Null(ClanManager.Instance.MyClanId);
+        FacebookUser(bob, "Bob", false);
+        MainMenuManager.Instance.profilePanel.FBConnectButtonPressed();
+        EngineLoop.RunSeconds(4f);
+        Assert.Null(ClanManager.Instance.MyClanId);
+        Assert.Equal("Bob", (string)JObject.Parse(GameServer.StateJson())["users"][bob]["name"]);
+    }
+
+    [Fact]
+    public void WithAllMembersOnlineTheWarTimerIsSetAndTheWarStarts()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        BootAs(alice, "Alice");
+        ClanManager.Instance.CreateClan(alice, "Owls", 1);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(3);
+        LogIn(alice);
+        ClanManager.Instance.GetUserClanID(alice);
+        EngineLoop.RunFrames(3);
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
+        EngineLoop.RunFrames(3);
+        MyClanWarPanel war = ui.clanPanel.myClanWarPanel;
+
+        // the members' answers to the status request come back as pushes
+        foreach (string member in new[] { alice, bob })
+        {
+            FirebaseMessaging.DeliverMessage(new Dictionary<string, string> { { "uid", member }, { "handshakenumber", war.Handshakenumber.ToString() }, { "isopen", "true" } });
+        }
+        EngineLoop.RunFrames(3);
+        DateTime start = DateTime.Today.AddHours(DateTime.Now.AddHours(2).Hour);
+        start = start < DateTime.Now ? start.AddDays(1) : start;
+        war.hourDropdown.captionText.text = start.Hour.ToString();
+        war.minuteDropdown.captionText.text = "0";
+        war.OnSetTimerButtonClicked();
+        war.OnStartWarButtonClicked();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal("waiting", (string)Clan(alice)["warState"]);
+        Assert.NotNull((string)Clan(alice)["warTimer"]);
+        Assert.InRange((start.AddMinutes(-15) - NotificationManager.Scheduled[9].FireAt).TotalSeconds, -5, 5);
+        Assert.InRange((start.AddMinutes(-5) - NotificationManager.Scheduled[10].FireAt).TotalSeconds, -5, 5);
     }
 }

@@ -29,9 +29,15 @@ public abstract class GameTest
 
     protected GameTest()
     {
+        Restart(Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName);
+    }
+
+    // The game starts afresh, on the data folder given or, as after the player restarts it, on the one it had.
+    protected static void Restart(string dataPath = null)
+    {
         EngineLoop.Reset();
         PhotonNetwork.ResetStandIn();
-        Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName;
+        Application.persistentDataPath = dataPath ?? Application.persistentDataPath;
         Scenes.Register();
         // each test plays a fresh start of the game: the game's and the services' once-per-process state
         // starts unset

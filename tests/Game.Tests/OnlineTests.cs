@@ -93,7 +93,7 @@ public class OnlineTests : GameTest
     }
 
     // The host of a private room, alone in it, as Create on the game data panel leaves it.
-    static void CreatePrivateRoom()
+    internal static void CreatePrivateRoom()
     {
         GoOnline();
         UIManager.Instance.online_CreateJoinPanel.OnPrivateButtonClicked();

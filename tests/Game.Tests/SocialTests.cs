@@ -84,6 +84,8 @@ public class SocialTests : GameTest
         Assert.Equal("ANN", MainMenuManager.Instance.mainMenuHeading.playerName.text);
         Assert.True(AWSManager.Instance.isUserAuthorized);
         Assert.Equal("success", PlayerPrefs.GetString("isFBLogin"));
+        // the game server knows the user
+        Assert.Equal("Ann Smith", (string)JObject.Parse(Scenes.Server.StateJson())["users"]["200001"]["name"]);
         // the push token is stored for the player, under the token Firebase gave
         JToken fcm = State("aws.json")["tables"]["fcm"].Single();
         Assert.Equal("200001", (string)fcm["uid"]["S"]);
@@ -183,6 +185,47 @@ public class SocialTests : GameTest
         row = panel.content.GetComponentInChildren<JoinButton>();
         Assert.Equal("Cid", row.username);
         Assert.Equal("us", row.regionCode);
+    }
+
+    [Fact]
+    public void AFacebookInvitationShowsARowWhoseYesJoinsTheRoom()
+    {
+        Seed("facebook.json", "{" + FacebookUser + ",\"loggedIn\":true,\"permissions\":[\"public_profile\",\"user_friends\",\"email\"]," +
+            "\"appRequests\":[{\"id\":\"1_200001\",\"fromId\":\"200002\",\"fromName\":\"Bob Jones\",\"toId\":\"200001\",\"data\":\"BobRoomPr_1SurvivalMatch,eu\"}]}");
+        PlayerPrefs.SetString("isFBLogin", "success");
+        BootToMainMenu();
+        Assert.Equal(1, FBAppRequestReader.Instance.TotalRequestCounter);
+        PhotonNetwork.AddRemoteRoom("BobRoomPr_1SurvivalMatch", new RoomOptions { MaxPlayers = 5, IsVisible = false }, "Bob Jones");
+
+        OnlineJoinPopupPanel panel = UIManager.Instance.online_JoinPopupPanel;
+        panel.gameObject.SetActive(true);
+        EngineLoop.RunSeconds(10f);
+        JoinButton row = panel.content.GetComponentInChildren<JoinButton>();
+        Assert.Equal("Bob Jones", row.transform.GetChild(0).GetComponent<Text>().text);
+        Assert.Equal("SurvivalMatch", row.transform.GetChild(1).GetComponent<Text>().text);
+        row.YesButtonClicked();
+        EngineLoop.RunSeconds(3f);
+
+        Assert.Equal("BobRoomPr_1SurvivalMatch", PhotonNetwork.room.Name);
+        Assert.Empty(State("facebook.json")["appRequests"]);
+    }
+
+    [Fact]
+    public void OpeningTheInvitePanelAsksTheListedFriendsStatusOnce()
+    {
+        int before = StatusRequests();
+
+        OnlineTests.CreatePrivateRoom();
+
+        Assert.True(UIManager.Instance.online_InviteFriendListPanel.gameObject.activeInHierarchy);
+        Assert.Equal(before + 1, StatusRequests());
+    }
+
+    // The status requests the game server holds for the online tests' friend from their player.
+    static int StatusRequests()
+    {
+        JToken friend = JObject.Parse(Scenes.Server.StateJson())["users"]["100002"];
+        return friend == null ? 0 : friend["statusRequests"].Count(r => (string)r["from"] == "100001");
     }
 
     [Fact]
