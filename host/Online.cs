@@ -113,6 +113,7 @@ public static class Online
         Ixnenor.MazeMilitia.Gameplaycode.GameManager game = manager.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.GameManager>();
         game.maze = maze;
         game.minimap = Gameplay.Object("MiniMap", objects).AddComponent<bl_MiniMap>();
+        Gameplay.Object("TouchControls", objects).AddComponent<TouchControls>();
         GameObject spawner = Gameplay.Object("PhotonPlayerInstantiation", objects);
         spawner.AddComponent<PhotonView>().viewID = 2;
         spawner.AddComponent<PhotonPlayerInstantiation>();

@@ -115,5 +115,7 @@ public class GameplayTests : GameTest
         PlayerManager player = tutorial.playerOflinePlayerSetup.player;
         Assert.True(player.gameObject.activeSelf);
         Assert.Equal("HK45", player.weaponManager.currentWeaponName);
+        // the loading screen has closed on the game music
+        Assert.True(AudioController.IsPlaying("Game Play Live Music"));
     }
 }

@@ -36,7 +36,7 @@ public class SocialTests : GameTest
     }
 
     // A service's state file (read again while another thread of the game is writing it).
-    static JObject State(string file)
+    internal static JObject State(string file)
     {
         for (int attempt = 0; ; attempt++)
         {
@@ -278,5 +278,8 @@ public class SocialTests : GameTest
 
         JToken click = State("firebase.json")["events"].Last(e => (string)e["name"] == "DashboardClick");
         Assert.Equal("EquipmentButton", (string)click["parameters"]["item_name"]);
+        // the screen opened logs its view
+        EngineLoop.RunSeconds(2f);
+        Assert.Contains(State("firebase.json")["events"], e => (string)e["name"] == "ScreenView" && (string)e["parameters"]["item_name"] == "Equipment");
     }
 }

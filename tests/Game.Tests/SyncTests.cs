@@ -159,6 +159,39 @@ public class SyncTests : GameTest
         Assert.Same(local.gameObject, remote.playerHealth.GetLastAmmoShooter());
     }
 
+    // In a quick-play room, the local player's walk goes out to the others only when it changes by more
+    // than the threshold; the round's end (as the match relay delivers it) logs the round-limit event.
+    [Fact]
+    public void LocalWalkIsSentOnChangeAndRoundEndIsLogged()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        BootToMainMenu();
+        MainMenuManager.Instance.OnQuickPlayButtonClicked();
+        EngineLoop.RunSeconds(25f);
+        AnimationRecorder sent = Local().gameObject.AddComponent<AnimationRecorder>();
+        foreach (float forward in new[] { 1f, 0.95f, 0.5f })
+        {
+            CnControls.CnInputManager.SetAxis("CnVertical", forward);
+            EngineLoop.RunSeconds(0.5f);
+        }
+        Assert.Equal(new[] { 1f, 0.5f }, sent.verticals);
+
+        GameManager.Instance.RpcRestartGameReceived();
+        EngineLoop.RunFrames(2);
+        Assert.Contains(SocialTests.State("firebase.json")["events"], e => (string)e["name"] == "RoundLimitReached");
+    }
+
+    class AnimationRecorder : MonoBehaviour
+    {
+        public System.Collections.Generic.List<float> verticals = new System.Collections.Generic.List<float>();
+
+        [PunRPC]
+        public void SetReceivedAnimationParameterValues(float horizontal, float vertical)
+        {
+            verticals.Add(vertical);
+        }
+    }
+
     class HitRecorder : MonoBehaviour
     {
         public System.Collections.Generic.List<(int, byte)> hits = new System.Collections.Generic.List<(int, byte)>();

@@ -129,6 +129,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// <param name="screenName">The name of the screen.</param>
         public static void LogScreenView(string screenName)
         {
+            LogClick("ScreenView", screenName);
         }
 
         /// <summary>

@@ -583,6 +583,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void LogRoundLimitReachedEventReceived()
         {
+            Analytics.LogEvent("RoundLimitReached");
         }
 
 

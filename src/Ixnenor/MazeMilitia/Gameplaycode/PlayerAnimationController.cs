@@ -255,6 +255,14 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void SendAnimationParametersClientMethod(float horizontal, float vertical)
         {
+            _tempHorizontalDifference = Mathf.Abs(horizontal - _lastHorizontalValue);
+            _tempVerticalDifference = Mathf.Abs(vertical - _lastVerticalValue);
+            if (_tempHorizontalDifference > differenceThreshold || _tempVerticalDifference > differenceThreshold)
+            {
+                _lastHorizontalValue = horizontal;
+                _lastVerticalValue = vertical;
+                Mediator.SendAnimationParametersClientMethod(horizontal, vertical);
+            }
         }
 
         /// <summary>

@@ -108,6 +108,7 @@ namespace torrelio.ui.mazemilitia
         }
         void PlayCinematicCameraAudio()
         {
+            AudioManager.Instance.PlayMusic("Game Play Live Music");
         }
         void OnEnable()
         {
