@@ -375,4 +375,19 @@ public class ProfileTests : GameTest, IDisposable
         Assert.Equal(777, DataManager.Instance.Gamedata.Cash);
         Assert.Equal(777, Saved().Cash);
     }
+
+    // An achievement completed by a change of cash reaches the save, unlocked and with its progress, so
+    // the next run loads it completed and neither completes nor pays it again.
+    [Fact]
+    public void CompletedAchievementIsSavedWithItsProgress()
+    {
+        SaveGame(data => data.Cash = 99990);
+        BootToMainMenu();
+        DataManager.Instance.Gamedata.Cash += 20;
+        EngineLoop.RunSeconds(1f);
+
+        GameData saved = Saved();
+        Assert.Contains(Newtonsoft.Json.JsonConvert.DeserializeObject<Assets.Script.AchievementManagers.Achievement[]>(saved.achievementData["Achievements"]), a => a.AName == "Rich" && a.AUnlocked);
+        Assert.Contains(Newtonsoft.Json.JsonConvert.DeserializeObject<Assets.Script.AchievementManagers.Property[]>(saved.achievementData["Properties"]), p => p.PName == "cash" && p.PValue == 100010);
+    }
 }

@@ -307,10 +307,7 @@ namespace Assets.Script.AchievementManagers
 			{
 				return;
 			}
-			if (!isAchievementAchieved)
-			{
-				SaveData();
-			}
+			SaveData();
 		}
 
 		public void AssignValueInBatch(string[] propertyNames, int value)
