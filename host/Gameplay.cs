@@ -250,6 +250,11 @@ public static class Gameplay
         player.ragdollController = ragdoll;
         player.aimTarget = Child(root.transform, "AimTarget").transform;
         player.aimTarget.gameObject.AddComponent<BoxCollider>();
+        // the weapon detector: a trigger on the WeaponDetector layer that meets a dead player's body
+        GameObject detector = Child(root.transform, "playerCollisionResponse");
+        detector.layer = LayerMask.NameToLayer("WeaponDetector");
+        detector.AddComponent<SphereCollider>().isTrigger = true;
+        player.playerCollisionResponse = detector.AddComponent<PlayerCollisionResponse>();
 
         weaponselector selector = root.GetComponent<weaponselector>();
         List<Transform> fpsGuns = new List<Transform>();

@@ -183,6 +183,31 @@ public class MatchTests : GameTest
         Assert.Equal(gold + 10 / 2, data.Gold);
     }
 
+    // With the pro-pack on, walking onto a dead opponent offers its gun by the opponent's name; taking it
+    // puts the gun in hand with its ammo.
+    [Fact]
+    public void WalkingOntoADeadOpponentOffersItsGun()
+    {
+        PlayerManager player = StartMatch("DeathMatch", false, () => torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.playerProfile.hasProPackActivated = true);
+        enemy.weaponManager.OnWeaponRequested("AKM");
+        enemy.transform.position = player.transform.position + player.transform.forward * 3f;
+        Shoot(enemy, player, 2000f);
+        EngineLoop.RunSeconds(1f);
+        InGamePlayUi ui = MainMenuManager.Instance.inGamePlayui;
+        Assert.False(ui.gunPickupMenu.activeSelf);
+
+        CnControls.CnInputManager.SetAxis("CnVertical", 1f);
+        EngineLoop.RunSeconds(1f);
+        CnControls.CnInputManager.SetAxis("CnVertical", 0f);
+        Assert.True(ui.gunPickupMenu.activeSelf);
+        Assert.Equal(enemy.playerId.PlayerName, ui.deadPlayerNameText.text);
+        ui.PickupGun();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal("AKM", player.weaponManager.currentWeapon.weaponName);
+        Assert.Equal(30, player.weaponManager.currentWeapon.CurrentAmmo);
+        Assert.Equal(90, player.weaponManager.currentWeapon.TotalAmmo);
+    }
+
     // Walks the player up to the exit gate and into it.
     static GateController WalkIntoTheGate(PlayerManager player)
     {
