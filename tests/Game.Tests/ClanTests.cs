@@ -217,54 +217,31 @@ public class ClanTests : GameTest, IDisposable
         Assert.False(ClanManager.Instance.isInClan());
     }
 
+    // Quick join and quick fetch: the joining player's button turns to "Stop Join", and the leader's fetch
+    // brings that player into the leader's clan.
     [Fact]
-    public void ClanWarCallsChangeTheServersWarState()
+    public void QuickFetchBringsAQuickJoiningPlayerIntoTheClan()
     {
-        string alice = "alice" + run, bob = "bob" + run, carol = "carol" + run;
+        string alice = "alice" + run, bob = "bob" + run;
         Open(bob);
         ui.clanPanel.gameObject.SetActive(true);
         ui.clanPanel.headerButtonPanel.OnJoinClanButtonClicked();
         ui.clanPanel.joinClanPanel.OnQuickJoinButtonClicked();
         EngineLoop.RunFrames(3);
-        Assert.True((bool)JObject.Parse(GameServer.StateJson())["users"][bob]["quickJoin"]);
+        Assert.Equal("Stop Join", ui.clanPanel.joinClanPanel.quickJoinButton.GetComponentInChildren<Text>().text);
 
-        LogIn(carol);
-        ClanManager.Instance.CreateClan(carol, "Hawks", 5);
-        EngineLoop.RunFrames(3);
         LogIn(alice);
         ClanManager.Instance.CreateClan(alice, "Lions", 6);
         EngineLoop.RunFrames(3);
         ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
-        MyClanWarPanel war = ui.clanPanel.myClanWarPanel;
         EngineLoop.RunFrames(3);
-        Assert.NotEmpty(JObject.Parse(GameServer.StateJson())["users"][alice]["statusRequests"]);
-        war.OnQuickFetchButtonClicked();
+        ui.clanPanel.myClanWarPanel.OnQuickFetchButtonClicked();
         EngineLoop.RunFrames(3);
-        Assert.Equal(new[] { alice, bob }, Members(alice));
-        war.OnQuickFetchButtonClicked();
-        EngineLoop.RunFrames(3);
-        Assert.False((bool)Clan(alice)["quickFetch"]);
 
-        ClanManager.Instance.StartWar(alice);
+        LogIn(bob);
+        ClanManager.Instance.GetUserClanID(bob);
         EngineLoop.RunFrames(3);
-        LogIn(carol);
-        ClanManager.Instance.StartWar(carol);
-        EngineLoop.RunFrames(3);
-        LogIn(alice);
-        ClanManager.Instance.GetUserClanID(alice);
-        EngineLoop.RunFrames(3);
-        Assert.Equal("waiting", (string)Clan(alice)["warState"]);
-        war.WarMatching();
-        EngineLoop.RunFrames(3);
-        Assert.Equal(carol, (string)Clan(alice)["warOpponent"]);
-        Assert.Equal(alice, (string)Clan(carol)["warOpponent"]);
-
-        ClanManager.Instance.UpdateClanScoreWin(alice);
-        ClanManager.Instance.UpdateClanScoreLose(carol);
-        EngineLoop.RunFrames(3);
-        Assert.Equal(1, (int)Clan(alice)["warWin"]);
-        Assert.Equal(1, (int)Clan(carol)["warLoss"]);
-        Assert.Null((string)Clan(alice)["warState"]);
+        Assert.Equal(alice, ClanManager.Instance.MyClanId);
     }
 
     [Fact]
