@@ -95,46 +95,26 @@ public static class Clans
     // gets its label (the Text child the panels read), a prefab field is left to BuildPanel.
     static void Fill(Component component)
     {
-        for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        Scenes.Fill(component, field =>
         {
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Prefab", StringComparison.Ordinal))
             {
-                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
-                    || field.FieldType.IsAbstract || (UnityEngine.Object)field.GetValue(component) != null
-                    || (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Prefab", StringComparison.Ordinal)))
+                return null;
+            }
+            UnityEngine.Object child = Scenes.New(field.FieldType, field.Name, component.transform);
+            if (child is Button || child is Dropdown)
+            {
+                Text text = Scenes.Child<Text>((Component)child, "Label");
+                if (child is Dropdown)
                 {
-                    continue;
-                }
-                GameObject go = new GameObject(field.Name);
-                go.transform.SetParent(component.transform, false);
-                if (field.FieldType == typeof(GameObject))
-                {
-                    field.SetValue(component, go);
-                }
-                else if (field.FieldType == typeof(Transform))
-                {
-                    field.SetValue(component, go.transform);
-                }
-                else if (typeof(Component).IsAssignableFrom(field.FieldType))
-                {
-                    Component child = go.AddComponent(field.FieldType);
-                    field.SetValue(component, child);
-                    if (child is Button || child is Dropdown)
-                    {
-                        GameObject label = new GameObject("Label");
-                        label.transform.SetParent(go.transform, false);
-                        Text text = label.AddComponent<Text>();
-                        if (child is Dropdown)
-                        {
-                            ((Dropdown)child).captionText = text;
-                        }
-                    }
-                    else if (child is MonoBehaviour && field.FieldType.Assembly == typeof(ClanPanel).Assembly)
-                    {
-                        Fill(child);
-                    }
+                    ((Dropdown)child).captionText = text;
                 }
             }
-        }
+            else if (child is MonoBehaviour && field.FieldType.Assembly == typeof(ClanPanel).Assembly)
+            {
+                Fill((Component)child);
+            }
+            return child;
+        });
     }
 }

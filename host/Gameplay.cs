@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PathologicalGames;
@@ -347,21 +346,8 @@ public static class Gameplay
         }
         foreach (Component component in node.GetComponents<Component>())
         {
-            for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
-            {
-                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    Type type = field.FieldType;
-                    if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsNotSerialized
-                        || !typeof(UnityEngine.Object).IsAssignableFrom(type) || type.IsAbstract || Array.IndexOf(Unset, type) >= 0
-                        || Array.IndexOf(UnsetFields, field.Name) >= 0
-                        || (UnityEngine.Object)field.GetValue(component) != null)
-                    {
-                        continue;
-                    }
-                    field.SetValue(component, Fresh(type, field.Name, node, root));
-                }
-            }
+            Scenes.Fill(component, field => field.DeclaringType.Assembly == typeof(GameObject).Assembly || Array.IndexOf(Unset, field.FieldType) >= 0
+                || Array.IndexOf(UnsetFields, field.Name) >= 0 ? null : Fresh(field.FieldType, field.Name, node, root));
         }
         for (int i = 0; i < node.childCount; i++)
         {
@@ -377,12 +363,11 @@ public static class Gameplay
         }
         if (type == typeof(GameObject) || type == typeof(Transform))
         {
-            GameObject go = Child(node, name);
-            return type == typeof(GameObject) ? (UnityEngine.Object)go : go.transform;
+            return Scenes.New(type, name, node);
         }
         if (typeof(Component).IsAssignableFrom(type))
         {
-            return node.GetComponent(type) ?? root.GetComponentInChildren(type, true) ?? Child(node, name).AddComponent(type);
+            return node.GetComponent(type) ?? root.GetComponentInChildren(type, true) ?? Scenes.New(type, name, node);
         }
         if (typeof(ScriptableObject).IsAssignableFrom(type))
         {

@@ -212,13 +212,15 @@ public static class Scenes
 
     static void Fill(Component component, int depth)
     {
-        Fill(component, component.GetType(), component.transform, depth);
+        Fill(component, field => Fresh(field.FieldType, field.Name, component.transform, depth), depth);
     }
 
-    // A serialized field: public or [SerializeField]; plain [Serializable] objects inside are filled too.
-    static void Fill(object target, Type type, Transform parent, int depth)
+    // The one fill of a component's inspector references: each serialized field (public or [SerializeField],
+    // not [NonSerialized]) of a UnityEngine.Object type it can hold, left null, gets what make gives for it
+    // (null leaves it empty); plain [Serializable] objects inside are filled too.
+    public static void Fill(object target, Func<FieldInfo, UnityEngine.Object> make, int depth = 0)
     {
-        for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+        for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
         {
             foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
@@ -231,25 +233,33 @@ public static class Scenes
                 {
                     if (!field.FieldType.IsAbstract && (UnityEngine.Object)value == null)
                     {
-                        field.SetValue(target, Fresh(field.FieldType, field.Name, parent, depth));
+                        field.SetValue(target, make(field) ?? value);
                     }
                 }
                 else if (value != null && field.FieldType.IsClass && (field.FieldType.Attributes & TypeAttributes.Serializable) != 0 && depth < 3
                     && !(value is System.Collections.IEnumerable))
                 {
-                    Fill(value, field.FieldType, parent, depth + 1);
+                    Fill(value, make, depth + 1);
                 }
             }
         }
+    }
+
+    // A new child object of parent named name: the object, its transform or a component of type on it (none
+    // for another type).
+    public static UnityEngine.Object New(Type type, string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return type == typeof(GameObject) ? (UnityEngine.Object)go : type == typeof(Transform) ? go.transform
+            : typeof(Component).IsAssignableFrom(type) ? go.AddComponent(type) : null;
     }
 
     static UnityEngine.Object Fresh(Type type, string name, Transform parent, int depth)
     {
         if (type == typeof(GameObject) || type == typeof(Transform))
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return type == typeof(GameObject) ? (UnityEngine.Object)go : go.transform;
+            return New(type, name, parent);
         }
         if (typeof(Component).IsAssignableFrom(type))
         {

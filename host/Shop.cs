@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Script.AchievementManagers;
 using Ixnenor.MazeMilitia.Gameplaycode;
 using Newtonsoft.Json;
@@ -240,26 +239,8 @@ public static class Shop
     // game's own panels are left to the scene's fill, which shares one per type.
     static void Wire(Component component)
     {
-        for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.FieldType.Assembly != typeof(GameObject).Assembly
-                    || field.FieldType.IsAbstract || !(field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
-                    || (UnityEngine.Object)field.GetValue(component) != null)
-                {
-                    continue;
-                }
-                if (field.FieldType == typeof(Button))
-                {
-                    field.SetValue(component, Labelled(component, field.Name));
-                    continue;
-                }
-                GameObject go = new GameObject(field.Name);
-                go.transform.SetParent(component.transform, false);
-                field.SetValue(component, field.FieldType == typeof(GameObject) ? go
-                    : field.FieldType == typeof(Transform) ? go.transform : (object)go.AddComponent(field.FieldType));
-            }
-        }
+        Scenes.Fill(component, field => field.FieldType.Assembly != typeof(GameObject).Assembly
+            || !(field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)) ? null
+            : field.FieldType == typeof(Button) ? Labelled(component, field.Name) : Scenes.New(field.FieldType, field.Name, component.transform));
     }
 }
