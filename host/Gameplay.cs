@@ -33,8 +33,8 @@ public static class Gameplay
         }
         foreach (string gun in Guns)
         {
-            Resources.AddPrefab(gun + "Prefab", () => GunModel(gun, false));
-            Resources.AddPrefab(gun + "PrefabFPS", () => GunModel(gun, true));
+            Resources.AddPrefab(gun + "Prefab", () => Weapons.GunModel(gun, false));
+            Resources.AddPrefab(gun + "PrefabFPS", () => Weapons.GunModel(gun, true));
         }
         SceneManager.AddScene("corridors", Corridors);
         SceneManager.AddScene("TutorialScene", Tutorial);
@@ -270,34 +270,10 @@ public static class Gameplay
         return root;
     }
 
-    // A gun held in one view: its shared properties, input hook-up, shooter script, gun model,
-    // the ray it fires along and the grenade thrower it holds out.
+    // A gun held in one view: its shared properties and the script of its kind (Weapons.Arm).
     static Transform Gun(string name, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
     {
-        GameObject gun = Child(camera, name);
-        gun.SetActive(false);
-        gun.AddComponent<WeaponCommonProperties>().weaponName = name;
-        genericShooter shooter = gun.AddComponent<genericShooter>();
-        gun.AddComponent<WeaponEventsRegister>();
-        gun.AddComponent<GunPrefabInstantiator>().characterType = view;
-        shooter.characterType = view;
-        shooter.player = root;
-        shooter.recoilCamera = camera;
-        shooter.weaponcamera = camera.GetComponent<Camera>();
-        shooter.fireAnim = Clip("fire", 0.1f);
-        shooter.reloadAnim = Clip("reload", 1f);
-        shooter.readyAnim = Clip("ready", 0.1f);
-        shooter.hideAnim = Clip("hide", 0.1f);
-        raycastfire firer = Child(gun.transform, "rayfirer").AddComponent<raycastfire>();
-        firer.mask = ~0;
-        firer.showDamage = true;
-        firers.Add(firer);
-        shooter.rayfirer = firer.transform;
-        throwgrenade thrower = Child(gun.transform, "grenadethrower").AddComponent<throwgrenade>();
-        thrower.gameObject.SetActive(false);
-        thrower.grenadePrefab = grenade;
-        shooter.grenadethrower = thrower.transform;
-        return gun.transform;
+        return Weapons.Weapon(name, view, camera, root, grenade, firers).transform;
     }
 
     // The thrown grenade (a pooled body) and the explosion it spawns.
@@ -311,30 +287,6 @@ public static class Gameplay
         explosion.AddComponent<explosionForce>().mask = ~0;
         grenade.AddComponent<grenade>().explosion = explosion.transform;
         return grenade.transform;
-    }
-
-    // A gun model as GunPrefabInstantiator hands it to the shooter: an Animation with the shooter's
-    // clips, then (first person) shell position and muzzle, or (third person) the clip and its copy.
-    static GameObject GunModel(string name, bool fps)
-    {
-        GameObject model = new GameObject(name + "Model");
-        Animation animation = model.AddComponent<Animation>();
-        foreach (AnimationClip clip in new[] { Clip("fire", 0.1f), Clip("reload", 1f), Clip("ready", 0.1f), Clip("hide", 0.1f) })
-        {
-            animation.AddClip(clip, clip.name);
-        }
-        GunData data = model.AddComponent<GunData>();
-        data.gunReferences.Add(animation);
-        foreach (string part in fps ? new[] { "shellPos", "muzzle" } : new[] { "clip", "looseClip" })
-        {
-            data.gunReferences.Add(Child(model.transform, part).transform);
-        }
-        return model;
-    }
-
-    static AnimationClip Clip(string name, float length)
-    {
-        return new AnimationClip { name = name, length = length };
     }
 
     static GameObject Child(Transform parent, string name)

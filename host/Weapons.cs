@@ -1,13 +1,53 @@
-// The match's Weapons part: the special weapons the player holds besides the guns of a weapon set,
-// built in code. The player prefab that Gameplay registers gets the knife (melee) and the remote
-// bomb (RemoteC4) in the third-person view, as the weapon data names them; their scripts are the
-// game's own (knifeThirdPerson, remoterThirdPerson, remotebomb, explosionForce). Art is blank.
+// The match's Weapons part: each weapon of the weapon data in the player's hands, built in code. A gun
+// (Gameplay.Gun) and each special weapon (knife, flashlight, remote bomb, frag grenade, pulse pistol,
+// molotov) get a first- and a third-person copy carrying the game's script of their kind; where the
+// code has no first-person script the first-person copy only holds the weapon's properties, without
+// the first-person camera mode. The gun models hand each script the references it reads; the pooled
+// grenade, remote bomb, molotov, rocket and arrow are the game's own projectiles. Art is blank.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Ixnenor.MazeMilitia.Gameplaycode;
 
 public static class Weapons
 {
+    // the special weapons the player holds besides the guns of a weapon set
+    static readonly string[] Specials = { "Knife", "Flashlight", "RemoteC4", "FragGrenade", "PulsePistol", "Molotov" };
+
+    // the scripts of each weapon's kind: first person, third person (null: none in the code)
+    static readonly Dictionary<string, Type[]> Kinds = new Dictionary<string, Type[]>();
+
+    static Weapons()
+    {
+        foreach (string gun in new[] { "P26", "IWIX95", "KrissVector", "M4Carbine", "AKM", "CQ16" })
+        {
+            Kinds[gun] = new[] { typeof(genericShooter), typeof(machinegunThirdPerson) };
+        }
+        Kinds["Saiga"] = Kinds["SpecialTwinBarrel"] = new[] { typeof(genericShooter), typeof(shotgunThirdPerson) };
+        Kinds["Special357Magnum"] = new[] { typeof(genericShooter), typeof(revolverThirdPerson) };
+        Kinds["Remington"] = new[] { typeof(slugger), typeof(sluggerThirdPerson) };
+        Kinds["SpecialTsKIBS00SVU"] = new[] { typeof(sniper), typeof(sniperThirdPerson) };
+        Kinds["FlamerThrower"] = new[] { typeof(flamethrower), typeof(flamethrowerThirdPerson) };
+        Kinds["RPG"] = new[] { typeof(RPG), typeof(RPGThirdPerson) };
+        Kinds["Crossbow"] = new[] { null, typeof(crossbowThirdPerson) };
+        Kinds["Shield"] = new[] { typeof(shield), typeof(shieldThirdPerson) };
+        Kinds["Knife"] = new[] { null, typeof(knifeThirdPerson) };
+        Kinds["Flashlight"] = new[] { null, typeof(flashlightThirdPerson) };
+        Kinds["RemoteC4"] = new[] { typeof(remoter), typeof(remoterThirdPerson) };
+        Kinds["FragGrenade"] = new[] { typeof(throwgrenade), typeof(throwgrenade) };
+        Kinds["PulsePistol"] = new[] { typeof(pulser), typeof(pulserThirdPerson) };
+        Kinds["Molotov"] = new[] { typeof(molotov), typeof(molotovThirdPerson) };
+    }
+
+    static Type Script(string name, CharacterType view)
+    {
+        Type[] kind;
+        return Kinds.TryGetValue(name, out kind) ? kind[view == CharacterType.FPS ? 0 : 1] : typeof(genericShooter);
+    }
+
     public static void Register()
     {
         Resources.AddPrefab("PlayerPrefab", () =>
@@ -17,84 +57,250 @@ public static class Weapons
             Gameplay.Fill(root.transform, root, 0);
             return Hud.Aiming(root);
         });
+        foreach (string name in Specials)
+        {
+            Resources.AddPrefab(name + "Prefab", () => GunModel(name, false));
+            Resources.AddPrefab(name + "PrefabFPS", () => GunModel(name, true));
+        }
+        SceneManager.sceneLoaded -= Buttons;
+        SceneManager.sceneLoaded += Buttons;
     }
 
-    // Appends the knife and the remote bomb to the third-person weapons (after the guns, so the
-    // first-person list keeps the same order as the start of the third-person one).
+    // The HUD's explosive menu: a button on each count (pulse pistol, frag grenade, remote bomb)
+    // takes that weapon in hand.
+    static void Buttons(Scene scene, LoadSceneMode mode)
+    {
+        torrelio.ui.mazemilitia.InGamePlayUi hud = scene.name == "Mainmenu" ? Scenes.Built<torrelio.ui.mazemilitia.InGamePlayUi>() : null;
+        if (hud == null || hud.fragGranadeText.transform.parent.GetComponent<Button>() != null)
+        {
+            return;
+        }
+        foreach (KeyValuePair<string, Text> count in new Dictionary<string, Text> { { "PulsePistol", hud.pulsepistolText }, { "FragGrenade", hud.fragGranadeText }, { "RemoteC4", hud.remoterText } })
+        {
+            count.Value.transform.parent.gameObject.AddComponent<Button>().onClick.AddListener(() => hud.NonLauncherWeaponButtonClicked(count.Key));
+        }
+    }
+
+    // Appends the special weapons to both views' lists (the third-person order is the weapon index).
     static void AddSpecialWeapons(GameObject root)
     {
         weaponselector selector = root.GetComponent<weaponselector>();
-        PlayerViewManager view = root.GetComponent<PlayerViewManager>();
-        Transform third = view.thirdPersonCharacter.transform;
-        Transform camera = third.GetComponentInChildren<Camera>(true).transform;
-        third.gameObject.AddComponent<AnimatorGraph>();
-
-        GameObject knife = Weapon("Knife", WeaponType.MELEE, third, typeof(WeaponEventsRegister));
-        knifeThirdPerson knifeScript = knife.AddComponent<knifeThirdPerson>();
-        knifeScript.player = root.transform;
-        knifeScript.rayfirer = Firer(knife.transform);
-        PlayerInjector injector = root.GetComponent<PlayerInjector>();
-        raycastfire[] firers = new raycastfire[injector.raycastfirer.Length + 1];
-        injector.raycastfirer.CopyTo(firers, 0);
-        firers[firers.Length - 1] = knifeScript.rayfirer.GetComponent<raycastfire>();
-        injector.raycastfirer = firers;
-        knifeScript.grenadethrower = Thrower(knife.transform, selector);
-        knifeScript.knifeAnimatorController = new AnimatorOverrideController { name = AnimatorGraph.KnifeController };
-
-        GameObject remoter = Weapon("RemoteC4", WeaponType.Thrown, third, typeof(RemoterEventRegister));
-        WeaponCommonProperties properties = remoter.GetComponent<WeaponCommonProperties>();
-        properties.usageLimitApplied = true;
-        remoterThirdPerson remoterScript = remoter.AddComponent<remoterThirdPerson>();
-        remoterScript.player = root.transform;
-        remoterScript.weaponcamera = Child(camera, "RemoterCamera").AddComponent<Camera>();
-        remoterScript.bombprefab = Bomb();
-        remoterScript.bombposition = Child(remoter.transform, "BombPosition").transform;
-        remoterScript.bombposition.localPosition = new Vector3(0f, 0f, 1f);
-        remoterScript.grenadethrower = Thrower(remoter.transform, selector);
-        RemoterEventRegister register = remoter.GetComponent<RemoterEventRegister>();
-        register.remoterThirdPerson = remoterScript;
-        // the first-person copy is not built: its place holds an inactive one, which the register
-        // keeps in step as the game does
-        GameObject firstPerson = Child(remoter.transform, "RemoterFPS");
-        firstPerson.SetActive(false);
-        register.remoter = firstPerson.AddComponent<remoter>();
-
-        Transform[] weapons = new Transform[selector.thirdPersonWeapons.Length + 2];
-        selector.thirdPersonWeapons.CopyTo(weapons, 0);
-        weapons[weapons.Length - 2] = knife.transform;
-        weapons[weapons.Length - 1] = remoter.transform;
-        selector.thirdPersonWeapons = weapons;
+        PlayerManager player = root.GetComponent<PlayerManager>();
+        Transform fpsCamera = player.fpsCamera.transform;
+        Transform thirdCamera = player.thirdPersonCamera.transform;
+        root.GetComponent<PlayerViewManager>().thirdPersonCharacter.AddComponent<AnimatorGraph>();
+        List<Transform> fps = new List<Transform>(selector.Weapons);
+        List<Transform> third = new List<Transform>(selector.thirdPersonWeapons);
+        List<raycastfire> firers = new List<raycastfire>(root.GetComponent<PlayerInjector>().raycastfirer);
+        Transform grenade = selector.thirdPersonWeapons[0].GetComponentInChildren<throwgrenade>(true).grenadePrefab;
+        foreach (string name in Specials)
+        {
+            GameObject first = Weapon(name, CharacterType.FPS, fpsCamera, root.transform, grenade, firers);
+            GameObject second = Weapon(name, CharacterType.ThirdPerson, thirdCamera, root.transform, grenade, firers);
+            second.transform.SetParent(thirdCamera.parent, false);
+            fps.Add(first.transform);
+            third.Add(second.transform);
+            Join(name, first, second, player);
+        }
+        selector.Weapons = fps.ToArray();
+        selector.thirdPersonWeapons = third.ToArray();
+        root.GetComponent<PlayerInjector>().raycastfirer = firers.ToArray();
     }
 
-    static GameObject Weapon(string name, WeaponType type, Transform parent, Type register)
+    // A weapon of one view: its properties and its script, armed.
+    internal static GameObject Weapon(string name, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
     {
-        GameObject weapon = Child(parent, name);
+        GameObject weapon = Child(camera, name);
         weapon.SetActive(false);
-        WeaponCommonProperties properties = weapon.AddComponent<WeaponCommonProperties>();
-        properties.weaponName = name;
-        properties.weaponType = type;
-        properties.supportedCameraModes.Remove(CameraMode.FPS);
-        weapon.AddComponent(register);
+        weapon.AddComponent<WeaponCommonProperties>().weaponName = name;
+        Arm(weapon, view, camera, root, grenade, firers);
         return weapon;
     }
 
-    // The ray a melee hit is cast along (it sits on a camera, whose field of view the knife reads).
-    static Transform Firer(Transform weapon)
+    // The script of the weapon's kind, with the inspector references of its view: the player, the
+    // cameras, the ray it fires along, the grenade thrower it holds out, its clips and projectiles;
+    // its weapon type, the camera modes it supports and the input hook-up.
+    internal static void Arm(GameObject weapon, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
     {
-        GameObject firer = Child(weapon, "rayfirer");
-        firer.AddComponent<Camera>();
-        firer.AddComponent<raycastfire>().mask = ~0;
-        return firer.transform;
+        WeaponCommonProperties properties = weapon.GetComponent<WeaponCommonProperties>();
+        string name = properties.weaponName;
+        torrelio.ui.mazemilitia.WeaponCategory category = torrelio.ui.mazemilitia.WeaponUpgradeDataHolder.Instance.GetWeaponUpgradeDataOf(name).weaponCategory;
+        properties.weaponType = category == torrelio.ui.mazemilitia.WeaponCategory.Melee ? WeaponType.MELEE
+            : category == torrelio.ui.mazemilitia.WeaponCategory.Explosive ? WeaponType.Thrown : WeaponType.Range;
+        properties.usageLimitApplied = properties.weaponType == WeaponType.Thrown;
+        if (Script(name, CharacterType.FPS) == null)
+        {
+            properties.supportedCameraModes.Remove(CameraMode.FPS);
+        }
+        Type type = Script(name, view);
+        if (type == null)
+        {
+            return;
+        }
+        weapon.AddComponent(name == "RemoteC4" ? typeof(RemoterEventRegister) : typeof(WeaponEventsRegister));
+        weapon.AddComponent<GunPrefabInstantiator>().characterType = view;
+        Component script = weapon.AddComponent(type);
+        if (properties.weaponType == WeaponType.Range)
+        {
+            Child(weapon.transform, "Laser").AddComponent<LineRenderer>();
+        }
+        GameObject firer = Child(weapon.transform, "rayfirer");
+        // the melee weapons and the crossbow aim along a camera of their own
+        if (properties.weaponType == WeaponType.MELEE || type == typeof(crossbowThirdPerson))
+        {
+            firer.AddComponent<Camera>();
+        }
+        raycastfire ray = firer.AddComponent<raycastfire>();
+        ray.mask = ~0;
+        ray.showDamage = true;
+        firers.Add(ray);
+        throwgrenade thrower = type == typeof(throwgrenade) ? (throwgrenade)script : Child(weapon.transform, "grenadethrower").AddComponent<throwgrenade>();
+        thrower.grenadePrefab = grenade;
+        if (thrower != script)
+        {
+            thrower.gameObject.SetActive(false);
+        }
+        Set(script, "characterType", view);
+        Set(script, "player", root);
+        Set(script, "recoilCamera", type == typeof(crossbowThirdPerson) ? firer.transform : camera);
+        // the slug gun finds its ray, the remote bomb its view, as the parent of its weapon camera
+        Set(script, "weaponcamera", type == typeof(slugger) ? Child(firer.transform, "weaponcamera").AddComponent<Camera>()
+            : type == typeof(remoterThirdPerson) ? Child(camera, "RemoterCamera").AddComponent<Camera>() : camera.GetComponent<Camera>());
+        Set(script, "rayfirer", firer.transform);
+        Set(script, "grenadethrower", thrower.transform);
+        Set(script, "projectilePos", Child(weapon.transform, "projectilePos").transform);
+        Set(script, "projectile", Projectile(name));
+        Set(script, "bombprefab", Bomb());
+        Set(script, "molotovPrefab", Cocktail());
+        foreach (string point in new[] { "bombposition", "throwPosition" })
+        {
+            Transform position = Child(weapon.transform, point).transform;
+            position.localPosition = new Vector3(0f, 0f, 1f);
+            Set(script, point, position);
+        }
+        foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            if (field.FieldType == typeof(AnimationClip))
+            {
+                field.SetValue(script, new AnimationClip { name = field.Name, length = field.Name.StartsWith("reload") ? 1f : 0.1f });
+            }
+        }
+        if (type == typeof(knifeThirdPerson))
+        {
+            ((knifeThirdPerson)script).knifeAnimatorController = new AnimatorOverrideController { name = AnimatorGraph.KnifeController };
+        }
+        flamethrower flamer = script as flamethrower;
+        if (flamer != null)
+        {
+            // the flame's reach: a trigger ahead of the gun that burns the players in it
+            GameObject zone = Child(weapon.transform, "FlameZone");
+            zone.transform.localPosition = new Vector3(0f, 0f, 3f);
+            flamer.damageZone = zone.AddComponent<flamedamage>();
+            CapsuleCollider reach = zone.AddComponent<CapsuleCollider>();
+            reach.isTrigger = true;
+            reach.direction = 2;
+            reach.height = 6f;
+            reach.radius = 1f;
+            flamer.damageZone.damageCollider = reach;
+        }
     }
 
-    // The grenade thrower a weapon holds out: the one of the player's first gun, copied.
-    static Transform Thrower(Transform weapon, weaponselector selector)
+    static void Set(Component script, string field, object value)
     {
-        throwgrenade gunThrower = selector.thirdPersonWeapons[0].GetComponentInChildren<throwgrenade>(true);
-        GameObject thrower = Child(weapon, "grenadethrower");
-        thrower.SetActive(false);
-        thrower.AddComponent<throwgrenade>().grenadePrefab = gunThrower.grenadePrefab;
-        return thrower.transform;
+        FieldInfo info = script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
+        if (info != null && info.FieldType.IsInstanceOfType(value))
+        {
+            info.SetValue(script, value);
+        }
+    }
+
+    // The registers that keep the two views of a special weapon in step and report it to the menu.
+    static void Join(string name, GameObject first, GameObject second, PlayerManager player)
+    {
+        foreach (GameObject weapon in new[] { first, second })
+        {
+            bool fps = weapon == first;
+            if (name == "RemoteC4")
+            {
+                RemoterEventRegister register = weapon.GetComponent<RemoterEventRegister>();
+                register.isFPS = fps;
+                register.player = player;
+                register.remoter = first.GetComponent<remoter>();
+                register.remoterThirdPerson = second.GetComponent<remoterThirdPerson>();
+            }
+            else if (name == "FragGrenade")
+            {
+                GrenadeEventRegister register = weapon.AddComponent<GrenadeEventRegister>();
+                register.isFps = fps;
+                register.player = player;
+                register.throwgrenade = first.GetComponent<throwgrenade>();
+                register.throwgrenadeThirdPerson = second.GetComponent<throwgrenade>();
+            }
+            else if (name == "PulsePistol")
+            {
+                PulsePistolHelper helper = weapon.AddComponent<PulsePistolHelper>();
+                helper.isFps = fps;
+                helper.player = player;
+                helper.pulser = first.GetComponent<pulser>();
+                helper.pulserThirdPerson = second.GetComponent<pulserThirdPerson>();
+            }
+            else if (name == "Molotov")
+            {
+                weapon.AddComponent<MolotovEventRegister>().isFps = fps;
+            }
+        }
+    }
+
+    // A weapon's model as GunPrefabInstantiator hands it to the script: an Animation, then the parts
+    // the script of that view reads, in its order (a ":" names a part's component).
+    internal static GameObject GunModel(string name, bool fps)
+    {
+        Type type = Script(name, fps ? CharacterType.FPS : CharacterType.ThirdPerson);
+        string parts = type == typeof(sniper) ? "shellPos muzzle scope:MeshRenderer scopeCamera:Camera"
+            : type == typeof(slugger) ? "shellPos muzzle projectilePos"
+            : type == typeof(RPG) ? "projectilePos muzzle rocket"
+            : type == typeof(RPGThirdPerson) ? "rocket model"
+            : type == typeof(machinegunThirdPerson) ? "clip bullet1 bullet2 bullet3 bullet4 bullet5 bullet6 bullet7 bullet8 looseClip"
+            : type == typeof(revolverThirdPerson) ? "bullet1 bullet2 bullet3 bullet4 bullet5 bullet6"
+            : type == typeof(crossbowThirdPerson) ? "arrow"
+            : typeof(flamethrower).IsAssignableFrom(type) ? "flame:ParticleSystem"
+            : typeof(molotov).IsAssignableFrom(type) || type == typeof(remoter) || type == typeof(remoterThirdPerson) || type == typeof(shieldThirdPerson) ? "model"
+            : fps || typeof(pulser).IsAssignableFrom(type) ? "shellPos muzzle" : "clip looseClip";
+        GameObject model = new GameObject(name + "Model");
+        GunData data = model.AddComponent<GunData>();
+        data.gunReferences.Add(model.AddComponent<Animation>());
+        foreach (string part in parts.Split(' '))
+        {
+            string[] split = part.Split(':');
+            GameObject go = Child(model.transform, split[0]);
+            data.gunReferences.Add(split.Length > 1 ? go.AddComponent(split[1] == "Camera" ? typeof(Camera) : split[1] == "MeshRenderer" ? typeof(MeshRenderer) : typeof(ParticleSystem)) : go.transform);
+        }
+        return model;
+    }
+
+    // The pooled rocket of the RPG (it explodes on what it hits) and arrow of the crossbow (it sticks
+    // in what it hits and damages it).
+    static Transform Projectile(string name)
+    {
+        GameObject projectile = new GameObject(name == "Crossbow" ? "Arrow" : "Rocket");
+        projectile.AddComponent<SphereCollider>().radius = 0.1f;
+        Rigidbody body = projectile.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        if (name == "Crossbow")
+        {
+            arrow shot = projectile.AddComponent<arrow>();
+            shot.myRigidbody = body;
+            shot.speed = 40f;
+        }
+        else
+        {
+            rocket shot = projectile.AddComponent<rocket>();
+            shot.myRigidbody = body;
+            shot.forceMode = ForceMode.VelocityChange;
+            shot.speed = 30f;
+            shot.explosion = Explosion().gameObject;
+        }
+        return projectile.transform;
     }
 
     // The pooled remote bomb and the explosion it spawns.
@@ -102,11 +308,29 @@ public static class Weapons
     {
         GameObject bomb = new GameObject("RemoteBomb");
         bomb.AddComponent<SphereCollider>().radius = 0.2f;
+        bomb.AddComponent<remotebomb>().explosion = Explosion();
+        return bomb.transform;
+    }
+
+    // The thrown molotov: it breaks on what it hits and leaves its fire.
+    static Transform Cocktail()
+    {
+        GameObject bottle = new GameObject("MolotovCocktail");
+        bottle.AddComponent<SphereCollider>().radius = 0.1f;
+        molotovcocktail cocktail = bottle.AddComponent<molotovcocktail>();
+        cocktail.body = bottle.AddComponent<Rigidbody>();
+        cocktail.explosion = Explosion();
+        cocktail.brokenmodel = new GameObject("BrokenBottle").transform;
+        cocktail.brokenmodel.gameObject.AddComponent<TimedDespawn>();
+        return bottle.transform;
+    }
+
+    static Transform Explosion()
+    {
         GameObject explosion = new GameObject("Explosion");
         explosion.AddComponent<ParticleSystem>();
         explosion.AddComponent<explosionForce>().mask = ~0;
-        bomb.AddComponent<remotebomb>().explosion = explosion.transform;
-        return bomb.transform;
+        return explosion.transform;
     }
 
     static GameObject Child(Transform parent, string name)

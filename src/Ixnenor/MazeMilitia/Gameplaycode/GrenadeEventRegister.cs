@@ -62,6 +62,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void OnPlayerDied()
         {
+            OnPlayerRespawned();
         }
 
         public void Initialize()

@@ -46,6 +46,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void OnPlayerDied()
         {
+            OnPlayerRespawned();
         }
 
         void Awake()

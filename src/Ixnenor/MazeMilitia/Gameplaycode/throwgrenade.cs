@@ -3,16 +3,18 @@
  * sends it the "throwstuff" message. It spawns a pooled grenade at its own pose, gives it the
  * thrower, the frag grenade's weapon id and damage, and throws it forward and up. usageLimit (set
  * from the menu's frag grenade limit; 0 for none) caps the throws until the next respawn or round,
- * and grenadeThrown tells GrenadeEventRegister of each throw.
+ * and grenadeThrown tells GrenadeEventRegister of each throw. On the frag grenade weapon itself it is
+ * the weapon's script: the copy with authority throws on the fire input.
  */
 using System;
+using System.Collections.Generic;
 using PathologicalGames;
 using torrelio.ui.mazemilitia;
 using UnityEngine;
 
 namespace Ixnenor.MazeMilitia.Gameplaycode
 {
-    public class throwgrenade : MonobehaviorBase
+    public class throwgrenade : MonobehaviorBase, IWeaponFunctions
     {
         public Transform grenadePrefab;
         public string grenadeWeaponName = "FragGrenade";
@@ -21,6 +23,38 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public int usageLimit;
         public int usageCount;
         public Action grenadeThrown;
+
+        public bool FireInput { get; set; }
+        public bool ReloadInput { get; set; }
+        public bool ThrowGrenadeInput { get; set; }
+        public bool AimInput { get; set; }
+        public bool HasAuthorityToUse { get; set; }
+
+        void Awake()
+        {
+            WeaponCommonProperties weaponProperties = GetComponent<WeaponCommonProperties>();
+            if (weaponProperties != null)
+            {
+                weaponProperties.RegisterWeaponFunctions(this, true);
+            }
+        }
+
+        void Update()
+        {
+            if (HasAuthorityToUse && FireInput)
+            {
+                fire();
+            }
+            FireInput = false;
+            ReloadInput = false;
+            ThrowGrenadeInput = false;
+            AimInput = false;
+        }
+
+        public void fire()
+        {
+            throwstuff();
+        }
 
         void throwstuff()
         {
@@ -52,6 +86,17 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             usageCount++;
             OnGrenadeThrown();
         }
+
+        public void reload() { }
+        public void ThrowGrenade() { }
+        public void doNormal() { }
+        public void doRetract() { }
+        public void InitializePlayerAuthority() { }
+        public void SetPlayerAuthorityStatus(bool isLocal) { HasAuthorityToUse = isLocal; }
+        public void UpdateDamage(float damageReceived) { }
+        public void UpdateClipSize(int clipSizeReceived) { }
+        public void SetReferences(List<Component> references) { }
+        public void UpdateAmmoCount(int currentAmmo, int totalAmmo) { }
 
         public void OnPlayerRespawned()
         {

@@ -202,6 +202,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             TakeOut(GetFirstPersonWeapon(weaponName));
 
             _weaponManager.ChangeWeapon(weaponName);
+            _weaponManager.ResolveNextWeaponConflicts(weaponName);
+            SetAmmoTextInGamePlayUi();
         }
 
         private void PutAway(Transform weapon)
