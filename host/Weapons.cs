@@ -88,7 +88,10 @@ public static class Weapons
         PlayerManager player = root.GetComponent<PlayerManager>();
         Transform fpsCamera = player.fpsCamera.transform;
         Transform thirdCamera = player.thirdPersonCamera.transform;
-        root.GetComponent<PlayerViewManager>().thirdPersonCharacter.AddComponent<AnimatorGraph>();
+        GameObject character = root.GetComponent<PlayerViewManager>().thirdPersonCharacter;
+        character.AddComponent<AnimatorGraph>();
+        // the character's aim rig, which the shield turns to hold itself out
+        character.AddComponent<RootMotion.FinalIK.AimIK>();
         List<Transform> fps = new List<Transform>(selector.Weapons);
         List<Transform> third = new List<Transform>(selector.thirdPersonWeapons);
         List<raycastfire> firers = new List<raycastfire>(root.GetComponent<PlayerInjector>().raycastfirer);
@@ -162,28 +165,33 @@ public static class Weapons
         }
         Set(script, "characterType", view);
         Set(script, "player", root);
+        // the view camera kicks on a shot (camerarotate.dorecoil)
+        if (camera.GetComponent<camerarotate>() == null)
+        {
+            camera.gameObject.AddComponent<camerarotate>();
+        }
         Set(script, "recoilCamera", type == typeof(crossbowThirdPerson) ? firer.transform : camera);
         // the slug gun finds its ray, the remote bomb its view, as the parent of its weapon camera
         Set(script, "weaponcamera", type == typeof(slugger) ? Child(firer.transform, "weaponcamera").AddComponent<Camera>()
             : type == typeof(remoterThirdPerson) ? Child(camera, "RemoterCamera").AddComponent<Camera>() : camera.GetComponent<Camera>());
         Set(script, "rayfirer", firer.transform);
         Set(script, "grenadethrower", thrower.transform);
-        Set(script, "projectilePos", Child(weapon.transform, "projectilePos").transform);
         Set(script, "projectile", Projectile(name));
         Set(script, "bombprefab", Bomb());
         Set(script, "molotovPrefab", Cocktail());
-        foreach (string point in new[] { "bombposition", "throwPosition" })
+        foreach (string point in new[] { "bombposition", "throwPosition", "projectilePos" })
         {
             Transform position = Child(weapon.transform, point).transform;
             position.localPosition = new Vector3(0f, 0f, 1f);
             Set(script, point, position);
         }
-        foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+        foreach (AnimationClip clip in Clips(type))
         {
-            if (field.FieldType == typeof(AnimationClip))
-            {
-                field.SetValue(script, new AnimationClip { name = field.Name, length = field.Name.StartsWith("reload") ? 1f : 0.1f });
-            }
+            type.GetField(clip.name).SetValue(script, clip);
+        }
+        if (type == typeof(shieldThirdPerson))
+        {
+            weapon.AddComponent<IKTargetSetter>();
         }
         if (type == typeof(knifeThirdPerson))
         {
@@ -202,6 +210,18 @@ public static class Weapons
             reach.height = 6f;
             reach.radius = 1f;
             flamer.damageZone.damageCollider = reach;
+        }
+    }
+
+    // The clips a script plays on its gun model, each named as the script's field (reloads last 1 s).
+    static IEnumerable<AnimationClip> Clips(Type type)
+    {
+        foreach (FieldInfo field in type == null ? new FieldInfo[0] : type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            if (field.FieldType == typeof(AnimationClip))
+            {
+                yield return new AnimationClip { name = field.Name, length = field.Name.StartsWith("reload") ? 1f : 0.1f };
+            }
         }
     }
 
@@ -252,7 +272,8 @@ public static class Weapons
     }
 
     // A weapon's model as GunPrefabInstantiator hands it to the script: an Animation, then the parts
-    // the script of that view reads, in its order (a ":" names a part's component).
+    // the script of that view reads, in its order (a ":" names a part's component), at the gun's front
+    // (out of the player's body).
     internal static GameObject GunModel(string name, bool fps)
     {
         Type type = Script(name, fps ? CharacterType.FPS : CharacterType.ThirdPerson);
@@ -268,11 +289,17 @@ public static class Weapons
             : fps || typeof(pulser).IsAssignableFrom(type) ? "shellPos muzzle" : "clip looseClip";
         GameObject model = new GameObject(name + "Model");
         GunData data = model.AddComponent<GunData>();
-        data.gunReferences.Add(model.AddComponent<Animation>());
+        Animation animation = model.AddComponent<Animation>();
+        foreach (AnimationClip clip in Clips(type))
+        {
+            animation.AddClip(clip, clip.name);
+        }
+        data.gunReferences.Add(animation);
         foreach (string part in parts.Split(' '))
         {
             string[] split = part.Split(':');
             GameObject go = Child(model.transform, split[0]);
+            go.transform.localPosition = new Vector3(0f, 0f, 1f);
             data.gunReferences.Add(split.Length > 1 ? go.AddComponent(split[1] == "Camera" ? typeof(Camera) : split[1] == "MeshRenderer" ? typeof(MeshRenderer) : typeof(ParticleSystem)) : go.transform);
         }
         return model;

@@ -4,7 +4,7 @@
  * thrower, the frag grenade's weapon id and damage, and throws it forward and up. usageLimit (set
  * from the menu's frag grenade limit; 0 for none) caps the throws until the next respawn or round,
  * and grenadeThrown tells GrenadeEventRegister of each throw. On the frag grenade weapon itself it is
- * the weapon's script: the copy with authority throws on the fire input.
+ * the weapon's script: the copy with authority throws on the fire input, at most once per fireRate.
  */
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public int usageLimit;
         public int usageCount;
         public Action grenadeThrown;
+        public float fireRate = 1f;
+        private float _nextFireTime;
 
         public bool FireInput { get; set; }
         public bool ReloadInput { get; set; }
@@ -41,8 +43,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void Update()
         {
-            if (HasAuthorityToUse && FireInput)
+            if (HasAuthorityToUse && FireInput && Time.time >= _nextFireTime)
             {
+                _nextFireTime = Time.time + fireRate;
                 fire();
             }
             FireInput = false;
@@ -87,16 +90,46 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             OnGrenadeThrown();
         }
 
-        public void reload() { }
-        public void ThrowGrenade() { }
-        public void doNormal() { }
-        public void doRetract() { }
-        public void InitializePlayerAuthority() { }
-        public void SetPlayerAuthorityStatus(bool isLocal) { HasAuthorityToUse = isLocal; }
-        public void UpdateDamage(float damageReceived) { }
-        public void UpdateClipSize(int clipSizeReceived) { }
-        public void SetReferences(List<Component> references) { }
-        public void UpdateAmmoCount(int currentAmmo, int totalAmmo) { }
+        public void reload()
+        {
+        }
+
+        public void ThrowGrenade()
+        {
+        }
+
+        public void doNormal()
+        {
+        }
+
+        public void doRetract()
+        {
+        }
+
+        public void InitializePlayerAuthority()
+        {
+        }
+
+        public void SetPlayerAuthorityStatus(bool isLocal)
+        {
+            HasAuthorityToUse = isLocal;
+        }
+
+        public void UpdateDamage(float damageReceived)
+        {
+        }
+
+        public void UpdateClipSize(int clipSizeReceived)
+        {
+        }
+
+        public void SetReferences(List<Component> references)
+        {
+        }
+
+        public void UpdateAmmoCount(int currentAmmo, int totalAmmo)
+        {
+        }
 
         public void OnPlayerRespawned()
         {

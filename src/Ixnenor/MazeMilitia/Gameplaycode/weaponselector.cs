@@ -3,7 +3,8 @@
  * holds the first-person weapon objects (emptied for remote players) and thirdPersonWeapons the
  * third-person ones, whose order is WeaponManager's weapon index. A requested index is switched
  * to by putting the old weapon away (doRetract) and activating the new one in both views, then
- * WeaponManager.ChangeWeapon; the local player also tells the others. The weapon scripts report
+ * WeaponManager.ChangeWeapon, which the camera mode is fitted to (ResolveNextWeaponConflicts) and
+ * the ammo text shows; the local player also tells the others. The weapon scripts report
  * their shots, reloads, grenade throws, state triggers and ammo here; the local player's copy
  * forwards them to WeaponManager (network and HUD) and keeps the current weapon's ammo counts
  * and the ammo text up to date. CanSwitch is cleared by weapons while they reload and on death.
