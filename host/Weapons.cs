@@ -176,14 +176,18 @@ public static class Weapons
             : type == typeof(remoterThirdPerson) ? Child(camera, "RemoterCamera").AddComponent<Camera>() : camera.GetComponent<Camera>());
         Set(script, "rayfirer", firer.transform);
         Set(script, "grenadethrower", thrower.transform);
-        Set(script, "projectile", Projectile(name));
-        Set(script, "bombprefab", Bomb());
-        Set(script, "molotovPrefab", Cocktail());
+        // the projectile a launcher fires and the point, a metre ahead, it leaves from
+        Set(script, "projectile", type.GetField("projectile") != null ? Projectile(name) : null);
+        Set(script, "bombprefab", type.GetField("bombprefab") != null ? Bomb() : null);
+        Set(script, "molotovPrefab", type.GetField("molotovPrefab") != null ? Cocktail() : null);
         foreach (string point in new[] { "bombposition", "throwPosition", "projectilePos" })
         {
-            Transform position = Child(weapon.transform, point).transform;
-            position.localPosition = new Vector3(0f, 0f, 1f);
-            Set(script, point, position);
+            if (type.GetField(point) != null)
+            {
+                Transform position = Child(weapon.transform, point).transform;
+                position.localPosition = new Vector3(0f, 0f, 1f);
+                Set(script, point, position);
+            }
         }
         foreach (AnimationClip clip in Clips(type))
         {

@@ -57,7 +57,7 @@ public class WeaponTests : GameTest
         player.weaponManager.OnWeaponRequested("RemoteC4");
         EngineLoop.RunSeconds(1f);
         // the camera button, with the bomb in hand, moves on to a view the bomb has
-        MainMenuManager.Instance.inGamePlayui.cameraModeChangerCommand.Execute();
+        MainMenuManager.Instance.inGamePlayui.OnChangeCameraViewButtonClicked();
         EngineLoop.RunSeconds(1f);
         enemy.transform.position = player.transform.position + player.transform.forward * 3f;
         Assert.Equal("RemoteC4", player.weaponManager.currentWeaponName);
