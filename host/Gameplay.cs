@@ -1,5 +1,5 @@
-// The prefabs and play scenes that the game loads by name, built in code: the player prefab
-// (Resources "PlayerPrefab"), the gun models its weapons load ("<gun>Prefab", "<gun>PrefabFPS") and
+// The prefabs and play scenes that the game loads by name, built in code: the player prefab that
+// Weapons registers (Resources "PlayerPrefab"), the gun models its weapons load ("<gun>Prefab", "<gun>PrefabFPS") and
 // the offline play scenes "corridors" and "TutorialScene". Art is blank: cameras, animators and
 // colliders with no meshes.
 using System;
@@ -21,7 +21,6 @@ public static class Gameplay
 
     public static void Register()
     {
-        Resources.AddPrefab("PlayerPrefab", Player);
         Guns.Clear();
         foreach (torrelio.ui.mazemilitia.WeaponUpgradeData data in torrelio.ui.mazemilitia.WeaponUpgradeDataHolder.Instance.weaponUpgradeDataList)
         {

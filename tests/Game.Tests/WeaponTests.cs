@@ -3,6 +3,7 @@ using Ixnenor.MazeMilitia.Gameplaycode;
 using torrelio.ui.mazemilitia;
 using UnityEngine;
 using Xunit;
+using static GameplayTests;
 using DataManager = torrelio.ui.mazemilitia.DataManager;
 
 // The weapons of the offline match, each with the script of its kind, held in third-person view.
@@ -12,29 +13,18 @@ public class WeaponTests : GameTest
     // (out of the laser's auto-fire) until the test brings it ahead.
     static PlayerManager StartMatch(out PlayerManager enemy)
     {
-        PlayerPrefs.SetInt("Tutorial", 1);
-        BootToMainMenu();
-        GameModeManager.Instance.SetGameMode("DeathMatch");
-        MainMenuManager.Instance.LoadSceneForGamePlay("corridors");
-        EngineLoop.RunSeconds(1f);
-        PlayerManager ai = Object.Instantiate(PrefabManager.Instance.GetAIPlayerPrefab());
-        ai.playerId.Mediator.Id = 1;
-        EngineLoop.RunSeconds(12f);
-        PlayerManager player = GameManager.Instance.LocalPlayer;
+        PlayerManager ai = null;
+        PlayerManager player = GameplayTests.StartMatch(() =>
+        {
+            ai = Object.Instantiate(PrefabManager.Instance.GetAIPlayerPrefab());
+            ai.playerId.Mediator.Id = 1;
+        }, () => GameModeManager.Instance.SetGameMode("DeathMatch"));
         ai.transform.position = player.transform.position + player.transform.forward * -20f;
         ai.weaponManager.OnWeaponRequested("P26");
         GameManager.Instance.SetCameraMode(CameraMode.ThirdPerson);
         EngineLoop.RunSeconds(2f);
         enemy = ai;
         return player;
-    }
-
-    static void Press(string button, float seconds)
-    {
-        CnInputManager.SetButton(button, true);
-        EngineLoop.Step();
-        CnInputManager.SetButton(button, false);
-        EngineLoop.RunSeconds(seconds);
     }
 
     [Fact]
