@@ -194,24 +194,10 @@ public static class Hud
         return screen;
     }
 
-    // The guns of both views are ranged, each with its laser sight; the detector's ray looks for aim
-    // targets and the laser for bodies; the body is kinematic, so a hit on a player's part names the player.
+    // The detector's ray looks for aim targets and the laser for bodies; the body is kinematic,
+    // so a hit on a player's part names the player.
     internal static GameObject Aiming(GameObject root)
     {
-        weaponselector selector = root.GetComponent<weaponselector>();
-        List<Transform> guns = new List<Transform>(selector.Weapons);
-        guns.AddRange(selector.thirdPersonWeapons);
-        foreach (Transform gun in guns)
-        {
-            WeaponCommonProperties properties = gun.GetComponent<WeaponCommonProperties>();
-            if (properties.weaponType == WeaponType.MELEE && gun.GetComponent<genericShooter>() != null)
-            {
-                properties.weaponType = WeaponType.Range;
-                GameObject laser = new GameObject("Laser");
-                laser.transform.SetParent(gun, false);
-                laser.AddComponent<LineRenderer>();
-            }
-        }
         root.GetComponent<PlayerDetector>().mask = LayerMask.GetMask("PlayerDetector");
         root.GetComponent<LaserBeam>().maskForOpponentDetectingRaycast = LayerMask.GetMask("Body");
         PlayerManager player = root.GetComponent<PlayerManager>();
