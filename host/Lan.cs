@@ -73,7 +73,8 @@ public static class Lan
         lobby.lobbyPlayerList = lobby.GetComponent<LobbyPlayerList>();
     }
 
-    // A maze's LAN scene: the match manager with its network part (a scene object of the server), the maze
+    // A maze's LAN scene: the match manager with its network part (a scene object of the server), the game
+    // mode's rules and the match events wired to the main menu's UI, the maze
     // with its numbered spawn points and floor, the level's managers and the bullet pool.
     static void Level(string mazeName)
     {
@@ -90,7 +91,8 @@ public static class Lan
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
-        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet));
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet),
+            typeof(Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerEventRegister));
     }
 
     // A row of the lobby's player list: the lobby player and its name, number and ready button.

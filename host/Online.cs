@@ -101,8 +101,8 @@ public static class Online
     }
 
     // A maze's online scene: the level's managers, its spawn points and floor, the pools, the match
-    // manager with its Photon relay, and the spawner of the players; each Photon object holds a scene
-    // PhotonView. Art is blank.
+    // manager with its Photon relay, the game mode's rules and the match events, and the spawner of the
+    // players; each Photon object holds a scene PhotonView. Art is blank.
     static void Level(string mazeName)
     {
         List<GameObject> objects = new List<GameObject>();
@@ -112,6 +112,8 @@ public static class Online
         manager.AddComponent<GameManagerPhoton>().myTransform = manager.transform;
         Ixnenor.MazeMilitia.Gameplaycode.GameManager game = manager.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.GameManager>();
         game.maze = maze;
+        manager.AddComponent<GameModeInjector>();
+        manager.AddComponent<GameManagerEventRegister>();
         game.minimap = Gameplay.Object("MiniMap", objects).AddComponent<bl_MiniMap>();
         GameObject spawner = Gameplay.Object("PhotonPlayerInstantiation", objects);
         spawner.AddComponent<PhotonView>().viewID = 2;

@@ -134,18 +134,25 @@ public class MatchTests : GameTest
         Assert.Contains("Double Kill", InGameEvents.Instance.eventList);
     }
 
-    // At the round's end (as the match relay delivers it) the winner by kills gets the victory
-    // scoreboard with the rows by kills, and the victory rewards are claimed and saved: XP per kill
-    // plus the victory XP, cash and gold; the mission credits are refilled for the next round.
+    // With no round time set, the trial maze's round lasts 2 s of the clock: lets it run out.
+    static void RunOutTheRound()
+    {
+        System.Threading.Thread.Sleep(2500);
+        EngineLoop.RunSeconds(1f);
+    }
+
+    // When the round time runs out the winner by kills gets the victory scoreboard with the rows by
+    // kills, and the victory rewards are claimed and saved: XP per kill plus the victory XP, cash and
+    // gold; the mission credits are refilled for the next round. A far remote player is off the minimap.
     [Fact]
     public void RoundEndShowsTheScoreboardAndPaysTheRewards()
     {
-        PlayerManager player = StartMatch("DeathMatch");
+        PlayerManager player = StartMatch("DeathMatch", false, () => Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.gameStartData.roundTime = 0);
         Shoot(enemy, player, 2000f);
         torrelio.ui.mazemilitia.GameData data = torrelio.ui.mazemilitia.DataManager.Instance.Gamedata;
         int xp = data.Experience, cash = data.Cash, gold = data.Gold, games = data.GamesPlayed, victories = data.Victories;
-        GameManager.Instance.RpcRestartGameReceived();
-        EngineLoop.RunSeconds(3f);
+        RunOutTheRound();
+        EngineLoop.RunSeconds(2f);
         ScoreboardPanel scoreboard = MainMenuManager.Instance.scoreboardPanel;
         Assert.True(scoreboard.gameObject.activeInHierarchy);
         Assert.True(scoreboard.rewardPanel.IsGameVictory);
@@ -166,18 +173,21 @@ public class MatchTests : GameTest
         Assert.False(scoreboard.gameObject.activeInHierarchy);
         Assert.Equal(0, player.playerMissionProgress.NoOfKills);
         Assert.True(player.IsAlive());
+        enemy.transform.position = player.transform.position + Vector3.right * 50f;
+        EngineLoop.RunSeconds(1.5f);
+        Assert.False(enemy.miniMapItem.isItemVisible);
     }
 
     // Hardcore pays half the rewards.
     [Fact]
     public void HardcorePaysHalfTheRewards()
     {
-        PlayerManager player = StartMatch("HardcoreMode");
+        PlayerManager player = StartMatch("HardcoreMode", false, () => Ixnenor.MazeMilitia.Gameplaycode.DataManager.Instance.gameStartData.roundTime = 0);
         Shoot(enemy, player, 2000f);
         torrelio.ui.mazemilitia.GameData data = torrelio.ui.mazemilitia.DataManager.Instance.Gamedata;
         int xp = data.Experience, cash = data.Cash, gold = data.Gold;
-        GameManager.Instance.RpcRestartGameReceived();
-        EngineLoop.RunSeconds(8f);
+        RunOutTheRound();
+        EngineLoop.RunSeconds(7f);
         Assert.Equal(xp + (2 * 1 + 8) / 2, data.Experience);
         Assert.Equal(cash + 50 / 2, data.Cash);
         Assert.Equal(gold + 10 / 2, data.Gold);
@@ -196,7 +206,8 @@ public class MatchTests : GameTest
     }
 
     // In survival the gate stays shut while an opponent lives; when the last one falls the player
-    // is told to reach it, and crossing it wins the round and swings the door open.
+    // is told to reach it, and crossing it wins the round and swings the door open; the round ends
+    // with the victory scoreboard and its rewards, and the next round starts with the gate shut.
     [Fact]
     public void LastOneStandingWinsAtTheGate()
     {
@@ -208,8 +219,31 @@ public class MatchTests : GameTest
         Assert.Equal("Now you can reach target", MainMenuManager.Instance.inGamePlayui.notificationText.text);
         WalkIntoTheGate(player);
         Assert.True(player.HasWonRound());
+        int cash = torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash;
         EngineLoop.RunSeconds(7f);
         Assert.Equal(270f, gate.gateDoors.localEulerAngles.y, 1);
         Assert.Equal(1, player.playerMissionProgress.NoOfWins);
+        EngineLoop.RunSeconds(3f);
+        Assert.True(MainMenuManager.Instance.scoreboardPanel.rewardPanel.IsGameVictory);
+        EngineLoop.RunSeconds(18f);
+        Assert.Equal(cash + 50, torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Cash);
+        Assert.False(MainMenuManager.Instance.scoreboardPanel.gameObject.activeInHierarchy);
+        Assert.Equal(0f, gate.gateDoors.localEulerAngles.y, 1);
+    }
+
+    // After the death camera's pull-back the dead player's camera spectates from above and roams
+    // with the stick: pushed forward it moves along its view, down toward the player it follows.
+    [Fact]
+    public void CameraRoamsAfterDeath()
+    {
+        PlayerManager player = StartMatch("SurvivalMatch");
+        Shoot(player, enemy, 2000f);
+        EngineLoop.RunSeconds(3f);
+        Transform camera = player.GetCurrentCamera();
+        float height = camera.position.y;
+        CnControls.CnInputManager.SetAxis("CnVertical", 1f);
+        EngineLoop.RunSeconds(1f);
+        CnControls.CnInputManager.SetAxis("CnVertical", 0f);
+        Assert.True(camera.position.y < height - 0.5f);
     }
 }

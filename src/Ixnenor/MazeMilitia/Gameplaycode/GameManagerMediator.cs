@@ -70,6 +70,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 _gameManagerNetworked.RpcRedirectToGameRestart();
             }
+            else
+            {
+                RpcRedirectToGameRestartReceived();
+            }
         }
 
         public void LogRoundLimitReachedEvent()
@@ -93,6 +97,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             if (_gameManagerNetworked != null)
             {
                 _gameManagerNetworked.RpcRestartGame();
+            }
+            else
+            {
+                RpcRestartGameReceived();
             }
         }
         

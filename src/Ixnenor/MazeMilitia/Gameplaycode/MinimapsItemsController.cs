@@ -38,9 +38,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void OnPlayerDied()
         {
+            DisableMinimapItemController();
         }
         public void OnGameRestart()
         {
+            StopShowItemsOnMinimap();
+            EnableMinimapItemController();
         }
         public void OnPlayerRespawn()
         {

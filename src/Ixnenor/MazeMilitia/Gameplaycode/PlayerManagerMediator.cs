@@ -28,6 +28,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			{
 				_playerManagerNetworked.RestartGame();
 			}
+			else
+			{
+				GameManager.Instance.RpcRestartGame();
+			}
 		}
 
 		public bool IsServer()
