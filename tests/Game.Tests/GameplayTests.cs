@@ -37,16 +37,24 @@ public class GameplayTests : GameTest
         return player.weaponManager.weapons[player.weaponManager.currentWeaponName];
     }
 
+    // The stick moves the local player alone: an AI player in view stands still.
     [Fact]
     public void LocalPlayerMoves()
     {
-        PlayerManager player = StartMatch();
-        Vector3 start = player.transform.position;
+        PlayerManager bot = null;
+        PlayerManager player = StartMatch(() =>
+        {
+            bot = Object.Instantiate(PrefabManager.Instance.GetAIPlayerPrefab());
+            bot.playerId.Mediator.Id = 1;
+        });
+        bot.ShowPlayer();
+        Vector3 start = player.transform.position, botStart = bot.transform.position;
         CnInputManager.SetAxis("CnVertical", 1f);
         EngineLoop.RunSeconds(1f);
         CnInputManager.SetAxis("CnVertical", 0f);
         Assert.True(player.transform.position.z - start.z > 1f);
         Assert.True(Mathf.Abs(player.transform.position.y - start.y) < 0.5f);
+        Assert.Equal(botStart.z, bot.transform.position.z, 1);
     }
 
     [Fact]

@@ -1,8 +1,9 @@
 /*
  * First-person movement controller on the player root. Each frame it reads the movement stick
- * (CnHorizontal, CnVertical), raises movementInputDetected with the two values, and moves the
- * CharacterController relative to the player's facing, reaching full speed over
- * speedIncreaseTime and falling under gravity. canclimb lets the controller step up over ledges
+ * (CnHorizontal, CnVertical; only the local player reads it, other players' copies and AI players
+ * get 0), raises movementInputDetected with the two values, and moves the CharacterController
+ * relative to the player's facing, reaching full speed over speedIncreaseTime and falling under
+ * gravity. canclimb lets the controller step up over ledges
  * (weapons clear it while reloading). mycamera and recoilCamera are the active view's camera,
  * and headAnimator/weaponAnimator its animators, all set by PlayerViewManager. Movement stops on
  * death and resumes on respawn.
@@ -39,9 +40,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private float _verticalVelocity;
         private bool _isDead;
         private Vector3 _motion;
+        private PlayerManager _player;
 
         void Awake()
         {
+            _player = GetComponent<PlayerManager>();
             if (controller == null)
             {
                 controller = GetComponent<CharacterController>();
@@ -59,8 +62,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 return;
             }
 
-            float x = CnInputManager.GetAxis(_horizontalAxis);
-            float y = CnInputManager.GetAxis(_verticalAxis);
+            bool isLocal = _player.Mediator.IsLocalPlayer();
+            float x = isLocal ? CnInputManager.GetAxis(_horizontalAxis) : 0f;
+            float y = isLocal ? CnInputManager.GetAxis(_verticalAxis) : 0f;
             OnMovementInputDetected(x, y);
 
             Vector3 input = myTransform.right * x + myTransform.forward * y;
