@@ -74,9 +74,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void StopFreeRoaming()
         {
+            Timing.KillCoroutines(_freeRoamingCoroutine);
         }
         public void StartFreeRoaming()
         {
+            StopFreeRoaming();
+            _freeRoamingCoroutine = Timing.RunCoroutine(FreeRoaming());
         }
         public void StartDeadEffect(Transform target, float time)
         {
