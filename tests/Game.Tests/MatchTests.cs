@@ -143,7 +143,7 @@ public class MatchTests : GameTest
 
     // When the round time runs out the winner by kills gets the victory scoreboard with the rows by
     // kills, and the victory rewards are claimed and saved: XP per kill plus the victory XP, cash and
-    // gold; the mission credits are refilled for the next round. A far remote player is off the minimap.
+    // gold; the mission credits are refilled for the next round.
     [Fact]
     public void RoundEndShowsTheScoreboardAndPaysTheRewards()
     {
@@ -173,7 +173,15 @@ public class MatchTests : GameTest
         Assert.False(scoreboard.gameObject.activeInHierarchy);
         Assert.Equal(0, player.playerMissionProgress.NoOfKills);
         Assert.True(player.IsAlive());
+        // the minimap shows a remote player in view only while near, and a dead one not at all
+        enemy.ShowPlayer();
         enemy.transform.position = player.transform.position + Vector3.right * 50f;
+        EngineLoop.RunSeconds(1.5f);
+        Assert.False(enemy.miniMapItem.isItemVisible);
+        enemy.transform.position = player.transform.position + Vector3.right * 5f;
+        EngineLoop.RunSeconds(1.5f);
+        Assert.True(enemy.miniMapItem.isItemVisible);
+        Shoot(enemy, player, 2000f);
         EngineLoop.RunSeconds(1.5f);
         Assert.False(enemy.miniMapItem.isItemVisible);
     }
