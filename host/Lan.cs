@@ -73,9 +73,9 @@ public static class Lan
         lobby.lobbyPlayerList = lobby.GetComponent<LobbyPlayerList>();
     }
 
-    // A maze's LAN scene: the match manager with its network part (a scene object of the server), the maze
-    // with its numbered spawn points and floor, the level's managers (the game mode's rules among them) and
-    // the bullet pool.
+    // A maze's LAN scene: the match manager with its network part (a scene object of the server), the game
+    // mode's rules and the match events wired to the main menu's UI, the maze
+    // with its numbered spawn points and floor, the level's managers and the bullet pool.
     static void Level(string mazeName)
     {
         BoxCollider floor = Scenes.Add<BoxCollider>();
@@ -87,12 +87,12 @@ public static class Lan
         maze.myTransform = maze.transform;
         Gameplay.SpawnPoints(maze, 8, new Vector3(4f, 0f, 0f));
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.MazeManager>();
-        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.CameraManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
-        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet));
+        Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet),
+            typeof(Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerEventRegister));
     }
 
     // A row of the lobby's player list: the lobby player and its name, number and ready button.

@@ -103,18 +103,19 @@ public static class Online
     }
 
     // A maze's online scene: the level's managers, its spawn points and floor, the pools, the match
-    // manager with its Photon relay, and the spawner of the players; each Photon object holds a scene
-    // PhotonView. Art is blank.
+    // manager with its Photon relay, the game mode's rules and the match events, and the spawner of the
+    // players; each Photon object holds a scene PhotonView. Art is blank.
     static void Level(string mazeName)
     {
         List<GameObject> objects = new List<GameObject>();
         Maze maze = Gameplay.Level(mazeName, 8, new Vector3(0f, 0f, 10f), 1f, objects);
-        Gameplay.Object("GameModeInjector", objects).AddComponent<GameModeInjector>();
         GameObject manager = Gameplay.Object("GameManager", objects);
         manager.AddComponent<PhotonView>().viewID = 1;
         manager.AddComponent<GameManagerPhoton>().myTransform = manager.transform;
         Ixnenor.MazeMilitia.Gameplaycode.GameManager game = manager.AddComponent<Ixnenor.MazeMilitia.Gameplaycode.GameManager>();
         game.maze = maze;
+        manager.AddComponent<GameModeInjector>();
+        manager.AddComponent<GameManagerEventRegister>();
         game.minimap = Gameplay.Object("MiniMap", objects).AddComponent<bl_MiniMap>();
         Gameplay.Object("TouchControls", objects).AddComponent<TouchControls>();
         GameObject spawner = Gameplay.Object("PhotonPlayerInstantiation", objects);
