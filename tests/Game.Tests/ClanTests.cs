@@ -96,6 +96,23 @@ public class ClanTests : GameTest, IDisposable
         return Clan(id)["members"].Select(m => (string)m).ToArray();
     }
 
+    // alice's clan with bob in it, as alice sees it on the clan war panel.
+    private MyClanWarPanel WarPanelOfTwo(string alice, string bob)
+    {
+        ClanManager.Instance.CreateClan(alice, "Owls", 1);
+        EngineLoop.RunFrames(3);
+        LogIn(bob);
+        ClanManager.Instance.JoinClan(bob, alice);
+        EngineLoop.RunFrames(3);
+        LogIn(alice);
+        ClanManager.Instance.GetUserClanID(alice);
+        EngineLoop.RunFrames(3);
+        ui.clanPanel.gameObject.SetActive(true);
+        ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
+        EngineLoop.RunFrames(3);
+        return ui.clanPanel.myClanWarPanel;
+    }
+
     private void CreateClan(string name, int logo)
     {
         ui.clanPanel.headerButtonPanel.OnCreateClanButtonClicked();
@@ -291,18 +308,7 @@ public class ClanTests : GameTest, IDisposable
     {
         string alice = "alice" + run, bob = "bob" + run;
         Open(alice);
-        ClanManager.Instance.CreateClan(alice, "Owls", 1);
-        EngineLoop.RunFrames(3);
-        LogIn(bob);
-        ClanManager.Instance.JoinClan(bob, alice);
-        EngineLoop.RunFrames(3);
-        LogIn(alice);
-        ClanManager.Instance.GetUserClanID(alice);
-        EngineLoop.RunFrames(3);
-        ui.clanPanel.gameObject.SetActive(true);
-        ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
-        EngineLoop.RunFrames(3);
-        MyClanWarPanel war = ui.clanPanel.myClanWarPanel;
+        MyClanWarPanel war = WarPanelOfTwo(alice, bob);
 
         war.content.GetComponentsInChildren<ClanWarMemberPrefab>().Single(r => r.memberid == bob).OnKickButtonClicked();
         EngineLoop.RunFrames(3);
@@ -338,18 +344,7 @@ public class ClanTests : GameTest, IDisposable
     {
         string alice = "alice" + run, bob = "bob" + run;
         BootAs(alice, "Alice");
-        ClanManager.Instance.CreateClan(alice, "Owls", 1);
-        EngineLoop.RunFrames(3);
-        LogIn(bob);
-        ClanManager.Instance.JoinClan(bob, alice);
-        EngineLoop.RunFrames(3);
-        LogIn(alice);
-        ClanManager.Instance.GetUserClanID(alice);
-        EngineLoop.RunFrames(3);
-        ui.clanPanel.gameObject.SetActive(true);
-        ui.clanPanel.headerButtonPanel.OnClanWarInviteButtonClicked();
-        EngineLoop.RunFrames(3);
-        MyClanWarPanel war = ui.clanPanel.myClanWarPanel;
+        MyClanWarPanel war = WarPanelOfTwo(alice, bob);
 
         // the members' answers to the status request come back as pushes
         foreach (string member in new[] { alice, bob })
