@@ -1,4 +1,4 @@
-// Stand-in for the game's own HTTP server (clans, users, clan wars, status requests, time): an in-memory HttpListener on 127.0.0.1.
+// Stand-in for the game's own HTTP server (clans, users, clan wars, status requests, time): an HttpListener on 127.0.0.1 that keeps its state in gameserver.json in the data folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using ServiceStandIns;
 
 namespace GameServerStandIn
 {
@@ -21,8 +22,9 @@ namespace GameServerStandIn
 
         private readonly string _cryptoKey;
         private readonly int _requestedPort;
+        private const string FileName = "gameserver.json";
         private readonly object _lock = new object();
-        private readonly GameServerState _state = new GameServerState();
+        private GameServerState _state;
         private HttpListener _listener;
         private Task _loop;
 
@@ -83,7 +85,7 @@ namespace GameServerStandIn
         {
             lock (_lock)
             {
-                return JsonConvert.SerializeObject(_state, Formatting.Indented);
+                return JsonConvert.SerializeObject(ServiceState.Load<GameServerState>(FileName), Formatting.Indented);
             }
         }
 
@@ -123,7 +125,9 @@ namespace GameServerStandIn
                 Dictionary<string, string> form = ReadForm(context.Request);
                 lock (_lock)
                 {
+                    _state = ServiceState.Load<GameServerState>(FileName);
                     body = Route(path, context.Request.HttpMethod, form, ref status);
+                    ServiceState.Save(FileName, _state);
                 }
             }
             catch (Exception e)
