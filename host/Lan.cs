@@ -75,7 +75,7 @@ public static class Lan
 
     // A maze's LAN scene: the match manager with its network part (a scene object of the server), the maze
     // with its numbered spawn points and floor, the level's managers (the game mode's rules among them) and
-    // the bullet pool.
+    // the bullet pool and the on-screen controls.
     static void Level(string mazeName)
     {
         BoxCollider floor = Scenes.Add<BoxCollider>();
@@ -92,6 +92,7 @@ public static class Lan
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
+        Scenes.Add<TouchControls>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet));
     }
 
