@@ -75,7 +75,8 @@ public static class Lan
 
     // A maze's LAN scene: the match manager with its network part (a scene object of the server), the game
     // mode's rules and the match events wired to the main menu's UI, the maze
-    // with its numbered spawn points and floor, the level's managers and the bullet pool.
+    // with its numbered spawn points and floor, the level's managers, the bullet pool and the
+    // on-screen controls.
     static void Level(string mazeName)
     {
         BoxCollider floor = Scenes.Add<BoxCollider>();
@@ -91,6 +92,7 @@ public static class Lan
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
+        Scenes.Add<TouchControls>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet),
             typeof(Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerEventRegister));
     }
