@@ -67,6 +67,8 @@ public static class Gameplay
         {
             tutorial.tutorialSteps[i] = Child(go.transform, "Step" + i).AddComponent<CanvasGroup>();
         }
+        // the camera button sits on a panel of its own, which the camera step shows and hides
+        tutorial.cameraSwitchBtn = Child(Child(go.transform, "CameraButtonPanel").transform, "CameraButton").AddComponent<UnityEngine.UI.Button>();
         go.AddComponent<torrelio.ui.mazemilitia.TutorialManager>().tutorialGamePlay = tutorial;
         Fill(go.transform, go, 0);
         go.SetActive(true);
@@ -248,8 +250,16 @@ public static class Gameplay
         ragdoll.ragdollColliders.Add(hips.AddComponent<SphereCollider>());
         ragdoll.bodies.Add(hips.AddComponent<Rigidbody>());
         player.ragdollController = ragdoll;
+        // the box other players aim at: the upper body, which the local player's eye (its camera at the
+        // root, raised by the local player's scale ×1.8) meets on a level look
         player.aimTarget = Child(root.transform, "AimTarget").transform;
+        player.aimTarget.localPosition = new Vector3(0f, 0.5f, 0f);
         player.aimTarget.gameObject.AddComponent<BoxCollider>();
+        // the crosshair, on the player's screen overlay canvas
+        GameObject overlay = Child(root.transform, "Overlay");
+        overlay.AddComponent<ScreenOverlay>();
+        root.GetComponent<LaserBeam>().crossHairRectTransform = (RectTransform)new GameObject("CrossHair", typeof(RectTransform)).transform;
+        root.GetComponent<LaserBeam>().crossHairRectTransform.SetParent(overlay.transform, false);
 
         weaponselector selector = root.GetComponent<weaponselector>();
         List<Transform> fpsGuns = new List<Transform>();
@@ -403,7 +413,7 @@ public static class Gameplay
 }
 
 // The play scene's on-screen controls (the CN joystick and buttons), for the host's "press" command:
-// e.g. "press TouchControls.Tap CnFire", "press TouchControls.Walk 1".
+// e.g. "press TouchControls.Tap CnFire", "press TouchControls.Walk 1", "press TouchControls.Turn -0.5".
 public class TouchControls : MonoBehaviour
 {
     public void Tap(string button)
@@ -430,5 +440,22 @@ public class TouchControls : MonoBehaviour
     public void Strafe(float right)
     {
         CnInputManager.SetAxis("CnHorizontal", right);
+    }
+
+    // the look pad: turns the player (negative to the left)
+    public void Turn(float right)
+    {
+        CnInputManager.SetAxis("CnHorizontal1", right);
+    }
+}
+
+// A screen space overlay canvas of a prefab: Unity lays it over the screen whatever its parent, so it
+// leaves the prefab's hierarchy and stands at the screen's centre.
+public class ScreenOverlay : MonoBehaviour
+{
+    void Awake()
+    {
+        transform.SetParent(null, false);
+        transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
     }
 }
