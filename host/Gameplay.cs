@@ -80,18 +80,7 @@ public static class Gameplay
         Maze maze = Level(name, 4, new Vector3(0f, 0f, 10f), 10f, objects);
         // the game mode's match events, wired to the kept main menu UI
         objects.First(go => go.GetComponent<GameModeManager>() != null).AddComponent<GameModeInjector>();
-        // the exit gate: a trigger the player crosses to win the round, with a swinging door behind it
-        GameObject gate = Object("Gate", objects);
-        gate.tag = "Gate";
-        gate.transform.position = new Vector3(30f, 1f, 20f);
-        BoxCollider entry = gate.AddComponent<BoxCollider>();
-        entry.isTrigger = true;
-        entry.size = new Vector3(6f, 4f, 2f);
-        GateController gateController = gate.AddComponent<GateController>();
-        gateController.timeToOpen = 1f;
-        gateController.gateDoors = Child(gate.transform, "Doors").transform;
-        gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
-        gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+        Gate(name, objects);
         // the mission-credit prices of the guns on the respawn screen (none listed: every gun is free)
         Object("InGameMissionWeaponDataHolder", objects).AddComponent<torrelio.ui.mazemilitia.InGameMissionWeaponDataHolder>();
         GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
@@ -154,6 +143,40 @@ public static class Gameplay
         {
             go.AddComponent<T>();
         }
+    }
+
+    // The exit gate: a trigger the player crosses to win the round, with its doors behind it. Each
+    // maze has one of the gate kinds (the offline and tutorial mazes the swinging door; the LAN and
+    // online mazes, by their number, a slide, double slide, double push or swinging door).
+    internal static GateController Gate(string mazeName, List<GameObject> objects)
+    {
+        GameObject gate = Object("Gate", objects);
+        gate.tag = "Gate";
+        gate.transform.position = new Vector3(30f, 1f, 20f);
+        BoxCollider entry = gate.AddComponent<BoxCollider>();
+        entry.isTrigger = true;
+        entry.size = new Vector3(6f, 4f, 2f);
+        GateController gateController = gate.AddComponent<GateController>();
+        gateController.timeToOpen = 1f;
+        com.ixnenor.mazemilitia.MazeType maze;
+        if (Enum.TryParse(mazeName.Replace("Maze", ""), true, out maze))
+        {
+            gateController.gateType = (GateController.GateType)((int)maze % 4);
+        }
+        gateController.gateDoors = Child(gate.transform, "Doors").transform;
+        gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
+        if (gateController.gateType == GateController.GateType.Simple || gateController.gateType == GateController.GateType.SingleSlide)
+        {
+            gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+            return gateController;
+        }
+        gateController.leftDoor = Child(gateController.gateDoors, "LeftDoor").transform;
+        gateController.leftDoor.localPosition = new Vector3(-1.5f, 0f, 0f);
+        gateController.leftDoor.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
+        gateController.rightDoor = Child(gateController.gateDoors, "RightDoor").transform;
+        gateController.rightDoor.localPosition = new Vector3(1.5f, 0f, 0f);
+        gateController.rightDoor.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
+        return gateController;
     }
 
     // The objects every play scene of a maze holds, added to objects inactive: the floor (its top at

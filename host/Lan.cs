@@ -90,6 +90,7 @@ public static class Lan
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GunPrefabManager>();
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
+        Gameplay.Gate(mazeName, new System.Collections.Generic.List<GameObject>()).gameObject.SetActive(true);
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet));
     }
 

@@ -212,4 +212,35 @@ public class MatchTests : GameTest
         Assert.Equal(270f, gate.gateDoors.localEulerAngles.y, 1);
         Assert.Equal(1, player.playerMissionProgress.NoOfWins);
     }
+
+    // The LAN host picks the third map (forest), whose gate is the double push door: crossing it
+    // swings both doors open and takes their colliders away; the next round shuts it again.
+    [Fact]
+    public void DoublePushDoorOpensAndClosesAgain()
+    {
+        LanTests.OpenLan();
+        com.ixnenor.mazemilitia.UIManager ui = com.ixnenor.mazemilitia.UIManager.Instance;
+        ui.lan_CreateJoinPanel.OnCreateButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        ui.lan_ModeSelectPanel.OnGamemodeShieldImage("DeathMatch");
+        ui.lan_ModeSelectPanel.OnClickNextButton();
+        EngineLoop.RunSeconds(1f);
+        ui.lan_GameDataSetPanel.PlusMapNumber(2);
+        ui.lan_GameDataSetPanel.OnCreateButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        ui.lan_PlayerListPanel.OnJoinedButtonClicked();
+        EngineLoop.RunSeconds(20f);
+        GateController gate = WalkIntoTheGate(GameManager.Instance.LocalPlayer);
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(GateController.GateType.DoublePushDoor, gate.gateType);
+        Assert.True(GameManager.Instance.LocalPlayer.HasWonRound());
+        Assert.Equal(270f, gate.leftDoor.localEulerAngles.y, 1);
+        Assert.Equal(90f, gate.rightDoor.localEulerAngles.y, 1);
+        Assert.False(gate.leftDoor.GetComponent<Collider>().enabled);
+        // the next round's restart event (the LAN round end is not joined here)
+        GameManager.gameRestart();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(0f, gate.leftDoor.localEulerAngles.y, 1);
+        Assert.True(gate.rightDoor.GetComponent<Collider>().enabled);
+    }
 }

@@ -50,9 +50,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     .setOnComplete(() =>
                     {
                         EnableDoorCollider(false);
-                    })
-                    .setOnComplete(() =>
-                    {
                         if (_actionAfterGateOpens != null)
                         {
                             _actionAfterGateOpens();
