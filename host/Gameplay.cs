@@ -65,6 +65,8 @@ public static class Gameplay
         {
             tutorial.tutorialSteps[i] = Child(go.transform, "Step" + i).AddComponent<CanvasGroup>();
         }
+        // the camera button sits on a panel of its own, which the camera step shows and hides
+        tutorial.cameraSwitchBtn = Child(Child(go.transform, "CameraButtonPanel").transform, "CameraButton").AddComponent<UnityEngine.UI.Button>();
         go.AddComponent<torrelio.ui.mazemilitia.TutorialManager>().tutorialGamePlay = tutorial;
         Fill(go.transform, go, 0);
         go.SetActive(true);
@@ -76,18 +78,7 @@ public static class Gameplay
         Maze maze = Level(name, 4, new Vector3(0f, 0f, 10f), 10f, objects);
         // the game mode's match events, wired to the kept main menu UI
         objects.First(go => go.GetComponent<GameModeManager>() != null).AddComponent<GameModeInjector>();
-        // the exit gate: a trigger the player crosses to win the round, with a swinging door behind it
-        GameObject gate = Object("Gate", objects);
-        gate.tag = "Gate";
-        gate.transform.position = new Vector3(30f, 1f, 20f);
-        BoxCollider entry = gate.AddComponent<BoxCollider>();
-        entry.isTrigger = true;
-        entry.size = new Vector3(6f, 4f, 2f);
-        GateController gateController = gate.AddComponent<GateController>();
-        gateController.timeToOpen = 1f;
-        gateController.gateDoors = Child(gate.transform, "Doors").transform;
-        gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
-        gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+        Gate(name, objects);
         GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
         game.maze = maze;
         game.gameObject.AddComponent<GameManagerEventRegister>();
@@ -142,6 +133,40 @@ public static class Gameplay
         {
             go.AddComponent<T>();
         }
+    }
+
+    // The exit gate: a trigger the player crosses to win the round, with its doors behind it. Each
+    // maze has one of the gate kinds (the offline and tutorial mazes the swinging door; the LAN and
+    // online mazes, by their number, a slide, double slide, double push or swinging door).
+    internal static GateController Gate(string mazeName, List<GameObject> objects)
+    {
+        GameObject gate = Object("Gate", objects);
+        gate.tag = "Gate";
+        gate.transform.position = new Vector3(30f, 1f, 20f);
+        BoxCollider entry = gate.AddComponent<BoxCollider>();
+        entry.isTrigger = true;
+        entry.size = new Vector3(6f, 4f, 2f);
+        GateController gateController = gate.AddComponent<GateController>();
+        gateController.timeToOpen = 1f;
+        com.ixnenor.mazemilitia.MazeType maze;
+        if (Enum.TryParse(mazeName.Replace("Maze", ""), true, out maze))
+        {
+            gateController.gateType = (GateController.GateType)((int)maze % 4);
+        }
+        gateController.gateDoors = Child(gate.transform, "Doors").transform;
+        gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
+        if (gateController.gateType == GateController.GateType.Simple || gateController.gateType == GateController.GateType.SingleSlide)
+        {
+            gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+            return gateController;
+        }
+        gateController.leftDoor = Child(gateController.gateDoors, "LeftDoor").transform;
+        gateController.leftDoor.localPosition = new Vector3(-1.5f, 0f, 0f);
+        gateController.leftDoor.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
+        gateController.rightDoor = Child(gateController.gateDoors, "RightDoor").transform;
+        gateController.rightDoor.localPosition = new Vector3(1.5f, 0f, 0f);
+        gateController.rightDoor.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
+        return gateController;
     }
 
     // The objects every play scene of a maze holds, added to objects inactive: the floor (its top at
@@ -238,13 +263,21 @@ public static class Gameplay
         ragdoll.ragdollColliders.Add(hips.AddComponent<SphereCollider>());
         ragdoll.bodies.Add(hips.AddComponent<Rigidbody>());
         player.ragdollController = ragdoll;
+        // the box other players aim at: the upper body, which the local player's eye (its camera at the
+        // root, raised by the local player's scale ×1.8) meets on a level look
         player.aimTarget = Child(root.transform, "AimTarget").transform;
+        player.aimTarget.localPosition = new Vector3(0f, 0.5f, 0f);
         player.aimTarget.gameObject.AddComponent<BoxCollider>();
         // the weapon detector: a trigger on the WeaponDetector layer that meets a dead player's body
         GameObject detector = Child(root.transform, "playerCollisionResponse");
         detector.layer = LayerMask.NameToLayer("WeaponDetector");
         detector.AddComponent<SphereCollider>().isTrigger = true;
         player.playerCollisionResponse = detector.AddComponent<PlayerCollisionResponse>();
+        // the crosshair, on the player's screen overlay canvas
+        GameObject overlay = Child(root.transform, "Overlay");
+        overlay.AddComponent<ScreenOverlay>();
+        root.GetComponent<LaserBeam>().crossHairRectTransform = (RectTransform)new GameObject("CrossHair", typeof(RectTransform)).transform;
+        root.GetComponent<LaserBeam>().crossHairRectTransform.SetParent(overlay.transform, false);
 
         weaponselector selector = root.GetComponent<weaponselector>();
         List<Transform> fpsGuns = new List<Transform>();
@@ -336,7 +369,7 @@ public static class Gameplay
 }
 
 // The play scene's on-screen controls (the CN joystick and buttons), for the host's "press" command:
-// e.g. "press TouchControls.Tap CnFire", "press TouchControls.Walk 1".
+// e.g. "press TouchControls.Tap CnFire", "press TouchControls.Walk 1", "press TouchControls.Turn -0.5".
 public class TouchControls : MonoBehaviour
 {
     public void Tap(string button)
@@ -363,5 +396,22 @@ public class TouchControls : MonoBehaviour
     public void Strafe(float right)
     {
         CnInputManager.SetAxis("CnHorizontal", right);
+    }
+
+    // the look pad: turns the player (negative to the left)
+    public void Turn(float right)
+    {
+        CnInputManager.SetAxis("CnHorizontal1", right);
+    }
+}
+
+// A screen space overlay canvas of a prefab: Unity lays it over the screen whatever its parent, so it
+// leaves the prefab's hierarchy and stands at the screen's centre.
+public class ScreenOverlay : MonoBehaviour
+{
+    void Awake()
+    {
+        transform.SetParent(null, false);
+        transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
     }
 }

@@ -93,6 +93,7 @@ public static class Lan
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
         Scenes.Add<TouchControls>();
+        Gameplay.Gate(mazeName, new System.Collections.Generic.List<GameObject>()).gameObject.SetActive(true);
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet),
             typeof(Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerEventRegister));
     }
