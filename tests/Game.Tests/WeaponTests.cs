@@ -27,6 +27,13 @@ public class WeaponTests : GameTest
         return player;
     }
 
+    // The enemy back on its feet at full health for the next weapon (a weapon's hit may kill it).
+    static void Revive(PlayerManager enemy)
+    {
+        enemy.OnPlayerRespawnedListener();
+        enemy.playerHealth.SetHealth(100f);
+    }
+
     [Fact]
     public void KnifeHitsAPlayerWithinReach()
     {
@@ -69,7 +76,7 @@ public class WeaponTests : GameTest
         {
             player.weaponManager.OnWeaponRequested(gun);
             EngineLoop.RunSeconds(1f);
-            enemy.playerHealth.SetHealth(100f);
+            Revive(enemy);
             enemy.transform.position = player.transform.position + player.transform.forward * 5f;
             WeaponCommonProperties weapon = player.weaponManager.currentWeapon;
             Press("CnFire", 0.5f);
@@ -88,7 +95,7 @@ public class WeaponTests : GameTest
     public void RocketAndArrowFlyAndHit()
     {
         PlayerManager player = StartMatch(out PlayerManager enemy);
-        foreach (string launcher in new[] { "Crossbow", "RPG" })
+        foreach (string launcher in new[] { "RPG", "Crossbow" })
         {
             player.weaponManager.OnWeaponRequested(launcher);
             EngineLoop.RunSeconds(1f);
@@ -98,7 +105,7 @@ public class WeaponTests : GameTest
             EngineLoop.RunSeconds(0.5f);
             Assert.True(enemy.playerHealth.Health < 100f, launcher);
             enemy.transform.position = player.transform.position - player.transform.forward * 20f;
-            enemy.playerHealth.SetHealth(100f);
+            Revive(enemy);
             EngineLoop.RunSeconds(1f);
         }
     }
@@ -114,7 +121,7 @@ public class WeaponTests : GameTest
         Assert.NotNull(player.weaponManager.currentWeapon.GetComponent<shieldThirdPerson>());
         Press("CnFire", 0.2f);
         Assert.True(enemy.playerHealth.Health < 100f);
-        enemy.playerHealth.SetHealth(100f);
+        Revive(enemy);
         player.weaponManager.OnWeaponRequested("Flashlight");
         EngineLoop.RunSeconds(1f);
         enemy.transform.position = player.transform.position + player.transform.forward * 1.5f;
