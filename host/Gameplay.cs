@@ -65,8 +65,6 @@ public static class Gameplay
         {
             tutorial.tutorialSteps[i] = Child(go.transform, "Step" + i).AddComponent<CanvasGroup>();
         }
-        // the camera button sits on a panel of its own, which the camera step shows and hides
-        tutorial.cameraSwitchBtn = Child(Child(go.transform, "CameraButtonPanel").transform, "CameraButton").AddComponent<UnityEngine.UI.Button>();
         go.AddComponent<torrelio.ui.mazemilitia.TutorialManager>().tutorialGamePlay = tutorial;
         Fill(go.transform, go, 0);
         go.SetActive(true);
