@@ -280,8 +280,9 @@ public class MatchTests : GameTest
         Assert.True(camera.position.y < height - 0.5f);
     }
 
-    // The LAN host picks the third map (forest), whose gate is the double push door: crossing it
-    // swings both doors open and takes their colliders away; the next round shuts it again.
+    // The LAN host picks survival (whose rules let the gate open) on the third map (forest), whose
+    // gate is the double push door: crossing it swings both doors open and takes their colliders
+    // away; the next round shuts it again.
     [Fact]
     public void DoublePushDoorOpensAndClosesAgain()
     {
@@ -289,7 +290,7 @@ public class MatchTests : GameTest
         com.ixnenor.mazemilitia.UIManager ui = com.ixnenor.mazemilitia.UIManager.Instance;
         ui.lan_CreateJoinPanel.OnCreateButtonClicked();
         EngineLoop.RunSeconds(1f);
-        ui.lan_ModeSelectPanel.OnGamemodeShieldImage("DeathMatch");
+        ui.lan_ModeSelectPanel.OnGamemodeShieldImage("SurvivalMatch");
         ui.lan_ModeSelectPanel.OnClickNextButton();
         EngineLoop.RunSeconds(1f);
         ui.lan_GameDataSetPanel.PlusMapNumber(2);
