@@ -39,10 +39,52 @@ public static class Gameplay
     }
 
     // The offline match: the level's managers (the game mode's rules among them), its spawn points,
-    // floor and exit gate, the pools, and the offline player spawner.
+    // floor and exit gate, the pools, the offline player spawner and the enemies.
     static void Corridors()
     {
         Level("corridors", false);
+        Enemies();
+    }
+
+    // The enemy manager with its way points, and the "Enemy" pool's soldier: a nav mesh agent with its
+    // sight (a trigger sphere), its body (the collider its health switches off) and a gun firing bullets.
+    static void Enemies()
+    {
+        GameObject bullet = new GameObject("EnemyBullet");
+        bullet.SetActive(false);
+        bullet.tag = "Enemy";
+        bullet.AddComponent<SphereCollider>().radius = 0.1f;
+        bullet.AddComponent<Rigidbody>().useGravity = false;
+        Bullet shot = bullet.AddComponent<Bullet>();
+        shot.Speed = shot.SpeedMax = 20f;
+        shot.trail = bullet.AddComponent<TrailRenderer>();
+        bullet.AddComponent<BulletDamage>();
+
+        GameObject soldier = new GameObject("Enemy");
+        soldier.SetActive(false);
+        soldier.tag = "Enemy";
+        soldier.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        soldier.AddComponent<SphereCollider>().isTrigger = true;
+        soldier.GetComponent<SphereCollider>().radius = 20f;
+        soldier.AddComponent<EnemySight>();
+        EnemyAI ai = soldier.AddComponent<EnemyAI>();
+        soldier.AddComponent<EnemyHealth>().trigger = soldier.AddComponent<CapsuleCollider>();
+        ai.gun = Child(soldier.transform, "Gun").AddComponent<BasicLauncherWeapon>();
+        ai.gun.transform.localPosition = new Vector3(0f, 0.5f, 0.8f);
+        ai.gun.MissileOuter = ai.gun.ShellOuter = new Transform[0];
+        ai.gun.Missile = bullet;
+        ai.gun.weaponDamage = 30;
+        ai.gun.FireRate = 0.5f;
+        SpawnPool pool = PoolManager.Pools["Enemy"];
+        pool.dontReparent = true;
+        pool.CreatePrefabPool(new PrefabPool(soldier.transform));
+
+        EnemyManager manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+        manager.wayPoints = Child(manager.transform, "WayPoints").transform;
+        foreach (Vector3 point in new[] { new Vector3(-30f, 1f, 70f), new Vector3(30f, 1f, 70f), new Vector3(0f, 1f, 80f), new Vector3(-30f, 1f, 90f), new Vector3(30f, 1f, 90f) })
+        {
+            Child(manager.wayPoints, "WayPoint").transform.position = point;
+        }
     }
 
     // The first match of a new player: the level with four AI targets ahead, the tutorial's steps

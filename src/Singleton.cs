@@ -12,8 +12,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     private static T _instance;
 
     /// <summary>
-    /// The flag is static per closed type T, so destroying any instance of that T makes Instance
-    /// return null from then on.
+    /// The flag is static per closed type T: once the application quits, Instance returns null.
     /// </summary>
     private static bool applicationIsQuitting = false;
 
@@ -57,7 +56,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
 
-    public void OnDestroy()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }

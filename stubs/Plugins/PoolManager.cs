@@ -75,7 +75,7 @@ namespace PathologicalGames
             {
                 instance = NewInstance();
             }
-            instance.SetParent(parent != null ? parent : spawnPool.transform);
+            instance.SetParent(parent != null ? parent : spawnPool.dontReparent ? null : spawnPool.transform);
             instance.position = position;
             instance.rotation = rotation;
             spawned.Add(instance);
@@ -105,6 +105,8 @@ namespace PathologicalGames
     public class SpawnPool : MonoBehaviour
     {
         public string poolName = "";
+        // spawned instances stay at the scene's root instead of under the pool
+        public bool dontReparent;
         public List<PrefabPool> _perPrefabPoolOptions = new List<PrefabPool>();
         public readonly Dictionary<string, PrefabPool> prefabPools = new Dictionary<string, PrefabPool>();
 

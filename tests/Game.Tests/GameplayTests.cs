@@ -1,3 +1,4 @@
+using System.Linq;
 using CnControls;
 using Ixnenor.MazeMilitia.Gameplaycode;
 using torrelio.ui.mazemilitia;
@@ -108,6 +109,30 @@ public class GameplayTests : GameTest
         EngineLoop.RunSeconds(2f);
         Assert.Null(Live<grenade>());
         Assert.NotNull(Live<explosionForce>());
+    }
+
+    // The offline enemies patrol from their way points, shoot the player they see and, shot dead,
+    // leave for a new one.
+    [Fact]
+    public void EnemiesPatrolShootAndDie()
+    {
+        PlayerManager player = StartMatch(() => { });
+        EnemyAI[] enemies = Object.FindObjectsOfType<EnemyAI>();
+        Assert.Equal(4, enemies.Length);
+        Vector3 patrolling = enemies[1].transform.position;
+        EnemyAI shooter = enemies[0];
+        shooter.transform.position = player.transform.position + player.transform.forward * 6f;
+        shooter.transform.rotation = Quaternion.LookRotation(-player.transform.forward);
+        float health = player.playerHealth.Health;
+        EngineLoop.RunSeconds(2f);
+        Assert.True(player.playerHealth.Health < health);
+        Assert.NotEqual(patrolling, enemies[1].transform.position);
+        shooter.transform.position = player.transform.position + player.transform.forward * 6f;
+        CnInputManager.SetButton("CnFire", true);
+        EngineLoop.RunSeconds(1f);
+        CnInputManager.SetButton("CnFire", false);
+        Assert.False(shooter.gameObject.activeSelf);
+        Assert.Equal(4, PathologicalGames.PoolManager.Pools["Enemy"].prefabPools["Enemy"].spawned.Count(enemy => enemy.GetComponent<EnemyHealth>().Health > 0));
     }
 
     // A fresh player boots into the tutorial: four AI targets, and after the opening the player

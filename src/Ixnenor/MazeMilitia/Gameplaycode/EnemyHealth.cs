@@ -41,6 +41,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             Health -= amount;
         }
 
+        public void Damage(DamageParameters damageParameters)
+        {
+            TakeDamage(damageParameters.damage);
+        }
+
         private void OnEnable()
         {
             //reset enemy values before putting it into the pool
