@@ -336,9 +336,16 @@ namespace UnityEngine.Networking
         {
             if (sceneName == playScene)
             {
-                foreach (NetworkLobbyPlayer lobbyPlayer in lobbySlots.Where(p => p != null).ToArray()) SceneLoadedForPlayer(lobbyPlayer);
+                // the local client's player comes when that client reports ready (OnServerReady)
+                foreach (NetworkLobbyPlayer lobbyPlayer in lobbySlots.Where(p => p != null && p.connectionToClient != NetworkServer.localConnection).ToArray()) SceneLoadedForPlayer(lobbyPlayer);
             }
             OnLobbyServerSceneChanged(sceneName);
+        }
+
+        public override void OnServerReady(NetworkConnection conn)
+        {
+            NetworkLobbyPlayer lobbyPlayer = lobbySlots.FirstOrDefault(p => p != null && p.connectionToClient == conn);
+            if (networkSceneName == playScene && lobbyPlayer != null) SceneLoadedForPlayer(lobbyPlayer);
         }
 
         // In the play scene each lobby player gets its game player, which becomes the connection's player.
@@ -382,9 +389,9 @@ namespace UnityEngine.Networking
             }
             else
             {
-                ClientReady(conn);
-                foreach (NetworkLobbyPlayer lobbyPlayer in lobbySlots.Where(p => p != null)) lobbyPlayer.OnClientExitLobby();
                 OnLobbyClientExit();
+                foreach (NetworkLobbyPlayer lobbyPlayer in lobbySlots.Where(p => p != null)) lobbyPlayer.OnClientExitLobby();
+                ClientReady(conn);
             }
             OnLobbyClientSceneChanged(conn);
         }

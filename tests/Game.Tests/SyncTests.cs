@@ -257,14 +257,7 @@ public class SyncTests : GameTest
     [Fact]
     public void SecondLanDeviceJoinsTheMatchAndDrivesItsCopyOnTheHost()
     {
-        LanTests.OpenLan();
-        LanTests.HostLan();
-        Devices.JoinLan("Bob");
-        EngineLoop.RunSeconds(1f);
-        Assert.Equal(2, Prototype.NetworkLobby.LobbyManager.s_Singleton.lobbyPlayerList.players.Count);
-        UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
-        EngineLoop.RunSeconds(24f);
-        PlayerManager local = GameManager.Instance.LocalPlayer;
+        PlayerManager local = LanMatch();
         PlayerManager remote = Devices.Copy;
         Assert.False(remote.IsLocalPlayer());
         Assert.Equal("Bob", remote.playerId.PlayerName);
@@ -292,6 +285,37 @@ public class SyncTests : GameTest
         remote.GetComponent<BasicLauncherShooterUnet>().CmdSendBulletHit(local.playerId.Id, 2);
         EngineLoop.RunFrames(2);
         Assert.True(local.playerHealth.Health < health);
+    }
+
+    static PlayerManager LanMatch()
+    {
+        LanTests.OpenLan();
+        LanTests.HostLan();
+        Devices.JoinLan("Bob");
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(2, Prototype.NetworkLobby.LobbyManager.s_Singleton.lobbyPlayerList.players.Count);
+        UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
+        EngineLoop.RunSeconds(24f);
+        return GameManager.Instance.LocalPlayer;
+    }
+
+    // In the LAN match the local player shoots the other device's player, whose device then dies of the hit:
+    // the kill shows in the HUD's kill feed, the local player as the shooter.
+    [Fact]
+    public void KillOfTheLanCopyShowsInTheKillFeed()
+    {
+        PlayerManager local = LanMatch();
+        Devices.Run("weapon 7 0");
+        Devices.Pose(local.transform.position + local.transform.forward * 5f, 180f);
+        EngineLoop.RunSeconds(2f);
+        GameplayTests.Press("CnFire", 1f);
+        Devices.Run("health 0");
+        EngineLoop.RunSeconds(1f);
+        Transform feed = MainMenuManager.Instance.inGamePlayui.deadInformationPanel.containerTransform;
+        Assert.Equal(1, feed.childCount);
+        DeadInformation row = feed.GetChild(0).GetComponent<DeadInformation>();
+        Assert.Equal(local.playerId.PlayerName.Split(null)[0], row.shooterPlayerNameText.text);
+        Assert.Equal("Bob", row.victimPlayerNameText.text);
     }
 
     // The master leaves before it has started the match: the invited player, now master, names the
