@@ -266,10 +266,13 @@ public static class Gameplay
         player.aimTarget = Child(root.transform, "AimTarget").transform;
         player.aimTarget.localPosition = new Vector3(0f, 0.5f, 0f);
         player.aimTarget.gameObject.AddComponent<BoxCollider>();
-        // the weapon detector: a trigger on the WeaponDetector layer that meets a dead player's body
+        // the weapon detector: a trigger on the WeaponDetector layer that meets a dead player's body; it
+        // reaches past the player's own body (radius 0.5), as a body the player walks up to stops it flush
         GameObject detector = Child(root.transform, "playerCollisionResponse");
         detector.layer = LayerMask.NameToLayer("WeaponDetector");
-        detector.AddComponent<SphereCollider>().isTrigger = true;
+        SphereCollider reach = detector.AddComponent<SphereCollider>();
+        reach.isTrigger = true;
+        reach.radius = 1f;
         player.playerCollisionResponse = detector.AddComponent<PlayerCollisionResponse>();
         // the crosshair, on the player's screen overlay canvas
         GameObject overlay = Child(root.transform, "Overlay");
