@@ -64,8 +64,9 @@ public static class Gameplay
         soldier.SetActive(false);
         soldier.tag = "Enemy";
         soldier.AddComponent<UnityEngine.AI.NavMeshAgent>();
-        soldier.AddComponent<SphereCollider>().isTrigger = true;
-        soldier.GetComponent<SphereCollider>().radius = 20f;
+        SphereCollider sight = soldier.AddComponent<SphereCollider>();
+        sight.isTrigger = true;
+        sight.radius = 20f;
         soldier.AddComponent<EnemySight>();
         EnemyAI ai = soldier.AddComponent<EnemyAI>();
         soldier.AddComponent<EnemyHealth>().trigger = soldier.AddComponent<CapsuleCollider>();
@@ -329,8 +330,8 @@ public static class Gameplay
         Transform grenade = Grenade();
         foreach (string gun in Guns)
         {
-            fpsGuns.Add(Gun(gun, CharacterType.FPS, fpsCamera.transform, root.transform, grenade, firers));
-            thirdGuns.Add(Gun(gun, CharacterType.ThirdPerson, thirdCamera.transform, root.transform, grenade, firers));
+            fpsGuns.Add(Weapons.Weapon(gun, CharacterType.FPS, fpsCamera.transform, root.transform, grenade, firers).transform);
+            thirdGuns.Add(Weapons.Weapon(gun, CharacterType.ThirdPerson, thirdCamera.transform, root.transform, grenade, firers).transform);
             thirdGuns[thirdGuns.Count - 1].SetParent(third.transform, false);
         }
         selector.Weapons = fpsGuns.ToArray();
@@ -339,12 +340,6 @@ public static class Gameplay
 
         Fill(root.transform, root, 0);
         return root;
-    }
-
-    // A gun held in one view: its shared properties and the script of its kind (Weapons.Arm).
-    static Transform Gun(string name, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
-    {
-        return Weapons.Weapon(name, view, camera, root, grenade, firers).transform;
     }
 
     // The thrown grenade (a pooled body) and the explosion it spawns.

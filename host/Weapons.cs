@@ -110,23 +110,15 @@ public static class Weapons
         root.GetComponent<PlayerInjector>().raycastfirer = firers.ToArray();
     }
 
-    // A weapon of one view: its properties and its script, armed.
+    // A weapon of one view: its properties and the script of its kind, with the inspector references of
+    // its view: the player, the cameras, the ray it fires along, the grenade thrower it holds out, its
+    // clips and projectiles; its weapon type, the camera modes it supports and the input hook-up.
     internal static GameObject Weapon(string name, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
     {
         GameObject weapon = Child(camera, name);
         weapon.SetActive(false);
-        weapon.AddComponent<WeaponCommonProperties>().weaponName = name;
-        Arm(weapon, view, camera, root, grenade, firers);
-        return weapon;
-    }
-
-    // The script of the weapon's kind, with the inspector references of its view: the player, the
-    // cameras, the ray it fires along, the grenade thrower it holds out, its clips and projectiles;
-    // its weapon type, the camera modes it supports and the input hook-up.
-    internal static void Arm(GameObject weapon, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
-    {
-        WeaponCommonProperties properties = weapon.GetComponent<WeaponCommonProperties>();
-        string name = properties.weaponName;
+        WeaponCommonProperties properties = weapon.AddComponent<WeaponCommonProperties>();
+        properties.weaponName = name;
         torrelio.ui.mazemilitia.WeaponCategory category = torrelio.ui.mazemilitia.WeaponUpgradeDataHolder.Instance.GetWeaponUpgradeDataOf(name).weaponCategory;
         properties.weaponType = category == torrelio.ui.mazemilitia.WeaponCategory.Melee ? WeaponType.MELEE
             : category == torrelio.ui.mazemilitia.WeaponCategory.Explosive ? WeaponType.Thrown : WeaponType.Range;
@@ -138,7 +130,7 @@ public static class Weapons
         Type type = Script(name, view);
         if (type == null)
         {
-            return;
+            return weapon;
         }
         weapon.AddComponent(name == "RemoteC4" ? typeof(RemoterEventRegister) : typeof(WeaponEventsRegister));
         weapon.AddComponent<GunPrefabInstantiator>().characterType = view;
@@ -215,6 +207,7 @@ public static class Weapons
             reach.radius = 1f;
             flamer.damageZone.damageCollider = reach;
         }
+        return weapon;
     }
 
     // The clips a script plays on its gun model, each named as the script's field (reloads last 1 s).

@@ -171,15 +171,6 @@ public class GameplayTests : GameTest
             CnInputManager.SetAxis("CnHorizontal1", 0f);
             EngineLoop.RunSeconds(1f);
         };
-        System.Action<System.Func<bool>> walkUntil = reached =>
-        {
-            CnInputManager.SetAxis("CnVertical", 1f);
-            for (int i = 0; i < 100 && !reached(); i++)
-            {
-                EngineLoop.RunSeconds(0.1f);
-            }
-            CnInputManager.SetAxis("CnVertical", 0f);
-        };
         turnTo(tutorial.targetPlayer[0]);
         EngineLoop.RunSeconds(8f);
         Assert.False(tutorial.targetPlayer[0].IsAlive());
@@ -191,12 +182,12 @@ public class GameplayTests : GameTest
             Press("CnFire", 0.3f);
         }
         Assert.False(tutorial.targetPlayer[1].IsAlive());
-        walkUntil(() => tutorial.gunPickupMenu.activeSelf);
+        HudTests.WalkUntil(() => tutorial.gunPickupMenu.activeSelf);
         tutorial.PickupGun();
         Assert.Equal("AKM", player.weaponManager.currentWeaponName);
-        walkUntil(() => tutorial.cameraSwitchBtn.gameObject.activeSelf);
+        HudTests.WalkUntil(() => tutorial.cameraSwitchBtn.gameObject.activeSelf);
         tutorial.cameraSwitchBtn.onClick.Invoke();
-        walkUntil(() => !tutorial.targetPlayer[2].IsAlive());
+        HudTests.WalkUntil(() => !tutorial.targetPlayer[2].IsAlive());
         turnTo(tutorial.targetPlayer[3]);
         EngineLoop.RunSeconds(8f);
         Assert.False(tutorial.targetPlayer[3].IsAlive());

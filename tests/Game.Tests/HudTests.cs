@@ -129,7 +129,7 @@ public class HudTests : GameTest
     }
 
     // Walks the player ahead until the tutorial shows what the next step needs.
-    static void WalkUntil(System.Func<bool> reached)
+    internal static void WalkUntil(System.Func<bool> reached)
     {
         CnInputManager.SetAxis("CnVertical", 1f);
         for (int i = 0; i < 500 && !reached(); i++)
