@@ -128,9 +128,15 @@ public class GameplayTests : GameTest
         Assert.True(player.playerHealth.Health < health);
         Assert.NotEqual(patrolling, enemies[1].transform.position);
         shooter.transform.position = player.transform.position + player.transform.forward * 6f;
+        // the player fires until the enemy dies (further shots could kill the next one up the maze), and
+        // the dead enemy shrinks away before it leaves
         CnInputManager.SetButton("CnFire", true);
-        EngineLoop.RunSeconds(1f);
+        for (int i = 0; i < 180 && shooter.GetComponent<EnemyHealth>().Health > 0; i++)
+        {
+            EngineLoop.Step();
+        }
         CnInputManager.SetButton("CnFire", false);
+        EngineLoop.RunSeconds(1f);
         Assert.False(shooter.gameObject.activeSelf);
         Assert.Equal(4, PathologicalGames.PoolManager.Pools["Enemy"].prefabPools["Enemy"].spawned.Count(enemy => enemy.GetComponent<EnemyHealth>().Health > 0));
     }
@@ -177,12 +183,15 @@ public class GameplayTests : GameTest
         turnTo(tutorial.targetPlayer[1]);
         tutorial.OnGrenadeButtonClick();
         Press("CnThrowGrenade", 3f);
-        for (int i = 0; i < 30 && tutorial.targetPlayer[1].IsAlive(); i++)
+        // the pistol's spread misses some shots and the bot heals between them
+        for (int i = 0; i < 60 && tutorial.targetPlayer[1].IsAlive(); i++)
         {
             Press("CnFire", 0.3f);
         }
         Assert.False(tutorial.targetPlayer[1].IsAlive());
         HudTests.WalkUntil(() => tutorial.gunPickupMenu.activeSelf);
+        // a gun reloading after the shots at bot 2 can't be switched: the reload ends first
+        EngineLoop.RunSeconds(2f);
         tutorial.PickupGun();
         Assert.Equal("AKM", player.weaponManager.currentWeaponName);
         HudTests.WalkUntil(() => tutorial.cameraSwitchBtn.gameObject.activeSelf);
