@@ -365,4 +365,20 @@ public class ClanTests : GameTest, IDisposable
         Assert.InRange((start.AddMinutes(-15) - NotificationManager.Scheduled[9].FireAt).TotalSeconds, -5, 5);
         Assert.InRange((start.AddMinutes(-5) - NotificationManager.Scheduled[10].FireAt).TotalSeconds, -5, 5);
     }
+
+    [Fact]
+    public void AWarRoomPushAfterAStatusAnswerOpensTheWarRoom()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        BootAs(alice, "Alice");
+        MainMenuManager.Instance.OnMultiplayerButtonPressed();
+        EngineLoop.RunSeconds(3f);
+        MyClanWarPanel war = WarPanelOfTwo(alice, bob);
+
+        FirebaseMessaging.DeliverMessage(new Dictionary<string, string> { { "uid", bob }, { "handshakenumber", war.Handshakenumber.ToString() }, { "isopen", "true" } });
+        FirebaseMessaging.DeliverMessage(new Dictionary<string, string> { { "req", "war" }, { "roomname", alice + "vs100003" } });
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(alice + "vs100003", PhotonNetwork.room.Name);
+    }
 }

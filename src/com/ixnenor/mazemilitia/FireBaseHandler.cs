@@ -235,6 +235,7 @@ namespace com.ixnenor.mazemilitia
                     if (!string.IsNullOrEmpty(uid) && !string.IsNullOrEmpty(handshakenumber) && !string.IsNullOrEmpty(isopen) && ClanManager.Instance != null)
                     {
                         com.clans.UI.UIManager.Instance.clanPanel.myClanWarPanel.SetMemberOnlineStatus(uid, handshakenumber, isopen);
+                        _uId = null;
                         uid = null;
                         handshakenumber = null;
                         isopen = null;
