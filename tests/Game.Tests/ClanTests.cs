@@ -381,4 +381,29 @@ public class ClanTests : GameTest, IDisposable
 
         Assert.Equal(alice + "vs100003", PhotonNetwork.room.Name);
     }
+
+    [Fact]
+    public void AWarTimerTwoHoursAheadCountsDownOnTheWarAndMemberPanels()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        BootAs(alice, "Alice");
+        MyClanWarPanel war = WarPanelOfTwo(alice, bob);
+        DateTime start = DateTime.Now.AddHours(2);
+        Program.Run("tap", "hourDropdown " + start.Hour.ToString("00"));
+        Program.Run("tap", "minuteDropdown " + start.Minute.ToString("00"));
+        war.OnSetTimerButtonClicked();
+        EngineLoop.RunFrames(1);
+        string shown = war.warTimerText.text;
+        Assert.StartsWith("War Start In : 01:59:", shown);
+        Assert.True(war.warTimerText.gameObject.activeInHierarchy);
+
+        ui.clanPanel.headerButtonPanel.OnMyClanButtonClicked();
+        System.Threading.Thread.Sleep(1100);
+        EngineLoop.RunFrames(1);
+
+        Text member = ui.clanPanel.myClanPanel.myClanMemberPanel.warStartTimerText;
+        Assert.True(member.gameObject.activeInHierarchy);
+        Assert.StartsWith("War Start In : 01:5", member.text);
+        Assert.True(string.CompareOrdinal(member.text, shown) < 0);
+    }
 }

@@ -71,6 +71,7 @@ namespace com.clans.UI
             {
                 SetClanData();
             }
+            ClanTimerChecker();
         }
 
         private void OnDisable()

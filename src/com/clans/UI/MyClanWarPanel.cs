@@ -56,6 +56,7 @@ namespace com.clans.UI
             {
                 setTimerPanel.SetActive(false);
             }
+            CheckForClanTimerExistance();
         }
         void OnDisable()
         {

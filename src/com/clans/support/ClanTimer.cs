@@ -41,6 +41,19 @@ namespace com.clans.support
             PlayerPrefs.SetString("ClanStartTime", startTime.ToBinary().ToString());
             TimeSpan delay = startTime - DateTime.Now;
             LNBase.ScheduleClanTimerNotification(delay - TimeSpan.FromMinutes(15), delay - TimeSpan.FromMinutes(5));
+            com.clans.UI.UIManager.Instance.clanPanel.myClanWarPanel.CheckForClanTimerExistance();
+            com.clans.UI.UIManager.Instance.clanPanel.myClanPanel.myClanMemberPanel.ClanTimerChecker();
+        }
+
+        // the time left to a kept start shows on the clan war and member panels
+        void Update()
+        {
+            TimeSpan timeLeft = PlayerPrefs.HasKey("ClanStartTime") ? DateTime.FromBinary(long.Parse(PlayerPrefs.GetString("ClanStartTime"))) - DateTime.Now : TimeSpan.Zero;
+            if (timeLeft > TimeSpan.Zero)
+            {
+                com.clans.UI.UIManager.Instance.clanPanel.myClanWarPanel.SetWarTimerTextInUI(timeLeft.ToString());
+                com.clans.UI.UIManager.Instance.clanPanel.myClanPanel.myClanMemberPanel.SetWarTimerTextInUI(timeLeft.ToString());
+            }
         }
     }
 }
