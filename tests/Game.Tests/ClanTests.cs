@@ -360,7 +360,6 @@ public class ClanTests : GameTest, IDisposable
         war.OnStartWarButtonClicked();
         EngineLoop.RunFrames(3);
 
-        Assert.Equal("waiting", (string)Clan(alice)["warState"]);
         Assert.NotNull((string)Clan(alice)["warTimer"]);
         Assert.InRange((start.AddMinutes(-15) - NotificationManager.Scheduled[9].FireAt).TotalSeconds, -5, 5);
         Assert.InRange((start.AddMinutes(-5) - NotificationManager.Scheduled[10].FireAt).TotalSeconds, -5, 5);

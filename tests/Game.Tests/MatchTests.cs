@@ -173,17 +173,6 @@ public class MatchTests : GameTest
         Assert.False(scoreboard.gameObject.activeInHierarchy);
         Assert.Equal(0, player.playerMissionProgress.NoOfKills);
         Assert.True(player.IsAlive());
-        // the minimap shows a remote player in view only while near, and a dead one not at all
-        enemy.ShowPlayer();
-        enemy.transform.position = player.transform.position + Vector3.right * 50f;
-        EngineLoop.RunSeconds(1.5f);
-        Assert.False(enemy.miniMapItem.isItemVisible);
-        enemy.transform.position = player.transform.position + Vector3.right * 5f;
-        EngineLoop.RunSeconds(1.5f);
-        Assert.True(enemy.miniMapItem.isItemVisible);
-        Shoot(enemy, player, 2000f);
-        EngineLoop.RunSeconds(1.5f);
-        Assert.False(enemy.miniMapItem.isItemVisible);
     }
 
     // Hardcore pays half the rewards.

@@ -91,7 +91,8 @@ public class ProfileTests : GameTest, IDisposable
         Program.Run("press", "SettingScript.SoundOnOffPressed");
         Program.Run("press", "SettingScript.SoundSlider -3");
         Program.Run("press", "SettingScript.AutoFirePressed");
-        Program.Run("tap", "Region ASIA");
+        CloudRegionCode region = DataManager.Instance.GetAutomaticRegion() == CloudRegionCode.asia ? CloudRegionCode.eu : CloudRegionCode.asia;
+        Program.Run("tap", region == CloudRegionCode.asia ? "Region ASIA" : "Region EUROPE");
         Program.Run("press", "SettingScript.SaveButtonPressed");
 
         Assert.False(settings.gameObject.activeSelf);
@@ -99,7 +100,7 @@ public class ProfileTests : GameTest, IDisposable
         Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
         Assert.Equal(0.5f, AudioController.GetCategoryVolume("Music"));
         GameData saved = Saved();
-        Assert.Equal(CloudRegionCode.asia, saved.gameSettings.regionCode);
+        Assert.Equal(region, saved.gameSettings.regionCode);
         Assert.False(saved.gameSettings.sfxOn);
         Assert.False(saved.gameSettings.autoFire);
         Assert.Equal(5f, saved.gameSettings.musicVolume);
@@ -377,8 +378,7 @@ public class ProfileTests : GameTest, IDisposable
         Assert.Equal(777, Saved().Cash);
     }
 
-    // An achievement completed by a change of cash reaches the save, unlocked and with its progress, so
-    // the next run loads it completed and neither completes nor pays it again.
+    // An achievement completed by a change of cash reaches the save, unlocked and with its progress.
     [Fact]
     public void CompletedAchievementIsSavedWithItsProgress()
     {

@@ -148,36 +148,31 @@ public class SyncTests : GameTest
     }
 
     // In a quick-play room, the local player's walk goes out to the others only when it changes by more
-    // than the threshold; the round's end (as the match relay delivers it) logs the round-limit event.
+    // than the threshold.
     [Fact]
-    public void LocalWalkIsSentOnChangeAndRoundEndIsLogged()
+    public void LocalWalkIsSentOnChange()
     {
         PlayerPrefs.SetInt("Tutorial", 1);
         BootToMainMenu();
         MainMenuManager.Instance.OnQuickPlayButtonClicked();
         EngineLoop.RunSeconds(25f);
-        AnimationRecorder sent = Local().gameObject.AddComponent<AnimationRecorder>();
         foreach (float forward in new[] { 1f, 0.95f, 0.5f })
         {
             CnControls.CnInputManager.SetAxis("CnVertical", forward);
             EngineLoop.RunSeconds(0.5f);
         }
-        Assert.Equal(new[] { 1f, 0.5f }, sent.verticals);
+        string sent = Local().GetComponent<PhotonView>().viewID + " SetReceivedAnimationParameterValues(0, ";
+        Assert.Equal(new[] { sent + "1)", sent + "0.5)" }, PhotonNetwork.sentRpcs.Where(rpc => rpc.Contains("AnimationParameter")));
+    }
 
+    // The round's end, as the match relay delivers it, logs the round-limit event.
+    [Fact]
+    public void RoundEndIsLogged()
+    {
+        HostMatch();
         GameManager.Instance.RpcRestartGameReceived();
         EngineLoop.RunFrames(2);
         Assert.Contains(SocialTests.State("firebase.json")["events"], e => (string)e["name"] == "RoundLimitReached");
-    }
-
-    class AnimationRecorder : MonoBehaviour
-    {
-        public System.Collections.Generic.List<float> verticals = new System.Collections.Generic.List<float>();
-
-        [PunRPC]
-        public void SetReceivedAnimationParameterValues(float horizontal, float vertical)
-        {
-            verticals.Add(vertical);
-        }
     }
 
     // An invited player in the friend's room: the friend (the master) starts, the room's maze loads and
