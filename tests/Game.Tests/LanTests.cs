@@ -119,26 +119,20 @@ public class LanTests : GameTest
         player.MakePlayerDead();
         EngineLoop.RunSeconds(3f);
         InGameRespawn respawn = MainMenuManager.Instance.inGameRespawn;
-        Tap(MainMenuManager.Instance.inGamePlayui.respawningUiPanel, "InGameRespawnButton");
+        Program.Run("tap", "InGameRespawnButton");
         EngineLoop.RunSeconds(2f);
         Assert.Equal("8000", respawn.missionCreditValueText.text);
-        foreach (string gun in new[] { "FlamerThrower", "HK45" })
+        foreach (string button in new[] { "FlamerThrower", "Equip", "SecondaryWeapons", "HK45", "Equip" })
         {
-            Tap(respawn, gun);
-            Tap(respawn, "Equip");
+            Program.Run("tap", button);
         }
         Assert.Equal(8000 - 5000 - 1000, Ixnenor.MazeMilitia.Gameplaycode.CurrencyManager.Instance.MissionCredits);
-        Tap(respawn, "IWIX95");
+        Program.Run("tap", "PrimaryWeapons");
+        Program.Run("tap", "IWIX95");
         Assert.False(respawn.buyPopup.activeSelf);
         Assert.Equal("Sorry, You Don't Have Enough Mission Cash.", MainMenuManager.Instance.popupPanel1.textMessage.text);
         EngineLoop.RunSeconds(15f);
         Assert.True(player.IsAlive());
         Assert.Equal("HK45", player.weaponManager.currentWeaponName);
-    }
-
-    static void Tap(Component root, string button)
-    {
-        root.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == button).onClick.Invoke();
-        EngineLoop.Step();
     }
 }
