@@ -64,12 +64,7 @@ public class OnlineTests : GameTest
         PlayerPrefs.SetInt("Tutorial", 1);
         BootToMainMenu();
         // an open room of another mode, of the size quick play asks for
-        PhotonNetwork.AddRemoteRoom("OtherPu_1SurvivalMatch", new RoomOptions
-        {
-            MaxPlayers = (byte)UpdateChecker.Instance.QuickPlayMaxPlayers,
-            CustomRoomProperties = new ExitGames.Client.Photon.Hashtable { { "gm", "SurvivalMatch" } },
-            CustomRoomPropertiesForLobby = new[] { "gm" }
-        }, "Stranger");
+        Devices.AddRoom("OtherPu_1SurvivalMatch", "SurvivalMatch", "SnowMaze", true).MaxPlayers = (byte)UpdateChecker.Instance.QuickPlayMaxPlayers;
 
         MainMenuManager.Instance.OnQuickPlayButtonClicked();
         EngineLoop.RunSeconds(3f);
@@ -84,7 +79,7 @@ public class OnlineTests : GameTest
     public void JoiningAFullInvitedRoomFailsWithRoomFullMessage()
     {
         GoOnline();
-        PhotonNetwork.AddRemoteRoom("FriendRoomPr_1DeathMatch", new RoomOptions { MaxPlayers = 1, IsVisible = false }, "Friend Two");
+        Devices.AddRoom("FriendRoomPr_1DeathMatch", "DeathMatch", "SnowMaze", false).MaxPlayers = 1;
 
         NetworkManager.Instance.JoinInvitedRoom("FriendRoomPr_1DeathMatch");
         EngineLoop.RunFrames(2);

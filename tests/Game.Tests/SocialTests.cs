@@ -204,7 +204,7 @@ public class SocialTests : GameTest
         PlayerPrefs.SetString("isFBLogin", "success");
         BootToMainMenu();
         Assert.Equal(1, FBAppRequestReader.Instance.TotalRequestCounter);
-        PhotonNetwork.AddRemoteRoom("BobRoomPr_1SurvivalMatch", new RoomOptions { MaxPlayers = 5, IsVisible = false }, "Bob Jones");
+        Devices.AddRoom("BobRoomPr_1SurvivalMatch", "SurvivalMatch", "SnowMaze", false);
 
         OnlineJoinPopupPanel panel = UIManager.Instance.online_JoinPopupPanel;
         panel.gameObject.SetActive(true);
