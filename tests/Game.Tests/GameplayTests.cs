@@ -157,49 +157,4 @@ public class GameplayTests : GameTest
         // the loading screen has closed on the game music
         Assert.True(AudioController.IsPlaying("Game Play Live Music"));
     }
-
-    // A new player goes through the tutorial's steps as they come: turns to bot 1 (the aim finds
-    // it and fires), shoots bot 2, walks to the gun pickup and takes the AKM, walks on, changes the
-    // camera, walks to the last circle, and turns to bot 4, whose death opens the scoreboard.
-    [Fact]
-    public void NewPlayerFinishesTheTutorial()
-    {
-        BootToMainMenu();
-        EngineLoop.RunSeconds(15f);
-        TutorialGamePlay tutorial = Live<TutorialGamePlay>();
-        PlayerManager player = tutorial.playerOflinePlayerSetup.player;
-        System.Action<PlayerManager> turnTo = bot =>
-        {
-            Vector3 way = bot.transform.position - player.transform.position;
-            float angle = Mathf.DeltaAngle(player.transform.eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
-            CnInputManager.SetAxis("CnHorizontal1", Mathf.Sign(angle));
-            EngineLoop.RunSeconds(Mathf.Abs(angle) / 240f);
-            CnInputManager.SetAxis("CnHorizontal1", 0f);
-            EngineLoop.RunSeconds(1f);
-        };
-        turnTo(tutorial.targetPlayer[0]);
-        EngineLoop.RunSeconds(8f);
-        Assert.False(tutorial.targetPlayer[0].IsAlive());
-        turnTo(tutorial.targetPlayer[1]);
-        tutorial.OnGrenadeButtonClick();
-        Press("CnThrowGrenade", 3f);
-        // the pistol's spread misses some shots and the bot heals between them
-        for (int i = 0; i < 60 && tutorial.targetPlayer[1].IsAlive(); i++)
-        {
-            Press("CnFire", 0.3f);
-        }
-        Assert.False(tutorial.targetPlayer[1].IsAlive());
-        HudTests.WalkUntil(() => tutorial.gunPickupMenu.activeSelf);
-        // a gun reloading after the shots at bot 2 can't be switched: the reload ends first
-        EngineLoop.RunSeconds(2f);
-        tutorial.PickupGun();
-        Assert.Equal("AKM", player.weaponManager.currentWeaponName);
-        HudTests.WalkUntil(() => tutorial.cameraSwitchBtn.gameObject.activeSelf);
-        tutorial.cameraSwitchBtn.onClick.Invoke();
-        HudTests.WalkUntil(() => !tutorial.targetPlayer[2].IsAlive());
-        turnTo(tutorial.targetPlayer[3]);
-        EngineLoop.RunSeconds(8f);
-        Assert.False(tutorial.targetPlayer[3].IsAlive());
-        Assert.True(MainMenuManager.Instance.scoreboardPanel.gameObject.activeInHierarchy);
-    }
 }

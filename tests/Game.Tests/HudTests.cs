@@ -129,7 +129,7 @@ public class HudTests : GameTest
     }
 
     // Walks the player ahead until the tutorial shows what the next step needs.
-    internal static void WalkUntil(System.Func<bool> reached)
+    static void WalkUntil(System.Func<bool> reached)
     {
         CnInputManager.SetAxis("CnVertical", 1f);
         for (int i = 0; i < 500 && !reached(); i++)
@@ -140,8 +140,9 @@ public class HudTests : GameTest
         Assert.True(reached());
     }
 
-    // The tutorial after the hand-over: aiming at a bot (the aim detector) and killing it move the
-    // steps on (the indicator over the aimed bot shows its name), then walking to the circles,
+    // The tutorial after the hand-over: turning to bot 1 (the aim detector finds it, the indicator over
+    // it shows its name, the auto fire kills it), aiming at bot 2 and killing it move the steps on, then
+    // walking to the circles,
     // picking up the AKM, the camera step, the last kill,
     // the scoreboard's 2x claim and the name popup, back to the main menu with the tutorial done.
     [Fact]
@@ -153,14 +154,18 @@ public class HudTests : GameTest
         PlayerManager player = tutorial.playerOflinePlayerSetup.player;
         Transform laser = player.weaponManager.laserBeam.Line;
         Assert.Equal(1, TutorialManager.Instance.tutorialStepNumber);
-        tutorial.targetPlayer[0].transform.position = laser.position + laser.forward * 30f;
+        Vector3 way = tutorial.targetPlayer[0].transform.position - player.transform.position;
+        float angle = Mathf.DeltaAngle(player.transform.eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
+        CnInputManager.SetAxis("CnHorizontal1", Mathf.Sign(angle));
+        EngineLoop.RunSeconds(Mathf.Abs(angle) / 240f);
+        CnInputManager.SetAxis("CnHorizontal1", 0f);
         EngineLoop.RunSeconds(1f);
         Assert.Equal(2, TutorialManager.Instance.tutorialStepNumber);
         Assert.True(GameManager.Instance.AutoFireOn);
         PlayerIndicatorCanvas indicator = player.playerUiManager.playerIndicator;
         Assert.True(indicator.gameObject.activeSelf);
         Assert.Equal(tutorial.targetPlayer[0].playerId.PlayerName, indicator.playerName.text);
-        Kill(tutorial.targetPlayer[0], player);
+        EngineLoop.RunSeconds(8f);
         Assert.Equal(3, TutorialManager.Instance.tutorialStepNumber);
         tutorial.targetPlayer[1].transform.position = laser.position + laser.forward * 26f;
         EngineLoop.RunSeconds(1f);
