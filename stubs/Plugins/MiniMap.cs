@@ -20,8 +20,6 @@ public class bl_MiniMap : MonoBehaviour
         gameObject.SetActive(enable);
     }
 
-    // Stand-in only: the map-size toggle a tap on the map makes; raises minimapSwitched with the given value.
-
     private void LateUpdate()
     {
         SetMinimap();

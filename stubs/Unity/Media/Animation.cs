@@ -469,8 +469,6 @@ namespace UnityEngine
 
         public void ResetTrigger(int id) => m_Triggers.Remove(id);
 
-        // Stand-in view of a trigger that no state machine has consumed yet.
-
         public void SetLayerWeight(int layerIndex, float weight) => Layer(layerIndex).weight = weight;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

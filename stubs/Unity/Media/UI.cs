@@ -124,8 +124,6 @@ namespace UnityEngine.UI
 
         public int depth => transform.GetSiblingIndex();
 
-        // Cross-fades finish at once: no frames are drawn in between.
-
         public virtual void SetNativeSize()
         {
         }
@@ -148,8 +146,6 @@ namespace UnityEngine.UI
         }
 
         public override Texture mainTexture => null;
-
-        // Rough metrics, as no font is rasterised: half the font size per character, one font size per line.
     }
 
     public class Image : MaskableGraphic
