@@ -70,7 +70,7 @@ public static class Gameplay
         soldier.AddComponent<EnemySight>();
         EnemyAI ai = soldier.AddComponent<EnemyAI>();
         soldier.AddComponent<EnemyHealth>().trigger = soldier.AddComponent<CapsuleCollider>();
-        ai.gun = Child(soldier.transform, "Gun").AddComponent<BasicLauncherWeapon>();
+        ai.gun = Scenes.Child<BasicLauncherWeapon>(soldier.transform, "Gun");
         ai.gun.transform.localPosition = new Vector3(0f, 0.5f, 0.8f);
         ai.gun.MissileOuter = ai.gun.ShellOuter = new Transform[0];
         ai.gun.Missile = bullet;
@@ -81,10 +81,10 @@ public static class Gameplay
         pool.CreatePrefabPool(new PrefabPool(soldier.transform));
 
         EnemyManager manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
-        manager.wayPoints = Child(manager.transform, "WayPoints").transform;
+        manager.wayPoints = Scenes.Child<Transform>(manager.transform, "WayPoints");
         foreach (Vector3 point in new[] { new Vector3(-30f, 1f, 70f), new Vector3(30f, 1f, 70f), new Vector3(0f, 1f, 80f), new Vector3(-30f, 1f, 90f), new Vector3(30f, 1f, 90f) })
         {
-            Child(manager.wayPoints, "WayPoint").transform.position = point;
+            Scenes.Child<Transform>(manager.wayPoints, "WayPoint").position = point;
         }
     }
 
@@ -100,13 +100,13 @@ public static class Gameplay
         tutorial.enemySpawnPoint = new Transform[4];
         for (int i = 0; i < tutorial.enemySpawnPoint.Length; i++)
         {
-            tutorial.enemySpawnPoint[i] = Child(go.transform, "EnemySpawnPoint" + i).transform;
+            tutorial.enemySpawnPoint[i] = Scenes.Child<Transform>(go.transform, "EnemySpawnPoint" + i);
             tutorial.enemySpawnPoint[i].position = setup.spawnPoint.position + new Vector3(4f * i - 6f, 0f, 15f);
         }
         tutorial.tutorialSteps = new CanvasGroup[12];
         for (int i = 0; i < tutorial.tutorialSteps.Length; i++)
         {
-            tutorial.tutorialSteps[i] = Child(go.transform, "Step" + i).AddComponent<CanvasGroup>();
+            tutorial.tutorialSteps[i] = Scenes.Child<CanvasGroup>(go.transform, "Step" + i);
         }
         go.AddComponent<torrelio.ui.mazemilitia.TutorialManager>().tutorialGamePlay = tutorial;
         Fill(go.transform, go, 0);
@@ -127,7 +127,7 @@ public static class Gameplay
         Object("TouchControls", objects).AddComponent<TouchControls>();
         // each scene has its screen fader (it is not kept across scenes)
         torrelio.ui.mazemilitia.ScreenFader fader = Object("ScreenFader", objects).AddComponent<torrelio.ui.mazemilitia.ScreenFader>();
-        fader.fadeInOutImage = Child(fader.transform, "FadeImage").AddComponent<UnityEngine.UI.Image>();
+        fader.fadeInOutImage = Scenes.Child<UnityEngine.UI.Image>(fader.transform, "FadeImage");
         OfflinePlayerSetup setup = Object("OfflinePlayerSetup", objects).AddComponent<OfflinePlayerSetup>();
         setup.spawnPoint = maze.spawnPointsParent.GetChild(0);
         setup.isTutorial = tutorial;
@@ -160,7 +160,7 @@ public static class Gameplay
         }
         rewards.animations = new[] { rewards.xpText, rewards.goldText, rewards.cashText }.Select(text =>
         {
-            torrelio.ui.mazemilitia.FlashAnimation flash = Child(text.transform, "Flash").AddComponent<torrelio.ui.mazemilitia.FlashAnimation>();
+            torrelio.ui.mazemilitia.FlashAnimation flash = Scenes.Child<torrelio.ui.mazemilitia.FlashAnimation>(text.transform, "Flash");
             flash.callOnEnable = false;
             flash.obj = text.rectTransform;
             flash.flashImage = flash.gameObject.AddComponent<UnityEngine.UI.Image>();
@@ -194,17 +194,17 @@ public static class Gameplay
         {
             gateController.gateType = (GateController.GateType)((int)maze % 4);
         }
-        gateController.gateDoors = Child(gate.transform, "Doors").transform;
+        gateController.gateDoors = Scenes.Child<Transform>(gate.transform, "Doors");
         gateController.gateDoors.localPosition = new Vector3(0f, 0f, 3f);
         if (gateController.gateType == GateController.GateType.Simple || gateController.gateType == GateController.GateType.SingleSlide)
         {
             gateController.gateDoors.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
             return gateController;
         }
-        gateController.leftDoor = Child(gateController.gateDoors, "LeftDoor").transform;
+        gateController.leftDoor = Scenes.Child<Transform>(gateController.gateDoors, "LeftDoor");
         gateController.leftDoor.localPosition = new Vector3(-1.5f, 0f, 0f);
         gateController.leftDoor.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
-        gateController.rightDoor = Child(gateController.gateDoors, "RightDoor").transform;
+        gateController.rightDoor = Scenes.Child<Transform>(gateController.gateDoors, "RightDoor");
         gateController.rightDoor.localPosition = new Vector3(1.5f, 0f, 0f);
         gateController.rightDoor.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
         return gateController;
@@ -271,18 +271,18 @@ public static class Gameplay
         }
         PlayerManager player = root.GetComponent<PlayerManager>();
 
-        GameObject fps = Child(root.transform, "FPSCharacter");
-        Camera fpsCamera = Child(fps.transform, "FPSCamera").AddComponent<Camera>();
+        GameObject fps = Scenes.Child<GameObject>(root.transform, "FPSCharacter");
+        Camera fpsCamera = Scenes.Child<Camera>(fps.transform, "FPSCamera");
         fpsCamera.gameObject.AddComponent<CameraController>().playerCamera = fpsCamera;
         CharacterReferences fpsReferences = fps.AddComponent<CharacterReferences>();
         fpsReferences.cameraTransform = fpsCamera.transform;
 
-        GameObject third = Child(root.transform, "ThirdPersonCharacter");
+        GameObject third = Scenes.Child<GameObject>(root.transform, "ThirdPersonCharacter");
         third.SetActive(false);
         Animator animator = third.AddComponent<Animator>();
         animator.Play("ChestLayer.trooperAim", 1);
         third.AddComponent<ThirdPersonAnimationController>().animator = animator;
-        Camera thirdCamera = Child(third.transform, "ThirdPersonCamera").AddComponent<Camera>();
+        Camera thirdCamera = Scenes.Child<Camera>(third.transform, "ThirdPersonCamera");
         thirdCamera.gameObject.AddComponent<CameraController>().playerCamera = thirdCamera;
 
         player.fpsCamera = fpsCamera.GetComponent<CameraController>();
@@ -293,32 +293,32 @@ public static class Gameplay
         view._thirdPersonAnimationController = third.GetComponent<ThirdPersonAnimationController>();
         view.capsuleCollider = root.AddComponent<CapsuleCollider>();
 
-        GameObject body = Child(root.transform, "Body");
+        GameObject body = Scenes.Child<GameObject>(root.transform, "Body");
         body.AddComponent<CapsuleCollider>();
         root.GetComponent<PlayerBoneColliderManager>().boneColliders.Add(body.GetComponent<Collider>());
         // the ragdoll the body falls as when the player dies: one bone of the third-person model
         RagdollController ragdoll = third.AddComponent<RagdollController>();
         ragdoll.myAnimator = animator;
         ragdoll.disableOnAwake = true;
-        GameObject hips = Child(third.transform, "Hips");
+        GameObject hips = Scenes.Child<GameObject>(third.transform, "Hips");
         ragdoll.ragdollColliders.Add(hips.AddComponent<SphereCollider>());
         ragdoll.bodies.Add(hips.AddComponent<Rigidbody>());
         player.ragdollController = ragdoll;
         // the box other players aim at: the upper body, which the local player's eye (its camera at the
         // root, raised by the local player's scale ×1.8) meets on a level look
-        player.aimTarget = Child(root.transform, "AimTarget").transform;
+        player.aimTarget = Scenes.Child<Transform>(root.transform, "AimTarget");
         player.aimTarget.localPosition = new Vector3(0f, 0.5f, 0f);
         player.aimTarget.gameObject.AddComponent<BoxCollider>();
         // the weapon detector: a trigger on the WeaponDetector layer that meets a dead player's body; it
         // reaches past the player's own body (radius 0.5), as a body the player walks up to stops it flush
-        GameObject detector = Child(root.transform, "playerCollisionResponse");
+        GameObject detector = Scenes.Child<GameObject>(root.transform, "playerCollisionResponse");
         detector.layer = LayerMask.NameToLayer("WeaponDetector");
         SphereCollider reach = detector.AddComponent<SphereCollider>();
         reach.isTrigger = true;
         reach.radius = 1f;
         player.playerCollisionResponse = detector.AddComponent<PlayerCollisionResponse>();
         // the crosshair, on the player's screen overlay canvas
-        GameObject overlay = Child(root.transform, "Overlay");
+        GameObject overlay = Scenes.Child<GameObject>(root.transform, "Overlay");
         overlay.AddComponent<ScreenOverlay>();
         root.GetComponent<LaserBeam>().crossHairRectTransform = (RectTransform)new GameObject("CrossHair", typeof(RectTransform)).transform;
         root.GetComponent<LaserBeam>().crossHairRectTransform.SetParent(overlay.transform, false);
@@ -353,13 +353,6 @@ public static class Gameplay
         explosion.AddComponent<explosionForce>().mask = ~0;
         grenade.AddComponent<grenade>().explosion = explosion.transform;
         return grenade.transform;
-    }
-
-    static GameObject Child(Transform parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
     }
 
     // The rest of the inspector references: a null serialized field of a component gets a component

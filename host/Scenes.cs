@@ -202,12 +202,10 @@ public static class Scenes
         return holder;
     }
 
-    // A child object of a scene object, holding a component of type T.
-    public static T Child<T>(Component parent, string name) where T : Component
+    // A child object of parent named name: the object, its transform or a component of type T on it.
+    public static T Child<T>(Component parent, string name) where T : UnityEngine.Object
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
+        return (T)New(typeof(T), name, parent.transform);
     }
 
     static void Fill(Component component, int depth)

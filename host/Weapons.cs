@@ -115,7 +115,7 @@ public static class Weapons
     // clips and projectiles; its weapon type, the camera modes it supports and the input hook-up.
     internal static GameObject Weapon(string name, CharacterType view, Transform camera, Transform root, Transform grenade, List<raycastfire> firers)
     {
-        GameObject weapon = Child(camera, name);
+        GameObject weapon = Scenes.Child<GameObject>(camera, name);
         weapon.SetActive(false);
         WeaponCommonProperties properties = weapon.AddComponent<WeaponCommonProperties>();
         properties.weaponName = name;
@@ -137,9 +137,9 @@ public static class Weapons
         Component script = weapon.AddComponent(type);
         if (properties.weaponType == WeaponType.Range)
         {
-            Child(weapon.transform, "Laser").AddComponent<LineRenderer>();
+            Scenes.Child<LineRenderer>(weapon.transform, "Laser");
         }
-        GameObject firer = Child(weapon.transform, "rayfirer");
+        GameObject firer = Scenes.Child<GameObject>(weapon.transform, "rayfirer");
         // the melee weapons and the crossbow aim along a camera of their own
         if (properties.weaponType == WeaponType.MELEE || type == typeof(crossbowThirdPerson))
         {
@@ -149,7 +149,7 @@ public static class Weapons
         ray.mask = ~0;
         ray.showDamage = true;
         firers.Add(ray);
-        throwgrenade thrower = type == typeof(throwgrenade) ? (throwgrenade)script : Child(weapon.transform, "grenadethrower").AddComponent<throwgrenade>();
+        throwgrenade thrower = type == typeof(throwgrenade) ? (throwgrenade)script : Scenes.Child<throwgrenade>(weapon.transform, "grenadethrower");
         thrower.grenadePrefab = grenade;
         if (thrower != script)
         {
@@ -164,8 +164,8 @@ public static class Weapons
         }
         Set(script, "recoilCamera", type == typeof(crossbowThirdPerson) ? firer.transform : camera);
         // the slug gun finds its ray, the remote bomb its view, as the parent of its weapon camera
-        Set(script, "weaponcamera", type == typeof(slugger) ? Child(firer.transform, "weaponcamera").AddComponent<Camera>()
-            : type == typeof(remoterThirdPerson) ? Child(camera, "RemoterCamera").AddComponent<Camera>() : camera.GetComponent<Camera>());
+        Set(script, "weaponcamera", type == typeof(slugger) ? Scenes.Child<Camera>(firer.transform, "weaponcamera")
+            : type == typeof(remoterThirdPerson) ? Scenes.Child<Camera>(camera, "RemoterCamera") : camera.GetComponent<Camera>());
         Set(script, "rayfirer", firer.transform);
         Set(script, "grenadethrower", thrower.transform);
         // the projectile a launcher fires and the point, a metre ahead, it leaves from
@@ -176,7 +176,7 @@ public static class Weapons
         {
             if (type.GetField(point) != null)
             {
-                Transform position = Child(weapon.transform, point).transform;
+                Transform position = Scenes.Child<Transform>(weapon.transform, point);
                 position.localPosition = new Vector3(0f, 0f, 1f);
                 Set(script, point, position);
             }
@@ -197,7 +197,7 @@ public static class Weapons
         if (flamer != null)
         {
             // the flame's reach: a trigger ahead of the gun that burns the players in it
-            GameObject zone = Child(weapon.transform, "FlameZone");
+            GameObject zone = Scenes.Child<GameObject>(weapon.transform, "FlameZone");
             zone.transform.localPosition = new Vector3(0f, 0f, 3f);
             flamer.damageZone = zone.AddComponent<flamedamage>();
             CapsuleCollider reach = zone.AddComponent<CapsuleCollider>();
@@ -295,7 +295,7 @@ public static class Weapons
         foreach (string part in parts.Split(' '))
         {
             string[] split = part.Split(':');
-            GameObject go = Child(model.transform, split[0]);
+            GameObject go = Scenes.Child<GameObject>(model.transform, split[0]);
             go.transform.localPosition = new Vector3(0f, 0f, 1f);
             data.gunReferences.Add(split.Length > 1 ? go.AddComponent(split[1] == "Camera" ? typeof(Camera) : split[1] == "MeshRenderer" ? typeof(MeshRenderer) : typeof(ParticleSystem)) : go.transform);
         }
@@ -355,13 +355,6 @@ public static class Weapons
         explosion.AddComponent<ParticleSystem>();
         explosion.AddComponent<explosionForce>().mask = ~0;
         return explosion.transform;
-    }
-
-    static GameObject Child(Transform parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
     }
 }
 
