@@ -1,7 +1,8 @@
-// The match's Hud part: the scene data the in-match HUD and the aim detection need, built in code.
-// The HUD (InGamePlayUi) is part of the main menu's UI; its gun status panel is a button (the player
-// taps it to switch guns). The player prefab's guns are ranged weapons with a laser sight (a blank
-// LineRenderer); its aim detector looks for the players' aim targets, its laser for their bodies.
+// The match's Hud part, built in code. In the main menu's UI, which holds the HUD (InGamePlayUi): the gun
+// status panel's button (the player taps it to switch guns), the kill feed and the respawn screen with
+// its own feed. In each level: the kill banners, the top view camera and the respawn screen's prices. In
+// the tutorial: the walking steps' triggers and the 2x claim screen. On the player prefab: its own HUD
+// and the aim detection (the detector looks for the players' aim targets, the laser for their bodies).
 using System;
 using System.Collections.Generic;
 using System.Linq;

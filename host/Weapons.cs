@@ -1,6 +1,7 @@
-// The match's Weapons part: each weapon of the weapon data in the player's hands, built in code. A gun
-// (Gameplay.Gun) and each special weapon (knife, flashlight, remote bomb, frag grenade, pulse pistol,
-// molotov) get a first- and a third-person copy carrying the game's script of their kind; where the
+// The match's Weapons part, built in code: the player prefab (Gameplay.Player with the special weapons),
+// each weapon of the weapon data in the player's hands, the special weapons' models and the HUD's
+// explosive buttons. A gun and each special weapon (knife, flashlight, remote bomb, frag grenade, pulse
+// pistol, molotov) get a first- and a third-person copy carrying the game's script of their kind; where the
 // code has no first-person script the first-person copy only holds the weapon's properties, without
 // the first-person camera mode. The gun models hand each script the references it reads; the pooled
 // grenade, remote bomb, molotov, rocket and arrow are the game's own projectiles. Art is blank.
