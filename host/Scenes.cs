@@ -188,6 +188,12 @@ public static class Scenes
         return (T)built[typeof(T)];
     }
 
+    // A scene object that another part of the host has made (inactive): activated with the others.
+    public static void Add(Component made)
+    {
+        roots.Add(new KeyValuePair<GameObject, bool>(made.gameObject, true));
+    }
+
     // The scene object of type T that the scene being built holds, or null.
     public static T Built<T>() where T : Component
     {
