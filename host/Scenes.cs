@@ -188,6 +188,12 @@ public static class Scenes
         return (T)built[typeof(T)];
     }
 
+    // A scene object that another part of the host has made (inactive): activated with the others.
+    public static void Add(Component made)
+    {
+        roots.Add(new KeyValuePair<GameObject, bool>(made.gameObject, true));
+    }
+
     // The scene object of type T that the scene being built holds, or null.
     public static T Built<T>() where T : Component
     {
@@ -202,12 +208,10 @@ public static class Scenes
         return holder;
     }
 
-    // A child object of a scene object, holding a component of type T.
-    public static T Child<T>(Component parent, string name) where T : Component
+    // A child object of parent named name: the object, its transform or a component of type T on it.
+    public static T Child<T>(Component parent, string name) where T : UnityEngine.Object
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
+        return (T)New(typeof(T), name, parent.transform);
     }
 
     static void Fill(Component component, int depth)
