@@ -15,7 +15,8 @@ public static class Devices
 {
     public const string Usage = "device lan-host NAME MODE MAZE JOINED AVAILABLE | device lan-join NAME | device join NAME [USERID]"
         + " | device room NAME MODE MAZE [public] | device spawn | device pose X Y Z YAW | device weapon ID LEVEL | device fire"
-        + " | device health VALUE | device propack true|false | device outfit ID | device push KEY=VALUE...";
+        + " | device health VALUE | device propack true|false | device outfit ID | device play | device start"
+        + " | device push KEY=VALUE...";
 
     // the other player last joined: its Photon player, or its LAN connection to the local host
     static PhotonPlayer other;
@@ -58,6 +59,12 @@ public static class Devices
                 break;
             case "outfit":
                 Send("ReceivePlayerAvatarId", "CmdSendPlayerAvatarId", byte.Parse(w[1]));
+                break;
+            case "play":
+                Play();
+                break;
+            case "start":
+                StartMatch();
                 break;
             case "push":
                 FirebaseMessaging.DeliverMessage(w.Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : ""));
@@ -126,6 +133,26 @@ public static class Devices
         return PhotonView.Find(viewId).GetComponent<PlayerManager>();
     }
 
+    // The other player, master of its room, presses Play in its waiting room: the room's master-ready property.
+    static void Play()
+    {
+        Master();
+        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "MPR", true } });
+    }
+
+    // The master's client starts the match once the players have spawned: it names each player, sends the
+    // game start and marks the room's game as started.
+    static void StartMatch()
+    {
+        PhotonPlayer master = Master();
+        foreach (PhotonView view in UnityEngine.Object.FindObjectsOfType<PlayerManager>().Select(p => p.GetComponent<PhotonView>()))
+        {
+            view.ReceiveRPC(master, "SetReceivedPlayerName", view.owner.NickName);
+        }
+        UnityEngine.Object.FindObjectOfType<GameManagerPhoton>().photonView.ReceiveRPC(master, "RpcStartGameMethod");
+        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "IGS", true } });
+    }
+
     // The other player's client streams its position and yaw.
     public static void Pose(Vector3 position, float yaw)
     {
@@ -169,6 +196,12 @@ public static class Devices
     {
         PhotonPlayer[] others = PhotonNetwork.playerList.Where(p => !p.IsLocal).ToArray();
         return others.Contains(other) ? other : others.FirstOrDefault() ?? throw new InvalidOperationException("no other player in the room");
+    }
+
+    // The other player that is the room's master client.
+    static PhotonPlayer Master()
+    {
+        return PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.IsMasterClient) ?? throw new InvalidOperationException("no other player is the room's master client");
     }
 
     static float Number(string text)

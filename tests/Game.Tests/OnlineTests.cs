@@ -226,4 +226,24 @@ public class OnlineTests : GameTest
         // the maze's minimap is the one of the room's maze
         Assert.Equal("SnowMaze", Object.FindObjectOfType<bl_MiniMap>().MapTexture.name);
     }
+
+    // The friend's device (the room's master) presses Play, spawns its player and starts the match: the invited
+    // player's match starts in that room with the friend's player in it, the friend still the master.
+    [Fact]
+    public void MasterDeviceStartsTheMatchInItsRoom()
+    {
+        JoinFriendRoom();
+        UIManager.Instance.online_playerListPanel.OnPlayButtonClicked();
+        Devices.Run("play");
+        EngineLoop.RunSeconds(10f);
+        Devices.Run("spawn");
+        EngineLoop.RunSeconds(1f);
+        Devices.Run("start");
+        EngineLoop.RunSeconds(2f);
+        Ixnenor.MazeMilitia.Gameplaycode.GameManager match = Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance;
+        Assert.Equal("SnowMazeOnline", SceneManager.GetActiveScene().name);
+        Assert.True(match.LocalPlayer.GetComponent<PhotonView>().isMine);
+        Assert.Same(Devices.Copy, match.GetPlayerOfId(Devices.Copy.playerId.Id));
+        Assert.False(PhotonNetwork.isMasterClient);
+    }
 }
