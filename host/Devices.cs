@@ -15,7 +15,7 @@ public static class Devices
 {
     public const string Usage = "device lan-host NAME MODE MAZE JOINED AVAILABLE | device lan-join NAME | device join NAME [USERID]"
         + " | device room NAME MODE MAZE [public] | device spawn | device pose X Y Z YAW | device weapon ID LEVEL | device fire"
-        + " | device health VALUE | device propack true|false | device outfit ID | device play | device start"
+        + " | device health VALUE | device propack true|false | device outfit ID | device play | device start | device hit COUNT"
         + " | device push KEY=VALUE...";
 
     // the other player last joined: its Photon player, or its LAN connection to the local host
@@ -65,6 +65,9 @@ public static class Devices
                 break;
             case "start":
                 StartMatch();
+                break;
+            case "hit":
+                Send("OnReceiveBulletHit", "CmdSendBulletHit", Local().playerId.Id, byte.Parse(w[1]));
                 break;
             case "push":
                 FirebaseMessaging.DeliverMessage(w.Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : ""));
@@ -202,6 +205,12 @@ public static class Devices
     static PhotonPlayer Master()
     {
         return PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.IsMasterClient) ?? throw new InvalidOperationException("no other player is the room's master client");
+    }
+
+    // The local player in the match.
+    static PlayerManager Local()
+    {
+        return UnityEngine.Object.FindObjectsOfType<PlayerManager>().FirstOrDefault(p => p.playerId.IsLocalPlayer()) ?? throw new InvalidOperationException("the local player is not in a match");
     }
 
     static float Number(string text)

@@ -125,6 +125,27 @@ public class SyncTests : GameTest
         Assert.Equal(clip - 1, remote.weaponManager.currentWeapon.CurrentAmmo);
     }
 
+    // The other player's bullets (its client's bullet-hit RPC) kill the local player: the respawn screen names
+    // the killer, and the local player comes back after the count-down.
+    [Fact]
+    public void OtherPlayersHitsKillTheLocalPlayerWhoRespawns()
+    {
+        HostMatch();
+        Spawn();
+        Devices.Run("weapon 7 0");
+        EngineLoop.RunSeconds(15f);
+        PlayerManager local = Local();
+        Devices.Run("hit 1");
+        Assert.True(local.playerHealth.Health < 100f);
+        Devices.Run("hit 20");
+        EngineLoop.RunSeconds(1f);
+        Assert.False(local.IsAlive());
+        Assert.Equal("Friend", MainMenuManager.Instance.inGameRespawn.killerName.text);
+        EngineLoop.RunSeconds(17f);
+        Assert.True(local.IsAlive());
+        Assert.Equal(100f, local.playerHealth.Health);
+    }
+
     // The local player's bullet on the remote player's copy goes out as the bullet-hit RPC with the
     // copy's id (the owner's client takes the damage); the copy only notes its shooter.
     [Fact]
@@ -282,7 +303,7 @@ public class SyncTests : GameTest
         Assert.True(remote.propackEffector.IsProPackAvailable());
 
         float health = local.playerHealth.Health;
-        remote.GetComponent<BasicLauncherShooterUnet>().CmdSendBulletHit(local.playerId.Id, 2);
+        Devices.Run("hit 2");
         EngineLoop.RunFrames(2);
         Assert.True(local.playerHealth.Health < health);
     }
