@@ -16,7 +16,7 @@ public static class Devices
     public const string Usage = "device lan-host NAME MODE MAZE JOINED AVAILABLE | device lan-join NAME | device join NAME [USERID]"
         + " | device room NAME MODE MAZE [public] | device spawn | device pose X Y Z YAW | device weapon ID LEVEL | device fire"
         + " | device health VALUE | device propack true|false | device outfit ID | device play | device start | device hit COUNT"
-        + " | device push KEY=VALUE...";
+        + " | device team TeamRed|TeamBlue | device push KEY=VALUE...";
 
     // the other player last joined: its Photon player, or its LAN connection to the local host
     static PhotonPlayer other;
@@ -68,6 +68,9 @@ public static class Devices
                 break;
             case "hit":
                 Send("OnReceiveBulletHit", "CmdSendBulletHit", Local().playerId.Id, byte.Parse(w[1]));
+                break;
+            case "team":
+                Other().SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", w[1] } });
                 break;
             case "push":
                 FirebaseMessaging.DeliverMessage(w.Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : ""));

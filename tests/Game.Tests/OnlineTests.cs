@@ -171,6 +171,20 @@ public class OnlineTests : GameTest
         Assert.Equal(new[] { PhotonNetwork.player }, red.TeamPlayer);
     }
 
+    // The other player in the waiting room picks blue, as its client sets its team: the team panel lists it under Blue.
+    [Fact]
+    public void OtherPlayersTeamIsListedUnderItsColour()
+    {
+        CreatePrivateRoom();
+        Devices.Run("join Bob");
+        Program.Run("tap", "TeamButton");
+        Devices.Run("team TeamBlue");
+        EngineLoop.RunFrames(2);
+        OnlineTeamSelectionPanel teams = UIManager.Instance.online_TeamSelectionPanel;
+        Assert.Equal("Bob", teams.contentBlue.GetComponentInChildren<TeamplayerPrefab>().playerNameText.text);
+        Assert.Null(teams.contentRed.GetComponentInChildren<TeamplayerPrefab>());
+    }
+
     [Fact]
     public void WaitingRoomFollowsAFriendJoiningAndLeavingThenTheDisconnectDialogLeavesTheRoom()
     {
