@@ -119,9 +119,13 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void OnInGameWeaponPurchased()
         {
-            if (IsLocalPlayer() && !_isAlive)
+            if (IsLocalPlayer())
             {
-                _deathTimePurchasedWeapon = null; // the bought gun's request comes next and waits for the respawn
+                //The bought gun's request comes next and waits for the respawn
+                if (!_isAlive)
+                {
+                    _deathTimePurchasedWeapon = null;
+                }
             }
         }
 
