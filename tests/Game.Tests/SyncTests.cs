@@ -318,6 +318,20 @@ public class SyncTests : GameTest
         Assert.Equal("Bob", row.victimPlayerNameText.text);
     }
 
+    // From the match's first round the minimap shows the other device's player only while near.
+    [Fact]
+    public void MinimapShowsTheLanCopyOnlyWhileNearFromTheFirstRound()
+    {
+        PlayerManager local = LanMatch();
+        Devices.Run("weapon 7 0");
+        Devices.Pose(local.transform.position + Vector3.right * 45f, 0f);
+        EngineLoop.RunSeconds(2f);
+        Assert.False(Devices.Copy.miniMapItem.isItemVisible);
+        Devices.Pose(local.transform.position + Vector3.right * 5f, 0f);
+        EngineLoop.RunSeconds(2f);
+        Assert.True(Devices.Copy.miniMapItem.isItemVisible);
+    }
+
     // The master leaves before it has started the match: the invited player, now master, names the
     // players and starts the match itself.
     [Fact]

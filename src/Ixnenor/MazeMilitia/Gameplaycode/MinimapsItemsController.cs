@@ -96,6 +96,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             yield return new WaitForSeconds(2);
             GameManager.gameRestart += OnGameRestart;
             GameManager.cameraModeChanged += OnCameraModeChanged;
+            StartShowItemsOnMinimap();
         }
 
         void OnDestroy()
