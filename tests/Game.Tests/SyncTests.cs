@@ -332,6 +332,18 @@ public class SyncTests : GameTest
         Assert.True(Devices.Copy.miniMapItem.isItemVisible);
     }
 
+    // The local player's pistol shot goes out to the others as the weapon fire RPC.
+    [Fact]
+    public void LocalGunShotGoesOutToTheOthers()
+    {
+        HostMatch();
+        EngineLoop.RunSeconds(10f);
+        PlayerManager local = Local();
+        Assert.Equal("P26", local.weaponManager.currentWeaponName);
+        GameplayTests.Press("CnFire", 0.5f);
+        Assert.Contains(local.GetComponent<PhotonView>().viewID + " OnWeaponFire()", PhotonNetwork.sentRpcs);
+    }
+
     // The master leaves before it has started the match: the invited player, now master, names the
     // players and starts the match itself.
     [Fact]

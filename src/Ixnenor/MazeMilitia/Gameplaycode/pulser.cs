@@ -148,7 +148,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             if (HasAuthorityToUse)
             {
                 inventory.CurrentAmmo = currentammo;
-                inventory.FireWeapon();
                 OnFireEvent();
             }
         }

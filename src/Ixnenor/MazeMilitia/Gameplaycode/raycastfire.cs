@@ -8,7 +8,8 @@
  * player's copy goes instead through the shooter's BasicLauncherShooter.SendBulletHit, so that the
  * player's owner takes it (melee hits come through the replayed swing). With showDamage off
  * (crossbow, whose arrows deal the damage) the rays only aim. SetMask leaves out the shooter's own layer: "Player"
- * for the local player, "Body" for other players' copies. fireEvent is raised on every shot.
+ * for the local player, "Body" for other players' copies. fireEvent is raised on every shot, and
+ * fire() hands the shot to the player's weaponselector, which sends the local player's to the others.
  */
 using PathologicalGames;
 using UnityEngine;
@@ -33,6 +34,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public FireEvent fireEvent;
 
         private WeaponManager _weaponManager;
+        private weaponselector _inventory;
 
         public float Inaccuracy
         {
@@ -49,6 +51,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         void Awake()
         {
             _weaponManager = GetComponentInParent<WeaponManager>();
+            _inventory = GetComponentInParent<weaponselector>();
         }
 
         public void SetMask(bool isLocalPlayer)
@@ -59,6 +62,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public void fire()
         {
             OnFireEvent();
+            _inventory.FireWeapon();
             RaycastHit hit;
             for (int i = 0; i < Mathf.Max(1, projectilecount); i++)
             {
