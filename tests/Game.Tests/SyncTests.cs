@@ -334,6 +334,32 @@ public class SyncTests : GameTest
         Assert.Equal("Bob", row.victimPlayerNameText.text);
     }
 
+    // From the match's first round the minimap shows the other device's player only while near.
+    [Fact]
+    public void MinimapShowsTheLanCopyOnlyWhileNearFromTheFirstRound()
+    {
+        PlayerManager local = LanMatch();
+        Devices.Run("weapon 7 0");
+        Devices.Pose(local.transform.position + Vector3.right * 45f, 0f);
+        EngineLoop.RunSeconds(2f);
+        Assert.False(Devices.Copy.miniMapItem.isItemVisible);
+        Devices.Pose(local.transform.position + Vector3.right * 5f, 0f);
+        EngineLoop.RunSeconds(2f);
+        Assert.True(Devices.Copy.miniMapItem.isItemVisible);
+    }
+
+    // The local player's pistol shot goes out to the others as the weapon fire RPC.
+    [Fact]
+    public void LocalGunShotGoesOutToTheOthers()
+    {
+        HostMatch();
+        EngineLoop.RunSeconds(10f);
+        PlayerManager local = Local();
+        Assert.Equal("P26", local.weaponManager.currentWeaponName);
+        GameplayTests.Press("CnFire", 0.5f);
+        Assert.Contains(local.GetComponent<PhotonView>().viewID + " OnWeaponFire()", PhotonNetwork.sentRpcs);
+    }
+
     // The master leaves before it has started the match: the invited player, now master, names the
     // players and starts the match itself.
     [Fact]
