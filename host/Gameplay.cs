@@ -304,6 +304,7 @@ public static class Gameplay
         ragdoll.ragdollColliders.Add(hips.AddComponent<SphereCollider>());
         ragdoll.bodies.Add(hips.AddComponent<Rigidbody>());
         player.ragdollController = ragdoll;
+        Outfits(root.GetComponent<PlayerConfig>(), third.transform);
         // the box other players aim at: the upper body, which the local player's eye (its camera at the
         // root, raised by the local player's scale ×1.8) meets on a level look
         player.aimTarget = Child(root.transform, "AimTarget").transform;
@@ -340,6 +341,26 @@ public static class Gameplay
 
         Fill(root.transform, root, 0);
         return root;
+    }
+
+    // The outfits of the outfit data, by their ids: each its accessory (off until the outfit is chosen) and its
+    // body and helmet materials for the third-person model's skins (blank art named after the outfit).
+    static void Outfits(PlayerConfig config, Transform model)
+    {
+        config.allAccessories = Child(model, "Accessories").transform;
+        config.bodyRenderer = Child(model, "BodySkin").AddComponent<SkinnedMeshRenderer>();
+        config.helmetRenderer = Child(model, "HelmetSkin").AddComponent<SkinnedMeshRenderer>();
+        foreach (torrelio.ui.mazemilitia.PlayerUpgradeData outfit in torrelio.ui.mazemilitia.PlayerUpgradeDataHolder.Instance.playerUpgradeDataList.OrderBy(o => o.playerId))
+        {
+            GameObject accessory = Child(config.allAccessories, outfit.name);
+            accessory.SetActive(false);
+            config.accessoriesPerPlayer.Add(new PlayerConfig.AccessoriesForPlayer
+            {
+                accessories = new List<Transform> { accessory.transform },
+                bodyMaterial = new Material((Shader)null) { name = outfit.name + "Body" },
+                helmetMaterial = new Material((Shader)null) { name = outfit.name + "Helmet" }
+            });
+        }
     }
 
     // The thrown grenade (a pooled body) and the explosion it spawns.

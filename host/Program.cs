@@ -172,6 +172,12 @@ public static class Program
                 value = dictionary[name];
                 continue;
             }
+            // a list's entry by its index
+            if (value is IList list && int.TryParse(name, out int index))
+            {
+                value = list[index];
+                continue;
+            }
             if (value == null || !TryMember(value.GetType(), value, name, out value))
             {
                 throw new ArgumentException("no member " + name);

@@ -244,6 +244,18 @@ public class SyncTests : GameTest
         Assert.False(GameManager.Instance.IsLocalPlayerWinner());
     }
 
+    // The owner's outfit shows on its copy; the local player wears the outfit it has equipped.
+    [Fact]
+    public void CopyAndLocalPlayerWearTheirOutfits()
+    {
+        HostMatch();
+        PlayerManager remote = Spawn();
+        Devices.Run("outfit 2");
+        Assert.Equal(new[] { false, false, true }, remote.playerConfig.accessoriesPerPlayer.Select(a => a.accessories[0].gameObject.activeSelf));
+        Assert.Equal("MilitiaCommandoBody", remote.playerConfig.bodyRenderer.sharedMaterial.name);
+        Assert.Equal(new[] { true, false, false }, Local().playerConfig.accessoriesPerPlayer.Select(a => a.accessories[0].gameObject.activeSelf));
+    }
+
     static PlayerManager[] Scoreboard(params PlayerManager[] players)
     {
         System.Collections.Generic.List<PlayerManager> list = players.ToList();
