@@ -45,11 +45,16 @@ public static class Social
             GameObject row = new GameObject("InvitedFriend");
             Scenes.Child<Text>(row.transform, "Name");
             Scenes.Child<Text>(row.transform, "Mode");
-            return row.AddComponent<JoinButton>().gameObject;
+            JoinButton join = row.AddComponent<JoinButton>();
+            Scenes.Child<Button>(join, "Yes").onClick.AddListener(join.YesButtonClicked);
+            Scenes.Child<Button>(join, "No").onClick.AddListener(join.NoButtonClicked);
+            return row;
         });
         OnlineJoinPopupPanel invitations = Scenes.Add<OnlineJoinPopupPanel>(false);
         invitations.InvitedFriendPrefab = Resources.Load<GameObject>(InvitationRowPath);
         invitations.content = Scenes.Child<RectTransform>(invitations, "Content");
+        // the invitations button opens the panel, its window (the first child) growing in
+        invite.gameObject.AddComponent<Button>().onClick.AddListener(() => MainMenuManager.Instance.PanelScaleOne(invitations.content.gameObject));
     }
 
     // A leaderboard row: background, picture, rank medal (child 1), name, rank and kills.

@@ -206,13 +206,13 @@ public class SocialTests : GameTest
         Assert.Equal(1, FBAppRequestReader.Instance.TotalRequestCounter);
         PhotonNetwork.AddRemoteRoom("BobRoomPr_1SurvivalMatch", new RoomOptions { MaxPlayers = 5, IsVisible = false }, "Bob Jones");
 
-        OnlineJoinPopupPanel panel = UIManager.Instance.online_JoinPopupPanel;
-        panel.gameObject.SetActive(true);
+        // the heading's invitations button opens the panel
+        Program.Run("tap", "InviteButton");
         EngineLoop.RunSeconds(10f);
-        JoinButton row = panel.content.GetComponentInChildren<JoinButton>();
+        JoinButton row = UIManager.Instance.online_JoinPopupPanel.content.GetComponentInChildren<JoinButton>();
         Assert.Equal("Bob Jones", row.transform.GetChild(0).GetComponent<Text>().text);
         Assert.Equal("SurvivalMatch", row.transform.GetChild(1).GetComponent<Text>().text);
-        row.YesButtonClicked();
+        Program.Run("tap", "Yes");
         EngineLoop.RunSeconds(3f);
 
         Assert.Equal("BobRoomPr_1SurvivalMatch", PhotonNetwork.room.Name);
