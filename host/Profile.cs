@@ -29,6 +29,9 @@ public static class Profile
         // the name entry popup and the share card
         EnterNamePopup enterName = Scenes.Add<EnterNamePopup>(false);
         Scenes.Child<RectTransform>(enterName, "Window");
+        // its OK saves the typed name (the tutorial's end adds its own step after)
+        enterName.okBtn = Scenes.Child<Button>(enterName, "okBtn");
+        enterName.okBtn.onClick.AddListener(enterName.OnUpdateUserDisaplyName);
         ScreenShot card = Scenes.Add<ScreenShot>(false);
         card.unlockedGunsImage = Many<Image>(card, "UnlockedGun", 6);
         foreach (Image image in card.unlockedGunsImage)

@@ -159,8 +159,8 @@ public class ProfileTests : GameTest, IDisposable
         // a match's manager is up, so only a compulsory save reaches the disk
         new GameObject("Match").AddComponent<Ixnenor.MazeMilitia.Gameplaycode.GameManager>();
 
-        popup.editBox.text = "Ghost Rider";
-        Program.Run("press", "EnterNamePopup.OnUpdateUserDisaplyName");
+        Program.Run("type", "editBox Ghost Rider");
+        Program.Run("tap", "okBtn");
 
         Assert.Equal("Ghost", popup.editBox.text);
         Assert.Equal("GHOST", MainMenuManager.Instance.mainMenuHeading.playerName.text);
