@@ -347,12 +347,12 @@ public static class Gameplay
     // body and helmet materials for the third-person model's skins (blank art named after the outfit).
     static void Outfits(PlayerConfig config, Transform model)
     {
-        config.allAccessories = Child(model, "Accessories").transform;
-        config.bodyRenderer = Child(model, "BodySkin").AddComponent<SkinnedMeshRenderer>();
-        config.helmetRenderer = Child(model, "HelmetSkin").AddComponent<SkinnedMeshRenderer>();
+        config.allAccessories = Scenes.Child<Transform>(model, "Accessories");
+        config.bodyRenderer = Scenes.Child<SkinnedMeshRenderer>(model, "BodySkin");
+        config.helmetRenderer = Scenes.Child<SkinnedMeshRenderer>(model, "HelmetSkin");
         foreach (torrelio.ui.mazemilitia.PlayerUpgradeData outfit in torrelio.ui.mazemilitia.PlayerUpgradeDataHolder.Instance.playerUpgradeDataList.OrderBy(o => o.playerId))
         {
-            GameObject accessory = Child(config.allAccessories, outfit.name);
+            GameObject accessory = Scenes.Child<GameObject>(config.allAccessories, outfit.name);
             accessory.SetActive(false);
             config.accessoriesPerPlayer.Add(new PlayerConfig.AccessoriesForPlayer
             {
