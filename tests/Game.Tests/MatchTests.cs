@@ -305,9 +305,9 @@ public class MatchTests : GameTest
         Assert.Equal(270f, gate.leftDoor.localEulerAngles.y, 1);
         Assert.Equal(90f, gate.rightDoor.localEulerAngles.y, 1);
         Assert.False(gate.leftDoor.GetComponent<Collider>().enabled);
-        // the next round's restart event (the LAN round end is not joined here)
-        GameManager.gameRestart();
-        EngineLoop.RunSeconds(1f);
+        // the scoreboard's count-down restarts the round, the player back at a spawn point
+        EngineLoop.RunSeconds(25f);
+        Assert.False(GameManager.Instance.LocalPlayer.HasWonRound());
         Assert.Equal(0f, gate.leftDoor.localEulerAngles.y, 1);
         Assert.True(gate.rightDoor.GetComponent<Collider>().enabled);
     }

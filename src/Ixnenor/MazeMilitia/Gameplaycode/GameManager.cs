@@ -595,7 +595,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 if (playerListWithId[id].playerId.IsLocalPlayer())
                 {
-                    if (!_isLocalPlayerSet)
+                    if (!_isLocalPlayerSet || _startPositionReceivedForLocalPlayer)
                     {
                         playerListWithId[id].ResetPlayerPosition(positionIndex);
                     }
