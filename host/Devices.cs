@@ -2,7 +2,6 @@
 // hold no game rules: each command sends what that device's client would send, through the stand-ins, and
 // the local game does the rest.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Firebase.Messaging;
@@ -30,7 +29,7 @@ public static class Devices
                 HostLan(w[1], w[2], w[3], int.Parse(w[4]), int.Parse(w[5]));
                 break;
             case "lan-join":
-                JoinLan(string.Join(" ", w.Skip(1)));
+                JoinLan(w[1]);
                 break;
             case "join":
                 other = PhotonNetwork.AddRemotePlayer(w[1], w.Length > 2 ? w[2] : null);
@@ -87,7 +86,7 @@ public static class Devices
     }
 
     // Another device joins the local LAN host: its client connects and gets its lobby player, names it and is ready.
-    public static NetworkConnection JoinLan(string name)
+    public static void JoinLan(string name)
     {
         LobbyManager lobby = LobbyManager.s_Singleton;
         otherConnection = lobby.AcceptRemoteClient(NetworkDiscovery.localAddress);
@@ -98,7 +97,6 @@ public static class Devices
         LobbyPlayer player = (LobbyPlayer)lobby.lobbySlots.First(p => p != null && p.connectionToClient == otherConnection);
         player.CmdNameChanged(name);
         lobby.ReceiveReadyToBegin(otherConnection, true);
-        return otherConnection;
     }
 
     // Another player's room, made as its game makes one: private (joined by invitation) or public (found by Join).

@@ -3,7 +3,6 @@
 // taps it to switch guns). The player prefab's guns are ranged weapons with a laser sight (a blank
 // LineRenderer); its aim detector looks for the players' aim targets, its laser for their bodies.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
