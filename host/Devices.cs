@@ -12,7 +12,7 @@ using UnityEngine.Networking;
 
 public static class Devices
 {
-    public const string Usage = "device lan-host NAME MODE MAZE JOINED AVAILABLE | device lan-join NAME | device join NAME [USERID]"
+    public const string Usage = "device lan-host NAME MODE MAZE JOINED AVAILABLE | device lan-play | device lan-join NAME | device join NAME [USERID]"
         + " | device room NAME MODE MAZE [public] | device spawn | device pose X Y Z YAW | device weapon ID LEVEL | device fire"
         + " | device health VALUE | device propack true|false | device outfit ID | device push KEY=VALUE...";
 
@@ -27,6 +27,9 @@ public static class Devices
         {
             case "lan-host":
                 HostLan(w[1], w[2], w[3], int.Parse(w[4]), int.Parse(w[5]));
+                break;
+            case "lan-play":
+                PlayLan();
                 break;
             case "lan-join":
                 JoinLan(w[1]);
@@ -68,13 +71,15 @@ public static class Devices
         EngineLoop.Step();
     }
 
-    // Another device hosts a LAN game: its server listens on the lobby's port and its discovery broadcasts the
-    // game's data (from this machine's address, NetworkDiscovery.localAddress).
+    // Another device hosts a LAN game: its server (its lobby with its player NAME, and the maze's scene to play)
+    // listens on the lobby's port at an address of its own, and its discovery broadcasts the game's data from there.
+    // Its lobby hook names each player in the maze from its lobby name (a SyncVar whose hook runs on this client).
     public static NetworkDiscovery HostLan(string name, string mode, string maze, int joined, int available)
     {
-        NetworkServer.Listen(LobbyManager.s_Singleton.networkPort);
-        UnityEngine.Networking.NetworkManager.networkSceneName = LobbyManager.s_Singleton.lobbyScene;
+        RemoteLobbyServer server = new RemoteLobbyServer(name, joined + available, maze + "Lan");
+        server.sceneLoadedForPlayer = (lobbyPlayer, gamePlayer) => gamePlayer.GetComponent<NetworkIdentity>().ReceiveFromServer("SetReceivedPlayerName", ((LobbyPlayer)lobbyPlayer).playerName);
         NetworkDiscovery broadcast = new GameObject("OtherDevice").AddComponent<NetworkDiscovery>();
+        broadcast.address = server.address;
         broadcast.broadcastData = new BroadcastData
         {
             gameName = name, maxPlayers = joined + available, gameMode = mode, mazeName = maze,
@@ -83,6 +88,14 @@ public static class Devices
         broadcast.Initialize();
         broadcast.StartAsServer();
         return broadcast;
+    }
+
+    // The Play of the other device whose game the local player joined: its game player prefab made ready for LAN as
+    // its game makes it, and its player ready; its match starts once every player in its lobby is.
+    public static void PlayLan()
+    {
+        RemoteLobbyServer server = RemoteLobbyServer.At(LobbyManager.s_Singleton.networkAddress, LobbyManager.s_Singleton.networkPort);
+        (server ?? throw new InvalidOperationException("the local player joined no other device's LAN game")).Play(PrefabManager.Instance.GetLanPlayerPrefab().gameObject);
     }
 
     // Another device joins the local LAN host: its client connects and gets its lobby player, names it and is ready.
@@ -133,20 +146,25 @@ public static class Devices
         }
         else
         {
-            Send(null, "CmdSyncTransformPositionRotationCompressed", position, yaw);
+            Send("SetTargetTransformData", "CmdSyncTransformPositionRotationCompressed", position, yaw);
         }
     }
 
-    // An update of the other player's client: its RPC online, its command on the LAN host.
+    // An update of the other player's client: its RPC online, its command on the LAN host; where the other device
+    // hosts, what its server sends on to this client, which runs there the handler the RPC names.
     public static void Send(string rpc, string command, params object[] values)
     {
         if (PhotonNetwork.inRoom)
         {
             Copy.GetComponent<PhotonView>().ReceiveRPC(Other(), rpc, values);
         }
-        else
+        else if (NetworkServer.active)
         {
             Copy.GetComponent<NetworkIdentity>().ReceiveCommand(command, values);
+        }
+        else
+        {
+            Copy.GetComponent<NetworkIdentity>().ReceiveFromServer(rpc, values);
         }
     }
 
@@ -157,7 +175,8 @@ public static class Devices
         {
             PlayerManager copy = UnityEngine.Object.FindObjectsOfType<PlayerManager>().FirstOrDefault(p => PhotonNetwork.inRoom
                 ? p.GetComponent<PhotonView>().owner == Other()
-                : otherConnection != null && p.GetComponent<NetworkIdentity>().connectionToClient == otherConnection);
+                : NetworkServer.active ? otherConnection != null && p.GetComponent<NetworkIdentity>().connectionToClient == otherConnection
+                : p.GetComponent<NetworkIdentity>() is NetworkIdentity identity && identity.isClient && !identity.isLocalPlayer);
             return copy ?? throw new InvalidOperationException("the other player has no copy in the match");
         }
     }

@@ -72,6 +72,11 @@ namespace UnityEngine.Networking
                 Debug.LogWarning("Trying to send command for object without authority.");
                 return;
             }
+            if (connectionToServer != null && connectionToServer.server != null)
+            {
+                NetworkClient.LogSent(netId, cmdName);
+                return;
+            }
             if (!NetworkClient.active || !NetworkServer.active)
             {
                 Debug.LogError("Send command attempted with no server to receive it: " + cmdName);

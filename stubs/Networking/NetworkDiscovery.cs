@@ -25,6 +25,8 @@ namespace UnityEngine.Networking
         public int broadcastInterval = 1000;
         public bool useNetworkManager = false;
         public string broadcastData = "HELLO";
+        // Stand-in only: the address another device's discovery broadcasts from (unset: this machine's, localAddress)
+        public string address;
 
         private int m_HostId = -1;
         private bool m_Running, m_IsServer, m_IsClient;
@@ -114,14 +116,15 @@ namespace UnityEngine.Networking
             {
                 if (server == null || Time.time < server.m_NextBroadcast) continue;
                 server.m_NextBroadcast = Time.time + server.broadcastInterval / 1000f;
+                string from = server.address ?? localAddress;
                 foreach (NetworkDiscovery client in s_Running.Where(d => d.m_IsClient).ToArray())
                 {
                     if (client == null || !client.m_Running || client.broadcastPort != server.broadcastPort || client.broadcastKey != server.broadcastKey
                         || client.broadcastVersion != server.broadcastVersion || client.broadcastSubVersion != server.broadcastSubVersion) continue;
-                    client.m_BroadcastsReceived[localAddress] = new NetworkBroadcastResult { serverAddress = localAddress, broadcastData = Encoding.Unicode.GetBytes(server.broadcastData) };
+                    client.m_BroadcastsReceived[from] = new NetworkBroadcastResult { serverAddress = from, broadcastData = Encoding.Unicode.GetBytes(server.broadcastData) };
                     try
                     {
-                        client.OnReceivedBroadcast(localAddress, server.broadcastData);
+                        client.OnReceivedBroadcast(from, server.broadcastData);
                     }
                     catch (System.Exception e)
                     {

@@ -27,18 +27,32 @@ namespace UnityEngine.Networking
         // the behaviour's [Command] method of that name with the values sent.
         public void ReceiveCommand(string cmdName, params object[] values)
         {
+            if (!Run(cmdName, values, true)) Debug.LogError("Found no behaviour for incoming command " + cmdName + " on " + name);
+        }
+
+        // Stand-in only: a message of another device's server reaching this client (an Rpc, a SyncEvent or a SyncVar
+        // update): the behaviour's method that handles it here runs with the values sent.
+        public void ReceiveFromServer(string handler, params object[] values)
+        {
+            if (!Run(handler, values, false)) Debug.LogError("Found no handler " + handler + " on " + name);
+        }
+
+        private bool Run(string methodName, object[] values, bool command)
+        {
             foreach (NetworkBehaviour behaviour in GetComponents<NetworkBehaviour>())
             {
                 for (System.Type t = behaviour.GetType(); t != typeof(NetworkBehaviour); t = t.BaseType)
                 {
-                    System.Reflection.MethodInfo command = t.GetMethod(cmdName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                    if (command == null || !command.IsDefined(typeof(CommandAttribute), true)) continue;
-                    System.Reflection.ParameterInfo[] ps = command.GetParameters();
-                    command.Invoke(behaviour, values.Select((v, i) => v is System.IConvertible ? System.Convert.ChangeType(v, ps[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : v).ToArray());
-                    return;
+                    System.Reflection.MethodInfo method = t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(m => m.Name == methodName && (!command || m.IsDefined(typeof(CommandAttribute), true)) && m.GetParameters().Length == values.Length
+                            && m.GetParameters().Select((p, i) => p.ParameterType.IsInstanceOfType(values[i]) || values[i] is System.IConvertible && typeof(System.IConvertible).IsAssignableFrom(p.ParameterType)).All(fits => fits));
+                    if (method == null) continue;
+                    System.Reflection.ParameterInfo[] ps = method.GetParameters();
+                    method.Invoke(behaviour, values.Select((v, i) => v is System.IConvertible ? System.Convert.ChangeType(v, ps[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : v).ToArray());
+                    return true;
                 }
             }
-            Debug.LogError("Found no behaviour for incoming command " + cmdName + " on " + name);
+            return false;
         }
 
         internal void Reset()

@@ -19,7 +19,7 @@ namespace UnityEngine.Networking
         public NetworkClient client;
         public bool isNetworkActive;
 
-        private bool m_ServerSceneLoading;
+        private bool m_ServerSceneLoading, m_ClientSceneLoading;
 
         public int numPlayers { get { return NetworkServer.connections.Sum(c => c.players.Count); } }
 
@@ -147,8 +147,22 @@ namespace UnityEngine.Networking
             SceneManager.LoadScene(newSceneName);
         }
 
+        // Another device's server changed scene: this client loads it too, then reports ready.
+        internal void ClientChangeScene(string newSceneName)
+        {
+            networkSceneName = newSceneName;
+            client.connection.isReady = false;
+            m_ClientSceneLoading = true;
+            SceneManager.LoadScene(newSceneName);
+        }
+
         private void OnSceneLoadedForNetwork(Scene scene, LoadSceneMode mode)
         {
+            if (m_ClientSceneLoading && scene.name == networkSceneName)
+            {
+                m_ClientSceneLoading = false;
+                OnClientSceneChanged(client.connection);
+            }
             if (!m_ServerSceneLoading || scene.name != networkSceneName) return;
             m_ServerSceneLoading = false;
             NetworkServer.SpawnObjects();
@@ -163,12 +177,14 @@ namespace UnityEngine.Networking
         {
             if (conn.isReady) return;
             conn.isReady = true;
-            OnServerReady(conn);
+            if (conn.server != null) conn.server.Ready(conn);
+            else OnServerReady(conn);
         }
 
         protected void AddPlayer(NetworkConnection conn, short playerControllerId)
         {
-            OnServerAddPlayer(conn, playerControllerId);
+            if (conn.server != null) conn.server.AddPlayer(conn);
+            else OnServerAddPlayer(conn, playerControllerId);
         }
 
         // Stand-in only: another device's client connects to this server, reports ready and asks for its player,
@@ -260,7 +276,12 @@ namespace UnityEngine.Networking
 
         public override void OnStartHost() { OnLobbyStartHost(); }
         public override void OnStopHost() { OnLobbyStopHost(); }
-        public override void OnStartClient(NetworkClient lobbyClient) { OnLobbyStartClient(lobbyClient); }
+        public override void OnStartClient(NetworkClient lobbyClient)
+        {
+            // a client of another device's server lists that lobby's players in its own slots
+            if (!NetworkServer.active) lobbySlots = new NetworkLobbyPlayer[maxPlayers];
+            OnLobbyStartClient(lobbyClient);
+        }
         public override void OnStopClient() { OnLobbyStopClient(); }
 
         public override void OnServerConnect(NetworkConnection conn)
@@ -422,6 +443,8 @@ namespace UnityEngine.Networking
 
         public override void OnStartClient()
         {
+            NetworkLobbyManager lobby = NetworkManager.singleton as NetworkLobbyManager;
+            if (!isServer && lobby != null && slot < lobby.lobbySlots.Length) lobby.lobbySlots[slot] = this;
             OnClientEnterLobby();
         }
 
@@ -434,6 +457,7 @@ namespace UnityEngine.Networking
             OnClientReady(ready);
             NetworkLobbyManager lobby = NetworkManager.singleton as NetworkLobbyManager;
             if (ready && lobby != null && NetworkServer.active) lobby.CheckReadyToBegin();
+            else if (ready && connectionToServer.server != null) connectionToServer.server.CheckReadyToBegin();
         }
 
         public void RemovePlayer()

@@ -1,4 +1,4 @@
-// Stand-in for UNet's NetworkServer and NetworkClient (UnityEngine.Networking): one process, the host's server and its local client; spawned objects by netId.
+// Stand-in for UNet's NetworkServer and NetworkClient (UnityEngine.Networking): one process, the host's server and its local client; spawned objects by netId. A client may join another device's server instead (RemoteLobbyServer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
             localConnection = new NetworkConnection(0, "localClient") { isConnected = true };
             connections.Add(localConnection);
             localClientActive = true;
-            foreach (NetworkIdentity identity in objects.Values.ToArray()) ShowToLocalClient(identity);
+            foreach (NetworkIdentity identity in objects.Values.ToArray()) ShowToClient(identity, localConnection);
             return localConnection;
         }
 
@@ -96,7 +96,7 @@ namespace UnityEngine.Networking
                 Call(behaviour, b => b.OnSerialize(new NetworkWriter(), true));
                 behaviour.SnapshotSyncVars();
             }
-            if (localClientActive) ShowToLocalClient(identity);
+            if (localClientActive) ShowToClient(identity, localConnection);
         }
 
         // A copy made by Instantiate of a spawned object carries its netId but is not the registered object.
@@ -106,11 +106,11 @@ namespace UnityEngine.Networking
             return !identity.m_NetId.IsEmpty() && objects.TryGetValue(identity.m_NetId, out registered) && ReferenceEquals(registered, identity);
         }
 
-        private static void ShowToLocalClient(NetworkIdentity identity)
+        internal static void ShowToClient(NetworkIdentity identity, NetworkConnection connectionToServer)
         {
             if (identity == null || identity.m_IsClient || identity.serverOnly) return;
             identity.m_IsClient = true;
-            identity.m_ConnectionToServer = localConnection;
+            identity.m_ConnectionToServer = connectionToServer;
             foreach (NetworkBehaviour behaviour in identity.m_Behaviours) Call(behaviour, b => b.OnStartClient());
             if (identity.m_IsLocalPlayer) foreach (NetworkBehaviour behaviour in identity.m_Behaviours) Call(behaviour, b => b.OnStartLocalPlayer());
             if (identity.m_HasAuthority) foreach (NetworkBehaviour behaviour in identity.m_Behaviours) Call(behaviour, b => b.OnStartAuthority());
@@ -228,16 +228,33 @@ namespace UnityEngine.Networking
 
         public bool isConnected { get { return connection != null && connection.isConnected; } }
 
+        // Stand-in only: the Commands this client sent to another device's server ("netId Name"), each once at its
+        // latest place, for the host's show.
+        public static readonly List<string> sentToServer = new List<string>();
+
+        internal static void LogSent(NetworkInstanceId netId, string name)
+        {
+            sentToServer.Remove(netId + " " + name);
+            sentToServer.Add(netId + " " + name);
+        }
+
         public NetworkClient()
         {
             s_Clients.Add(this);
         }
 
-        // Only a server in this process can answer; any other address fails on the next frame.
+        // A server in this process or another device's (RemoteLobbyServer) answers; any other address fails on the next frame.
         public void Connect(string serverIp, int serverPort)
         {
             this.serverIp = serverIp;
             this.serverPort = serverPort;
+            RemoteLobbyServer remote = RemoteLobbyServer.At(serverIp, serverPort);
+            if (remote != null)
+            {
+                connection = remote.Accept();
+                if (onConnect != null) onConnect(connection);
+                return;
+            }
             if (NetworkServer.active && !NetworkServer.localClientActive && serverPort == NetworkServer.listenPort && IsLocalAddress(serverIp))
             {
                 ConnectLocalServer();
@@ -265,6 +282,7 @@ namespace UnityEngine.Networking
             m_Failing = false;
             if (connection == null) return;
             if (NetworkServer.localConnection == connection) NetworkServer.RemoveLocalClient();
+            if (connection.server != null) connection.server.Disconnect();
             connection.Disconnect();
         }
 
@@ -288,6 +306,7 @@ namespace UnityEngine.Networking
         internal static void ShutdownAll()
         {
             foreach (NetworkClient client in s_Clients.ToArray()) client.Shutdown();
+            sentToServer.Clear();
         }
     }
 
@@ -324,6 +343,7 @@ namespace UnityEngine.Networking
             NetworkClient.ShutdownAll();
             NetworkServer.Shutdown();
             NetworkDiscovery.StopAll();
+            RemoteLobbyServer.StopAll();
         }
     }
 }

@@ -87,6 +87,8 @@ namespace UnityEngine.Networking
         public bool isReady;
         public bool isConnected;
         internal readonly Dictionary<short, NetworkIdentity> players = new Dictionary<short, NetworkIdentity>();
+        // a client's connection to another device's server (stand-in only)
+        internal RemoteLobbyServer server;
 
         public NetworkConnection(int connectionId, string address)
         {

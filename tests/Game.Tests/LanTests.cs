@@ -84,10 +84,37 @@ public class LanTests : GameTest
 
         row.OnJoinButtonClicked();
         EngineLoop.RunSeconds(1f);
-        Assert.Equal(NetworkDiscovery.localAddress, LobbyManager.s_Singleton.networkAddress);
+        Assert.Equal(other.address, LobbyManager.s_Singleton.networkAddress);
         Assert.True(LobbyManager.s_Singleton.IsClientConnected());
         Assert.True(UIManager.Instance.lan_PlayerListPanel.gameObject.activeInHierarchy);
         Assert.False(join.gameObject.activeSelf);
+    }
+
+    // Another device's game, one of two in the Join list: the local player joins it, is listed beside the device's
+    // player and is ready; the device's Play loads its maze, the local player is a client there, the device's
+    // player a copy that its server's updates reach, and the local player's own updates go to that server.
+    [Fact]
+    public void JoiningAnotherDevicesGamePlaysItsMazeOnItsServer()
+    {
+        NetworkDiscovery other = ListenForGames();
+        Devices.HostLan("Bob", "DeathMatch", "ForestMaze", 1, 3);
+        EngineLoop.RunSeconds(1.5f);
+        LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
+        Assert.Equal(2, join.hosts.Count);
+
+        join.hosts[other.address].OnJoinButtonClicked();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(2, LobbyManager.s_Singleton.lobbyPlayerList.players.Count);
+        UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
+        Devices.Run("lan-play");
+        EngineLoop.RunSeconds(8f);
+        Assert.Equal("SnowMazeLan", SceneManager.GetActiveScene().name);
+        Assert.False(NetworkServer.active);
+        NetworkIdentity local = Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance.LocalPlayer.GetComponent<NetworkIdentity>();
+        Assert.True(local.isLocalPlayer && !local.isServer);
+        Devices.Run("weapon 7 0");
+        Assert.Equal("AKM", Devices.Copy.weaponManager.currentWeaponName);
+        Assert.Contains(local.netId + " CmdSendWeaponChanged", NetworkClient.sentToServer);
     }
 
     // A host that stops broadcasting leaves the list after the refresh time.
