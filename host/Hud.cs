@@ -4,7 +4,6 @@
 // the tutorial: the walking steps' triggers and the 2x claim screen. On the player prefab: its own HUD
 // and the aim detection (the detector looks for the players' aim targets, the laser for their bodies).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
