@@ -120,14 +120,14 @@ public static class Hud
         }
     }
 
-    // The respawn screen lies on the respawning panel (shown while the player is dead) and opens from its
-    // button there: a button per primary and secondary gun (named after the gun; tapping it asks to buy it),
+    // The respawn screen lies on the respawning panel and shows with it while the player is dead (the killer,
+    // its own kill feed and the scoreboard): a button per primary and secondary gun (named after the gun; tapping it asks to buy it),
     // the two category buttons (named as their lists), the counts of the medkits and the two explosives, and
     // the buy popup with its equip and cancel buttons.
     static void RespawnScreen(InGameRespawn respawn, RespawningUIPanel panel)
     {
         respawn.transform.SetParent(panel.transform, false);
-        Scenes.Child<Button>(panel, "InGameRespawnButton").onClick.AddListener(() => respawn.gameObject.SetActive(true));
+        respawn.gameObject.SetActive(true);
         foreach (var (list, category, button) in new[] { (respawn.primaryWeaponObject, WeaponCategory.Primary, respawn.primaryWeapons),
             (respawn.secondaryWeaponObject, WeaponCategory.Secondary, respawn.secondaryWeapons) })
         {

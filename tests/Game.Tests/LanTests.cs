@@ -131,7 +131,7 @@ public class LanTests : GameTest
         Assert.Empty(join.searchingArea.GetComponentsInChildren<Ixnenor.MazeMilitia.Gameplaycode.HostData>());
     }
 
-    // Dead in a LAN match, the player opens the respawn screen from the respawning panel: it shows the
+    // Dead in a LAN match, the player has the respawn screen on the respawning panel: it shows the
     // mission credits; guns tapped there are paid from them, one dearer than what is left is refused with
     // the game's message, and the last gun bought (a secondary one) is in hand after respawn.
     [Fact]
@@ -146,8 +146,6 @@ public class LanTests : GameTest
         player.MakePlayerDead();
         EngineLoop.RunSeconds(3f);
         InGameRespawn respawn = MainMenuManager.Instance.inGameRespawn;
-        Program.Run("tap", "InGameRespawnButton");
-        EngineLoop.RunSeconds(2f);
         Assert.Equal("8000", respawn.missionCreditValueText.text);
         foreach (string button in new[] { "FlamerThrower", "Equip", "SecondaryWeapons", "HK45", "Equip" })
         {

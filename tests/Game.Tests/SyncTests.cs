@@ -126,7 +126,7 @@ public class SyncTests : GameTest
     }
 
     // The other player's bullets (its client's bullet-hit RPC) kill the local player: the respawn screen names
-    // the killer, and the local player comes back after the count-down.
+    // the killer and lists the death in its kill feed, and the local player comes back after the count-down.
     [Fact]
     public void OtherPlayersHitsKillTheLocalPlayerWhoRespawns()
     {
@@ -141,6 +141,8 @@ public class SyncTests : GameTest
         EngineLoop.RunSeconds(1f);
         Assert.False(local.IsAlive());
         Assert.Equal("Friend", MainMenuManager.Instance.inGameRespawn.killerName.text);
+        DeadInformation row = MainMenuManager.Instance.inGameRespawn.deadInformationPanelRespawn.containerTransform.GetChild(0).GetComponent<DeadInformation>();
+        Assert.Equal(("Friend", "Host"), (row.shooterPlayerNameText.text, row.victimPlayerNameText.text));
         EngineLoop.RunSeconds(17f);
         Assert.True(local.IsAlive());
         Assert.Equal(100f, local.playerHealth.Health);
