@@ -141,6 +141,20 @@ public class GameplayTests : GameTest
         Assert.Equal(4, PathologicalGames.PoolManager.Pools["Enemy"].prefabPools["Enemy"].spawned.Count(enemy => enemy.GetComponent<EnemyHealth>().Health > 0));
     }
 
+    // A soldier takes an AKM bullet on the players' scale (a tenth of the gun's damage): it lives through the first.
+    [Fact]
+    public void SoldierLivesThroughAnAkmBullet()
+    {
+        PlayerManager player = StartMatch();
+        MainMenuManager.Instance.inGamePlayui.NonLauncherWeaponButtonClicked("AKM");
+        EngineLoop.RunSeconds(1f);
+        EnemyHealth soldier = Object.FindObjectsOfType<EnemyHealth>()[0];
+        soldier.transform.position = player.transform.position + player.transform.forward * 6f;
+        Press("CnFire", 0.1f);
+        Assert.Equal(Gun(player).ClipSize - 1, Gun(player).CurrentAmmo);
+        Assert.InRange(soldier.Health, 1f, 99f);
+    }
+
     // A fresh player boots into the tutorial: four AI targets, and after the opening the player
     // is handed over with the tutorial's gun.
     [Fact]

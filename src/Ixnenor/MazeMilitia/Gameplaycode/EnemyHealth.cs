@@ -43,7 +43,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void Damage(DamageParameters damageParameters)
         {
-            TakeDamage(damageParameters.damage);
+            TakeDamage(damageParameters.damage * 0.1f);
         }
 
         private void OnEnable()
