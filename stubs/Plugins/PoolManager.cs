@@ -36,7 +36,7 @@ namespace PathologicalGames
         {
             while (totalCount < preloadAmount)
             {
-                Transform instance = NewInstance();
+                Transform instance = NewInstance(prefab.position, prefab.rotation);
                 instance.gameObject.SetActive(false);
                 despawned.Add(instance);
             }
@@ -73,7 +73,7 @@ namespace PathologicalGames
             }
             else
             {
-                instance = NewInstance();
+                instance = NewInstance(position, rotation);
             }
             instance.SetParent(parent != null ? parent : spawnPool.dontReparent ? null : spawnPool.transform);
             instance.position = position;
@@ -93,9 +93,10 @@ namespace PathologicalGames
             return true;
         }
 
-        private Transform NewInstance()
+        // A new instance wakes (Awake, OnEnable) at the pose it is spawned at.
+        private Transform NewInstance(Vector3 position, Quaternion rotation)
         {
-            Transform instance = Object.Instantiate(prefab, spawnPool.transform);
+            Transform instance = Object.Instantiate(prefab, position, rotation, spawnPool.transform);
             instance.name = prefab.name + (totalCount + 1).ToString("000");
             return instance;
         }
