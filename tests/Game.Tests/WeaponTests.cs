@@ -110,6 +110,38 @@ public class WeaponTests : GameTest
         }
     }
 
+    // The first rocket out of its pool flies where the player, turned sideways on the look pad, aims.
+    [Fact]
+    public void FirstRocketFliesWhereThePlayerAims()
+    {
+        PlayerManager player = StartMatch(out PlayerManager _);
+        player.weaponManager.OnWeaponRequested("RPG");
+        CnInputManager.SetAxis("CnHorizontal1", 1f);
+        EngineLoop.RunSeconds(0.375f);
+        CnInputManager.SetAxis("CnHorizontal1", 0f);
+        EngineLoop.RunSeconds(1f);
+        Press("CnFire", 0f);
+        Transform shot = Live<rocket>().transform;
+        Vector3 from = shot.position;
+        EngineLoop.RunSeconds(0.05f);
+        Assert.True(Vector3.Dot((shot.position - from).normalized, player.transform.forward) > 0.9f);
+    }
+
+    // The RPG's one-rocket clip reloads from its reserve after the shot, and it fires again.
+    [Fact]
+    public void RpgReloadsFromItsReserveAndFiresAgain()
+    {
+        StartMatch(out PlayerManager _);
+        InGamePlayUi hud = MainMenuManager.Instance.inGamePlayui;
+        hud.NonLauncherWeaponButtonClicked("RPG");
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal("1/5", hud.gunStatus.currentGunAmmoText.text);
+        Press("CnFire", 1.5f);
+        Assert.Equal("1/4", hud.gunStatus.currentGunAmmoText.text);
+        Press("CnFire", 0.1f);
+        Assert.Equal("0/4", hud.gunStatus.currentGunAmmoText.text);
+    }
+
     // The shield's gun fires; the flashlight strikes within reach.
     [Fact]
     public void ShieldFiresAndFlashlightStrikes()
