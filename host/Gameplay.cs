@@ -119,7 +119,7 @@ public static class Gameplay
         Maze maze = Level(name, 4, new Vector3(0f, 0f, 10f), 10f, objects);
         // the game mode's match events, wired to the kept main menu UI
         objects.First(go => go.GetComponent<GameModeManager>() != null).AddComponent<GameModeInjector>();
-        Gate(name, objects);
+        objects.Add(Gate(name).gameObject);
         GameManager game = Object("GameManager", objects).AddComponent<GameManager>();
         game.maze = maze;
         game.gameObject.AddComponent<GameManagerEventRegister>();
@@ -179,9 +179,10 @@ public static class Gameplay
     // The exit gate: a trigger the player crosses to win the round, with its doors behind it. Each
     // maze has one of the gate kinds (the offline and tutorial mazes the swinging door; the LAN and
     // online mazes, by their number, a slide, double slide, double push or swinging door).
-    internal static GateController Gate(string mazeName, List<GameObject> objects)
+    internal static GateController Gate(string mazeName)
     {
-        GameObject gate = Object("Gate", objects);
+        GameObject gate = new GameObject("Gate");
+        gate.SetActive(false);
         gate.tag = "Gate";
         gate.transform.position = new Vector3(30f, 1f, 20f);
         BoxCollider entry = gate.AddComponent<BoxCollider>();

@@ -1,6 +1,5 @@
 // The Lan match: the objects it adds to the main menu, and the scenes it loads, built in code.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -94,7 +93,7 @@ public static class Lan
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.AudioListenerInstance>();
         Scenes.Add<PathologicalGames.SpawnPool>().name = "Bullet";
         Scenes.Add<TouchControls>();
-        Scenes.Add(Gameplay.Gate(mazeName, new List<GameObject>()));
+        Scenes.Add(Gameplay.Gate(mazeName));
         Scenes.Add<Ixnenor.MazeMilitia.Gameplaycode.GameManager>(true, typeof(NetworkIdentity), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerUnet),
             typeof(Ixnenor.MazeMilitia.Gameplaycode.GameModeInjector), typeof(Ixnenor.MazeMilitia.Gameplaycode.GameManagerEventRegister));
     }

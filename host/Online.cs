@@ -109,7 +109,7 @@ public static class Online
     {
         List<GameObject> objects = new List<GameObject>();
         Maze maze = Gameplay.Level(mazeName, 8, new Vector3(0f, 0f, 10f), 1f, objects);
-        Gameplay.Gate(mazeName, objects);
+        objects.Add(Gameplay.Gate(mazeName).gameObject);
         GameObject manager = Gameplay.Object("GameManager", objects);
         manager.AddComponent<PhotonView>().viewID = 1;
         manager.AddComponent<GameManagerPhoton>().myTransform = manager.transform;
