@@ -69,7 +69,7 @@ public static class Devices
                 StartMatch();
                 break;
             case "hit":
-                Send("OnReceiveBulletHit", "CmdSendBulletHit", Local().playerId.Id, byte.Parse(w[1]));
+                Send("OnReceiveBulletHit", "CmdSendBulletHit", GameManager.Instance.LocalPlayer.playerId.Id, byte.Parse(w[1]));
                 break;
             case "team":
                 Other().SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", w[1] } });
@@ -225,12 +225,6 @@ public static class Devices
     static PhotonPlayer Master()
     {
         return PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.IsMasterClient) ?? throw new InvalidOperationException("no other player is the room's master client");
-    }
-
-    // The local player in the match.
-    static PlayerManager Local()
-    {
-        return UnityEngine.Object.FindObjectsOfType<PlayerManager>().FirstOrDefault(p => p.playerId.IsLocalPlayer()) ?? throw new InvalidOperationException("the local player is not in a match");
     }
 
     static float Number(string text)

@@ -177,13 +177,13 @@ namespace UnityEngine.Networking
         {
             if (conn.isReady) return;
             conn.isReady = true;
-            if (conn.server != null) conn.server.Ready(conn);
+            if (conn.server != null) conn.server.Ready();
             else OnServerReady(conn);
         }
 
         protected void AddPlayer(NetworkConnection conn, short playerControllerId)
         {
-            if (conn.server != null) conn.server.AddPlayer(conn);
+            if (conn.server != null) conn.server.AddPlayer();
             else OnServerAddPlayer(conn, playerControllerId);
         }
 

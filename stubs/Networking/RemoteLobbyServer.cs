@@ -13,11 +13,11 @@ namespace UnityEngine.Networking
         private static readonly List<RemoteLobbyServer> s_Listening = new List<RemoteLobbyServer>();
 
         public readonly string address;
-        public readonly int port;
-        public readonly NetworkLobbyPlayer[] lobbySlots;
         // its lobby hook: each lobby player with its game player, once spawned on this client
         public System.Action<NetworkLobbyPlayer, GameObject> sceneLoadedForPlayer;
 
+        private readonly int m_Port;
+        private readonly NetworkLobbyPlayer[] m_LobbySlots;
         private readonly string m_PlayerName, m_LobbyScene, m_PlayScene;
         private string m_Scene;
         private GameObject m_GamePlayerPrefab;
@@ -31,8 +31,8 @@ namespace UnityEngine.Networking
             NetworkLobbyManager lobby = (NetworkLobbyManager)NetworkManager.singleton;
             string local = NetworkDiscovery.localAddress;
             address = local.Substring(0, local.LastIndexOf('.') + 1) + (int.Parse(local.Substring(local.LastIndexOf('.') + 1)) + 1 + s_Listening.Count);
-            port = lobby.networkPort;
-            lobbySlots = new NetworkLobbyPlayer[maxPlayers];
+            m_Port = lobby.networkPort;
+            m_LobbySlots = new NetworkLobbyPlayer[maxPlayers];
             m_PlayerName = playerName;
             m_LobbyScene = m_Scene = lobby.lobbyScene;
             m_PlayScene = playScene;
@@ -42,7 +42,7 @@ namespace UnityEngine.Networking
 
         public static RemoteLobbyServer At(string address, int port)
         {
-            return s_Listening.FirstOrDefault(s => s.address == address && s.port == port);
+            return s_Listening.FirstOrDefault(s => s.address == address && s.m_Port == port);
         }
 
         internal static void StopAll()
@@ -53,7 +53,7 @@ namespace UnityEngine.Networking
         // A client connects: taken while the lobby is open and has a free slot beside the device's own player.
         internal NetworkConnection Accept()
         {
-            bool open = m_Client == null && m_Scene == m_LobbyScene && lobbySlots.Length > 1;
+            bool open = m_Client == null && m_Scene == m_LobbyScene && m_LobbySlots.Length > 1;
             NetworkConnection conn = new NetworkConnection(1, address) { isConnected = open, server = open ? this : null };
             if (open)
             {
@@ -65,7 +65,7 @@ namespace UnityEngine.Networking
         }
 
         // The client is ready: what it has not yet is spawned on it; in the play scene, the scene's objects and the game players.
-        internal void Ready(NetworkConnection conn)
+        internal void Ready()
         {
             if (m_Scene == m_PlayScene)
             {
@@ -74,7 +74,7 @@ namespace UnityEngine.Networking
                     sceneObject.m_IsSceneObject = true;
                     Spawn(sceneObject.gameObject, false);
                 }
-                foreach (NetworkLobbyPlayer lobbyPlayer in lobbySlots.Where(p => p != null))
+                foreach (NetworkLobbyPlayer lobbyPlayer in m_LobbySlots.Where(p => p != null))
                 {
                     bool own = lobbyPlayer.isLocalPlayer;
                     lobbyPlayer.GetComponent<NetworkIdentity>().m_IsLocalPlayer = false;
@@ -84,13 +84,13 @@ namespace UnityEngine.Networking
                 }
                 return;
             }
-            foreach (NetworkLobbyPlayer lobbyPlayer in lobbySlots.Where(p => p != null && p.netId.IsEmpty())) Spawn(lobbyPlayer.gameObject, false);
+            foreach (NetworkLobbyPlayer lobbyPlayer in m_LobbySlots.Where(p => p != null && p.netId.IsEmpty())) Spawn(lobbyPlayer.gameObject, false);
         }
 
         // The client asks for its player: a lobby player in the first free slot, its local player.
-        internal void AddPlayer(NetworkConnection conn)
+        internal void AddPlayer()
         {
-            int slot = System.Array.FindIndex(lobbySlots, p => p == null);
+            int slot = System.Array.FindIndex(m_LobbySlots, p => p == null);
             if (slot >= 0 && m_Scene == m_LobbyScene) Spawn(NewLobbyPlayer(slot).gameObject, true);
         }
 
@@ -99,14 +99,14 @@ namespace UnityEngine.Networking
         {
             m_GamePlayerPrefab = gamePlayerPrefab;
             if (m_Client == null) return;
-            lobbySlots[0].readyToBegin = true;
-            lobbySlots[0].OnClientReady(true);
+            m_LobbySlots[0].readyToBegin = true;
+            m_LobbySlots[0].OnClientReady(true);
             CheckReadyToBegin();
         }
 
         internal void CheckReadyToBegin()
         {
-            if (m_Scene != m_LobbyScene || lobbySlots.Any(p => p != null && !p.readyToBegin)) return;
+            if (m_Scene != m_LobbyScene || m_LobbySlots.Any(p => p != null && !p.readyToBegin)) return;
             m_Scene = m_PlayScene;
             NetworkManager.singleton.ClientChangeScene(m_PlayScene);
         }
@@ -116,7 +116,7 @@ namespace UnityEngine.Networking
         {
             foreach (NetworkIdentity identity in m_Spawned.Where(i => i != null && !i.m_IsSceneObject)) Object.Destroy(identity.gameObject);
             m_Spawned.Clear();
-            System.Array.Clear(lobbySlots, 0, lobbySlots.Length);
+            System.Array.Clear(m_LobbySlots, 0, m_LobbySlots.Length);
             m_Client = null;
             m_Scene = m_LobbyScene;
         }
@@ -126,7 +126,7 @@ namespace UnityEngine.Networking
             NetworkLobbyPlayer lobbyPlayer = Object.Instantiate(((NetworkLobbyManager)NetworkManager.singleton).lobbyPlayerPrefab.gameObject).GetComponent<NetworkLobbyPlayer>();
             lobbyPlayer.slot = (byte)slot;
             Object.DontDestroyOnLoad(lobbyPlayer.gameObject);
-            lobbySlots[slot] = lobbyPlayer;
+            m_LobbySlots[slot] = lobbyPlayer;
             return lobbyPlayer;
         }
 
