@@ -125,9 +125,11 @@ public static class Devices
         lobby.ReceiveReadyToBegin(otherConnection, true);
     }
 
-    // Another player's room, made as its game makes one: private (joined by invitation) or public (found by Join).
+    // Another player's room, made as its game makes one: private (joined by invitation) or public (found by Join),
+    // with its game's start data and round time, no round played and its game not started.
     public static Room AddRoom(string name, string mode, string maze, bool visible)
     {
+        GameStartData data = new GameStartData { MazeName = maze };
         return PhotonNetwork.AddRemoteRoom(name, new RoomOptions
         {
             MaxPlayers = com.ixnenor.mazemilitia.NetworkManager.Instance.MaxPlayersPerRoom,
@@ -135,8 +137,8 @@ public static class Devices
             CustomRoomPropertiesForLobby = new[] { "gm" },
             CustomRoomProperties = new ExitGames.Client.Photon.Hashtable
             {
-                { "gm", mode }, { "MPR", false }, { "maze", maze },
-                { "GSD", new GameStartData { MazeName = maze }.SerializeGameStartData() }
+                { "gm", mode }, { "maxsp", "true" }, { "RT", data.RoundTime * 60 }, { "RP", 0 }, { "IGS", false }, { "MPR", false },
+                { "maze", maze }, { "GSD", data.SerializeGameStartData() }
             }
         }, "Friend");
     }
@@ -157,17 +159,44 @@ public static class Devices
         PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "MPR", true } });
     }
 
-    // The master's client starts the match once the players have spawned: it names each player, sends the
-    // game start and marks the room's game as started.
+    // The other device's match manager starts the match once the players are in it (the master's client online,
+    // the server of the device hosting on the LAN): online it names each player, on the LAN it sends each player's
+    // spawn point; it sends the game start, online it marks the room's game as started, and its round clock runs
+    // from the room's round time (the device's game data on the LAN).
     static void StartMatch()
     {
-        PhotonPlayer master = Master();
-        foreach (PhotonView view in UnityEngine.Object.FindObjectsOfType<PlayerManager>().Select(p => p.GetComponent<PhotonView>()))
+        PlayerManager[] players = UnityEngine.Object.FindObjectsOfType<PlayerManager>();
+        for (int i = 0; i < players.Length; i++)
         {
-            view.ReceiveRPC(master, "SetReceivedPlayerName", view.owner.NickName);
+            if (PhotonNetwork.inRoom)
+            {
+                players[i].GetComponent<PhotonView>().ReceiveRPC(Master(), "SetReceivedPlayerName", players[i].GetComponent<PhotonView>().owner.NickName);
+            }
+            else
+            {
+                SendFromMatch("RpcSetPlayersPositionMethod", "RpcSetPlayersPositionMethod", players[i].playerId.Id, i);
+            }
         }
-        UnityEngine.Object.FindObjectOfType<GameManagerPhoton>().photonView.ReceiveRPC(master, "RpcStartGameMethod");
-        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "IGS", true } });
+        SendFromMatch("RpcStartGameMethod", "RpcStartGameMethod");
+        if (PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "IGS", true } });
+        }
+        new GameObject("OtherDeviceRoundClock").AddComponent<DeviceRoundClock>().seconds =
+            PhotonNetwork.inRoom ? (int)PhotonNetwork.room.CustomProperties["RT"] : new GameStartData().RoundTime * 60;
+    }
+
+    // What the other device's match manager sends: the master's RPC online, its server's Rpc on the LAN.
+    public static void SendFromMatch(string rpc, string lanRpc, params object[] values)
+    {
+        if (PhotonNetwork.inRoom)
+        {
+            UnityEngine.Object.FindObjectOfType<GameManagerPhoton>().photonView.ReceiveRPC(Master(), rpc, values);
+        }
+        else
+        {
+            UnityEngine.Object.FindObjectOfType<GameManagerUnet>().GetComponent<NetworkIdentity>().ReceiveFromServer(lanRpc, values);
+        }
     }
 
     // The other player's client streams its position and yaw.
@@ -230,5 +259,34 @@ public static class Devices
     static float Number(string text)
     {
         return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+}
+
+// The other device's round timer, once it has started the match: each second it sends the time left as its game does
+// (online also as the room's round time property), until the time is up or the match is gone.
+public class DeviceRoundClock : MonoBehaviour
+{
+    public int seconds;
+    float _elapsed;
+
+    void Update()
+    {
+        _elapsed += Time.deltaTime;
+        if (_elapsed < 1f)
+        {
+            return;
+        }
+        _elapsed -= 1f;
+        if (seconds <= 0 || (PhotonNetwork.inRoom ? (UnityEngine.Object)FindObjectOfType<GameManagerPhoton>() : FindObjectOfType<GameManagerUnet>()) == null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        seconds--;
+        if (PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "RT", seconds } });
+        }
+        Devices.SendFromMatch("SendRemainingTimeMethod", "RpcSendRemainingTimeMethod", seconds);
     }
 }

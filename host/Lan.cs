@@ -126,6 +126,7 @@ public static class Lan
         host.availableText = Scenes.Child<Text>(go.transform, "Available");
         host.moneyValue = Scenes.Child<Text>(go.transform, "Money");
         host.modeName = Scenes.Child<Text>(go.transform, "Mode");
+        Scenes.Child<Button>(go.transform, "JoinButton").onClick.AddListener(host.OnJoinButtonClicked);
         return go;
     }
 

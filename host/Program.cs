@@ -98,11 +98,13 @@ public static class Program
         throw new ArgumentException("no live handler " + parts[0]);
     }
 
-    // A finger on a button runs its onClick as the scene wires it; on a dropdown it picks the option whose text begins so.
+    // A finger on a button runs its onClick as the scene wires it; where several rows hold a button of that name, OPTION
+    // picks the row that shows a text beginning so. On a dropdown it picks the option whose text begins so.
     static void Tap(string argument)
     {
         string[] parts = argument.Split(' ', 2);
-        UnityEngine.UI.Selectable control = Named<UnityEngine.UI.Selectable>(parts[0]);
+        UnityEngine.UI.Selectable control = Named<UnityEngine.UI.Selectable>(parts[0], c => parts.Length < 2 || c is UnityEngine.UI.Dropdown
+            || (c.transform.parent ?? c.transform).GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text.StartsWith(parts[1], StringComparison.Ordinal)));
         if (control is UnityEngine.UI.Dropdown dropdown)
         {
             dropdown.value = dropdown.options.FindIndex(o => o.text.StartsWith(parts[1], StringComparison.Ordinal));
@@ -119,9 +121,10 @@ public static class Program
     }
 
     // A control by its object's name: an active one first.
-    static T Named<T>(string name) where T : Component
+    static T Named<T>(string name, Func<T, bool> chosen = null) where T : Component
     {
-        return UnityEngine.Object.FindObjectsOfType<T>().Concat(Resources.FindObjectsOfTypeAll(typeof(T)).Cast<T>()).FirstOrDefault(c => c.name == name)
+        return UnityEngine.Object.FindObjectsOfType<T>().Concat(Resources.FindObjectsOfTypeAll(typeof(T)).Cast<T>())
+            .FirstOrDefault(c => c.name == name && (chosen == null || chosen(c)))
             ?? throw new ArgumentException("no " + typeof(T).Name + " " + name);
     }
 

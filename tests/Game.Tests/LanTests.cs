@@ -90,31 +90,45 @@ public class LanTests : GameTest
         Assert.False(join.gameObject.activeSelf);
     }
 
-    // Another device's game, one of two in the Join list: the local player joins it, is listed beside the device's
-    // player and is ready; the device's Play loads its maze, the local player is a client there, the device's
-    // player a copy that its server's updates reach, and the local player's own updates go to that server.
+    // Another device's game, one of two in the Join list: the Join of the full one's row is refused, that of the
+    // other's row joins it; the local player is listed beside the device's player and is ready. The device's Play
+    // loads its maze, the local player is a client there, the device's player a copy that its server's updates
+    // reach, and the local player's own updates go to that server. The device's start stands the local player on
+    // the floor, where it walks, and the round's time counts down.
     [Fact]
     public void JoiningAnotherDevicesGamePlaysItsMazeOnItsServer()
     {
         NetworkDiscovery other = ListenForGames();
-        Devices.HostLan("Bob", "DeathMatch", "ForestMaze", 1, 3);
+        Devices.HostLan("Carol", "HardcoreMode", "ForestMaze", 4, 0);
         EngineLoop.RunSeconds(1.5f);
-        LANJoinGamePanel join = UIManager.Instance.lan_JoinGamePanel;
-        Assert.Equal(2, join.hosts.Count);
+        Assert.Equal(2, UIManager.Instance.lan_JoinGamePanel.hosts.Count);
 
-        join.hosts[other.address].OnJoinButtonClicked();
+        Program.Run("tap", "JoinButton Carol");
+        Assert.False(LobbyManager.s_Singleton.IsClientConnected());
+        Program.Run("tap", "JoinButton FRIEND's");
         EngineLoop.RunSeconds(1f);
+        Assert.Equal(other.address, LobbyManager.s_Singleton.networkAddress);
         Assert.Equal(2, LobbyManager.s_Singleton.lobbyPlayerList.players.Count);
         UIManager.Instance.lan_PlayerListPanel.OnJoinedButtonClicked();
         Devices.Run("lan-play");
         EngineLoop.RunSeconds(8f);
         Assert.Equal("SnowMazeLan", SceneManager.GetActiveScene().name);
         Assert.False(NetworkServer.active);
-        NetworkIdentity local = Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance.LocalPlayer.GetComponent<NetworkIdentity>();
+        PlayerManager player = Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance.LocalPlayer;
+        NetworkIdentity local = player.GetComponent<NetworkIdentity>();
         Assert.True(local.isLocalPlayer && !local.isServer);
         Devices.Run("weapon 7 0");
         Assert.Equal("AKM", Devices.Copy.weaponManager.currentWeaponName);
         Assert.Contains(local.netId + " CmdSendWeaponChanged", NetworkClient.sentToServer);
+
+        Devices.Run("start");
+        Program.Run("press", "TouchControls.Walk 1");
+        EngineLoop.RunSeconds(1f);
+        Program.Run("press", "TouchControls.Walk 0");
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal(1.8f, player.transform.position.y, 2);
+        Assert.NotEqual(0f, player.transform.position.z);
+        Assert.InRange(Ixnenor.MazeMilitia.Gameplaycode.GameManager.Instance.secondsRemainingInRound, 110, 118);
     }
 
     // A host that stops broadcasting leaves the list after the refresh time.

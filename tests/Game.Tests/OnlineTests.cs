@@ -99,12 +99,14 @@ public class OnlineTests : GameTest
         EngineLoop.RunSeconds(2f);
     }
 
-    // Accepting a friend's invitation: the friend's private room (the friend is its master) is joined.
+    // Accepting a friend's invitation: its Yes joins the friend's private room (the friend is its master).
     internal static Room JoinFriendRoom()
     {
         GoOnline();
         Room friendRoom = Devices.AddRoom("FriendRoomPr_1DeathMatch", "DeathMatch", "SnowMaze", false);
-        NetworkManager.Instance.JoinInvitedRoom("FriendRoomPr_1DeathMatch");
+        Devices.Run("push roomregion=FriendRoomPr_1DeathMatch,eu username=Friend");
+        EngineLoop.RunSeconds(1f);
+        UIManager.Instance.online_JoinPopupPanel.content.GetComponentInChildren<JoinButton>(true).YesButtonClicked();
         EngineLoop.RunSeconds(3f);
         return friendRoom;
     }
@@ -237,7 +239,8 @@ public class OnlineTests : GameTest
     }
 
     // The friend's device (the room's master) presses Play, spawns its player and starts the match: the invited
-    // player's match starts in that room with the friend's player in it, the friend still the master.
+    // player's match starts in that room with the friend's player in it, the friend still the master, and the
+    // round's time counts down from the room's. Killed by the friend, the player may respawn early.
     [Fact]
     public void MasterDeviceStartsTheMatchInItsRoom()
     {
@@ -254,5 +257,13 @@ public class OnlineTests : GameTest
         Assert.True(match.LocalPlayer.GetComponent<PhotonView>().isMine);
         Assert.Same(Devices.Copy, match.GetPlayerOfId(Devices.Copy.playerId.Id));
         Assert.False(PhotonNetwork.isMasterClient);
+        Assert.InRange(match.secondsRemainingInRound, 115, 119);
+
+        Devices.Run("weapon 7 0");
+        EngineLoop.RunSeconds(12f);
+        Devices.Run("hit 20");
+        EngineLoop.RunSeconds(2f);
+        Assert.False(match.LocalPlayer.IsAlive());
+        Assert.True(MainMenuManager.Instance.inGamePlayui.respawningUiPanel.respawnButton.interactable);
     }
 }

@@ -42,8 +42,9 @@ namespace UnityEngine
                     Bounds me = bounds, ob = other.bounds;
                     if (!me.Intersects(ob)) continue;
                     Vector3 lo = Vector3.Max(me.min, ob.min), hi = Vector3.Min(me.max, ob.max);
-                    int axis = 0;
-                    for (int k = 1; k < 3; k++) if (hi[k] - lo[k] < hi[axis] - lo[axis]) axis = k;
+                    // out along the shallowest overlap; a tie goes up, so a controller sunk into a floor stands on it
+                    int axis = 1;
+                    foreach (int k in new[] { 0, 2 }) if (hi[k] - lo[k] < hi[axis] - lo[axis]) axis = k;
                     // a low ledge is stepped onto rather than blocking
                     if (axis != 1 && ob.max.y - me.min.y <= stepOffset) axis = 1;
                     float sign = axis == 1 ? (me.center.y >= ob.center.y ? 1f : -1f) : (me.center[axis] >= ob.center[axis] ? 1f : -1f);
