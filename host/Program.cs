@@ -98,8 +98,9 @@ public static class Program
         throw new ArgumentException("no live handler " + parts[0]);
     }
 
-    // A finger on a button runs its onClick as the scene wires it; where several rows hold a button of that name, OPTION
-    // picks the row that shows a text beginning so. On a dropdown it picks the option whose text begins so.
+    // A finger on a button runs its onClick as the scene wires it, if it is interactable; where several rows hold a
+    // button of that name, OPTION picks the row that shows a text beginning so. On a dropdown it picks the option
+    // whose text begins so.
     static void Tap(string argument)
     {
         string[] parts = argument.Split(' ', 2);
@@ -109,6 +110,10 @@ public static class Program
         {
             dropdown.value = dropdown.options.FindIndex(o => o.text.StartsWith(parts[1], StringComparison.Ordinal));
             return;
+        }
+        if (!control.interactable)
+        {
+            throw new InvalidOperationException(parts[0] + " is not interactable");
         }
         ((UnityEngine.UI.Button)control).onClick.Invoke();
     }

@@ -240,7 +240,7 @@ public class OnlineTests : GameTest
 
     // The friend's device (the room's master) presses Play, spawns its player and starts the match: the invited
     // player's match starts in that room with the friend's player in it, the friend still the master, and the
-    // round's time counts down from the room's. Killed by the friend, the player may respawn early.
+    // round's time counts down from the room's. Killed by the friend, the player respawns early by the button.
     [Fact]
     public void MasterDeviceStartsTheMatchInItsRoom()
     {
@@ -262,8 +262,10 @@ public class OnlineTests : GameTest
         Devices.Run("weapon 7 0");
         EngineLoop.RunSeconds(12f);
         Devices.Run("hit 20");
-        EngineLoop.RunSeconds(2f);
+        EngineLoop.RunSeconds(3f);
         Assert.False(match.LocalPlayer.IsAlive());
-        Assert.True(MainMenuManager.Instance.inGamePlayui.respawningUiPanel.respawnButton.interactable);
+        Program.Run("tap", "respawnButton");
+        EngineLoop.RunSeconds(2f);
+        Assert.True(match.LocalPlayer.IsAlive());
     }
 }
