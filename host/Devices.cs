@@ -168,9 +168,10 @@ public static class Devices
         PlayerManager[] players = UnityEngine.Object.FindObjectsOfType<PlayerManager>();
         for (int i = 0; i < players.Length; i++)
         {
+            PhotonView view = players[i].GetComponent<PhotonView>();
             if (PhotonNetwork.inRoom)
             {
-                players[i].GetComponent<PhotonView>().ReceiveRPC(Master(), "SetReceivedPlayerName", players[i].GetComponent<PhotonView>().owner.NickName);
+                view.ReceiveRPC(Master(), "SetReceivedPlayerName", view.owner.NickName);
             }
             else
             {

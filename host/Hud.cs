@@ -120,11 +120,11 @@ public static class Hud
         }
     }
 
-    // The respawning panel's early-respawn button respawns the player. The respawn screen lies on the respawning
-    // panel and shows with it while the player is dead (the killer,
-    // its own kill feed and the scoreboard): a button per primary and secondary gun (named after the gun;
-    // tapping it asks to buy it), the two category buttons (named as their lists), the counts of the medkits
-    // and the two explosives, and the buy popup with its equip and cancel buttons.
+    // The respawning panel's early-respawn button respawns the player. The respawn screen lies on that panel and
+    // shows with it while the player is dead (the killer, its own kill feed and the scoreboard): a button per
+    // primary and secondary gun (named after the gun; tapping it asks to buy it), the two category buttons (named
+    // as their lists), the counts of the medkits and the two explosives, and the buy popup with its equip and
+    // cancel buttons.
     static void RespawnScreen(InGameRespawn respawn, RespawningUIPanel panel)
     {
         panel.respawnButton.onClick.AddListener(panel.RespawnButtonPressed);
