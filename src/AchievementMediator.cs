@@ -61,11 +61,22 @@ public class AchievementMediator : MonoBehaviour {
         DataManager.Instance.Gamedata.propertyValueChanged -= AchievementManager.Instance.AssignValue;
     }
 
+    bool started;
+
     System.Collections.IEnumerator Start()
     {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         RegisterMethods();
+        started = true;
+    }
+
+    void OnEnable()
+    {
+        if (started)
+        {
+            RegisterMethods();
+        }
     }
 
     void OnDisable()
