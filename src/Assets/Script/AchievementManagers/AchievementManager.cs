@@ -233,6 +233,19 @@ namespace Assets.Script.AchievementManagers
 			return flag;
 		}
 
+		private bool CheckForNewlyCompletedAchievementsHavingPropertyName(string propertyName)
+		{
+			var tmp = new AchievementAttachedPropertyInfo();
+			tmp.PName = propertyName;
+			var flag = false;
+			for (var i = 0; i < Achievements.Count; i++)
+			{
+				if (Achievements[i].APropertyNames.Contains(tmp) && !Achievements[i].AUnlocked && IsAchievementCompleted(Achievements[i]))
+					flag = true;
+			}
+			return flag;
+		}
+
 		public void AddValue(string propertyName, int value)
 		{
 			var isAchievementAchieved = false;
@@ -241,7 +254,7 @@ namespace Assets.Script.AchievementManagers
 			if (Properties.Contains(temp))
 			{
 				Properties[Properties.IndexOf(temp)].PValue += value;
-				isAchievementAchieved = CheckForAchievementsHavingPropertyName(propertyName);
+				isAchievementAchieved = CheckForNewlyCompletedAchievementsHavingPropertyName(propertyName);
 			}
 			if (!isAchievementAchieved)
 			{
@@ -260,7 +273,7 @@ namespace Assets.Script.AchievementManagers
 				if (Properties.Contains(tmp))
 				{
 					Properties[Properties.IndexOf(tmp)].PValue += value;
-					isAchievementAchieved = CheckForAchievementsHavingPropertyName(propertyNames[i]);
+					isAchievementAchieved = CheckForNewlyCompletedAchievementsHavingPropertyName(propertyNames[i]);
 				}
 			}
 			if (!isAchievementAchieved)
@@ -283,10 +296,10 @@ namespace Assets.Script.AchievementManagers
 				if (Properties[i].Tag == propertyTag)
 				{
 					Properties[i].PValue += value;
-					isAchievementAchieved = CheckForAchievementsHavingPropertyName(Properties[i].PName);
+					isAchievementAchieved = CheckForNewlyCompletedAchievementsHavingPropertyName(Properties[i].PName);
 				}
 			}
-			if (isAchievementAchieved)
+			if (!isAchievementAchieved)
 			{
 				SaveData();
 			}
@@ -320,7 +333,7 @@ namespace Assets.Script.AchievementManagers
 				if (Properties.Contains(tmp))
 				{
 					Properties[Properties.IndexOf(tmp)].PValue = value;
-					isAchievementAchieved = CheckForAchievementsHavingPropertyName(propertyNames[i]);
+					isAchievementAchieved = CheckForNewlyCompletedAchievementsHavingPropertyName(propertyNames[i]);
 				}
 			}
 			if (!isAchievementAchieved)
@@ -343,10 +356,10 @@ namespace Assets.Script.AchievementManagers
 				if (Properties[i].Tag == propertyTag)
 				{
 					Properties[i].PValue = value;
-					isAchievementAchieved = CheckForAchievementsHavingPropertyName(Properties[i].PName);
+					isAchievementAchieved = CheckForNewlyCompletedAchievementsHavingPropertyName(Properties[i].PName);
 				}
 			}
-			if (isAchievementAchieved)
+			if (!isAchievementAchieved)
 			{
 				SaveData();
 			}
@@ -354,8 +367,9 @@ namespace Assets.Script.AchievementManagers
 
 		public void SaveData()
 		{
-
-			var t = new Thread(WriteProcess);
+			DataManager.Instance.Gamedata.achievementData["Achievements"] = JsonConvert.SerializeObject(Achievements);
+			DataManager.Instance.Gamedata.achievementData["Properties"] = JsonConvert.SerializeObject(Properties);
+			var t = new Thread(WriteInFile);
 			t.Start();
 		}
 
