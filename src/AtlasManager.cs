@@ -46,7 +46,7 @@ public class AtlasManager : MonoBehaviour
 			{
 				_atlasLocks.Remove(atlasPath);
 				_atlasesInUse.Remove(atlasPath);
-				return null;
+				return LoadAtlasAtPath(atlasPath);
 			}
 		}
 
@@ -95,12 +95,23 @@ public class AtlasManager : MonoBehaviour
 			{
 				_atlasLocks.Remove(atlasPath);
 				_atlasesInUse.Remove(atlasPath);
+				LoadAtlasAtPathAsync(atlasPath, actionOnAtlasLoad);
 			}
 		}
 		else
 		{
 			Timing.RunCoroutine(LoadAsyncAtlas(atlasPath, delegate(Atlas atlas) 
 				{
+					Atlas existing;
+					if(_atlasesInUse.TryGetValue(atlasPath, out existing) && existing != null)
+					{
+						++_atlasLocks[atlasPath];
+						if(actionOnAtlasLoad != null)
+							actionOnAtlasLoad(existing);
+						return;
+					}
+					_atlasesInUse.Remove(atlasPath);
+					_atlasLocks.Remove(atlasPath);
 					_atlasesInUse.Add(atlasPath, Instantiate(atlas));
 					if(dontDestroyOnLoad)
 						DontDestroyOnLoad(_atlasesInUse[atlasPath]);
