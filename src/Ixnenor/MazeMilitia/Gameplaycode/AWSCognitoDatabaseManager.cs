@@ -47,7 +47,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 _propertyName = propName;
                 _propertyValue = value;
-                new System.Threading.Thread(SaveDataToDataSet).Start();
+                new System.Threading.Thread(() => SaveDataToDataSet(propName, value)).Start();
             }
             else
             {
@@ -57,7 +57,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void SaveDataToDataSet()
         {
-            AWSManager.SaveDataToDataSet(_propertyName, _propertyValue.ToString());
+            SaveDataToDataSet(_propertyName, _propertyValue);
+        }
+
+        void SaveDataToDataSet(string propName, object value)
+        {
+            AWSManager.SaveDataToDataSet(propName, value.ToString());
             AWSManager.Instance.SynchronizeCognitoData(null, false);
         }
 
