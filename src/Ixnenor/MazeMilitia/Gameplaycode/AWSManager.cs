@@ -214,6 +214,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             };
             dynamoClient.QueryAsync(request, (result) =>
             {
+                if (result.Exception != null)
+                {
+                    DebugHelper.Log(result.Exception.Message);
+                    return;
+                }
                 foreach (Dictionary<string, AttributeValue> item in result.Response.Items)
                 {
                     foreach (KeyValuePair<string, AttributeValue> pair in item)
@@ -240,6 +245,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
             dynamoClient.QueryAsync(request, (result) =>
             {
+                if (result.Exception != null)
+                {
+                    DebugHelper.Log(result.Exception.Message);
+                    return;
+                }
                 DebugHelper.Log("My Rank" + result.Response.Count);
             });
         }
