@@ -1,7 +1,7 @@
 /*
  * Switches the camera to first-person when aiming and remembers how to switch back. Execute
  * records an undo command with CameraManager before changing the mode. The handler for the static
- * gameRestart event, subscribed in the constructor, runs that undo.
+ * gameRestart event, subscribed when Execute runs, runs that undo and then unsubscribes.
  */
 using UnityEngine;
 
@@ -14,11 +14,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public AimWeaponCameraModeCommand()
         {
-            GameManager.gameRestart += OnGameRestart;
         }
 
         public void Execute()
         {
+            GameManager.gameRestart -= OnGameRestart;
+            GameManager.gameRestart += OnGameRestart;
             // This must run before the switch so that the undo captures the mode in use
             // beforehand. If that mode is already FPS, the undo is the no-op command.
             SetUndoCommand();
@@ -39,6 +40,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void OnGameRestart()
         {
+            GameManager.gameRestart -= OnGameRestart;
             if (CameraManager.Instance)
             {
                 CameraManager.Instance.UndoCameraMode();

@@ -1,7 +1,7 @@
 /*
  * Puts the camera in third-person for the death effect and records how to return. Execute stores
  * an undo with CameraManager before switching, using the no-op command when third-person is
- * already active. The gameRestart subscription made in the constructor runs that undo.
+ * already active. The handler for the gameRestart event, subscribed when Execute runs, runs that undo and then unsubscribes.
  */
 using UnityEngine;
 
@@ -13,12 +13,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private ICommand _noEffectCommand = new NoEffectCommand();
         public DeadEffectCameraModeCommand()
         {
-            GameManager.gameRestart += OnGameRestart;
         }
 
         public void Execute()
         {
-            
+            GameManager.gameRestart -= OnGameRestart;
+            GameManager.gameRestart += OnGameRestart;
             SetUndoCommand();
             GameManager.Instance.SetCameraMode(CameraMode.ThirdPerson,false);
         }
@@ -33,6 +33,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void OnGameRestart()
         {
+            GameManager.gameRestart -= OnGameRestart;
             CameraManager.Instance.UndoCameraMode();
         }
 
