@@ -9,7 +9,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
     {
         public bool Equals(Attacker other)
         {
-            return other.origin.GetHashCode() == origin.GetHashCode();
+            return other.origin?.GetHashCode() == origin?.GetHashCode();
         }
         public Transform origin;
         public Image image;
