@@ -17,6 +17,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 Instance = this;
                 DontDestroyOnLoad(gameObject);
             }
+            else if (Instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
 
             _myTransform = transform;
         }
