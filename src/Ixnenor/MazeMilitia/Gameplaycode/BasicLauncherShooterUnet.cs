@@ -160,7 +160,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         #region UnityMethods
 
-        private void Start()
+        private void OnEnable()
         {
             EventBulletDirectionAndPositionSend += OnSyncBulletDirectionAndPositionListener;
             EventFireInfoSend += OnSendFireInfoListener;
