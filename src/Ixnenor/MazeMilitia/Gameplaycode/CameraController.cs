@@ -97,6 +97,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 smoothFollow.heightDamping = .5f;
                 smoothFollow.rotationDamping = .8f;
             }
+            else if (target)
+                gameObject.GetComponent<UnityStandardAssets.Utility.SmoothFollow>().target = target.transform;
 
             if (target)
             {
