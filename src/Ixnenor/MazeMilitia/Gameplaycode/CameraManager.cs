@@ -99,7 +99,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             return _spectatorTargetIndex == -1 || _spectatorTargetList.Count == 0
                 ? GameManager.Instance.LocalPlayer
-                : _spectatorTargetList[_spectatorTargetIndex];
+                : _spectatorTargetList[GetCorrectSpectatorTargetIndex(_spectatorTargetIndex, _spectatorTargetList.Count)];
         }
 
         public PlayerManager GetNextSpectatorTarget()
