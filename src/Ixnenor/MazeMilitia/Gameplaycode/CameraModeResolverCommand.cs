@@ -18,6 +18,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             if (GameManager.Instance != null && GameManager.Instance.LocalPlayer != null && CameraManager.Instance!=null && GameManager.Instance.LocalPlayer.IsAlive())
             {
                 string currentWeaponName = GameManager.Instance.LocalPlayer.weaponManager.currentWeaponName;
+                if (string.IsNullOrEmpty(currentWeaponName))
+                {
+                    return;
+                }
                 byte currentWeaponId = GameManager.Instance.LocalPlayer.weaponManager.weapons[currentWeaponName].weaponId;
                 if (!string.IsNullOrEmpty(currentWeaponName) && !GameManager.Instance.LocalPlayer.weaponManager.SupportsCameraMode(currentWeaponId, CameraManager.Instance.cameraMode))
                 {
