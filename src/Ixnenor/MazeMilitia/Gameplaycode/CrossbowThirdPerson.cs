@@ -248,6 +248,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 }
             }
 
+            if (ReloadInput && currentammo < clipSize && ammo > 0)
+            {
+                reload();
+            }
+
             // The crosshair shows only when the weapon is ready to fire and not zoomed. Aiming or
             // reloading hides it.
             if (isreloading == false && canfire == true)
@@ -330,7 +335,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// </summary>
         public void fire()
         {
-            _currentAnimtionStateInfo = thirdPersonAnimationController.animator.GetCurrentAnimatorStateInfo(1);
+            _currentAnimtionStateInfo = thirdPersonAnimationController != null ? thirdPersonAnimationController.animator.GetCurrentAnimatorStateInfo(1) : default(AnimatorStateInfo);
             if ((_currentAnimtionStateInfo.fullPathHash != trooperFireHash && _currentAnimtionStateInfo.fullPathHash != trooperReloadHash) || HasAuthorityToUse == false)
             {
                 _weaponFirer.fire();
@@ -359,16 +364,16 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         }
         /// <summary>
         /// Starts only when layer 1 is free of the fire and reload states, reloading is allowed and
-        /// no reload is running; copies without authority skip these checks. The wait grows as the
-        /// state speed drops below 1: a 2 s clip at speed 0.8 waits 2 × (1 + 0.2) = 2.4 s.
+        /// no reload is running; copies without authority skip these checks. The wait is the clip
+        /// length divided by the state speed: a 2 s clip at speed 0.8 waits 2 / 0.8 = 2.5 s.
         /// </summary>
         public void reload()
         {
-            _currentAnimtionStateInfo = thirdPersonAnimationController.animator.GetCurrentAnimatorStateInfo(1);
+            _currentAnimtionStateInfo = thirdPersonAnimationController != null ? thirdPersonAnimationController.animator.GetCurrentAnimatorStateInfo(1) : default(AnimatorStateInfo);
             if (((_currentAnimtionStateInfo.fullPathHash != trooperFireHash && _currentAnimtionStateInfo.fullPathHash != trooperReloadHash) && canreload && isreloading == false )|| HasAuthorityToUse == false)
             {
                 inventory.ReloadWeapon();
-                Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length * (1f + (1f - reloadAnimationStateSpeed))));
+                Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length / reloadAnimationStateSpeed));
                 AudioManager.Instance.PlaySFX(reloadSound, myTransform, 100.0f);
                 myanimation[reloadAnim.name].speed = reloadAnimationStateSpeed;
                 myanimation.Play(reloadAnim.name);
@@ -396,7 +401,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// <summary>
         /// Blocks climbing, weapon switching and aiming for the whole wait. After 60% of the wait
         /// the clip is refilled and the arrow shown, and the locks are released at the end. With
-        /// the 2.4 s example, ammo arrives at 1.44 s and control returns at 2.4 s.
+        /// the 2.5 s example, ammo arrives at 1.5 s and control returns at 2.5 s.
         /// </summary>
         System.Collections.Generic.IEnumerator<float> setreload(float waitTime)
         {
@@ -439,7 +444,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             grenadethrower.gameObject.SendMessage("throwstuff");
             yield return Timing.WaitForSeconds(0.5f);
             retract = false;
-            canaim = true;
+            canaim = !isreloading;
             grenadethrower.gameObject.SetActive(false);
         }
 
