@@ -128,7 +128,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         private void DebitMissionCredits(int amount)
         {
-            MissionCredits += amount;
+            MissionCredits -= amount;
         }
 
         private void CreditGameCash(int amount)
@@ -138,7 +138,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         private void DebitGameDollars(int amount)
         {
-            GameCash += amount;
+            GameCash -= amount;
         }
 
         void Awake()
