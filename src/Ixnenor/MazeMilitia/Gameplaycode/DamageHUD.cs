@@ -44,7 +44,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             for (int i = 0; i < attackers.Count; i++)
             {
                 _tempAttacker1 = attackers[i];
-                if (_tempColor.a <= 0.0f || _tempAttacker1.origin == null)
+                if (((Graphic)_tempAttacker1.image).color.a <= 0.0f || _tempAttacker1.origin == null)
                 {
                     DespawnAttackerArrow(_tempAttacker1, i);
                     break;
