@@ -56,6 +56,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             // Unlike opening, the reset is instant. It also clears the flag, so the gate can open
             // again.
+            LeanTween.cancel(_leftDoor.gameObject);
+            LeanTween.cancel(_rightDoor.gameObject);
             EnableDoorCollider(true);
             _leftDoor.localPosition = _leftDoorStartingLocalPosition;
             _rightDoor.localPosition = _rightDoorStartingLocalPosition;

@@ -43,6 +43,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void ResetGate(GateController gateController)
         {
+            LeanTween.cancel(gateController.gateDoors.gameObject);
             gateController.gateDoors.localPosition = _startingLocalPosition;
             EnableDoorCollider(true, gateController);
             _isGateOpening =false;
