@@ -63,7 +63,7 @@ public static class Gameplay
         GameObject soldier = new GameObject("Enemy");
         soldier.SetActive(false);
         soldier.tag = "Enemy";
-        soldier.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        soldier.AddComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0.5f;
         SphereCollider sight = soldier.AddComponent<SphereCollider>();
         sight.isTrigger = true;
         sight.radius = 20f;

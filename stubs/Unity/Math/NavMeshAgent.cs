@@ -64,14 +64,15 @@ namespace UnityEngine.AI
             }
             Transform t = transform;
             Vector3 toTarget = m_Destination - t.position;
-            float left = toTarget.magnitude - stoppingDistance;
-            if (left <= 0f)
+            // it walks until it is inside its stopping distance (its last step may go on toward the destination)
+            float distance = toTarget.magnitude;
+            if (distance == 0f || distance < stoppingDistance)
             {
                 velocity = Vector3.zero;
                 return;
             }
-            Vector3 dir = toTarget / toTarget.magnitude;
-            float step = Math.Min(speed * dt, left);
+            Vector3 dir = toTarget / distance;
+            float step = Math.Min(speed * dt, distance);
             velocity = dir * speed;
             if (updatePosition) t.position += dir * step;
             Vector3 flat = new Vector3(dir.x, 0f, dir.z);

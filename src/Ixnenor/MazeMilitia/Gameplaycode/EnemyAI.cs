@@ -91,7 +91,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         private void Patrolling()
         {
-            if ((_enemySight.personalLastSighting == _enemySight.resetLastSightingPosition) ||
+            if ((_enemySight.personalLastSighting == _enemySight.resetLastSightingPosition) &&
                 (_navMeshAgent.remainingDistance < _navMeshAgent.stoppingDistance))
             {
                 _patrolTimer += Time.deltaTime;
