@@ -52,7 +52,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             if (targetedPlayers.ContainsKey(player))
             {
-                targetedPlayers.Remove(player);
+                targetedPlayers[player].Remove(enemy);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
             if (num_values >= values.Count)
             {
-                num_values = values.Count - 1;
+                num_values = values.Count;
             }
 
 
