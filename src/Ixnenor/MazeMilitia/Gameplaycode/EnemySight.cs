@@ -87,6 +87,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     _angle = Vector3.Angle(_direction, transform.forward);
                     if (_angle < fieldOfViewAngle * 0.5f)
                     {
+                        playerInSight = false;
                         if (Physics.Raycast(transform.position, _direction.normalized, out _hit,
                             _playerDetectorColllider.radius))
                         {
@@ -119,6 +120,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 playerInRange = false;
                 playerInSight = false;
+                if (other.transform == targetPlayer)
+                {
+                    targetPlayer = null;
+                    playerHealth = null;
+                }
                 Singleton<EnemyManager>.Instance.DeregisterEnemyWithTargetPlayer(other.GetComponent<PlayerHealth>(),
                     _ai);
             }
