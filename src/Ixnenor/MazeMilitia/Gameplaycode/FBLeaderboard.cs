@@ -22,6 +22,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         void OnEnable()
         {
             leaderBoard = AtlasManager.Instance.LoadAtlasAtPath("GUI/LeaderBoard");
+            top4BG.Clear();
+            top4Rank.Clear();
             AddTop4SpriteInList();
             ClearList();
             MyFB.Instance.GetSocialLeaderboard(ShowLeaderboard);
