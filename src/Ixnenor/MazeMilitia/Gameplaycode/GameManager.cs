@@ -569,7 +569,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 PlayerManager pManager = playersList[i];
                 positionIndex = GetNextSpawnPositionIndex();
-                _positionIndexes.Add(positionIndex);
                 RpcSetPlayersPosition((short)pManager.playerId.Id, positionIndex);
             }
 
@@ -749,7 +748,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             value++;
             if (value < 3)
             {
-                PlayerPrefs.SetInt("Feedback", value + 1);
+                PlayerPrefs.SetInt("Feedback", value);
             }
             MyFB.Instance.SaveMyScoreToFbLeaderboard(torrelio.ui.mazemilitia.DataManager.Instance.Gamedata.Kills);
             AudioManager.Instance.PlaySFX("Round Complete");
