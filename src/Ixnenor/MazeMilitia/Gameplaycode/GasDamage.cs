@@ -36,6 +36,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 {
                     _tempList.RemoveAt(i);
                     _tempPlayerList.RemoveAt(i);
+                    i--;
                 }
                 else
                     SendDamage(_tempPlayerList[i]);
