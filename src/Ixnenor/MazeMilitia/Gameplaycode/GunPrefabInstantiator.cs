@@ -42,7 +42,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                         gun.CreateLeftHandClip();
                     }
                     myWeaponCommonProperties.SetReferencesInWeapon(gun.gunReferences);
-                    this.InvokeAction(ClearGunReferences, 3f);
+                    if (!(characterType == CharacterType.ThirdPerson && createLeftHandClip))
+                        this.InvokeAction(ClearGunReferences, 3f);
                 }
             }
         }
