@@ -73,7 +73,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void HzInterstitialAdDisplayListener(string adState, string adTag)
         {
-            AudioManager.Instance.MuteAudio(false);
+            if (!adState.Equals("show")) AudioManager.Instance.MuteAudio(false);
 
             if (adState.Equals("show"))
             {
@@ -167,6 +167,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 }
                 else
                 {
+                    if (oncomplete != null) completedRewardBasedVideo = null;
                     ViewInterstitialAd(oncomplete, videoNotAvailableAction);
                     RequestRewardBasedVideo();
                 }
@@ -195,6 +196,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 else
                 {
                     RequestInterstitial();
+                    if (oncomplete != null) completeInterstitialSeen = null;
                     if (videoNotAvailableAction != null)
                     {
                         videoNotAvailableAction();
