@@ -22,9 +22,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             // playing.
             if (collision.relativeVelocity.magnitude > 2f && !myaudio.isPlaying)
             {
-                // Picks from indexes 1 to Length-1, then swaps the played clip into slot 0 so it
-                // cannot be picked next time.
-                int soundIndex = Random.Range(1, impactSounds.Length);
+                // Picks from indexes 1 to Length-1 (index 0 when only one clip is assigned), then
+                // swaps the played clip into slot 0 so it cannot be picked next time.
+                int soundIndex = impactSounds.Length > 1 ? Random.Range(1, impactSounds.Length) : 0;
                 myaudio.clip = impactSounds[soundIndex];
                 myaudio.pitch = 0.9f + 0.1f * Random.value;
                 myaudio.PlayOneShot(myaudio.clip);
