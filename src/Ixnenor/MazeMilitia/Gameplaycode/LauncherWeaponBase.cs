@@ -3,8 +3,8 @@
  * "Bullet" pool, and tracks ammo. Fire, reload and misfire logic live in strategy objects held in
  * the behaviour fields. The fire strategy calls SetAmmoTarget and then
  * SetBulletDirectionAndPosition to fix the spawn pose; Shoot then spends one round before
- * SpawnAllObjects creates the projectiles, flash, casing and sound. The barrel index currentOuter
- * is shared by the pose, flash and casing steps, and every Ammo change notifies the UI through
+ * SpawnAllObjects creates the projectiles, flash, casing and sound. The barrel point chosen by the
+ * pose step is shared by the flash and casing steps, and every Ammo change notifies the UI through
  * ammoUiUpdateCommand.
  */
 using PathologicalGames;
@@ -97,6 +97,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		/// advances it and wraps it to 0, so with 3 points the shots go 0, 1, 2, 0.
 		/// </summary>
 		public int currentOuter;
+		private int firedOuter;
 		public Vector3 missileposition;
 		protected Vector3 _bulletDirection;
         public Quaternion missileRotation;
@@ -117,9 +118,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 RaycastHit raycastHit;
                 if (Physics.Raycast(ray, out raycastHit, MaxAimRange))
                 {
-                    // A hit only updates the aim when the collider carries the projectile prefab's
-                    // tag. Any other hit leaves AimPoint and AimObject as they were.
-                    if (Missile != null && raycastHit.collider.CompareTag(Missile.tag))
+                    // A hit updates the aim unless the collider carries the projectile prefab's
+                    // tag. Such a hit leaves AimPoint and AimObject as they were.
+                    if (Missile == null || !raycastHit.collider.CompareTag(Missile.tag))
                     {
                         AimPoint = raycastHit.point;
                         AimObject = raycastHit.collider.gameObject;
@@ -142,7 +143,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             // along its forward axis rather than through the mouse position.
             if (Physics.Raycast(myTransform.position, myTransform.forward, out hit, MaxAimRange))   
             {
-                if (Missile != null && hit.collider.CompareTag(Missile.tag))
+                if (Missile == null || !hit.collider.CompareTag(Missile.tag))
 				{
 					AimPoint = hit.point;
                     AimObject = hit.collider.gameObject;
@@ -192,7 +193,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				audioSource = GetComponent<AudioSource>();
 				
 				if (!audioSource)
-					gameObject.AddComponent<AudioSource>();
+					audioSource = gameObject.AddComponent<AudioSource>();
 			}
 		}
 
@@ -223,6 +224,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			{
 				missileRotation = Quaternion.LookRotation(_bulletDirection - MissileOuter[currentOuter].position);
 				missileposition = MissileOuter[currentOuter].position;
+				firedOuter = currentOuter;
 				
 				currentOuter += 1;
 				
@@ -271,10 +273,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				Transform t = myTransform;
 				
 				// Casings come out of the current ShellOuter point when any are set, otherwise
-				// from the weapon itself. Because ShellOuter is indexed by the same currentOuter
+				// from the weapon itself. Because ShellOuter is indexed by the same barrel index
 				// as MissileOuter, it needs at least as many entries.
 				if(ShellOuter.Length > 0)
-					t = ShellOuter[currentOuter];	
+					t = ShellOuter[firedOuter];	
 
 				GameObject cloneShell = bulletPool.Spawn(Shell, t.position, UnityEngine.Random.rotation).gameObject;
 
@@ -297,7 +299,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				
 				if(MissileOuter.Length>0)
                 {
-                    muzzleEffect.transform.parent = MissileOuter[currentOuter];
+                    muzzleEffect.transform.parent = MissileOuter[firedOuter];
                 }
 			}
 		}
@@ -355,7 +357,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 						// A physics projectile inherits the owner's velocity when the owner has a
 						// Rigidbody. It then gets a one-off push of ForceShoot (8000 by default)
 						// along its jittered forward axis.
-						if (tempAmmoScript.myBody) {
+						if (tempAmmoScript && tempAmmoScript.myBody) {
 
                             if (Owner != null && Owner.GetComponent<Rigidbody>())
                             {
