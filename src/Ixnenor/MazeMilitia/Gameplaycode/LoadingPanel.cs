@@ -216,7 +216,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private void OnDisable()
         {
             loadingSetNo = -1;
-			textToShowText.text=string.Empty;
+			if (textToShowText != null) textToShowText.text=string.Empty;
             StopLoader();
 	        UnLoadTextures();
 	        customText = string.Empty;
