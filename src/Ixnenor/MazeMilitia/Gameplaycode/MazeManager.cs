@@ -25,10 +25,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             if (_currentMaze && _currentMaze.reflectionProbe != null)
             {
-                if (!_currentMaze.reflectionProbe.gameObject.activeInHierarchy)
+                if (isEnable && !_currentMaze.reflectionProbe.gameObject.activeInHierarchy)
                     _currentMaze.reflectionProbe.gameObject.SetActive(true);
-                _currentMaze.reflectionProbe.enabled = true;
-                _currentMaze.reflectionProbe.RenderProbe();
+                _currentMaze.reflectionProbe.enabled = isEnable;
+                if (isEnable)
+                    _currentMaze.reflectionProbe.RenderProbe();
             }
         }
 
@@ -55,7 +56,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void SetMiniMapTexture()
         {
-            if (GameManager.Instance.minimap.MapTexture == null)
+            if (_currentMaze != null && GameManager.Instance.minimap.MapTexture == null)
             {
                 _currentMinimap = Resources.Load<Texture2D>(_currentMaze.mazeName);
                 if (_currentMinimap != null)
