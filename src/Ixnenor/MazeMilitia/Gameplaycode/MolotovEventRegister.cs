@@ -23,7 +23,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             MainMenuManager.Instance.OnNonLauncherWeaponFired(gameObject.name);
             if (isFps)
                 _molotovThirdPerson.usageCount = _molotov.usageCount;
-            else
+            else if (_molotov)
                 _molotov.usageCount = _molotovThirdPerson.usageCount;
         }
 
