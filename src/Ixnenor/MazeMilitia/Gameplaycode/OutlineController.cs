@@ -1,8 +1,8 @@
 /*
  * Shows an object's outline only after it has been hit, sized for the current camera mode. The
  * width is zero on enable and while off-screen. It is set from DataManager's orthographic top-down
- * or perspective size on a collision, on returning to view after a hit, and on every camera mode
- * change.
+ * or perspective size on a collision, on returning to view after a hit, and on a camera mode
+ * change while hit.
  */
 using UnityEngine;
 using torrelio.ui.mazemilitia;
@@ -17,6 +17,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void OnCameraModeChanged()
         {
+            if (!isCollided)
+                return;
             SetOutlineWidth(CameraManager.Instance.cameraMode == CameraMode.TopView ? torrelio.ui.mazemilitia.DataManager.Instance.remoterOutlineOrhoSize : torrelio.ui.mazemilitia.DataManager.Instance.remoterOutlinePerspecSize);
 
         }
