@@ -93,7 +93,9 @@ public class PhotonPropertiesHelper {
 
     public static void MakeMeMasterClientIfNeeded () {
         if (PhotonNetwork.connected && PhotonNetwork.inRoom && !GetGameStartProperty ()) {
-            SetGameStartProperty (true);
+            ExitGames.Client.Photon.Hashtable igsTable = new ExitGames.Client.Photon.Hashtable ();
+            igsTable["IGS"] = true;
+            PhotonNetwork.room.SetCustomProperties (igsTable);
             if (NetworkManager.Instance && !PhotonNetwork.isMasterClient) {
                 NetworkManager.Instance.MakeMeMasterClient ();
             }
