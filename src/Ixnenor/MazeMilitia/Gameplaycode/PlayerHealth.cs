@@ -309,7 +309,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 {
                     _kevlarHealth = 100f;
                 }
-                else if (_health < 0f)
+                else if (_kevlarHealth < 0f)
                 {
                     _kevlarHealth = 0f;
                 }
