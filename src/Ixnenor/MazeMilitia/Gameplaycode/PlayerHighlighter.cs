@@ -98,9 +98,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
 		void OnDestroy ()
 		{
-			if (GameManager.Instance) {
-				GameManager.gameRestart -= OnGameRestart;
-			}
+			GameManager.gameRestart -= OnGameRestart;
 
 			if (player) {
 				player.playerId.startInitialization -= RegisterOnGameRestart;
