@@ -139,6 +139,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     {
                         ProfilePic = UserProfileInfo.GuestPicture;
                     }
+                    else
+                    {
+                        OnFbIdSet(_fbId, texture => ProfilePic = texture);
+                    }
                 } 
             }
         }
