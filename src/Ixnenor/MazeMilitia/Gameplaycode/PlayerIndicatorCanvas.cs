@@ -18,6 +18,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public float enableTime = 0.1f;
 
         private bool _isDisabled;
+        private bool _disablePending;
         private float _minYAnchor = 35f;
         private float _maxYAnchor = 40f;
         private bool _repositionPanel = true;
@@ -62,10 +63,13 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             this.CancelInvokeAction(_disabler);
             _isDisabled = false;
+            _disablePending = false;
             if (targetPlayer != null)
             {
                 if (!gameObject.activeInHierarchy ||  _targetPlayer.playerId.Id != targetPlayer.playerId.Id )
                 {
+                    if (_targetPlayer != null)
+                        UnRegisterMethods(_targetPlayer);
                     _targetPlayer = targetPlayer;
                     InitializePlayerIndicator(targetPlayer);
                     canvasGroup.alpha = 0f;
@@ -77,10 +81,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public void HaveSantaiJa(PlayerManager targetPlayer)
         {
-            if (!_isDisabled)
+            if (!_isDisabled && !_disablePending)
             {
+                _disablePending = true;
                 _disabler = this.InvokeAction(() =>
                 {
+                    _disablePending = false;
                     UnRegisterMethods(targetPlayer);
                     gameObject.SetActive(false);
                     _isDisabled = true;
