@@ -649,7 +649,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     {
                         WonRound();
                         collision.GetComponentInParent<GateController>().OpenGate();
-                        OnRoundVictory();
                         Timing.RunCoroutine(this.WinningCelebration());
                     }
                     else if(IsLocalPlayer() && IsAlive())
@@ -931,7 +930,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     GameManager.Instance.CheckForNotification();
                 if (ragdollController != null)
                 {
-                    ragdollController.EnableRagdoll(this.myTransform.position - playerHealth.GetLastAmmoShooter().transform.position, weaponManager.GetDeathImpactForceOf( playerHealth.GetDamageParameters().sourceId));
+                    GameObject lastShooter = playerHealth.GetLastAmmoShooter();
+                    Vector3 impactDirection = lastShooter != null ? this.myTransform.position - lastShooter.transform.position : -this.myTransform.forward;
+                    ragdollController.EnableRagdoll(impactDirection, weaponManager.GetDeathImpactForceOf( playerHealth.GetDamageParameters().sourceId));
                 }
             }
         }
