@@ -238,7 +238,7 @@ public class PrefabManager : MonoBehaviour {
 
 	private void GetLanPlayerReady()
 	{
-		if (_lanPrefabLoaded)
+		if (_player == null || _lanPrefabLoaded)
 			return;
 
 		// Components of every mode are removed first, whichever mode was active, so two modes'
@@ -257,7 +257,7 @@ public class PrefabManager : MonoBehaviour {
 
 	private void GetOnlinePlayerReady()
 	{
-		if (_onlinePrefabLoaded)
+		if (_player == null || _onlinePrefabLoaded)
 			return;
 
 		RemoveLanScripts ();
@@ -274,7 +274,7 @@ public class PrefabManager : MonoBehaviour {
 
 	private void GetOfflinePlayerReady()
 	{
-		if (_offlinePrefabLoaded)
+		if (_player == null || _offlinePrefabLoaded)
 			return;
 
 		RemoveLanScripts ();
@@ -291,15 +291,15 @@ public class PrefabManager : MonoBehaviour {
 
 	private void GetAIPlayerReady()
 	{
-		if (_aiPrefabLoaded)
+		if (_player == null || _aiPrefabLoaded)
 			return;
 		// AI play builds on the offline setup, which clears IsAI, and then turns IsAI on; the
-		// offline flag stays set alongside the AI flag.
+		// offline flag is cleared so a later offline request rebuilds the offline setup.
 		GetOfflinePlayerReady ();
 		SetAIVariablesInScripts (true);
 		_lanPrefabLoaded = false;
 		_onlinePrefabLoaded = false;
-		_offlinePrefabLoaded = true;
+		_offlinePrefabLoaded = false;
 		_aiPrefabLoaded = true;
 	}
 
