@@ -77,8 +77,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 if (GameManager.Instance)
                     GameManager.Instance.roundLimitReached -= OnRoundLimitReached;
 
-                // OnDestroy picks the view by isFps alone, without Start's fallback.
-                if (isFps)
+                // OnDestroy picks the view as Start does, with its fallback.
+                if (isFps && pulser)
                 {
                     if (pulser)
                         pulser.fireEvent -= OnFired;
