@@ -324,7 +324,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				if (canreload && !isreloading)
 				{
 					inventory.ReloadWeapon();
-					Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length * (1f + (1 - reloadAnimationStateSpeed))));
+					Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length / reloadAnimationStateSpeed));
 					AudioManager.Instance.PlaySFX(reloadSound, myTransform);
 					myanimation[reloadAnim.name].speed = reloadAnimationStateSpeed;
 					myanimation.Play(reloadAnim.name);

@@ -619,13 +619,13 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         }
 
         /// <summary>
-        /// Reload time is the clip length scaled by 1 + (1 - speed): a 2 s clip at speed 1 takes 2
-        /// s, and at speed 0.8 it takes 2 * 1.2 = 2.4 s. setreload adds the ammo at half of that
+        /// Reload time is the clip length divided by its speed: a 2 s clip at speed 1 takes 2
+        /// s, and at speed 0.8 it takes 2 / 0.8 = 2.5 s. setreload adds the ammo at half of that
         /// time.
         /// </summary>
         private void ReloadExecution()
         {
-            float time = myanimation[reloadAnim.name].length * (1 + (1 - reloadAnimationStateSpeed));
+            float time = myanimation[reloadAnim.name].length / reloadAnimationStateSpeed;
             Timing.RunCoroutine(setreload(time));
             AudioManager.Instance.PlaySFX(reloadSound, myTransform, 100f);
 

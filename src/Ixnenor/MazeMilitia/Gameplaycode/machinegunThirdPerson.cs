@@ -542,9 +542,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 // loaded and 50 in reserve, reload2Anim plays.
                 if ((currentammo > 6 || currentammo <= 0) && ammo >= 6)
                 {
-                    // The wait grows as the speed falls below 1: a 2 second clip at speed 0.8
-                    // gives 2 × (1 + 0.2) = 2.4 seconds.
-                    Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length * (1 + (1 - reloadAnimationStateSpeed))));
+                    // The wait is the clip's length at its speed: a 2 second clip at speed 0.8
+                    // gives 2 / 0.8 = 2.5 seconds.
+                    Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length / reloadAnimationStateSpeed));
                     AudioManager.Instance.PlaySFX(reloadSound, myTransform, 100.0F);
                     myanimation.Play(reloadAnim.name);
 
@@ -560,7 +560,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 }
                 else
                 {
-                    Timing.RunCoroutine(setreload(myanimation[reload2Anim.name].length * (1 + (1 - reloadAnimationStateSpeed))));
+                    Timing.RunCoroutine(setreload(myanimation[reload2Anim.name].length / reloadAnimationStateSpeed));
                     AudioManager.Instance.PlaySFX(reload2Sound, myTransform, 100.0F);
                     myanimation[reload2Anim.name].speed = reloadAnimationStateSpeed;
                     myanimation.Play(reload2Anim.name);

@@ -484,13 +484,13 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 thirdPersonAnimationController.SetTrigger("Reload");
             }
 
-            yield return Timing.WaitForSeconds(myanimation[toreloadAnim.name].length * (1f +(1 - reloadAnimationStateSpeed)) * 0.6f);
+            yield return Timing.WaitForSeconds(myanimation[toreloadAnim.name].length / reloadAnimationStateSpeed * 0.6f);
 
             Timing.RunCoroutine(ejectshell(shellejectdelay));
 
             bulletactivator = currentammo;
 
-            yield return Timing.WaitForSeconds(myanimation[toreloadAnim.name].length * (1 + (1 - reloadAnimationStateSpeed)) * 0.4f);
+            yield return Timing.WaitForSeconds(myanimation[toreloadAnim.name].length / reloadAnimationStateSpeed * 0.4f);
 
             while(currentammo != clipSize && ammo>=1) {
                 myanimation[reloadonceAnim.name].speed = reloadAnimationStateSpeed;
@@ -505,7 +505,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
                 AudioManager.Instance.PlaySFX(reloadonceSound, myTransform, 100);
                 bulletactivator += 1;
-                yield return Timing.WaitForSeconds(myanimation[reloadonceAnim.name].length * (1 + (1 -  reloadAnimationStateSpeed)));
+                yield return Timing.WaitForSeconds(myanimation[reloadonceAnim.name].length / reloadAnimationStateSpeed);
                 ammo -= 1;
                 currentammo += 1;
                 inventory.CurrentAmmo = currentammo;
@@ -523,7 +523,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 thirdPersonAnimationController.SetTrigger("ReloadEnd");
             }
 
-            yield return Timing.WaitForSeconds(myanimation[reloadlastAnim.name].length * (1 + (1 - reloadAnimationStateSpeed)) );
+            yield return Timing.WaitForSeconds(myanimation[reloadlastAnim.name].length / reloadAnimationStateSpeed );
 
             playercontrol.canclimb = true;
             isreloading = false;

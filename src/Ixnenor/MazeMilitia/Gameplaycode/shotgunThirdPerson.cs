@@ -364,7 +364,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 thirdPersonAnimationController.animator.SetFloat(Constants.ReloadAnimationSpeedId, reloadAnimationStateSpeed - thirdPersonAnimationSpeedCompensator);
                 thirdPersonAnimationController.SetTrigger("Reload");
             }
-            yield return MovementEffects.Timing.WaitForSeconds(myanimation[toreloadAnim.name].length * (1f + (1f - reloadAnimationStateSpeed)));
+            yield return MovementEffects.Timing.WaitForSeconds(myanimation[toreloadAnim.name].length / reloadAnimationStateSpeed);
             while (currentammo != clipSize && ammo >= 1)
             {
                 myanimation[reloadonceAnim.name].speed = reloadAnimationStateSpeed;
@@ -374,13 +374,13 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     thirdPersonAnimationController.SetTrigger("ReloadOnce");
                 }
 
-                yield return MovementEffects.Timing.WaitForSeconds(myanimation[reloadonceAnim.name].length * (1f + (1f - reloadAnimationStateSpeed)) * 0.4f);
+                yield return MovementEffects.Timing.WaitForSeconds(myanimation[reloadonceAnim.name].length / reloadAnimationStateSpeed * 0.4f);
                 AudioManager.Instance.PlaySFX(reloadonceSound, myTransform, 100f);
                 ammo--;
                 currentammo++;
                 inventory.CurrentAmmo = currentammo;
                 inventory.UpdateCurrentWeaponAmmo(ammo);
-                yield return MovementEffects.Timing.WaitForSeconds(myanimation[reloadonceAnim.name].length * (1f + (1f - reloadAnimationStateSpeed)) * 0.6f);
+                yield return MovementEffects.Timing.WaitForSeconds(myanimation[reloadonceAnim.name].length / reloadAnimationStateSpeed * 0.6f);
             }
             
             AudioManager.Instance.PlaySFX(reloadlastSound, myTransform, 100f);

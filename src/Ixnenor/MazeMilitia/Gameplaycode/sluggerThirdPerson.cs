@@ -391,7 +391,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			if (canreload && isreloading != true)
 			{
 				inventory.ReloadWeapon(); //increase rld counter
-				Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length * (1f + (1f - reloadAnimationStateSpeed))));
+				Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length / reloadAnimationStateSpeed));
 				AudioManager.Instance.PlaySFX(reloadSound, myTransform, 100f);
 				myanimation[reloadAnim.name].speed = reloadAnimationStateSpeed;
 				myanimation.Play(reloadAnim.name);

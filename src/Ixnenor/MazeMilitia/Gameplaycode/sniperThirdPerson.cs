@@ -659,7 +659,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				// Waits half the reload clip length, stretched by the same speed factor as
 				// setreload. For example, a 2 s clip at speed 0.8 gives 2 × 0.5 × (1 + 0.2) = 1.2
 				// s.
-				MovementEffects.Timing.RunCoroutine(deactivateShell( myanimation [reloadAnim.name].length * 0.5f * (1 + (1 - reloadAnimationStateSpeed))));
+				MovementEffects.Timing.RunCoroutine(deactivateShell( myanimation [reloadAnim.name].length * 0.5f / reloadAnimationStateSpeed));
 				MovementEffects.Timing.RunCoroutine(setreload());
 			}
 		}
@@ -833,7 +833,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			int oldammo=currentammo;
 			canaim=false;
 			// Wait half the reload time till ammo is refilled
-			yield return MovementEffects.Timing.WaitForSeconds (myanimation [reloadAnim.name].length * 0.5f * (1 + (1 - reloadAnimationStateSpeed)));
+			yield return MovementEffects.Timing.WaitForSeconds (myanimation [reloadAnim.name].length * 0.5f / reloadAnimationStateSpeed);
 			// Mathf.Clamp with the value equal to its minimum only ever caps it at ammo, so this
 			// adds the missing rounds limited by the reserve. For example, clip 20, 5 left and
 			// reserve 8 gives min(15, 8) = 8.
@@ -845,7 +845,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			ammo-=addition;
 			inventory.UpdateCurrentWeaponAmmo(ammo);
 			// Wait for another half the reload time till weapon loading is done, arm is up and body is normal
-			yield return MovementEffects.Timing.WaitForSeconds (myanimation [reloadAnim.name].length * 0.5f * (1 + (1 - reloadAnimationStateSpeed)));
+			yield return MovementEffects.Timing.WaitForSeconds (myanimation [reloadAnim.name].length * 0.5f / reloadAnimationStateSpeed);
 			AudioManager.Instance.PlaySFX ( readySound, myTransform, 100f);
 			// After the second half and the ready sound, a further ejectShellWaitTime passes
 			// before the locks are released.
