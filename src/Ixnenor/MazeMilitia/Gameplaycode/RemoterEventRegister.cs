@@ -115,18 +115,21 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
                 if (player.playerId.IsLocalPlayer())
                 {
-                    if (isFPS)
+                    if (remoter)
                     {
-                        if (remoter && remoterThirdPerson)
+                        if (remoterThirdPerson)
                         {
                             remoter.syncRemoteBombs -= remoterThirdPerson.OnSyncRemoteBombsListener;
-                            remoter.remoterPlaced -= OnRemoterPlaced;
-                            remoter.usableCountUsed -= OnUsableCountUsed;
                         }
+                        remoter.remoterPlaced -= OnRemoterPlaced;
+                        remoter.usableCountUsed -= OnUsableCountUsed;
                     }
-                    else if (remoter && remoterThirdPerson)
+                    if (remoterThirdPerson)
                     {
-                        remoterThirdPerson.syncRemoteBombs -= remoter.OnSyncRemoteBombsListener;
+                        if (remoter)
+                        {
+                            remoterThirdPerson.syncRemoteBombs -= remoter.OnSyncRemoteBombsListener;
+                        }
                         remoterThirdPerson.remoterPlaced -= OnRemoterPlaced;
                         remoterThirdPerson.usableCountUsed -= OnUsableCountUsed;
                     }
