@@ -14,6 +14,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public List<RendererMaterialPair> rendererMaterialPairs = new List<RendererMaterialPair>();
 
+        private readonly List<Material> createdMaterials = new List<Material>();
+
         private void OnEnable()
         {
             LoadMaterials();
@@ -24,8 +26,26 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         }
 
+        private void OnDestroy()
+        {
+            ReleaseCreatedMaterials();
+        }
+
+        private void ReleaseCreatedMaterials()
+        {
+            for (int i = 0; i < createdMaterials.Count; i++)
+            {
+                if (createdMaterials[i] != null)
+                {
+                    Destroy(createdMaterials[i]);
+                }
+            }
+            createdMaterials.Clear();
+        }
+
         private void LoadMaterials()
         {
+            ReleaseCreatedMaterials();
             for (int i = 0; i < rendererMaterialPairs.Count; i++)
             {
                 if (rendererMaterialPairs[i].renderers != null)
@@ -33,6 +53,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     // The material name must resolve to a Material under Resources, and each
                     // enable makes a new copy per pair.
                     Material tempMat = Instantiate(Resources.Load<Material>(rendererMaterialPairs[i].materialName));
+                    createdMaterials.Add(tempMat);
                     for (int k = 0; k < rendererMaterialPairs[i].renderers.Count; k++)
                     {
                         Renderer tempRenderer = rendererMaterialPairs[i].renderers[k];
