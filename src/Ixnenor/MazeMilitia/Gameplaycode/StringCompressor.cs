@@ -129,10 +129,15 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				var buffer = new byte[dataLength];
 
 				ms.Position = 0;
+				int total = 0;
 				using( var gs = new GZipStream( ms , CompressionMode.Decompress ) )
-					gs.Read( buffer , 0 , buffer.Length );
+				{
+					int read;
+					while( total < buffer.Length && ( read = gs.Read( buffer , total , buffer.Length - total ) ) > 0 )
+						total += read;
+				}
 
-				return Encoding.UTF8.GetString( buffer );
+				return Encoding.UTF8.GetString( buffer , 0 , total );
 			}
 		}
     }
