@@ -45,6 +45,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode{
 
 
         float _lastUpdateTime;
+        float _lastSampleTime;
         public float updateTime = .033333f;
 
         void OnMovementDetected(float xInput,float yInput){
@@ -123,6 +124,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode{
 	    void LateUpdate () {
             if (_lastPosition == Constants.vector3Zero) {
                 _lastPosition = player.transform.position;
+                _lastSampleTime = Time.time;
                 return;
     		}
 
@@ -130,7 +132,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode{
                 if (Time.time - _lastUpdateTime < updateTime) {
                     return;
                 }
-    			_deltaTime = Time.deltaTime;
+    			_deltaTime = Time.time - _lastSampleTime;
     			_playerPosition = player.transform.position;
                 worldDeltaPosition = _playerPosition;
             worldDeltaPosition.x -= _lastPosition.x;worldDeltaPosition.y-= _lastPosition.y;worldDeltaPosition.z-=_lastPosition.z;
@@ -167,6 +169,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode{
     				}
     			}
     			_lastPosition = _playerPosition;
+    			_lastSampleTime = Time.time;
 
     		}
         }
