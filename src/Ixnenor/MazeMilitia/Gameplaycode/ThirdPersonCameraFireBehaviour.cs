@@ -41,7 +41,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 t += Time.deltaTime / cameraTransitionTime;
                 _targetPosition = FastImplementations.V3Lerp(myTransform.localPosition, fireLocalPosition, Time.deltaTime * cameraTransitionSpeed);
-                if (t < cameraTransitionTime)
+                if (t < 1f)
                 {
                     _lastPosition = _targetPosition;
                     myTransform.localPosition = _lastPosition;
@@ -56,7 +56,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     _targetPosition = FastImplementations.V3Lerp(myTransform.localPosition, _startingLocalPosition, Time.deltaTime * cameraTransitionSpeed * 0.25f);
                     myTransform.localRotation = Quaternion.Lerp(myTransform.localRotation, _startingLocalRotation, Time.deltaTime * cameraTransitionSpeed * 0.25f);
                     myTransform.parent.localRotation = Quaternion.Lerp(myTransform.parent.localRotation, _startingParentLocalRotation, Time.deltaTime * cameraTransitionSpeed * 0.25f);
-                    if (t1 < cameraTransitionTime * 4)
+                    if (t1 < 1f)
                     {
                         _lastPosition = _targetPosition;
                         myTransform.localPosition = _lastPosition;
