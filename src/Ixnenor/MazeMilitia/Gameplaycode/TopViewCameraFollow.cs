@@ -115,6 +115,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             }
             else
             {
+                if (!GameManager.Instance)
+                {
+                    return;
+                }
                 if (GameManager.Instance.LocalPlayer.IsAlive() || _isSpectatorMode)
                 {
                     if (target != null)
