@@ -134,7 +134,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             myTransform = transform;
         }
 
-        void Start ()
+        void OnEnable ()
         {
             EventTSync+= SetTargetTransformData;
             EventTSyncCompressed+= SetTargetTransformData;
