@@ -15,6 +15,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private Vector3[] path2Points;
         private LTSpline bezierPath;
         private LTSpline bezierPath2;
+        private const string rotateCoroutineTag = "UIBackgroundCameraRotate";
 
 
         public void StartCameraRun()
@@ -33,7 +34,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     myTransform.Rotate(Constants.vector3Down, Time.deltaTime * 2);
                 }).setOnComplete(() =>
                 {
-                    Timing.RunCoroutine(RotateAroundMaze());
+                    Timing.RunCoroutine(RotateAroundMaze(), rotateCoroutineTag);
                 });
             }
         }
@@ -47,7 +48,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             }).setOnComplete(() =>
             {
                 myTransform.LookAt(myTransform.parent);
-                Timing.RunCoroutine(RotateAroundMaze());
+                Timing.RunCoroutine(RotateAroundMaze(), rotateCoroutineTag);
             });
         }
 
@@ -77,7 +78,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         private void OnDestroy()
         {
-            Timing.KillCoroutines(); //just to be safe
+            Timing.KillCoroutines(rotateCoroutineTag); //just to be safe
         }
 
         private IEnumerator<float> RotateAroundMaze()
