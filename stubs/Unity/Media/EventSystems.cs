@@ -65,6 +65,21 @@ namespace UnityEngine.EventSystems
         public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public InputButton button { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public bool eligibleForClick { get; set; }
+    }
+
+    public static class ExecuteEvents
+    {
+        // The object itself or the nearest parent with a component that handles T.
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                if (t.gameObject.GetComponents<T>().Length > 0) return t.gameObject;
+            }
+            return null;
+        }
     }
 
     public interface IEventSystemHandler

@@ -16,7 +16,15 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             CheckBehaviourForNull();
             if (isScale)
             {
-                buttonAnimationBehaviour.ScaleDown(gameObject, LeanTweenType.easeInSine, .1f);
+                var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(eventData.pointerCurrentRaycast.gameObject);
+                if (eventData.eligibleForClick && clickHandler == gameObject)
+                {
+                    buttonAnimationBehaviour.ScaleDown(gameObject, LeanTweenType.easeInSine, .1f);
+                }
+                else
+                {
+                    buttonAnimationBehaviour.ScaleUp(gameObject, LeanTweenType.easeOutSine, .1f);
+                }
             }
         }
         #endregion
