@@ -24,7 +24,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public static Vector3 RandomHorizontalDirection()
         {
-            return (UnityEngine.Random.rotation * Vector3.up).normalized;
+            return HorizontalVector(UnityEngine.Random.rotation * Vector3.forward).normalized;
         }
         #region Renderer
         /// <summary>
@@ -209,7 +209,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public static Vector3 GetRandomDirection()
         {
-            return new Vector3(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f)).GetNormalize();
+            return UnityEngine.Random.onUnitSphere;
         }
 
         public static int RoundToNearestInt(float value)
@@ -521,6 +521,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 text.color = tempcolor;
                 yield return 0f;
             }
+            tempcolor.a = target;
+            text.color = tempcolor;
         }
 
         public static IEnumerator<float> ScaleRectTransform(RectTransform rectTransform, float from = 1.0f, float to = 1.1f, float timeForOneCycle = 1.0f, LeanTweenType tweenType = LeanTweenType.easeOutQuad)
@@ -555,6 +557,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 canvasGroup.alpha = currentAlpha.Lerp(targetAlpha, t);
                 yield return 0f;
             }
+            canvasGroup.alpha = targetAlpha;
             if (endAction != null)
                 endAction();
         }
