@@ -785,11 +785,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         void LoadWeaponData()
         {
-            for (int i = 0; i < weapons.Count; i++)
+            foreach (WeaponCommonProperties weapon in weapons.Values)
             {
-                if (weapons[weaponIdMapping[weaponIndexes[i]]].weaponType != WeaponType.Thrown)
+                if (weapon.weaponType != WeaponType.Thrown)
                 {
-                    weapons[weaponIdMapping[weaponIndexes[i]]].LoadWeaponData();
+                    weapon.LoadWeaponData();
                 }
             }
             for (int i = 0; i < weaponsThirdPerson.Count; i++)
