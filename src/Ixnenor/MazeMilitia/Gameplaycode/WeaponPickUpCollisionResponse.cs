@@ -33,7 +33,8 @@ public class WeaponPickUpCollisionResponse : IPlayerCollisionResponse
 			_partner = collisionPartnerPlayer;
 			if (ownerPlayer.propackEffector.IsProPackAvailable()) {
 				MainMenuManager.Instance.inGamePlayui.WeaponPickupCollision (true, collisionPartnerPlayer.playerId.PlayerName, collisionPartnerPlayer.weaponManager.currentWeapon.weaponName, delegate {
-					_partner.playerRespawned -= CloseGunPickupUi;
+					collisionPartnerPlayer.playerRespawned -= CloseGunPickupUi;
+					_enablePickupGun = false;
 					_owner = null;
 					_partner = null;
 
@@ -57,7 +58,7 @@ public class WeaponPickUpCollisionResponse : IPlayerCollisionResponse
 
 	void CloseGunPickupUi ()
 	{
-		if (_owner!=null && _owner.playerId.IsLocalPlayer () && _partner.CompareTag ("Enemy")) {
+		if (_owner!=null && _partner!=null && _owner.playerId.IsLocalPlayer () && _partner.CompareTag ("Enemy")) {
 			MainMenuManager.Instance.inGamePlayui.WeaponPickupCollision (false, null, null, null, false);
 			_partner.playerRespawned -= CloseGunPickupUi;
 			_enablePickupGun = false;
