@@ -96,7 +96,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                         {
                             player.Damage(new DamageParameters()
                             {
-                                damage = damage * (1.0f - (Vector3.Distance(transform.position, gohero) / radius)),
+                                damage = damage * Mathf.Max(0.0f, 1.0f - (Vector3.Distance(transform.position, gohero) / radius)),
                                 sourceId = sourceWeaponId,
                                 originalSource = owner.transform,
                                 damageType = DamageParameters.DamageType.explosion
