@@ -69,7 +69,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 if (_tempList.Contains(other.transform.root))
                     return;
 
-                PlayerManager p = playerObjectProvider.GetPlayer(other.name);
+                PlayerManager p = playerObjectProvider.GetPlayer(other.transform.root.name);
                 if (p != null)
                 {
                     _tempList.Add(other.transform.root);

@@ -77,7 +77,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     return;
                 }
 
-                PlayerManager player = playerObjectProvider.GetPlayer(other.name);
+                PlayerManager player = playerObjectProvider.GetPlayer(other.transform.root.name);
                 if (player != null)
                 {
                     _tempList.Add(other.transform.root);
