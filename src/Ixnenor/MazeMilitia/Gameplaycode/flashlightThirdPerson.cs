@@ -147,7 +147,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		{
 			// Reads animator layer 1. While it is in the trooperFire or trooperReload state, a new
 			// swing is ignored, so a swing already playing is not restarted.
-			_currentAnimatorStateInfo = thirdPersonAnimationController.animator.GetCurrentAnimatorStateInfo(1);
+			_currentAnimatorStateInfo = (thirdPersonAnimationController != null) ? thirdPersonAnimationController.animator.GetCurrentAnimatorStateInfo(1) : default(AnimatorStateInfo);
 			if ((_currentAnimatorStateInfo.fullPathHash == _trooperFireHash || _currentAnimatorStateInfo.fullPathHash == _trooperReloadHash) && HasAuthorityToUse)
 			{
 				return;
