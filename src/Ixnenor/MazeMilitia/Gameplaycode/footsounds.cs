@@ -20,10 +20,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		{
 			if (!myaudio.isPlaying)
 			{
-				// Picks an index from 1 to Length-1. After playing, the clip is swapped into slot
+				// Picks an index from 1 to Length-1 (0 when there is only one clip). After playing, the clip is swapped into slot
 				// 0 so the next collision cannot repeat it. For example, [A,B,C] with pick 2
 				// becomes [C,B,A].
-				int num = UnityEngine.Random.Range(1, Sounds.Length);
+				int num = UnityEngine.Random.Range(Sounds.Length > 1 ? 1 : 0, Sounds.Length);
 				myaudio.clip = Sounds[num];
 				// Pitch ranges from 0.9 to 1.0.
 				myaudio.pitch = 0.9f + 0.1f * UnityEngine.Random.value;
