@@ -374,9 +374,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     // Materials are compared by hash code so the swap and the scope camera toggle
                     // happen only on the frame the state changes; all four references must be set
                     // for either to run.
-                    if (scope && scope.material && scopeMaterialAim && scope.material.GetHashCode() != scopeMaterialAim.GetHashCode())
+                    if (scope && scope.sharedMaterial && scopeMaterialAim && scope.sharedMaterial.GetHashCode() != scopeMaterialAim.GetHashCode())
                     {
-                        scope.material = scopeMaterialAim;
+                        scope.sharedMaterial = scopeMaterialAim;
                         scopeCamera.gameObject.SetActive(true);
                     }
                     if ((int)characterType == (int)CharacterType.FPS)
@@ -393,9 +393,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 else
                 {
                     inaccuracy = spreadNormal;
-                    if (scope && scope.material && scopeMaterial && scope.material.GetHashCode() != scopeMaterial.GetHashCode())
+                    if (scope && scope.sharedMaterial && scopeMaterial && scope.sharedMaterial.GetHashCode() != scopeMaterial.GetHashCode())
                     {
-                        scope.material = scopeMaterial;
+                        scope.sharedMaterial = scopeMaterial;
                         scopeCamera.gameObject.SetActive(false);
                     }
                                        
@@ -652,9 +652,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private void SetGunClipPosition()
         {
             defaultGunClipTransform.gameObject.SetActive(false);
-            gunClipTransform.gameObject.SetActive(true);
             if (gunClipTransform != null)
+            {
+                gunClipTransform.gameObject.SetActive(true);
                 gunClipTransform.localPosition = reloadLocalPositionOfGunClip;
+            }
 
         }
 
@@ -664,9 +666,11 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         private void ResetGunClipPosition()
         {
             defaultGunClipTransform.gameObject.SetActive(true);
-            gunClipTransform.gameObject.SetActive(false);
             if (gunClipTransform != null)
+            {
+                gunClipTransform.gameObject.SetActive(false);
                 gunClipTransform.localPosition = gunclipStartingLocalPosition;
+            }
         }
 
         /// <summary>
@@ -715,7 +719,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         void ejectshellMethod(float waitTime)
         {
             if (HasAuthorityToUse)
-                PoolManager.Pools["Bullet"].Spawn(shell, shellPos.transform.position, shellPos.transform.rotation);
+                Timing.RunCoroutine(ejectshell(waitTime));
         }
 
         IEnumerator<float> deactivateShell(float waitTime)
