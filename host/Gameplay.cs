@@ -364,10 +364,13 @@ public static class Gameplay
         }
     }
 
-    // The thrown grenade (a pooled body) and the explosion it spawns.
+    // The thrown grenade (a pooled body on the projectiles' layer, which the project's layers let pass
+    // through the local player who throws it) and the explosion it spawns.
     static Transform Grenade()
     {
         GameObject grenade = new GameObject("Grenade");
+        grenade.layer = LayerMask.NameToLayer("Projectiles");
+        Physics.IgnoreLayerCollision(grenade.layer, LayerMask.NameToLayer("Player"));
         grenade.AddComponent<SphereCollider>();
         grenade.AddComponent<Rigidbody>();
         GameObject explosion = new GameObject("Explosion");

@@ -77,6 +77,12 @@ namespace UnityEngine
             return Cast(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { PhysicsWorld.ignoredLayers.Add((layer1, layer2)); PhysicsWorld.ignoredLayers.Add((layer2, layer1)); }
+            else { PhysicsWorld.ignoredLayers.Remove((layer1, layer2)); PhysicsWorld.ignoredLayers.Remove((layer2, layer1)); }
+        }
+
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             var found = new List<Collider>();
@@ -160,6 +166,8 @@ namespace UnityEngine
         }
 
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>(new PairComparer());
+        // the project's layer collision matrix: pairs of layers that pass through each other
+        internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
         private static readonly Dictionary<(Type, string), MethodInfo> handlers = new Dictionary<(Type, string), MethodInfo>();
 
         // colliders of live, active objects that are enabled
@@ -203,6 +211,7 @@ namespace UnityEngine
                     Collider a = all[i], b = all[j];
                     if (bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) continue;
                     if (a.transform.IsChildOf(b.transform) || b.transform.IsChildOf(a.transform)) continue;
+                    if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     bool dynamicA = bodies[i] != null && !bodies[i].isKinematic, dynamicB = bodies[j] != null && !bodies[j].isKinematic;
                     if (!trigger && !dynamicA && !dynamicB) continue;

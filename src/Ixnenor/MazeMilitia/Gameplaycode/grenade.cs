@@ -28,7 +28,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             Timing.RunCoroutine(waitanddestroy().CancelWith(gameObject));
         }
 
-        void update()
+        void Update()
         {
             if (tempHitPoints <= 0)
             {
