@@ -197,7 +197,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             SetRuntimeAnimatorController();
 
-            defaultGunClipTransform.gameObject.SetActive(true);
+            if (defaultGunClipTransform != null)
+                defaultGunClipTransform.gameObject.SetActive(true);
 
 
             if (gunClipTransform != null)
@@ -546,6 +547,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     // gives 2 / 0.8 = 2.5 seconds.
                     Timing.RunCoroutine(setreload(myanimation[reloadAnim.name].length / reloadAnimationStateSpeed));
                     AudioManager.Instance.PlaySFX(reloadSound, myTransform, 100.0F);
+                    myanimation[reloadAnim.name].speed = reloadAnimationStateSpeed;
                     myanimation.Play(reloadAnim.name);
 
                     if (thirdPersonAnimationController != null)

@@ -194,7 +194,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 	private void OnEnable()
 	{
 		SetRuntimeAnimatorController();
-		defaultGunClipTransform.gameObject.SetActive(true);
+		if (defaultGunClipTransform != null)
+			defaultGunClipTransform.gameObject.SetActive(true);
 		if (gunClipTransform != null)
 			gunClipTransform.gameObject.SetActive(false);
 		if(myanimation!=null)

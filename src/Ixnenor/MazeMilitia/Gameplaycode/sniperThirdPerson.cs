@@ -421,7 +421,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			}
 
 			// Reset default gun clip transform active status to true
-			defaultGunClipTransform.gameObject.SetActive (true);
+			if (defaultGunClipTransform != null) {
+				defaultGunClipTransform.gameObject.SetActive (true);
+			}
 
 			// Set animation
 			if (myanimation != null) {
