@@ -22,9 +22,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
 		public Rigidbody body;
 
+		private float startHitpoints;
+
 		void Awake ()
 		{
 			body = GetComponent<Rigidbody>();
+			startHitpoints = hitpoints;
 		}
 
 		/// <summary>
@@ -41,9 +44,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			}
 			
 			EnableTrigger(true);
+			hitpoints = startHitpoints;
 		}
 
-		void update ()
+		void Update ()
 		{
 			if (hitpoints <= 0.0f)
 			{
