@@ -431,9 +431,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             int oldammo = currentammo;
             handbomb.gameObject.SetActive(true);
             yield return Timing.WaitForSeconds(waitTime * .5f);
-            currentammo = Mathf.Clamp(clipSize, clipSize - oldammo, ammo);
+            currentammo = oldammo + Mathf.Min(clipSize - oldammo, ammo);
             inventory.CurrentAmmo = currentammo;
-            ammo = ammo - Mathf.Clamp(clipSize, clipSize, ammo);
+            ammo = ammo - (currentammo - oldammo);
             inventory.UpdateCurrentWeaponAmmo(ammo);
             yield return Timing.WaitForSeconds(waitTime * .5f);
             inventory.CanSwitch = true;
