@@ -442,7 +442,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 if (canreload && !isreloading)
                 {
-                    GetComponent<WeaponCommonProperties>().reloadTime = ((ammo >= clipSize) ? clipSize - currentammo : ammo) * perBulletReloadTime + extraReloadTime;
+                    GetComponent<WeaponCommonProperties>().reloadTime = Mathf.Min(clipSize - currentammo, ammo) * perBulletReloadTime + extraReloadTime;
                     inventory.ReloadWeapon();
                     Timing.RunCoroutine(setreload());
                 }
