@@ -476,7 +476,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			shieldInLeftHand.gameObject.SetActive(false);
 			
 			yield return Timing.WaitForSeconds(0.5f);
-			this.shieldInLeftHand.gameObject.SetActive(false);
+			this.shieldInLeftHand.gameObject.SetActive(true);
 			this.retract = false;
 			this.canaim = true;
 			this.grenadethrower.gameObject.SetActive(false);
