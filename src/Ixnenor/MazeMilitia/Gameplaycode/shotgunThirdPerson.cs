@@ -320,7 +320,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 {
                     if (!isreloading)
                     {
-                        int count = ammo;
+                        int count = Mathf.Min(ammo, clipSize - currentammo);
                         if (ammo >= clipSize)
                         {
                             count = clipSize - currentammo;
