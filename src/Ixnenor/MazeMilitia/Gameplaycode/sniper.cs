@@ -182,12 +182,12 @@ namespace Ixnenor.MazeMilitia.Gameplaycode {
 
            
 
-			if (_currentField - nextField > 0.02f || _currentField - nextField < 0.02f) {
+			if (_currentField - nextField > 0.02f || _currentField - nextField < -0.02f) {
 				_newField = FastImplementations.Lerp (_currentField, nextField, _dt * 2f);
 				_currentMainCamera.fieldOfView = _newField;
 			}
 
-			if (_currentFieldWeapon - weaponnextfield > 0.02f || _currentFieldWeapon - weaponnextfield < 0.02f) {
+			if (_currentFieldWeapon - weaponnextfield > 0.02f || _currentFieldWeapon - weaponnextfield < -0.02f) {
 				_newfieldweapon = FastImplementations.Lerp (_currentFieldWeapon, weaponnextfield, _dt * 2f);
 				weaponcamera.fieldOfView = _newfieldweapon;
 			}
@@ -219,9 +219,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode {
 				
 				if (AimInput && canaim) {
 					inaccuracy = spreadAim;
-					if (scope != null && scope.material.GetHashCode () != scopeMaterialAim.GetHashCode ()) {
+					if (scope != null && scope.sharedMaterial.GetHashCode () != scopeMaterialAim.GetHashCode ()) {
 						
-						scope.material = scopeMaterialAim;
+						scope.sharedMaterial = scopeMaterialAim;
 						scopeCamera.gameObject.SetActive (true);
 					}
 					if (!FastImplementations.Equal (_tempLocalPosition, aimposition, 1e-07f)) {
@@ -237,9 +237,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode {
 
 				} else {
 					inaccuracy = spreadNormal;
-					if (scope != null && scope.material.GetHashCode () != scopeMaterial.GetHashCode ()) {
+					if (scope != null && scope.sharedMaterial.GetHashCode () != scopeMaterial.GetHashCode ()) {
 						
-						scope.material = scopeMaterial;
+						scope.sharedMaterial = scopeMaterial;
 						scopeCamera.gameObject.SetActive (false);
 					}
 					if (!FastImplementations.Equal (_tempLocalPosition, normalposition, 1e-07f)) {
@@ -342,8 +342,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode {
 			if (!myanimation.isPlaying && canreload && !isreloading) {
 				inventory.ReloadWeapon ();
 				Timing.RunCoroutine (setreload ());
-				AudioManager.Instance.PlaySFX (reloadSound, myTransform);
-				myanimation.Play (reloadAnim.name);
 			}
 		}
 
