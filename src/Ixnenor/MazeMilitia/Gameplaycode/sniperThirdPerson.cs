@@ -753,6 +753,8 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				if (currentammo <= 0) {
 					reload ();
 					yield return 0;
+					canFire = true;
+					yield break;
 				}
 				flashthemuzzleMethod();
 				weaponfirer.fire ();
