@@ -32,8 +32,10 @@ public class NativeSettingApp : MonoBehaviour
 		get
 		{
             // Looked up again through a new AndroidJavaClass on every access.
-            return new AndroidJavaClass("com.unity3d.player.UnityPlayer")
-                                    .GetStatic<AndroidJavaObject>("currentActivity");
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            {
+                return unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            }
 		}		
 	}
 
@@ -43,7 +45,8 @@ public class NativeSettingApp : MonoBehaviour
         {
             bool errorOccured = false;
         
-            AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
+            AndroidJavaObject activity = currentActivity;
+            AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
             AndroidJavaObject intentObject = null;
             try
             {
@@ -56,9 +59,10 @@ public class NativeSettingApp : MonoBehaviour
             // Skipped when the lookup threw, so no activity is started.
             if(!errorOccured)
             {          
-                currentActivity.Call("startActivity", intentObject); 
+                activity.Call("startActivity", intentObject); 
             }
             packageManager.Dispose();
+            activity.Dispose();
             if (intentObject != null)
             {
                 intentObject.Dispose();
