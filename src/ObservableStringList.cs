@@ -18,6 +18,7 @@ public class ObservableStringList
 
     public void OnListChangedReturnsCommaSeperated()
     {
+        OnListChanged();
         if (listChangedReturnsCommaSeperated != null)
         {
             List<byte> ids = new System.Collections.Generic.List<byte>();
