@@ -19,6 +19,7 @@ public class ObservableStringListForPlayer
 
     public void OnListChangedReturnsCommaSeperated()
     {
+        OnListChanged();
         if (listChangedReturnsCommaSeperated != null)
         {
 
