@@ -52,12 +52,12 @@ public class RigidbodySync : NetworkBehaviour
     void SetRigidbodyRotation(Quaternion rotation) { }
 
     /// <summary>
-    /// Runs on clients when the server changes the SyncVar, overwriting the local physics velocity
-    /// with what the owning player sent.
+    /// Runs on clients when the server changes the SyncVar, overwriting the physics velocity of
+    /// copies other than the local player's with what the owning player sent.
     /// </summary>
-    void SetRigidbodyVelocity(Vector3 velocity) { _rigidbody.velocity = velocity; }
+    void SetRigidbodyVelocity(Vector3 velocity) { if (!isLocalPlayer) _rigidbody.velocity = velocity; }
 
-    void SetRigidbodyAngularVelocity(Vector3 angularVelocity) { _rigidbody.angularVelocity = angularVelocity; }
+    void SetRigidbodyAngularVelocity(Vector3 angularVelocity) { if (!isLocalPlayer) _rigidbody.angularVelocity = angularVelocity; }
 
     #endregion
 
