@@ -73,7 +73,7 @@ public class ScreenShot : MonoBehaviour
             if (playerid.Length < idLength)
             {
                 startIndex = 0;
-                length = playerid.Length - 1;
+                length = playerid.Length;
             }
             else
             {
