@@ -12,6 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Firebase.RemoteConfig;
 using System;
+using System.Globalization;
 using MovementEffects;
 
 public class UpdateChecker : MonoBehaviour
@@ -26,7 +27,7 @@ public class UpdateChecker : MonoBehaviour
     /// </summary>
     public bool remoteValueInitiliazed;
     /// <summary>
-    /// FetchComplete calls the subscribers when the last fetch succeeded, just before the fetched
+    /// FetchComplete calls the subscribers when the last fetch succeeded, just after the fetched
     /// values are activated.
     /// </summary>
     public Action remoteValuesFetched;
@@ -488,10 +489,10 @@ public class UpdateChecker : MonoBehaviour
         switch (info.LastFetchStatus)
         {
             case LastFetchStatus.Success:
-                // Listeners run before ActivateFetched, so values they read at that moment are
-                // still the previously active set.
-                OnRemoteValuesFetched();
+                // Listeners run after ActivateFetched, so values they read at that moment are
+                // the newly activated set.
                 bool activated = FirebaseRemoteConfig.ActivateFetched();
+                OnRemoteValuesFetched();
                 DebugHelper.Log(string.Format("Remote data loaded and ready (last fetch time {0} and Actived {1}).", info.FetchTime,activated));
                 break;
 
@@ -541,9 +542,11 @@ public class UpdateChecker : MonoBehaviour
         // Versions compare as numbers: with a remote "1.5" and an Application.version of "1.4",
         // 1.4 < 1.5 and the update popup shows; an equal or newer local version goes on with
         // startup.
-        float newVersion = (float) Convert.ToDouble(FirebaseRemoteConfig.GetValue("version_update").StringValue);
+        float newVersion;
+        float currentVersion;
+        bool remoteParsed = float.TryParse(FirebaseRemoteConfig.GetValue("version_update").StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out newVersion);
         DebugHelper.Log("Remote Version converted : "+ newVersion + "CurrentVersion ---- "+ Application.version);
-        if((float)Convert.ToDouble(Application.version) < newVersion)
+        if(remoteParsed && float.TryParse(Application.version, NumberStyles.Float, CultureInfo.InvariantCulture, out currentVersion) && currentVersion < newVersion)
         {
             StartGameUI.Instance.noInternetPopup.SetTextMessage("Please Update to version "+newVersion,false,true, false, true);
             StartGameUI.Instance.noInternetPopup.gameObject.SetActive(true);
