@@ -221,6 +221,10 @@ namespace com.clans.UI
         }
         private void SetDefaultClanMember()
         {
+            if (memberDictionary.ContainsKey(UserProfileInfo.UID))
+            {
+                return;
+            }
             GameObject go = Instantiate(myClanMemberPrefab, content, false);
             currentMemberList.Add(go);
             MyClanMemberPrefab memberPrefab = go.GetComponent<MyClanMemberPrefab>();
