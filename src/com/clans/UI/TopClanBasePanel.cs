@@ -35,10 +35,7 @@ namespace com.clans.UI
                 return;
             }
             TopClanParser.TopClan[] result = JsonConvert.DeserializeObject<TopClanParser.TopClan[]>(jsonData);
-            if (result.Length > 0)
-            {
-                loadingPanel.SetActive(false);
-            }
+            loadingPanel.SetActive(false);
             for (int i = 0; i < result.Length; i++)
             {
                 GameObject go = Instantiate(topClanPrefab, content, false);
