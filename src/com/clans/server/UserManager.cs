@@ -269,11 +269,19 @@ namespace com.clans.server
                         gamedata(www.text);
                     }
                 }
+                else if (gamedata != null)
+                {
+                    gamedata(null);
+                }
             }
             else
             {
                 DebugHelper.Log("Dispose user state server request-----<<<<<------");
                 www.Dispose();
+                if (gamedata != null)
+                {
+                    gamedata(null);
+                }
             }
         }
 
