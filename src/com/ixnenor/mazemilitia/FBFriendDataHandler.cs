@@ -67,13 +67,15 @@ namespace com.ixnenor.mazemilitia
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(FBFriendsData));
-                FileStream fileStream = new FileStream(filename, FileMode.Open);
+                using (FileStream fileStream = new FileStream(filename, FileMode.Open))
                 // A document that contains a DTD is rejected and no external resources are
                 // resolved. Such a file fails to load, and the catch below makes Load return null.
-                XmlReader reader = XmlReader.Create(fileStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
-                FBFriendsData readData = serializer.Deserialize(reader) as FBFriendsData;
-                fileStream.Close();
-                return readData;
+                using (XmlReader reader = XmlReader.Create(fileStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                {
+                    FBFriendsData readData = serializer.Deserialize(reader) as FBFriendsData;
+                    fileStream.Close();
+                    return readData;
+                }
             }
             catch (Exception exception)
             {
@@ -122,11 +124,13 @@ namespace com.ixnenor.mazemilitia
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(FBInvitableFriendsData));
-                FileStream fileStream = new FileStream(filename, FileMode.Open);
-                XmlReader reader = XmlReader.Create(fileStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
-                FBInvitableFriendsData readData = serializer.Deserialize(reader) as FBInvitableFriendsData;
-                fileStream.Close();
-                return readData;
+                using (FileStream fileStream = new FileStream(filename, FileMode.Open))
+                using (XmlReader reader = XmlReader.Create(fileStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                {
+                    FBInvitableFriendsData readData = serializer.Deserialize(reader) as FBInvitableFriendsData;
+                    fileStream.Close();
+                    return readData;
+                }
             }
             catch (Exception exception)
             {
