@@ -14,13 +14,15 @@ namespace com.ixnenor.mazemilitia
     public class FBRequest
     {
         /// <summary>
-        /// Set by RequestFriendForInvite and read in AppRequestCallback. It keeps its value after
-        /// the callback runs.
+        /// Set by RequestFriendForInvite, cleared by RequestFriend and read in AppRequestCallback.
+        /// It keeps its value after the callback runs.
         /// </summary>
         private static Action<int> _apprequestCallback;
 
         public static void RequestFriend()
         {
+            _apprequestCallback = null;
+
             string title, msg, data = string.Empty;
             // The request is built from a copy, so clearing the shared list afterwards does not
             // change the recipients passed to AppRequest.
