@@ -1,4 +1,4 @@
-// Stand-in for Firebase for Unity (Firebase, Firebase.Analytics, Firebase.RemoteConfig, Firebase.Messaging); state in firebase.json.
+// Stand-in for Firebase for Unity (Firebase, Firebase.Extensions, Firebase.Analytics, Firebase.RemoteConfig, Firebase.Messaging); state in firebase.json.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,6 +48,18 @@ namespace Firebase
         public static Task<DependencyStatus> FixDependenciesAsync()
         {
             return Task.FromResult(CheckDependencies());
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        // The host has one thread: a finished task's continuation runs at once on the caller's thread.
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, TaskContinuationOptions.ExecuteSynchronously);
         }
     }
 }

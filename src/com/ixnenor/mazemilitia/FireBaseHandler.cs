@@ -8,6 +8,7 @@ using com.clans.server;
 using com.clans.support;
 using com.clans.UI;
 using Firebase.Analytics;
+using Firebase.Extensions;
 
 namespace com.ixnenor.mazemilitia
 {
@@ -44,7 +45,7 @@ namespace com.ixnenor.mazemilitia
 
                 if (dependencyStatus != Firebase.DependencyStatus.Available)
                 {
-                    Firebase.FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
+                    Firebase.FirebaseApp.FixDependenciesAsync().ContinueWithOnMainThread(task =>
                     {
                         dependencyStatus = FirebaseApp.CheckDependencies();
                         if (dependencyStatus == Firebase.DependencyStatus.Available)
@@ -86,6 +87,7 @@ namespace com.ixnenor.mazemilitia
         public void OnMessageReceived(object sender, MessageReceivedEventArgs e)
         {
             _isDataChanged = false;
+            _requestType = _clanId = _uId = _roomName = _clanTimer = _kickme = null;
             if (e.Message.Data.Count > 0)
             {
                 foreach (var pair in e.Message.Data)
