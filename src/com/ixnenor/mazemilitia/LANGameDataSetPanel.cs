@@ -228,7 +228,9 @@ namespace com.ixnenor.mazemilitia
             }
             else
             {
-                ClickedButton = ClickedButton.Substring(0, ClickedButton.Length - 4).ToUpper();
+                char[] letters = ClickedButton.ToLower().ToCharArray();
+                letters[0] = char.ToUpper(letters[0]);
+                str = new string(letters) + "Maze";
             }
 			GameManager.Instance.Mazename = str;
         }
