@@ -64,7 +64,7 @@ namespace com.ixnenor.mazemilitia
 
         public void OnServerDetected(string fromAddress, string data)
         {
-            if (allreadyHaveHost.Count == searchingArea.childCount)
+            if (allreadyHaveHost.Count == searchingArea.childCount && !broadcastResults.ContainsKey(fromAddress))
             {
                 return;
             }
@@ -128,6 +128,7 @@ namespace com.ixnenor.mazemilitia
                 broadcastResults.Remove(fromAddress);
                 HostData DestroyableHost = hosts[fromAddress];
                 hosts.Remove(fromAddress);
+                allreadyHaveHost.Remove(DestroyableHost.transform.parent.GetSiblingIndex());
                 Destroy(DestroyableHost.gameObject);
             }
         }
