@@ -97,7 +97,7 @@ namespace com.ixnenor.mazemilitia
             PlayButton.gameObject.SetActive(UnityEngine.Networking.NetworkServer.active);
 			
 			
-			MonoBehaviourExtension.InvokeAction(this,()=>{PlayButton.interactable = true;},0.7f);
+			MonoBehaviourExtension.InvokeAction(this,()=>{PlayButton.interactable = isEnable;},0.7f);
         }
 
         public void OnGameIsGoingToStart(Action action = null)
