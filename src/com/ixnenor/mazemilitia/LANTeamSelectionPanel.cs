@@ -24,7 +24,7 @@ namespace com.ixnenor.mazemilitia
         private void OnEnable()
         {
             // also before that we need to check if there are already some other players in there based on teams//
-            PlayerTeamChecker();
+            ChangeTeamList();
             SetCoroutine();
             StartCoroutine(coroutine_checkforplayer);
             LeanTween.scale(onlineTeamPanels[0].transform.GetChild(0).gameObject, Constants.vector3One, 0.2f).setEase(LeanTweenType.easeOutBounce).setOnStart(delegate { onlineTeamPanels[0].SetActive(true); });
@@ -136,6 +136,7 @@ namespace com.ixnenor.mazemilitia
         private IEnumerator Coroutine_GameStart(int time)
         {
             yield return null;
+            gameStartingText.gameObject.SetActive(true);
             while (true)
             {
                 gameStartingText.text = "Game Starting In..." + time;
