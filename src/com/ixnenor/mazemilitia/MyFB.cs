@@ -340,7 +340,7 @@ namespace com.ixnenor.mazemilitia
                 DateTime lastSavedTime = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("fbFriendSyncTime")));
                 TimeSpan getTime = DateTime.Now.Subtract(lastSavedTime);
 
-                if (getTime.Days > 1 || getTime.Hours > 1)
+                if (getTime.TotalDays > 1 || getTime.TotalHours > 1)
                 {
                     allowed = true;
                 }
@@ -793,6 +793,10 @@ namespace com.ixnenor.mazemilitia
                     if (success)
                     {
                         LogoutProcess(_onSuccess);
+                    }
+                    else
+                    {
+                        StartScreenUIManager.Instance.EnableLoadingScreen(false);
                     }
 				});
 
