@@ -148,6 +148,12 @@ namespace com.ixnenor.mazemilitia
             {
                 if (codeAndMsg[1].ToString() == "Game full")
                 {
+                    if (actionOnRoomfull != null)
+                    {
+                        Action roomFullCallback = actionOnRoomfull;
+                        actionOnRoomfull = null;
+                        roomFullCallback();
+                    }
                     MainMenuManager.Instance.popupPanel1.SetAtlasPopupValue("Room Full...", null, true, false, false, false, "OK");
                     DisconnectPhoton();
                 }
@@ -627,7 +633,7 @@ namespace com.ixnenor.mazemilitia
                 }
                 else if (roomName.Contains("TeamdeathMatch"))
                 {
-                    gameModeName = "DeathMatch";
+                    gameModeName = "TeamdeathMatch";
                 }
                 else if (roomName.Contains("HardcoreMode"))
                 {
@@ -704,6 +710,8 @@ namespace com.ixnenor.mazemilitia
             if (PhotonNetwork.inRoom)
             {
                 LeaveRoom();
+                MovementEffects.Timing.RunCoroutine(JoinInvitedRoomOnLobbyJoined(roomName));
+                return;
             }
 
             if (PhotonNetwork.connected)
@@ -712,6 +720,19 @@ namespace com.ixnenor.mazemilitia
                 PhotonNetwork.JoinRoom(roomName);
             }
 
+        }
+
+        private IEnumerator<float> JoinInvitedRoomOnLobbyJoined(string roomName)
+        {
+            while (PhotonNetwork.connected && !PhotonNetwork.insideLobby)
+            {
+                yield return 0f;
+            }
+            if (PhotonNetwork.connected)
+            {
+                isInvited = true;
+                PhotonNetwork.JoinRoom(roomName);
+            }
         }
         private void RejoinRoom()
         {
