@@ -286,11 +286,15 @@ public class OnlineInviteFriendPanel : MonoBehaviour
 
             if (UIManager.Instance.online_JoinGamePanel.gameObject.activeInHierarchy)
             {
-                if (fInfo != null) {
+                if (fInfo != null && fInfo.IsInRoom && !string.IsNullOrEmpty(fInfo.Room)) {
                     if (roomNames.Contains (fInfo.Room)) {
                         continue;
                     }
                         roomNames.Add (fInfo.Room);
+                }
+
+                if (allreadyHaveHost.Count >= content.childCount) {
+                    break;
                 }
 
                 childNo = Random.Range (0, content.childCount);
