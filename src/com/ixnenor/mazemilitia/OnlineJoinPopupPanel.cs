@@ -76,7 +76,7 @@ public class OnlineJoinPopupPanel : MonoBehaviour
     void WriteFBRequest(RootObject root)
     {
         DebugHelper.LogError("Called...FB WriteFBRequest ");
-        if (root.apprequests.data.Count > 0)
+        if (root.apprequests.data.Count > 0 || currentRequestList.Count > 0)
         {
             noPendingInvitationText.gameObject.SetActive(false);
         }
