@@ -36,6 +36,7 @@ namespace com.ixnenor.mazemilitia
         CoroutineHandle Enum_CheckPlayerInRoomHandle;
         CoroutineHandle Enum_CheckPlayersInRoomHandle;
         CoroutineHandle Enum_CheckForReadyPlayerHandle;
+        CoroutineHandle Enum_WaitTillMasterReadyHandle;
         Atlas gameDataLoad;
         Atlas commonUI;
         public int MinPlayerTostartGame = 2;
@@ -97,6 +98,7 @@ namespace com.ixnenor.mazemilitia
                 AtlasManager.Instance.RemoveAtlas("GUI/MultiPlayer/CommonUI");
             }
             Timing.KillCoroutines(Enum_CheckPlayersInRoomHandle);
+            Timing.KillCoroutines(Enum_WaitTillMasterReadyHandle);
         }
 
         public void SetModeAndMapImages(string mode, string map)
@@ -425,7 +427,8 @@ namespace com.ixnenor.mazemilitia
             {
                 if(NetworkManager.Instance.IsPlay && newPlayer.IsLocal)
                 {
-                    Timing.RunCoroutine(WaitTillMasterClientBecomesReady());
+                    Timing.KillCoroutines(Enum_WaitTillMasterReadyHandle);
+                    Enum_WaitTillMasterReadyHandle = Timing.RunCoroutine(WaitTillMasterClientBecomesReady());
                 }
                 else {
                     int count = NetworkManager.Instance.GetNumberofPlayerInRoom();
@@ -641,7 +644,8 @@ namespace com.ixnenor.mazemilitia
             EnablePlayButton(false);
             MainMenuManager.Instance.mainMenuHeading.Backbuttons.gameObject.SetActive(false);
 
-            Timing.RunCoroutine(WaitTillMasterClientBecomesReady());
+            Timing.KillCoroutines(Enum_WaitTillMasterReadyHandle);
+            Enum_WaitTillMasterReadyHandle = Timing.RunCoroutine(WaitTillMasterClientBecomesReady());
         }
 
         #endregion
