@@ -26,7 +26,7 @@ namespace com.ixnenor.mazemilitia
 
         void OnEnable()
         {
-            PlayerTeamChecker();
+            ChangeTeamList();
             SetCoroutine();
             StartCoroutine(coroutine_checkforplayer);
             LeanTween.scale(onlineTeamPanels[0].transform.GetChild(0).gameObject, Constants.vector3One, 0.2f).setEase(LeanTweenType.easeInOutCubic).setOnStart(() => { onlineTeamPanels[0].SetActive(true); });
@@ -164,6 +164,7 @@ namespace com.ixnenor.mazemilitia
         private IEnumerator Coroutine_GameStart(int time)
         {
             yield return null;
+            gameStartingText.gameObject.SetActive(true);
             while (true)
             {
                 gameStartingText.text = "Game Starting In..." + time;
