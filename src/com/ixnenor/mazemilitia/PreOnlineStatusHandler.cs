@@ -96,7 +96,7 @@ namespace com.ixnenor.mazemilitia
 							status.playerCounter = playerCounter;
 						}
 
-                        if (!OnlineStatusStorageList.Contains(status)) // Store on List..
+                        if (!OnlineStatusStorageList.Any(s => s.uid == status.uid)) // Store on List..
                         {
 							DebugHelper.Log("Store Player status With Id  : " + uid);
                             OnlineStatusStorageList.Add(status);
