@@ -29,6 +29,8 @@ namespace com.ixnenor.mazemilitia
         public string UserStatusRequestURL;
         public string UserStatusResponseURL;
 
+        private bool deleteRetried;
+
         private void Awake()
         {
             if (Instance == null)
@@ -123,7 +125,7 @@ namespace com.ixnenor.mazemilitia
 
             WWWForm form = new WWWForm();
             AddAuthenticationData(form);
-            form.AddField("me_uid", UserProfileInfo.UID);
+            form.AddField("me_uid", UserProfileInfo.UID ?? "");
             form.AddField("me_token", fcmToken);
             form.AddField("handshake", handshakenumber.ToString());
 
@@ -140,7 +142,7 @@ namespace com.ixnenor.mazemilitia
                     data += OnlinePlayerList[i];
                 }
             }
-            form.AddField("all_uid", data);
+            form.AddField("all_uid", data ?? "");
 
             //Serve Request to send Lambda
             WWW www = new WWW(Server.Instance.serverURL + UserStatusRequestURL, form);
@@ -258,15 +260,20 @@ namespace com.ixnenor.mazemilitia
 
             if (www.error == null)
             {
-                if (www.text == "fail")
+                if (www.text == "fail" && !deleteRetried)
                 {
+                    deleteRetried = true;
                     DeleteRequest();
+                    yield break;
                 }
             }
-            else
+            else if (!deleteRetried)
             {
+                deleteRetried = true;
                 DeleteRequest();
+                yield break;
             }
+            deleteRetried = false;
         }
 
         void AddAuthenticationData(WWWForm form)
