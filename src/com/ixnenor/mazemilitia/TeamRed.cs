@@ -46,6 +46,7 @@ namespace com.ixnenor.mazemilitia{
 
 		#region Public Method
 		public int GetTeamScore(){
+			Score = 0;
 			for (int i=0; i<TeamPlayer.Count; i++) {
 				if (TeamPlayer[i].customProperties.ContainsKey ("score")) {
 					string s = TeamPlayer [i].customProperties ["score"].ToString ();
