@@ -21,7 +21,10 @@ namespace torrelio.ui.mazemilitia
         {
             achivementEarning = PlayerPrefs.GetInt("AchivementGift", 0);
             if (achivementEarning <= 0)
+            {
                 gameObject.SetActive(false);
+                return;
+            }
             AudioManager.Instance.PlaySFX("Level Up");
             SetDetails();
         }
