@@ -124,7 +124,7 @@ public class DailyGiftController : MonoBehaviour
 
 		time = InternetTime.CurrentUtcTime;
 
-		if (time.ToLocalTime() == DateTime.MinValue)
+		if (time == DateTime.MinValue)
 		{
 			DaysCount = 0;
 			CanUserGetGift = false;
@@ -135,7 +135,7 @@ public class DailyGiftController : MonoBehaviour
 		time = time.ToLocalTime();
 
 
-		if (time.AddDays(-1).Day == LastGiftDateTime.Day && time.AddDays(-1).Month == LastGiftDateTime.Month)
+		if (time.AddDays(-1).Day == LastGiftDateTime.Day && time.AddDays(-1).Month == LastGiftDateTime.Month && time.AddDays(-1).Year == LastGiftDateTime.Year)
 		{
 			CanUserGetGift = true;
 
@@ -145,7 +145,7 @@ public class DailyGiftController : MonoBehaviour
 				gameObject.transform.parent.gameObject.SetActive(false);
 			}
 		}
-		else if (time.Day == LastGiftDateTime.Day && time.Month == LastGiftDateTime.Month)
+		else if (time.Day == LastGiftDateTime.Day && time.Month == LastGiftDateTime.Month && time.Year == LastGiftDateTime.Year)
 		{
 			CanUserGetGift = false;
 			gameObject.transform.parent.gameObject.SetActive(false);
@@ -184,10 +184,8 @@ public class DailyGiftController : MonoBehaviour
 	{
 		if (DaysCount.ToString() == MotuButtonObject.name && CanUserGetGift)
 		{
-			ClaimButton.onClick.AddListener(() =>
-			{
-				MotuButtonObject.GetComponent<DailyGiftItem>().OnClickGetGift();
-			});
+			ClaimButton.onClick.RemoveListener(ClaimGift);
+			ClaimButton.onClick.AddListener(ClaimGift);
 			if (CanUserGetGift)
 			{
 
@@ -215,6 +213,11 @@ public class DailyGiftController : MonoBehaviour
 	}
 
 
+
+	private void ClaimGift()
+	{
+		MotuButtonObject.GetComponent<DailyGiftItem>().OnClickGetGift();
+	}
 
 	public void OnCloseButtonClicked()
 	{
