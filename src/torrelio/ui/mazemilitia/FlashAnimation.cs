@@ -28,6 +28,8 @@ namespace torrelio.ui.mazemilitia
 		private LTDescr _scaleInLtDescr;
 		private LTDescr _scaleOutLtDescr;
 
+		private int _flashRun;
+
 
 		/// <summary>
 		/// This method will be called when game object is active and it will initiate the animation.
@@ -68,7 +70,16 @@ namespace torrelio.ui.mazemilitia
 			flashImage.sprite = flashSprite[0];
 
 			// Start flash animation coroutine 
-			Timing.RunCoroutine (StartFlashAnimation ());
+			Timing.RunCoroutine (RunWhileCurrent (StartFlashAnimation (), ++_flashRun));
+		}
+
+		/// <summary>
+		/// Steps the routine only while it belongs to the current animation run.
+		/// </summary>
+		private IEnumerator<float> RunWhileCurrent (IEnumerator<float> routine, int run)
+		{
+			while (run == _flashRun && routine.MoveNext ())
+				yield return routine.Current;
 		}
 
 		/// <summary>
