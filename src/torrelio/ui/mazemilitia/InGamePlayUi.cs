@@ -224,7 +224,7 @@ namespace torrelio.ui.mazemilitia
             fragGranadeText.text = MainMenuManager.Instance.fragGrenadeApplicableUsageLimit.ToString();
             remoterText.text = MainMenuManager.Instance.remoterApplicableUsageLimit.ToString();
 
-            if (DataManager.Instance.Gamedata.MedKit >= 1 && medKitUsageCount <= DataManager.Instance.medKitUsageLimit)
+            if (DataManager.Instance.Gamedata.MedKit >= 1 && medKitUsageCount < DataManager.Instance.medKitUsageLimit)
             {
                 LeanTween.scale(addHealthButton.gameObject, Constants.vector3One, 0.1f);
                 addHealthButton.gameObject.SetActive(true);
@@ -314,6 +314,7 @@ namespace torrelio.ui.mazemilitia
             }
             if (MainMenuManager.Instance.weaponUpgrader[0].ammo <= 0 || MainMenuManager.Instance.fragGrenadeApplicableUsageLimit <= 0)
             {
+                AmmoExplosiveCounter++;
                 fragGranadeText.transform.parent.gameObject.SetActive(false);
             }
             if (MainMenuManager.Instance.weaponUpgrader[1].ammo <= 0 || MainMenuManager.Instance.remoterApplicableUsageLimit <= 0)
@@ -585,6 +586,7 @@ namespace torrelio.ui.mazemilitia
             notActivePropack.gameObject.SetActive(propack);
             if (propack)
             {
+                StopObjectScaling(_scalingObject);
                 _scalingObject = ScalingsObject(notActivePropack.rectTransform, Vector2.one, Vector2.one * 1.1f);
             }
             else
@@ -593,6 +595,7 @@ namespace torrelio.ui.mazemilitia
             }
             if (menu)
             {
+                StopBlinkText(_blinkPickupText);
                 _blinkPickupText = BlinkText(deadPlayerNameText);
             }
             else

@@ -817,7 +817,10 @@ namespace torrelio.ui.mazemilitia
                         else
 						inGamePlayui.fragGranadeText.text =  weaponUpgrader[0].ammo.ToString();
                         if (weaponUpgrader[0].ammo <= 0 || fragGrenadeUsageCount >= fragGrenadeApplicableUsageLimit)
+                        {
 						inGamePlayui.fragGranadeText.transform.parent.gameObject.SetActive(false);
+						inGamePlayui.AmmoExplosiveCounter++;
+                        }
                     }
                    
                     break;
