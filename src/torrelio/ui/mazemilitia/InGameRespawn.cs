@@ -359,6 +359,7 @@ namespace torrelio.ui.mazemilitia
 				if (CurrencyManager.Instance.MissionCredits >= currency)
 				{
 					EnablePopup(gunName,currency);
+					WeaponCategory gunCategory = catagory;
 					methodAfterEquip = delegate ()
 					{
 						CurrencyManager.Instance.MissionCredits -= currency;
@@ -367,7 +368,7 @@ namespace torrelio.ui.mazemilitia
 						MainMenuManager.Instance.inGamePlayui.gunStatus.InGameWeaponPurchased(gunName.name,data.weaponCategory);
 						EquipedImageSet(gunName);
 
-						if (catagory == WeaponCategory.Primary)
+						if (gunCategory == WeaponCategory.Primary)
 						{
 							lastPrimaryGun = gunName.name;
 						}
