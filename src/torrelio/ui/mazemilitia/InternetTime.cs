@@ -53,13 +53,15 @@ namespace torrelio.ui.mazemilitia
             if (string.IsNullOrEmpty(www.error))
             {
                 DateTime checktime = System.DateTime.UtcNow;
-                checktime = System.DateTime.Parse(www.text);
+                if (!System.DateTime.TryParse(www.text, out checktime))
+                    checktime = System.DateTime.UtcNow;
                 CurrentUtcTime = checktime.ToUniversalTime();
             }
             else
             {
                 CurrentUtcTime = System.DateTime.UtcNow;
             }
+            www.Dispose();
         }
 
         void LoadNextScene(){
