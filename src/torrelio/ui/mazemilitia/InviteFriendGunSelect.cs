@@ -32,6 +32,7 @@ namespace torrelio.ui.mazemilitia
         void OnDisable()
         {
             clearAllFriendListObject();
+            ClearSearchBar();
         }
 
 
@@ -142,6 +143,7 @@ namespace torrelio.ui.mazemilitia
                     ClearSearch.gameObject.SetActive(true);
                 }
                 clearAllFriendListObject();
+                ClearSearchBar();
                 FBInvitableFriendsData BInvitableFriends = FBInvitableFriendsData.Load();
                 if (BInvitableFriends != null)
                 {
