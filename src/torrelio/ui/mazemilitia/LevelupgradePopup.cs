@@ -27,6 +27,7 @@ namespace torrelio.ui.mazemilitia
         public  float startGunAnimation = 2.5f;
 
         private Atlas medalSpritesAtlas;
+        private bool rewardGranted;
 
         public void OpenPopup()
         {
@@ -37,6 +38,7 @@ namespace torrelio.ui.mazemilitia
             GoldValueText.text = "<size=12>x</size> " + totalGold;
             CalimBG.gameObject.SetActive(true);
             DoubleClaimBG.gameObject.SetActive(false);
+            twoXBonusBtn.gameObject.SetActive(true);
         }
 
         void After2xClaim()
@@ -56,6 +58,7 @@ namespace torrelio.ui.mazemilitia
             AudioManager.Instance.PlaySFX("Level Up");
 
             PlayerPrefs.SetInt("OldLevel", PlayerPrefs.GetInt("NewLevel"));
+            rewardGranted = false;
 
             this.InvokeAction(GunAnimationStart, startGunAnimation);
         }
@@ -64,6 +67,8 @@ namespace torrelio.ui.mazemilitia
         {
             AtlasManager.Instance.RemoveAtlas("GUI/Medal/" + MainMenuManager.Instance.GetMedalAtlasName(PlayerPrefs.GetInt("NewLevel")));
             MedalFadeOut();
+            if (!rewardGranted) OnClickClaimButton();
+            rewardGranted = true;
             totalCash = 0;
             totalGold = 0;
             gunAnimation.SetActive(false);
@@ -107,7 +112,8 @@ namespace torrelio.ui.mazemilitia
         private void GunAnimationStart()
         {
             gunAnimation.SetActive(true);
-            OnClickClaimButton();
+            if (!rewardGranted) OnClickClaimButton();
+            rewardGranted = true;
         }
     }
 }
