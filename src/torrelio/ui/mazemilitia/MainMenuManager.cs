@@ -875,6 +875,7 @@ namespace torrelio.ui.mazemilitia
 									primaryAnim.StartAnimation();
 									GiftGuns("M4Carbine",60);
 									EquipGunChange("M4Carbine");
+									popupSequencers.OpenPopupInSequence();
 								}
 								else
 								{
@@ -1266,10 +1267,10 @@ namespace torrelio.ui.mazemilitia
 						popupPanel1.OpenPopup (true);
 						break;
 					}
+					dailyGiftController.gameObject.transform.parent.gameObject.SetActive (false);
+					DataManager.Instance.SaveGameData (false);
 
 				});
-			dailyGiftController.gameObject.transform.parent.gameObject.SetActive (false);
-			DataManager.Instance.SaveGameData (false);
 		}
 
 		public void GiftGuns(string gunName , float time ,bool crateGiftGun = false)
@@ -1287,10 +1288,23 @@ namespace torrelio.ui.mazemilitia
 			else
 			{
 				if (crateGiftGun)
-					GiftGuns(DataManager.Instance.rentGunName[UnityEngine.Random.Range(0,DataManager.Instance.rentGunName.Count)], time, true);
-				else
+				{
+					if (HasLockedGun(DataManager.Instance.rentGunName))
+						GiftGuns(DataManager.Instance.rentGunName[UnityEngine.Random.Range(0,DataManager.Instance.rentGunName.Count)], time, true);
+				}
+				else if (HasLockedGun(DataManager.Instance.specialGunName))
 					GiftGuns(DataManager.Instance.specialGunName[UnityEngine.Random.Range(0,DataManager.Instance.specialGunName.Count)], time, false);
 			}
+		}
+
+		private bool HasLockedGun(IEnumerable<string> gunNames)
+		{
+			foreach (string name in gunNames)
+			{
+				if (!DataManager.Instance.Gamedata.Unlockgun.Contains(name))
+					return true;
+			}
+			return false;
 		}
         public void LoadSceneForGamePlay(string sceneName, System.Action actionAfterSceneLoad = null)
         {
