@@ -285,6 +285,7 @@ namespace torrelio.ui.mazemilitia
 			case 4:
 				// Upgrade gun check based on the Primary  and secondary gun 
 				//if not available then the all active gun
+				upgradeGun = string.Empty;
 				FindUpgradeItem (DataManager.Instance.Gamedata.equipedPrimaryGunName);
 				if (!string.IsNullOrEmpty (upgradeGun)) {
 					NotificationInstantiat ("<size= 12>" + upgradeGun + " to upgrade</size>", 
@@ -550,6 +551,7 @@ namespace torrelio.ui.mazemilitia
 		//called to go to the gun upgrade 
 		public void FifthDayDailyBonus()
 		{
+			canUpgradeGun = string.Empty;
 			CheckUpgradeGun (DataManager.Instance.Gamedata.equipedPrimaryGunName);
 
 			if (string.IsNullOrEmpty (canUpgradeGun)) {
