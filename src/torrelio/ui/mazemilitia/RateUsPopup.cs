@@ -21,7 +21,6 @@ namespace torrelio.ui.mazemilitia
             int tempInt = PlayerPrefs.GetInt("RateKariDidhu", 0);
             tempInt++;
             PlayerPrefs.SetInt("RateKariDidhu", tempInt);
-            gameObject.SetActive(false);
         }
         void OnDisable()
         {
