@@ -62,7 +62,6 @@ namespace torrelio.ui.mazemilitia
 
 			scalingAllowed = false;
 
-			if (isMinToMax)
 			{
 				if (_scallingLTDescri != null)
 				{
