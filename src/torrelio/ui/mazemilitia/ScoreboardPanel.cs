@@ -87,6 +87,7 @@ namespace torrelio.ui.mazemilitia
 			if (restartLtDescr != null)
 			{
 				DebugHelper.Log("Stopping restart countdown from OnLocalplayerRespawned");
+				StopRestartCountDown();
 			}
 		}
 
