@@ -33,7 +33,7 @@ namespace torrelio.ui.mazemilitia
 			for (int count = 0; count < positionParameters.Count; count++)
 			{
 				int index = count;
-				this.InvokeAction (() =>
+				this.InvokeActionCancelEnabled (() =>
 				{
 					StartPositionAnimation (positionParameters [index]);
 				}, positionParameters[index].pAnimationStartDelay);	
@@ -42,7 +42,7 @@ namespace torrelio.ui.mazemilitia
 			for (int count = 0; count < rotationParameters.Count; count++)
 			{
 				int index = count;
-				this.InvokeAction (() =>
+				this.InvokeActionCancelEnabled (() =>
 				{
 					StartRotationAnimation (rotationParameters [index]);
 				}, rotationParameters[index].rAnimationStartDelay);
@@ -55,12 +55,14 @@ namespace torrelio.ui.mazemilitia
 			for (int count = 0; count < positionParameters.Count; count++)
 			{
 				int index = count;
+				LeanTween.cancel (positionParameters [index].uiElement);
 				ResetPosition (positionParameters [index]);
 			}
 
 			for (int count = 0; count < rotationParameters.Count; count++)
 			{
 				int index = count;
+				LeanTween.cancel (rotationParameters [index].uiElement);
 				ResetRotation (rotationParameters [index]);
 			}
 		}
