@@ -65,7 +65,7 @@ namespace torrelio.ui.mazemilitia
 				}
 				
 				_rotationAroundMase = RotateAroundMaze();
-				StartCoroutine(RotateAroundMaze());
+				StartCoroutine(_rotationAroundMase);
 			});
 		}
 		
