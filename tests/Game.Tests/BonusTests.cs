@@ -306,11 +306,18 @@ public class BonusTests : GameTest
     [Fact]
     public void QueuedPopupsWaitUntilTheDailyBonusPanelCloses()
     {
+        PlayerPrefs.SetInt("RateUs", 5);
         Returning(data => data.Experience = 300);
         Assert.False(MainMenuManager.Instance.levelUpgradePopup.gameObject.activeSelf);
 
         Program.Run("press", "DailyGiftController.OnCloseButtonClicked");
         Program.Run("wait", "1");
         Assert.True(MainMenuManager.Instance.levelUpgradePopup.gameObject.activeSelf);
+
+        // closed before its claim, the level-up still pays; the sixth start asks for a rating after it
+        Program.Run("press", "LevelupgradePopup.OnCloseButtonClick");
+        Program.Run("wait", "1");
+        Assert.Equal(200, Gamedata.Cash);
+        Assert.True(MainMenuManager.Instance.rateUsPopup.gameObject.activeSelf);
     }
 }
