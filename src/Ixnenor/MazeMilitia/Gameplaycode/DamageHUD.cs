@@ -44,7 +44,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             for (int i = 0; i < attackers.Count; i++)
             {
                 _tempAttacker1 = attackers[i];
-                if (((Graphic)_tempAttacker1.image).color.a <= 0.0f || _tempAttacker1.origin == null)
+                if (_tempAttacker1.image.color.a <= 0.0f || _tempAttacker1.origin == null)
                 {
                     DespawnAttackerArrow(_tempAttacker1, i);
                     break;
@@ -55,7 +55,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         }
         private void DespawnAttackerArrow(Attacker attacker, int index)
         {
-            PathologicalGames.PoolManager.Pools["Bullet"].Despawn(((Component)attacker.image).transform.parent);
+            PathologicalGames.PoolManager.Pools["Bullet"].Despawn(attacker.image.transform.parent);
             attackers.RemoveAt(index);
         }
 
@@ -63,16 +63,16 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         {
             if (_playerTransform != null && attacker.origin != null)
             {
-                eulerAngles = ((Component)attacker.image).transform.parent.eulerAngles;
-                eulerAngles.z = -Utility.LookAtAngleHorizontal(_playerTransform.position, _playerTransform.forward, attacker.origin.position) + damageArrowOffset + ((((object)attacker.origin).GetHashCode() != ((object)_playerTransform).GetHashCode()) ? 0 : 90);
-                ((Component)attacker.image).transform.parent.eulerAngles = eulerAngles;
-                _tempColor = ((Graphic)attacker.image).color;
+                eulerAngles = attacker.image.transform.parent.eulerAngles;
+                eulerAngles.z = -Utility.LookAtAngleHorizontal(_playerTransform.position, _playerTransform.forward, attacker.origin.position) + damageArrowOffset + ((attacker.origin.GetHashCode() != _playerTransform.GetHashCode()) ? 0 : 90);
+                attacker.image.transform.parent.eulerAngles = eulerAngles;
+                _tempColor = attacker.image.color;
                 _tempColor.a = (damageArrowDuration - (Time.time - attacker.damageTime)) / damageArrowDuration;
-                ((Graphic)attacker.image).color = _tempColor;
+                attacker.image.color = _tempColor;
 
-                localScale = ((Component)attacker.image).transform.localScale;
+                localScale = attacker.image.transform.localScale;
                 localScale = FastImplementations.V3Lerp(localScale, Constants.vector3One, Time.deltaTime * scalebackSpeed);
-                ((Component)attacker.image).transform.localScale = localScale;
+                attacker.image.transform.localScale = localScale;
             }
             return attacker;
         }
@@ -88,9 +88,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             _tempTransform.localScale = Constants.vector3One;
             attacker.image = _tempTransform.GetChild(0).GetComponent<Image>();
             attacker.image.sprite = damageArrow;
-            ((Component)attacker.image).transform.localScale = Constants.vector3One * scalefactor;
+            attacker.image.transform.localScale = Constants.vector3One * scalefactor;
             attackers.Add(UpdateAttackerArrow(attacker));
-            ((Component)((Component)attacker.image).transform.parent).gameObject.SetActive(true);
+            attacker.image.transform.parent.gameObject.SetActive(true);
         }
 
         public void DamageTaken(DamageParameters damageParameters)
@@ -104,10 +104,10 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                     //player is existing
                     tempAttacker = attackers[index];
                     tempAttacker.damageTime = Time.time;
-                    _tempColor2 = ((Graphic)attackers[index].image).color;
+                    _tempColor2 = attackers[index].image.color;
                     _tempColor2.a = 1.0f;
-                    ((Graphic)tempAttacker.image).color = _tempColor2;
-                    ((Component)tempAttacker.image).transform.localScale = Constants.vector3One * scalefactor;
+                    tempAttacker.image.color = _tempColor2;
+                    tempAttacker.image.transform.localScale = Constants.vector3One * scalefactor;
                     attackers[index] = tempAttacker;
                 }
                 else

@@ -106,7 +106,7 @@ public class PhotonPropertiesHelper {
         ExitGames.Client.Photon.Hashtable propToSet = new ExitGames.Client.Photon.Hashtable ();
         propToSet = PhotonNetwork.player.CustomProperties;
         if (propToSet.ContainsKey("sts")) {
-            propToSet["sts"] =  (string)status;
+            propToSet["sts"] =  status;
             PhotonNetwork.player.SetCustomProperties (propToSet, null, false);
         } else {
             propToSet.Add ("sts", status);
@@ -138,7 +138,7 @@ public class PhotonPropertiesHelper {
         ExitGames.Client.Photon.Hashtable propToSet = new ExitGames.Client.Photon.Hashtable ();
         propToSet = player.CustomProperties;
         if (propToSet.ContainsKey("sts")) {
-            propToSet["sts"] =  (string)status;
+            propToSet["sts"] =  status;
             player.SetCustomProperties (propToSet, null, false);
         } else {
             propToSet.Add ("sts", status);

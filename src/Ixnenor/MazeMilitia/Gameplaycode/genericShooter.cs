@@ -305,7 +305,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             _step = speed * _deltaTime;
 
             weaponfirer.Inaccuracy = inaccuracy;
-            if ((int)characterType == (int)CharacterType.FPS)
+            if (characterType == CharacterType.FPS)
             {
                 _currentField = _currentMainCamera.fieldOfView;
                 _currentFieldWeapon = weaponcamera.fieldOfView;
@@ -350,7 +350,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
             {
                 canfire = false;
                 canaim = false;
-                if ((int)characterType == (int)CharacterType.FPS)
+                if (characterType == CharacterType.FPS)
                 {
                     // Moves only while the weapon is further than the tolerance from the target,
                     // writing the transform only when it changes.
@@ -379,7 +379,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                         scope.sharedMaterial = scopeMaterialAim;
                         scopeCamera.gameObject.SetActive(true);
                     }
-                    if ((int)characterType == (int)CharacterType.FPS)
+                    if (characterType == CharacterType.FPS)
                     {
                         if (!FastImplementations.Equal(_tempLocalPosition, aimposition, 1e-07f))
                         {
@@ -399,7 +399,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                         scopeCamera.gameObject.SetActive(false);
                     }
                                        
-                    if ((int)characterType == (int)CharacterType.FPS)
+                    if (characterType == CharacterType.FPS)
                     {
                         if (!FastImplementations.Equal(_tempLocalPosition, normalposition, 1e-07f))
                         {
@@ -594,7 +594,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         /// </summary>
         public void fire()
         {
-            if ((int)characterType == (int)CharacterType.FPS && !myanimation.isPlaying)
+            if (characterType == CharacterType.FPS && !myanimation.isPlaying)
             {
                 FireExecution();
             }
@@ -681,7 +681,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public void reload()
         {
             DebugHelper.Log("Reload Called in : " + myTransform.root.name, GetType().Name);
-            if ((int)characterType == (int)CharacterType.FPS && !myanimation.isPlaying && canreload && !isreloading)
+            if (characterType == CharacterType.FPS && !myanimation.isPlaying && canreload && !isreloading)
             {
                 inventory.ReloadWeapon();
                 ReloadExecution();

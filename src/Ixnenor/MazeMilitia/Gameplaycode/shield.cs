@@ -79,9 +79,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			{
 				player = myTransform.root;
 			}
-			weaponfirer = rayfirer.GetComponent<raycastfire>() as raycastfire;
-			playercontrol = player.GetComponent<playercontroller>() as playercontroller;
-			_currentMainCamera = this.recoilCamera.GetComponent<Camera>() as Camera;
+			weaponfirer = rayfirer.GetComponent<raycastfire>();
+			playercontrol = player.GetComponent<playercontroller>();
+			_currentMainCamera = this.recoilCamera.GetComponent<Camera>();
 		}
 		
 		void OnDestroy()
@@ -286,7 +286,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		{
 			if(weaponfirer == null)
 			{
-				weaponfirer = rayfirer.GetComponent<raycastfire>() as raycastfire;
+				weaponfirer = rayfirer.GetComponent<raycastfire>();
 			}
 			weaponfirer.Inaccuracy = inaccuracy;
 			weaponfirer.damage = damage;
@@ -295,7 +295,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			weaponfirer.projectilecount = projectilecount;
 			if(inventory == null)
 			{
-				inventory = player.GetComponent<weaponselector>() as weaponselector;
+				inventory = player.GetComponent<weaponselector>();
 			}
 			inventory.InitCurrentWeaponAmmo(ammo);
 			inventory.ShowAim(false);
@@ -358,7 +358,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 		IEnumerator<float> ejectshell(float waitTime)
 		{
 			yield return Timing.WaitForSeconds(waitTime);
-			GameObject shellInstance = PoolManager.Pools["Bullet"].Spawn(this.shell,shellPos.transform.position,shellPos.transform.rotation).gameObject as GameObject;
+			GameObject shellInstance = PoolManager.Pools["Bullet"].Spawn(this.shell,shellPos.transform.position,shellPos.transform.rotation).gameObject;
 			shellInstance.GetComponent<Rigidbody>().AddRelativeForce(30,80,0);
 			shellInstance.GetComponent<Rigidbody>().AddRelativeTorque(500,20,800);
 		}

@@ -504,7 +504,7 @@ namespace torrelio.ui.mazemilitia
         public void ShowNotificationBlink(string text, float timeForSingleBlink = 1f, int noOfBlinks = 3)
         {
             DebugHelper.Log("Starting Notification blink : " + text);
-            notificationText.text = text as string;
+            notificationText.text = text;
             Timing.KillCoroutines(_blinkTextCoroutine);
             _blinkTextCoroutine = Timing.RunCoroutine(Utility.BlinkText(notificationText, timeForSingleBlink, noOfBlinks), Segment.LateUpdate);
         }
