@@ -791,8 +791,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         private float GetFreezeTime()
         {
-            float time = DataManager.Instance.gameStartData.freezeTime;
-            return time;
+            return DataManager.Instance.gameStartData.freezeTime;
         }
 
         private void StartRound()

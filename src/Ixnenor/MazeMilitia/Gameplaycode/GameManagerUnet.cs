@@ -318,8 +318,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool result = default(bool);
-            return result;
+            return false;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -80,8 +80,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
 	    private int GetPermanentLoadingScreen()
 	    {
-		    var currentLoadScreenNo= PlayerPrefs.GetInt("PermanentLoadingScreen", 0);
-		    return currentLoadScreenNo;
+		    return PlayerPrefs.GetInt("PermanentLoadingScreen", 0);
 	    }
 
 	    private void SetPermanentLoadingScreenNo(int _No)

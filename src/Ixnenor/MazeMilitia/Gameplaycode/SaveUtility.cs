@@ -18,8 +18,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
         public static T LoadData<T>(string key)
         {
             string objJson = ES2.Load<string>(key);
-            T obj = JsonUtility.FromJson<T>(objJson);
-            return obj;
+            return JsonUtility.FromJson<T>(objJson);
         }
 
     }

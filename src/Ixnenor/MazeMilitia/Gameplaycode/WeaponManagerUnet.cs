@@ -688,8 +688,7 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = default(bool);
-            return flag;
+            return false;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -58,8 +58,7 @@ namespace com.ixnenor.mazemilitia{
 		#region Public Methods
 
 		public LTDescr StartCountDown(float time, Action<float> onUpdateAction, Action onCompletionAction) {
-			LTDescr tempDescriptor = LeanTween.value (this.gameObject, onUpdateAction, time, 0, time).setOnComplete (onCompletionAction);
-			return tempDescriptor;
+			return LeanTween.value (this.gameObject, onUpdateAction, time, 0, time).setOnComplete (onCompletionAction);
 		}
 
 		public void OnInviteFBButtonClicked(){

@@ -728,8 +728,7 @@ namespace torrelio.ui.mazemilitia
 
         private CoroutineHandle StartBlinkColorOfText(Text textView, Color fromColor, Color toColor, float cycleTime)
         {
-            var blinker = Timing.RunCoroutine(Utility.BlinkColorOfText(textView, fromColor, toColor, cycleTime));
-            return blinker;
+            return Timing.RunCoroutine(Utility.BlinkColorOfText(textView, fromColor, toColor, cycleTime));
         }
 
         private void Update()
