@@ -12,21 +12,21 @@ public class AndroidLocalNotification
         CancelNotification(TypedNotification.NonPlaying96Hours);
         CancelNotification(TypedNotification.NonPlaying240Hours);
         CancelNotification(TypedNotification.NonPlaying480Hours);
-        NotificationManager.SendWithAppIcon(2, TimeSpan.FromHours(48), "Don't forget to claim your Daily Bonus!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.NonPlaying48Hours, TimeSpan.FromHours(48), "Don't forget to claim your Daily Bonus!!!",
             "Claim Bonus", new Color(0, 0.6f, 1), NotificationIcon.Clock, "sound");
-        NotificationManager.SendWithAppIcon(3, TimeSpan.FromHours(72), "Don't forget to claim your Daily Bonus!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.NonPlaying72Hours, TimeSpan.FromHours(72), "Don't forget to claim your Daily Bonus!!!",
             "Claim Bonus", new Color(0, 0.6f, 1), NotificationIcon.Clock, "sound");
-        NotificationManager.SendWithAppIcon(4, TimeSpan.FromHours(96), "Don't forget to claim your Daily Bonus!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.NonPlaying96Hours, TimeSpan.FromHours(96), "Don't forget to claim your Daily Bonus!!!",
             "Claim Bonus", new Color(0, 0.6f, 1), NotificationIcon.Clock, "sound");
-        NotificationManager.SendWithAppIcon(5, TimeSpan.FromHours(240), "Don't forget to claim your Daily Bonus!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.NonPlaying240Hours, TimeSpan.FromHours(240), "Don't forget to claim your Daily Bonus!!!",
             "Claim Bonus", new Color(0, 0.6f, 1), NotificationIcon.Clock, "sound");
-        NotificationManager.SendWithAppIcon(6, TimeSpan.FromHours(480), "Don't forget to claim your Daily Bonus!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.NonPlaying480Hours, TimeSpan.FromHours(480), "Don't forget to claim your Daily Bonus!!!",
             "Claim Bonus", new Color(0, 0.6f, 1), NotificationIcon.Clock, "sound");
     }
 
     public static void ScheduleWeaponUpdgradeNotification(TimeSpan delay)
     {
-        NotificationManager.SendWithAppIcon(1, delay, "Weapon Upgrade Available", "Pssst! Your Weapons are feeling Alone Get Back to Fight!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.WeaponUpgrade, delay, "Weapon Upgrade Available", "Pssst! Your Weapons are feeling Alone Get Back to Fight!!!",
             Color.red, NotificationIcon.Star, "sound");
 
 
@@ -34,12 +34,12 @@ public class AndroidLocalNotification
 
     public static void ScheduleWeaponRentNotification(TimeSpan delay, string weaponName)
     {
-        NotificationManager.SendWithAppIcon(11, delay, weaponName + "'s Rent Period Expired", "Rent again!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.WeaponRent, delay, weaponName + "'s Rent Period Expired", "Rent again!",
             Color.red, NotificationIcon.Star, "sound");
     }
     public static void ScheduleCrateUnlockNotification(TimeSpan delay)
     {
-        NotificationManager.SendWithAppIcon(7, delay, "Unlock Your Crate Now!!!", "Get Free Gifts!!!",
+        NotificationManager.SendWithAppIcon((int)TypedNotification.CrateUnlock, delay, "Unlock Your Crate Now!!!", "Get Free Gifts!!!",
                Color.blue, NotificationIcon.Bell, "sound");
 
 
