@@ -77,10 +77,10 @@ namespace UnityEngine
             return Cast(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore) { PhysicsWorld.ignoredLayers.Add((layer1, layer2)); PhysicsWorld.ignoredLayers.Add((layer2, layer1)); }
-            else { PhysicsWorld.ignoredLayers.Remove((layer1, layer2)); PhysicsWorld.ignoredLayers.Remove((layer2, layer1)); }
+            PhysicsWorld.ignoredLayers.Add((layer1, layer2));
+            PhysicsWorld.ignoredLayers.Add((layer2, layer1));
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

@@ -728,11 +728,7 @@ namespace com.ixnenor.mazemilitia
             {
                 yield return 0f;
             }
-            if (PhotonNetwork.connected)
-            {
-                isInvited = true;
-                PhotonNetwork.JoinRoom(roomName);
-            }
+            JoinInvitedRoom(roomName);
         }
         private void RejoinRoom()
         {

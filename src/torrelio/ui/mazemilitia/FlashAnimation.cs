@@ -28,7 +28,7 @@ namespace torrelio.ui.mazemilitia
 		private LTDescr _scaleInLtDescr;
 		private LTDescr _scaleOutLtDescr;
 
-		private int _flashRun;
+		private CoroutineHandle _flashAnimation;
 
 
 		/// <summary>
@@ -70,16 +70,8 @@ namespace torrelio.ui.mazemilitia
 			flashImage.sprite = flashSprite[0];
 
 			// Start flash animation coroutine 
-			Timing.RunCoroutine (RunWhileCurrent (StartFlashAnimation (), ++_flashRun));
-		}
-
-		/// <summary>
-		/// Steps the routine only while it belongs to the current animation run.
-		/// </summary>
-		private IEnumerator<float> RunWhileCurrent (IEnumerator<float> routine, int run)
-		{
-			while (run == _flashRun && routine.MoveNext ())
-				yield return routine.Current;
+			Timing.KillCoroutines (_flashAnimation);
+			_flashAnimation = Timing.RunCoroutine (StartFlashAnimation ());
 		}
 
 		/// <summary>

@@ -62,17 +62,15 @@ namespace torrelio.ui.mazemilitia
 
 			scalingAllowed = false;
 
+			if (_scallingLTDescri != null)
 			{
-				if (_scallingLTDescri != null)
-				{
-					LeanTween.cancel (_scallingLTDescri.uniqueId);
-					_scallingLTDescri = null;
-				}
-				if (_scalling1LTDescri != null)
-				{
-					LeanTween.cancel (_scalling1LTDescri.uniqueId);
-					_scalling1LTDescri = null;
-				}
+				LeanTween.cancel (_scallingLTDescri.uniqueId);
+				_scallingLTDescri = null;
+			}
+			if (_scalling1LTDescri != null)
+			{
+				LeanTween.cancel (_scalling1LTDescri.uniqueId);
+				_scalling1LTDescri = null;
 			}
 		}
 
