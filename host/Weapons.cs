@@ -165,7 +165,7 @@ public static class Weapons
         }
         Set(script, "recoilCamera", type == typeof(crossbowThirdPerson) ? firer.transform : camera);
         // the slug gun finds its ray, the remote bomb its view, as the parent of its weapon camera
-        Set(script, "weaponcamera", type == typeof(slugger) ? Scenes.Child<Camera>(firer.transform, "weaponcamera")
+        Set(script, "weaponcamera", type == typeof(slugger) || type == typeof(sluggerThirdPerson) ? Scenes.Child<Camera>(firer.transform, "weaponcamera")
             : type == typeof(remoterThirdPerson) ? Scenes.Child<Camera>(camera, "RemoterCamera") : camera.GetComponent<Camera>());
         Set(script, "rayfirer", firer.transform);
         Set(script, "grenadethrower", thrower.transform);

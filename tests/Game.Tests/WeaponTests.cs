@@ -90,6 +90,20 @@ public class WeaponTests : GameTest
         Assert.NotNull(player.weaponManager.weaponsThirdPerson["SpecialTsKIBS00SVU"].GetComponent<sniperThirdPerson>());
     }
 
+    // The shotgun in third person hits from the hip, with its wider hip spread.
+    [Fact]
+    public void ThirdPersonShotgunFiresWithItsHipSpread()
+    {
+        PlayerManager player = StartMatch(out PlayerManager enemy);
+        player.weaponManager.OnWeaponRequested("Remington");
+        EngineLoop.RunSeconds(1f);
+        enemy.transform.position = player.transform.position + player.transform.forward * 5f;
+        sluggerThirdPerson gun = player.weaponManager.weaponsThirdPerson["Remington"].GetComponent<sluggerThirdPerson>();
+        Press("CnFire", 0.5f);
+        Assert.True(enemy.playerHealth.Health < 100f);
+        Assert.Equal(gun.spreadNormal, gun.GetComponentInChildren<raycastfire>().inaccuracy);
+    }
+
     // The RPG's rocket flies and explodes on the target; the crossbow's arrow flies and hits it.
     [Fact]
     public void RocketAndArrowFlyAndHit()

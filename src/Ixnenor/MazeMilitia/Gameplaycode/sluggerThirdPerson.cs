@@ -259,13 +259,13 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 			wantedrotation = startingLocalRotaion;
 			if (AimInput && canaim)
 			{
-				inaccuracy = spreadNormal;
+				inaccuracy = spreadAim;
 				weaponnextfield = weaponaimFOV;
 				nextField = aimFOV;
 			}
 			else
 			{
-				inaccuracy = spreadAim;
+				inaccuracy = spreadNormal;
 				weaponnextfield = weaponnormalFOV;
 				nextField = normalFOV;
 			}
