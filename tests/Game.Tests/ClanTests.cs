@@ -261,6 +261,22 @@ public class ClanTests : GameTest, IDisposable
         Assert.Equal(alice, ClanManager.Instance.MyClanId);
     }
 
+    // The leader's second press stops the quick fetch and lists the members again.
+    [Fact]
+    public void StoppingAQuickFetchListsTheMembersAgain()
+    {
+        string alice = "alice" + run, bob = "bob" + run;
+        Open(alice);
+        MyClanWarPanel war = WarPanelOfTwo(alice, bob);
+        war.OnQuickFetchButtonClicked();
+        EngineLoop.RunFrames(3);
+        war.OnQuickFetchButtonClicked();
+        EngineLoop.RunFrames(3);
+
+        Assert.Equal(2, war.content.GetComponentsInChildren<ClanWarMemberPrefab>().Length);
+        Assert.False(war.loadingPanel.gameObject.activeSelf);
+    }
+
     [Fact]
     public void CreatingAClanIsRefusedWithTooLittleCashOrNoName()
     {
@@ -310,7 +326,9 @@ public class ClanTests : GameTest, IDisposable
         Open(alice);
         MyClanWarPanel war = WarPanelOfTwo(alice, bob);
 
-        war.content.GetComponentsInChildren<ClanWarMemberPrefab>().Single(r => r.memberid == bob).OnKickButtonClicked();
+        ClanWarMemberPrefab row = war.content.GetComponentsInChildren<ClanWarMemberPrefab>().Single(r => r.memberid == bob);
+        Assert.True(row.KickButton.gameObject.activeSelf);
+        row.OnKickButtonClicked();
         EngineLoop.RunFrames(3);
 
         Assert.Equal(new[] { alice }, Members(alice));

@@ -163,11 +163,11 @@ namespace com.clans.UI
 
                     if (server.ClanManager.Instance.MyClanId == UserProfileInfo.UID)
                     {
-                        memberPrefab.KickButton.gameObject.SetActive(false);
+                        memberPrefab.KickButton.gameObject.SetActive(true);
                     }
                     else
                     {
-                        memberPrefab.KickButton.gameObject.SetActive(true);
+                        memberPrefab.KickButton.gameObject.SetActive(false);
                     }
 
                     MClanWarMemberPrefab.name = users[i].uid.S;
@@ -406,6 +406,7 @@ namespace com.clans.UI
                     StartWarButton.interactable = true;
                     server.ClanManager.Instance.StopQuickFetch(server.ClanManager.Instance.MyClanId);
                     loadingPanel.gameObject.SetActive(false);
+                    SendMemberRequest();
                 }
                 ResetMemberList();
             }
