@@ -205,29 +205,6 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
 				}
 			}
 
-			if (AimInput && canaim)
-			{
-				if (!FastImplementations.Equal(_tempLocalPosition, aimposition, 1e-07f))
-				{
-					_tempLocalPosition     = FastImplementations.MoveTowards(_tempLocalPosition, aimposition, _step);
-					myTransform.localPosition = _tempLocalPosition;
-				}
-
-				weaponnextfield = weaponaimFOV;
-				nextField       = aimFOV;
-			}
-			else
-			{
-				if (!FastImplementations.Equal(_tempLocalPosition, normalposition, 1e-07f))
-				{
-					_tempLocalPosition     = FastImplementations.MoveTowards(_tempLocalPosition, normalposition, _step);
-					myTransform.localPosition = _tempLocalPosition;
-				}
-
-				weaponnextfield = weaponnormalFOV;
-				nextField       = normalFOV;
-			}
-
 			if (currentammo == 0 || currentammo <= 0)
 			{
 				if (ammo <= 0)
