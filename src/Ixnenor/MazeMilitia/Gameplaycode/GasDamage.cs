@@ -87,10 +87,9 @@ namespace Ixnenor.MazeMilitia.Gameplaycode
                 if (!selfDamage && player.transform == owner.transform)
                     return;
 
-                // Damage is _deltaTime * 800, so 800 per second whatever the frame rate: at 60 fps
-                // each frame deals about 13.3.
+                // Damage is _deltaTime * damage, so damage per second whatever the frame rate.
                 if (player != null)
-                    player.GasDamage(new DamageParameters() { damage = _deltaTime * 800f, sourceId = sourceWeaponId, originalSource = owner.transform, damageType = DamageParameters.DamageType.particle });
+                    player.GasDamage(new DamageParameters() { damage = _deltaTime * damage, sourceId = sourceWeaponId, originalSource = owner.transform, damageType = DamageParameters.DamageType.particle });
             }
         }
     }
