@@ -10,7 +10,7 @@ public class UIAtlasLoaderLoopExtended : UIAtlasLoaderLoop
 		//	instead use this instruction
 		if(UiAtlasLoaderLoop != null && UiAtlasLoaderLoop.gameObject.activeInHierarchy && UiAtlasLoaderLoop.atlases.Count > 0)
 		{
-			atlases = UiAtlasLoaderLoop.atlases;
+			atlases = UiAtlasLoaderLoop.atlases.ConvertAll(a => new AtlasContainer { atlasPath = a.atlasPath, panelAtlas = AtlasManager.Instance.LoadAtlasAtPath(a.atlasPath), minIndex = a.minIndex, maxIndex = a.maxIndex });
 			AssignImages();
 		}
 		else
