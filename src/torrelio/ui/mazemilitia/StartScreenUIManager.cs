@@ -70,10 +70,15 @@ public class StartScreenUIManager : MonoBehaviour
             if (fadeInTime == 0 && fadeOutTime == 0)
             {
                 loadingPanel.loadingSetNo = loadingindex;
+                loadingPanel.customText = text;
                 loadingPanel.gameObject.SetActive(isEnable);
                 if (action != null)
                 {
                     action();
+                }
+                if (endAction != null)
+                {
+                    endAction();
                 }
                 return;
             }
