@@ -119,14 +119,19 @@ public class GameplayTests : GameTest
         PlayerManager player = StartMatch(() => { });
         EnemyAI[] enemies = Object.FindObjectsOfType<EnemyAI>();
         Assert.Equal(4, enemies.Length);
+        // an enemy waits at a way point, then walks to another one picked at random (maybe the same)
         Vector3 patrolling = enemies[1].transform.position;
+        for (int i = 0; i < 20 && enemies[1].transform.position == patrolling; i++)
+        {
+            EngineLoop.RunSeconds(0.5f);
+        }
+        Assert.NotEqual(patrolling, enemies[1].transform.position);
         EnemyAI shooter = enemies[0];
         shooter.transform.position = player.transform.position + player.transform.forward * 6f;
         shooter.transform.rotation = Quaternion.LookRotation(-player.transform.forward);
         float health = player.playerHealth.Health;
         EngineLoop.RunSeconds(2f);
         Assert.True(player.playerHealth.Health < health);
-        Assert.NotEqual(patrolling, enemies[1].transform.position);
         shooter.transform.position = player.transform.position + player.transform.forward * 6f;
         // the player fires until the enemy dies (further shots could kill the next one up the maze), and
         // the dead enemy shrinks away before it leaves
