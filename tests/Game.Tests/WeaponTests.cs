@@ -67,12 +67,13 @@ public class WeaponTests : GameTest
         Assert.True(enemy.playerHealth.Health < health);
     }
 
-    // Each gun kind shoots through its own script: the machine gun and the sniper fire, damage and reload.
+    // Each gun kind shoots through its own script: the machine gun, the sniper and the shotgun fire, damage
+    // and reload; the shotgun fires from the hip with its wider hip spread.
     [Fact]
-    public void HitScanGunsOfTwoKindsFireDamageAndReload()
+    public void HitScanGunsOfThreeKindsFireDamageAndReload()
     {
         PlayerManager player = StartMatch(out PlayerManager enemy);
-        foreach (string gun in new[] { "P26", "SpecialTsKIBS00SVU" })
+        foreach (string gun in new[] { "P26", "SpecialTsKIBS00SVU", "Remington" })
         {
             player.weaponManager.OnWeaponRequested(gun);
             EngineLoop.RunSeconds(1f);
@@ -88,20 +89,8 @@ public class WeaponTests : GameTest
         }
         Assert.NotNull(player.weaponManager.weaponsThirdPerson["P26"].GetComponent<machinegunThirdPerson>());
         Assert.NotNull(player.weaponManager.weaponsThirdPerson["SpecialTsKIBS00SVU"].GetComponent<sniperThirdPerson>());
-    }
-
-    // The shotgun in third person hits from the hip, with its wider hip spread.
-    [Fact]
-    public void ThirdPersonShotgunFiresWithItsHipSpread()
-    {
-        PlayerManager player = StartMatch(out PlayerManager enemy);
-        player.weaponManager.OnWeaponRequested("Remington");
-        EngineLoop.RunSeconds(1f);
-        enemy.transform.position = player.transform.position + player.transform.forward * 5f;
-        sluggerThirdPerson gun = player.weaponManager.weaponsThirdPerson["Remington"].GetComponent<sluggerThirdPerson>();
-        Press("CnFire", 0.5f);
-        Assert.True(enemy.playerHealth.Health < 100f);
-        Assert.Equal(gun.spreadNormal, gun.GetComponentInChildren<raycastfire>().inaccuracy);
+        sluggerThirdPerson shotgun = player.weaponManager.weaponsThirdPerson["Remington"].GetComponent<sluggerThirdPerson>();
+        Assert.Equal(shotgun.spreadNormal, shotgun.GetComponentInChildren<raycastfire>().inaccuracy);
     }
 
     // The RPG's rocket flies and explodes on the target; the crossbow's arrow flies and hits it.
